@@ -1,0 +1,15 @@
+using Common.ODX;
+using Common.Interface;
+using Common.CommandBase;
+using Common.Geom;
+using Common.Link;
+
+namespace Client.ConcreteInterfaceBuilder {
+	/// <summary>
+	/// Image builder with no members of its own.
+	/// </summary>
+	public class TConcreteInterfaceBuilderImage : TConcreteInterfaceBuilder {
+		public TConcreteInterfaceBuilderImage ( ) {
+			}
+		}
+	}

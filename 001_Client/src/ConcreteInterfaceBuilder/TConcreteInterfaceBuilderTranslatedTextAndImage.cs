@@ -1,0 +1,15 @@
+using Common.ODX;
+using Common.Interface;
+using Common.CommandBase;
+using Common.Geom;
+using Common.Link;
+
+namespace Client.ConcreteInterfaceBuilder {
+	/// <summary>
+	/// Builder for translated text plus an image, with no members.
+	/// </summary>
+	public class TConcreteInterfaceBuilderTranslatedTextAndImage : TConcreteInterfaceBuilder {
+		public TConcreteInterfaceBuilderTranslatedTextAndImage ( ) {
+			}
+		}
+	}

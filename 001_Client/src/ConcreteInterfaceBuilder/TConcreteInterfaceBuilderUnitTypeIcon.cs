@@ -1,0 +1,15 @@
+using Common.ODX;
+using Common.Interface;
+using Common.CommandBase;
+using Common.Geom;
+using Common.Link;
+
+namespace Client.ConcreteInterfaceBuilder {
+	/// <summary>
+	/// Builder for the unit type icon, with no members of its own.
+	/// </summary>
+	public class TConcreteInterfaceBuilderUnitTypeIcon : TConcreteInterfaceBuilder {
+		public TConcreteInterfaceBuilderUnitTypeIcon ( ) {
+			}
+		}
+	}

@@ -1,0 +1,10 @@
+using Common.Memb;
+
+namespace Client.Helper {
+	public class THelperScreenshot {
+		/// <summary>
+		/// A static flag shared by the whole process, false until something sets it.
+		/// </summary>
+		public static bool IsScreenshotMode = false;
+		}
+	}

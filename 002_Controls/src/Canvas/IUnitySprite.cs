@@ -1,0 +1,14 @@
+namespace Canvas
+{
+    /// <summary>
+    /// I unity sprite.
+    /// </summary>
+	public interface IUnitySprite
+	{
+        /// <summary>
+        /// Gets or sets a value indicating whether this instance is visible.
+        /// </summary>
+        /// <value><c>true</c> if this instance is visible; otherwise, <c>false</c>.</value>
+	    bool IsVisible{ get; set; }
+	}
+}

@@ -1,0 +1,19 @@
+using Common.Interface;
+using Message.Ressource;
+using Sound;
+using UnityEngine;
+
+namespace Controls
+{
+	/// <summary>
+	/// Help tab whose content is built by subclasses in Fill.
+	/// </summary>
+	public abstract class TTabHelp : TTab
+    {
+		public TTabHelp (Rect rect) : base (rect)
+		{
+		}
+
+		public abstract void Fill();
+	}
+}

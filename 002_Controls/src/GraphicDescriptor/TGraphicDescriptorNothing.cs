@@ -1,0 +1,11 @@
+using Player.UnitType;
+
+namespace GraphicDescriptor
+{
+  /// <summary>
+  /// Descriptor for units that draw nothing beyond the base behaviour.
+  /// </summary>
+  public class TGraphicDescriptorNothing : TGraphicDescriptor 
+  {
+  }
+}

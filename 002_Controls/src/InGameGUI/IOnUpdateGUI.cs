@@ -1,0 +1,12 @@
+using UnityEngine;
+using Client.Language;
+
+namespace InGameGUI
+{
+	/// <summary>
+	/// Called each GUI update with the active manager.
+	/// </summary>
+	public interface IOnUpdateGUI{
+		void OnUpdateGUI(TGUIManager guiManager);
+	}
+}

@@ -1,0 +1,16 @@
+using Common.Generic;
+
+namespace Common.Avatar
+{
+    /// <summary>
+    /// Values are declared from lowest to highest rarity, so their numeric order follows rarity.
+    /// </summary>
+    public enum EArtifactInstanceQuality
+    {
+        Common,
+        UnCommon,
+        Rare,
+        Epic,
+        Legendary
+    }
+}

@@ -1,0 +1,81 @@
+using Common.Generic;
+using Common.Interface;
+using Common.RealTime;
+using Common.World;
+using Common.Geom;
+using Common.ODX;
+using Common.Collision;
+using Common.Unit;
+using Common.CommandScript;
+
+namespace Common.CommandBase
+{
+	/// <summary>
+	/// Command that never finishes on its own: its runtime does nothing in Run, so it ends only
+	/// when a parent or the unit kills it.
+	/// </summary>
+	[ODXDoc(Name = "Sleep forever", Tip = "Infinite sleep.")]
+	public class TCommandSleep : TCommand, IScriptCommand
+	{
+		/// ////////////////////////////////////////////////////////////////////
+		public TCommandSleep()
+		{
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public override TSchedulerPhase SchedulerPhase(IContextGetter contextGetter)
+		{
+			// Runs in the AI phase like the other wait commands, though no task is ever scheduled
+			// for it.
+			return contextGetter.World.Scheduler.PhaseAI;
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		public override TRuntimeCmd CreateRuntimeCmd()
+		{
+			// The runtime never kills itself, so an enclosing sequence never moves past this step.
+			return new TRuntimeCmdSleep(this);
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public override bool IsAtomic
+		{
+			// Must stay non-atomic: an atomic command ends at once, which would defeat the
+			// infinite sleep.
+			get { return false; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public override TTimeInterval GetScheduleData()
+		{
+			// Reported as infinite so schedule estimates treat anything after it as never reached.
+			return TTimeInterval.CreateInfinite();
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		#region IScriptCommand Members
+
+		/// ////////////////////////////////////////////////////////////////////
+		public bool IsValid(TWorld world, out string error)
+		{
+			// Has no fields to check, so it is always valid.
+			error = null;
+			return true;
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public void SetLogScript(ILog logScriptOrNull)
+		{
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,21 @@
+using Common.Unit;
+using Common.ODX;
+using Common.Propertie;
+using Common.CommandScript;
+using Common.Geom;
+using Common.World;
+
+namespace Common.CommandBase
+{
+	/// <summary>
+	/// A boolean test evaluated against the context.
+	/// </summary>
+	public abstract class TCondition : TSuper
+	{
+		public TCondition()
+		{
+		}
+
+		public abstract bool IsTrue(IContextGetter contextGetter);
+	}
+}

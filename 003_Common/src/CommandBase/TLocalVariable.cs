@@ -1,0 +1,134 @@
+using Common.Generic;
+using Common.Catalog;
+using Common.ODX;
+using Common.World;
+using Common.Patriarch;
+using Common.Unit;
+using Common.Geom;
+
+namespace Common.CommandBase
+{
+	/// <summary>
+	/// A context that forwards everything to its parent and adds its own variables keyed by int id.
+	/// </summary>
+	public class TLocalVariable : TSuper, IContextGetter
+	{
+		/// Save a dico of Unit
+		private TDictionaryLight<int, object> m_LocalVariableDico;
+		/// The context that contains us (Where do we come from)
+		private IContextGetter m_ContextGetter;
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TLocalVariable(IContextGetter contextGetter)
+			: base()
+		{
+			m_ContextGetter = contextGetter;
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		#region IContextGetter Members
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// Get The World
+		public TWorld World
+		{
+			get { return m_ContextGetter.World; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// IsKilled, like IKillable.. but flag only
+		public bool Killed
+		{
+			// Reflects the parent's state; this scope has no kill state of its own.
+			get { return m_ContextGetter.Killed; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TUnit Unit
+		{
+			get { return m_ContextGetter.Unit; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TMobile Mobile
+		{
+			get { return m_ContextGetter.Mobile; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		public TLocalVariable LocalVariable
+		{
+			get { return this; }
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TCharm Charm
+		{
+			// Always null here, whatever the parent holds.
+			get { return null; }
+		}
+		#endregion
+
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+		/// ////////////////////////////////////////////////////////////////////
+
+		#region Public Methods
+		/// ////////////////////////////////////////////////////////////////////
+		public void SetUnit(int id, TUnit unit)
+		{
+			// The dictionary is created on the first set.
+			if (m_LocalVariableDico == null)
+				m_LocalVariableDico = new TDictionaryLight<int, object>();
+
+			// A killable reference is stored rather than the unit itself, so Get returns what the
+			// reference now holds.
+			if (!m_LocalVariableDico.ContainsKey(id))
+				m_LocalVariableDico[id] = new TKillableRef<TUnit>();
+
+			(m_LocalVariableDico[id] as TKillableRef<TUnit>).Set(unit);
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TUnit GetUnit(int id)
+		{
+			// Reading an id that was never set goes straight to the dictionary with no check; an
+			// id holding an order gives null here.
+			TUnit ret = (m_LocalVariableDico[id] as TKillableRef<TUnit>).Get();
+
+			return ret;
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public void SetOrder(int id, TOrder order)
+		{
+			if (m_LocalVariableDico == null)
+				m_LocalVariableDico = new TDictionaryLight<int, object>();
+
+			if (!m_LocalVariableDico.ContainsKey(id))
+				m_LocalVariableDico[id] = new TKillableRef<TOrder>();
+
+			(m_LocalVariableDico[id] as TKillableRef<TOrder>).Set(order);
+		}
+
+		/// ////////////////////////////////////////////////////////////////////
+		public TOrder GetOrder(int id)
+		{
+			// Same as GetUnit: an id set as a unit gives null here.
+			return (m_LocalVariableDico[id] as TKillableRef<TOrder>).Get();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+namespace Common.Helper
+{
+    public enum EFormationType
+    {
+        Square,
+        Line,
+        Column
+    }
+}

@@ -1,0 +1,51 @@
+using Common;
+using Common.Generic;
+using Common.Interface;
+using Common.Unit;
+namespace Common . Filter
+{
+    /// <summary>
+    /// Keeps a unit only if every added filter keeps it. With no filters added it keeps everything.
+    /// </summary>
+    public class TUnitFilterAnd : TUnitFilterBase
+    {
+        #region Members
+
+        private TList<TUnitFilterBase> m_FilterList ;
+        #endregion
+        
+        #region Init
+
+        public TUnitFilterAnd()
+        {
+            m_FilterList = new TList<TUnitFilterBase>() ;
+        }
+        #endregion
+        
+        #region Not : & notation
+
+        public void AddFilter(TUnitFilterBase unitFilterBase)
+        {
+            m_FilterList.Add(unitFilterBase) ;
+        }
+        #endregion
+        
+        #region IUnitFilter implementation
+
+        public override bool KeepUnit(TUnit unit)
+        {
+            // Stops at the first filter that rejects, so later filters are not evaluated for that
+            // unit.
+            foreach (TUnitFilterBase unitFilterBase in m_FilterList)
+            {
+                if (!unitFilterBase.KeepUnit(unit))
+                {
+                    return false ;
+                }
+            }
+            return true ;
+        }
+
+        #endregion
+    }
+}

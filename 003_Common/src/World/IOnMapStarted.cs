@@ -1,0 +1,10 @@
+namespace Common.World
+{
+    /// <summary>
+    /// Called when the map starts.
+    /// </summary>
+    public interface IOnMapStarted
+    {
+        void OnMapStarted();
+    }
+}

@@ -1,0 +1,27 @@
+using Common.ODX;
+using Common.Protocol;
+using Common.Environment;
+using Common.Enum;
+
+namespace Message.Common
+{
+	/// <summary>
+	/// Message carrying a single id.
+	/// </summary>
+	public class TMessageId : TMessage
+	{
+		[ODX]
+		public int Id;
+
+		public TMessageId () :
+			base()
+		{
+		}
+
+		public TMessageId (int id) :
+			base()
+		{
+			Id = id;
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using Common.ODX;
+using Common.Protocol;
+using Common.Environment;
+using Common.Enum;
+
+namespace Message.Common
+{
+	/// <summary>
+	/// Versioned reference plus a status code.
+	/// </summary>
+	public class TMessageIdVerIdVerStatus : TMessageIdVerIdVer
+	{
+		[ODX]
+		public int Status;
+
+		public TMessageIdVerIdVerStatus () :
+			base()
+		{
+		}
+
+		public TMessageIdVerIdVerStatus (int id, int version, int idVer, int idDirectory, int status) :
+			base(id, version, idVer, idDirectory)
+		{
+			// The base constructor fills the four reference fields before the status is set.
+			Status = status;
+		}
+	}
+}

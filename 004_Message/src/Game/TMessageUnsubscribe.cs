@@ -1,0 +1,15 @@
+using Common.Generic;
+using Common.ODX;
+using Common.Protocol;
+using Common.MapLogic;
+using Message.Game;
+
+namespace Message.Game {
+/// <summary>
+/// Carries no fields; the message type alone is the request.
+/// </summary>
+public class TMessageUnsubscribe : TMessage {
+
+    public TMessageUnsubscribe() { }
+  }
+}

@@ -1,0 +1,65 @@
+using Common.Animation;
+using Common.CommandBase;
+using Common.Generic;
+using Common.Geom;
+using Common.Gui;
+using Common.MapEditor;
+using Common.ODX;
+using Common.Network;
+using Common.Protocol;
+using Common.Resource;
+using Common.Rule;
+using Common.Unit;
+using Common.World;
+using Common.Team;
+using Common.FX;
+using Common.Message.Common;
+using Common.Event;
+using Message.Ressource;
+
+
+namespace Message.Unit {
+	/// <summary>
+	/// Common unit type from template.
+	/// </summary>
+	public abstract class TCommonUnitTypeFromTemplate : TUnitType {
+
+		/// <summary>
+		/// Stays null until InitGraphicDescriptor is called.
+		/// </summary>
+		private TSuper m_GraphicDescriptor = null;
+
+		public abstract TUnitTemplateData GetUnitTemplateData( );
+
+		public TSuper GraphicDescriptor{
+			get { return m_GraphicDescriptor; }
+		}
+
+
+		public void InitGraphicDescriptor(TSuper graphicDescriptor ){
+			m_GraphicDescriptor = graphicDescriptor;
+		}
+
+
+		//virtual
+		public virtual void Init( Message.Interface.IRessourceLoader ressourceLoader ) {}
+
+		//virtual
+		public virtual void InitOnMaster(){}
+
+		/// <summary>
+		/// Fails with a message when a unit of an always-neutral type is not owned by neutral
+		/// people; error is null on success.
+		/// </summary>
+		public virtual bool CheckAndCorrectBeforeSaveInEditor(TUnit unit , out string error) {
+			if (unit.UnitType.IsAlwaysNeutral() && !unit.People.IsNeutral()) {
+				error =unit.Log () + " must be Neutral";
+				return false;
+			}
+			error = null;
+			return true;			
+		}
+
+		public abstract bool HasGroundCollision();
+	}
+}

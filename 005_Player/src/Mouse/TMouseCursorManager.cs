@@ -1,0 +1,23 @@
+namespace Player.Mouse
+{
+    using EKindImage = Message.Ressource.EKindImage;
+    using EKindEffect = Message.Ressource.EKindEffect;
+
+    using TConst = Message.Ressource.TConst;
+
+    /// <summary>
+    /// Base for objects that choose the mouse cursor image.
+    /// </summary>
+    public abstract class TMouseCursorManager : TSuper
+    {
+        /// <summary>
+        /// Also returns an effect id, or zero when there is none.
+        /// </summary>
+        public abstract int GetImageIdVer(out int idFXVerOrZero);
+
+        public TMouseCursorManager()
+            : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using Common;
+using Common.Avatar;
+using Common.CommandBase;
+using Common.CommandIA;
+using Common.CommandProtocol;
+using Common.Generic;
+using Common.Geom;
+using Common.Graphic;
+using Common.Helper;
+using Common.Interface;
+using Common.ODX;
+using Common.Unit;
+using Common.Util;
+using Common.World;
+using Message.Helper;
+using Message.Ressource;
+using UnitTemplate.Achievement;
+using UnitTemplate.Common;
+using UnitTemplate.Helper;
+
+namespace UnitTemplate.ArtifactType
+	{
+	/// <summary>
+	/// Glove worn only in the glove slot, in the armour category.
+	/// </summary>
+	[ODXDoc(Name="Glove", Tip="Glove artifact.")]
+	public class TArtifactGlove : TArtifact
+		{
+		public TArtifactGlove() {}
+
+		[ODXAttribute]
+		[ODXConstraintIsObjectNotNullAndConstraintOK(Tip="Armor.")]
+		public TArmorCommon Armor;
+
+		[ODXAttribute]
+		[ODXConstraintIsBoolean(Tip="TRUE if can't be Uncommon/Rare/Epic.")]
+		public bool CantBeUncommonRareEpic;
+
+ 		public override string Category { get { return "CategoryArmor"; } }
+
+		public override bool CanBeInRightHand() { return false; }
+		public override bool CanBeInLeftHand()	{ return false; }
+ 		public override bool CanBeOnHead()      { return false; }
+ 		public override bool CanBeOnTrunk()     { return false; }
+		public override TArmor GetArmorOrNull(int echelon) { return Armor; }
+		public override bool CanBeOnTwoHand()   { return false; }
+		public override bool CanBeOnGem()       { return false; }
+		public override bool CanBeOnBoot()      { return false; }
+		public override bool CanBeOnGlove()     { return true; }
+
+		protected override TInterfaceBuilder ProtectedGetDoc(IGetI18NValue getI18NValue, bool isArcadeMode, bool isSmall, int echelon) 
+			{
+			// Armor is dereferenced directly, relying on its not-null constraint.
+			return THelperArmor.GetDoc(Armor.CreateArmorSynthetic(), getI18NValue, isSmall);
+			}
+
+		public override bool CanProvideRareBonus()
+			{
+			return !CantBeUncommonRareEpic;
+			}
+
+		public override int GetSlotImageOrZero(bool isArcadeMode) { return 0; }
+
+		/// <summary>
+		/// The equipment decides whether a glove slot is free.
+		/// </summary>
+		public override bool CanAddToEquipment(TArtifactInstance artifactInstance, TEquipment equipment, IGetArtifactById getArtifactById)
+			{
+			return equipment.CanAddGlove(getArtifactById);
+			}
+
+		public override void AddToEquipment(TArtifactInstance artifactInstance, TEquipment equipment)
+			{
+			equipment.AddGlove(artifactInstance);
+			}
+		}
+	}
