@@ -1,4 +1,3 @@
-using Client.Bitmap;
 using Client.CommandRendering;
 using Client.Misc;
 using Client.Particle;

@@ -1,25 +1,15 @@
 using UnityEngine;
 using System;
 using ConcreteInterfaceBuilder;
-using Player.ODX;
-using Message.Payment;
-using Message.Payment.Email;
-using ConcreteMessage.Std.UserToUser.Speak.Payment;
 using Common.Generic;
 using Common.Geom;
 using Common.Protocol;
 using Message.User;
 using Message.Product;
-using Server.ODX;
-using Player.Camp;
-using Common.Collections.Enum;
 using Message.Ressource;
-using Common.Collections.Tuple;
 using Common.ODX;
 using Loader;
-using ConcreteInterfaceBuilder.Recursive;
 using Common.Interface;
-using Loader.Recursive;
 
 
 public class AndroidPurchases : System.Runtime.Serialization.ISerializable

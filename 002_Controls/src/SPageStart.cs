@@ -2,26 +2,21 @@ using UnityEngine;
 
 using System;
 
-using Client.Bitmap;
 using Client.CommandRendering;
 using Client.Loader;
 using Client.Rendering;
 using Common.Helper;
-using Common.Ressource;
 using Message.I18N;
-using Message.ODXKeyword;
 using Message;
 using Message.Ressource;
 using Player;
 using Player.Map;
-using Player.Sniper;
 
 using Canvas;
 
 using Common.Geom;
 using Common.ODX;
 using UnityEngine;
-using UnityGameAssetsCreator;
 
 using OutGameGUI;
 
@@ -29,7 +24,6 @@ using Controls;
 
 using Loader;
 using Common.Interface;
-using Canvas.Animation;
 using InGameGUI;
 using Client;
 

@@ -5,7 +5,6 @@ using Common.Game;
 using Common.Generic;
 using Common.Helper;
 using Common.ODX;
-using Common.People;
 using Common.World;
 namespace Common . Game
 {

@@ -1,5 +1,4 @@
 using Common;
-using Common.Dependency;
 using Common.Generic;
 using Common.Game;
 using Common.Geom;

@@ -1,7 +1,6 @@
 using Common;
 using Common.Generic;
 using Common.Interface;
-using Common.People;
 using Common.Unit;
 namespace Common . Filter
 {

@@ -2,7 +2,6 @@ using System;
 using Common;
 using Common.World;
 using Common.Geom;
-using Common.Util;
 using Common.ODX;
 using Common.RealTime;
 using Client.View;

@@ -1,7 +1,6 @@
 using System;
 
 using Common.Geom;
-using Common.Particle;
 using Common.Helper;
 
 using Common.Avatar;

@@ -1,5 +1,4 @@
 using Common.Geom;
-using Common.Particle;
 using Common.Helper;
 
 using Common.Avatar;

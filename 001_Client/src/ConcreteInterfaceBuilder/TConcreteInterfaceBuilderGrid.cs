@@ -1,7 +1,6 @@
 using Common.CommandBase;
 using Common.Geom;
 using Common.Interface;
-using Common.Link;
 using Common.ODX;
 
 namespace Client.ConcreteInterfaceBuilder {

@@ -2,7 +2,6 @@ using Common.ODX;
 using Common.Interface;
 using Common.CommandBase;
 using Common.Geom;
-using Common.Link;
 
 namespace Client.ConcreteInterfaceBuilder {
 	/// <summary>

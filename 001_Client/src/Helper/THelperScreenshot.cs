@@ -1,4 +1,3 @@
-using Common.Memb;
 
 namespace Client.Helper {
 	public class THelperScreenshot {

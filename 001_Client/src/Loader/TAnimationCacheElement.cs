@@ -1,6 +1,5 @@
 using System;
 
-using Common.Tileset;
 using Common.Avatar;
 using Common.CommandBase;
 using Common.Generic;

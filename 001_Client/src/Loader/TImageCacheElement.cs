@@ -1,6 +1,4 @@
 using Common.ODX;
-using Common.PerformanceMonitor;
-using Common.Variable;
 using Common.Avatar;
 using Common.CommandBase;
 using Common.Geom;

@@ -1,9 +1,7 @@
 namespace Client.Loader {
 
 	using Common.Base;
-	using Common.Base.DataManagement;
 	using Common.Generic;
-	using Common.Units;
 	using Common.World;
 	using Common.Geom;
 	using Common.Lib;
@@ -12,8 +10,6 @@ namespace Client.Loader {
 	using Message.Unit;
 	using Message.Sound;
 	using Message.Interface;
-	using Client.Bitmap;
-	using Message.Picture;
 	using Message.Directory;
 	using Common.CommandScript;
 	using Client.Protocol;

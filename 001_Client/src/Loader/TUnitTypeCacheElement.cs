@@ -1,7 +1,6 @@
 namespace Client.Loader {
 
 	using Common.Base;
-	using Common.Units;
 	using Common.Unit;
 	using Common.Generic;
 	using Common.CommandBase;

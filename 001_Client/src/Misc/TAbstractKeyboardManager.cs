@@ -1,5 +1,4 @@
 using Common.Base;
-using Common.Misc;
 namespace Client.Misc {
 	public class TAbstractKeyboardManager : TSuper {
 		TKeyboardShortcuts m_KeyboardShortcuts;

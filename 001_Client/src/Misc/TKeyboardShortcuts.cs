@@ -1,7 +1,6 @@
 namespace Client.Misc {
 	using Common.Base;
 	using Common.Generic;
-	using Common.Misc;
 	using Common.ODX;
 	using System;
 	using System.Collections.Generic;

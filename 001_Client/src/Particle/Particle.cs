@@ -2,7 +2,6 @@ using System;
 using Common.Lib;
 using Common.ODX;
 using Common.Geom;
-using Client.Bitmap;
 
 namespace Client.Particle
 {

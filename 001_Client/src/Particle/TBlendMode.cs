@@ -2,10 +2,8 @@ namespace Client.Particle {
 	using Common.Base;
 	using Common.Generic;
 	using Common.Geom;
-	using Common.Misc;
 	using Common.Lib;
 	using Common.ODX;
-	using Client.Bitmap;
 
 	/// <summary>
 	/// Each subclass maps to a single blit call on the destination, tinted by the fading colour

@@ -2,10 +2,8 @@ using System;
 using Common.Base;
 using Common.Generic;
 using Common.Geom;
-using Common.Misc;
 using Common.Lib;
 using Common.ODX;
-using Client.Bitmap;
 
 namespace Client.Particle {
 	public abstract class TColorTransform : TAbstractColorTransform {

@@ -6,7 +6,6 @@ using Common.Generic;
 using Common.Geom;
 using Common.ODX;
 using Client;
-using Client.Bitmap;
 
 namespace Client.Particle
 {

@@ -2,7 +2,6 @@ using Common;
 using Common.Base;
 using Common.Geom;
 using Common.ODX;
-using Client.Bitmap;
 
 namespace Client.Particle
 {

@@ -4,7 +4,6 @@ using Common.Base;
 using Common.Geom;
 using Common.Generic;
 using Client;
-using Client.Bitmap;
 using Client.View;
 
 namespace Client.Particle

@@ -3,7 +3,6 @@ using Common.Base;
 using Common.Geom;
 using Common.ODX;
 using Client;
-using Client.Bitmap;
 
 using Client.View;
 

@@ -5,7 +5,6 @@ using Common.Generic;
 using Common.Geom;
 using Common.ODX;
 using Client;
-using Client.Bitmap;
 
 using Client.View;
 

@@ -4,13 +4,10 @@ using Common.Geom;
 using Common.Interface;
 using Common.Protocol;
 using Common.Generic;
-using Common.Conf;
 using Common.Server;
 using Common.ODX;
 using Common.World;
 using Common.CommandBase;
-using Common.Perfo;
-using Client.Bitmap;
 using Common.Unit;
 using Common.RealTime;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using Client.Collection;
 using Common.Generic;
 using Common.Interface;
 using Common.ODX;

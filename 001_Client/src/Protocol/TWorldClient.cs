@@ -7,11 +7,9 @@ using Common.Protocol;
 using Common.Unit;
 using Common.World;
 using Common.Base;
-using Common.TObject;
 using Common.Server;
 using Common.Generic;
 using Common.Interface;
-using Common.ErrorManagement;
 using Common.Geom;
 using Message.Ressource;
 

@@ -1,5 +1,4 @@
 using System;
-using Client.Bitmap;
 using Common.Base;
 using Common.Geom;
 

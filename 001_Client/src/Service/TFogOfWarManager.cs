@@ -14,7 +14,6 @@ using Common.RayTrace;
 using Common.RealTime;
 using Common.Unit;
 using Common.World;
-using Client.Bitmap;
 
 namespace Client.Service
 {

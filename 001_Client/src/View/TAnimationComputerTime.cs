@@ -5,7 +5,6 @@ using Client.Particle;
 using Common;
 using Common.Geom;
 using Message;
-using Common.Message;
 using Message.Animation;
 using Common.Generic;
 using System.Linq;

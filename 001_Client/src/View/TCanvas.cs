@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Windows;
 using Common.Geom;
-using Client.Bitmap;
 
 namespace Client.View
 {

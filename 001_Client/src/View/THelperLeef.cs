@@ -1,4 +1,3 @@
-using Common.Message;
 
 
 namespace Client.View

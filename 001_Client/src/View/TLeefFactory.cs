@@ -1,9 +1,7 @@
-using Client.Bitmap;
 using Client.CommandRendering;
 using Client.Loader;
 using Client.Particle;
 using Common.Geom;
-using Common.Message;
 using Message.Animation;
 
 namespace Client.View

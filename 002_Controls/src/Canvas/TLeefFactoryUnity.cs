@@ -9,12 +9,7 @@ using Common.Generic;
 using Player;
 using Client.CommandRendering;
 using InGameGUI;
-using Message.Level.Msg;
-using Client.Frontier;
 using Loader;
-using Loader.Descriptor;
-using Common.Utilities;
-using Client.Bitmap;
 using Client.Particle;
 
 namespace Canvas

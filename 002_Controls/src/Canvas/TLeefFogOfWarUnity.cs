@@ -4,13 +4,9 @@ using Client.View;
 using Common.Geom;
 using UnityEngine;
 using Client.Rendering;
-using Common.Bitmap;
 using Common.RealTime;
 using Common.Base;
 using Common.Unit;
-using Client.Input;
-using Client.Bitmap;
-using ClientBasicMethod;
 
 namespace Canvas
 {

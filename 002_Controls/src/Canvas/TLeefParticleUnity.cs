@@ -5,10 +5,8 @@ using Client.View;
 using Common.Geom;
 using UnityEngine;
 using Client.Particle;
-using Client.Bitmap;
 using Common.Base;
 using Common.Generic;
-using ClientBasicMethod;
 
 namespace Canvas
 {

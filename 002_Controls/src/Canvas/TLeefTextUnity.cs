@@ -6,7 +6,6 @@ using UnityEngine;
 using Common;
 using Common.Base;
 using InGameGUI;
-using ClientBasicMethod;
 
 namespace Canvas
 {

@@ -7,7 +7,6 @@ using Client.View;
 using UnityEngine;
 using Common.Generic;
 using Message.Ressource;
-using Common.Data;
 using Loader;
 
 namespace Canvas

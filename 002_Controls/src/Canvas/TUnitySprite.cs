@@ -1,5 +1,4 @@
 using Client.View;
-using Common.Debug;
 using Common.Geom;
 using Common.Unit;
 using Loader;

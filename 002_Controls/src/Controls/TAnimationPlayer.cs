@@ -1,5 +1,4 @@
 using System;
-using Common.AttributeUse;
 using Client.Loader;
 using Loader;
 using Canvas;

@@ -3,8 +3,6 @@ using System.Globalization;
 using Common.Avatar;
 using Common.Geom;
 using Common.Interface;
-using Common.Interface.VisibleTag;
-using Common.Interpreter;
 using ConcreteInterfaceBuilder;
 using InGameGUI;
 using Loader;

@@ -3,13 +3,11 @@ using Client.Loader;
 using Common;
 using Common.Avatar;
 using Common.Generic;
-using Common.GraphicMacro;
 using Common.ODX;
 using Common.Unit;
 using Loader;
 using Player.Avatar;
 using UnityEngine;
-using Common.Etapes;
 using SlotManager;
 
 namespace Controls

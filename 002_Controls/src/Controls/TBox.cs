@@ -1,4 +1,3 @@
-using Common.AttributeUse;
 using UnityEngine;
 using Common.Geom;
 using InGameGUI;

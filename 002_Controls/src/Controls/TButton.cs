@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common.AttributeUse;
 using Common.Geom;
 using InGameGUI;
 using Client.Particle;

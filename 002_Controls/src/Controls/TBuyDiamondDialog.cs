@@ -1,8 +1,6 @@
-using AndroidPurchaser;
 using Common.Avatar;
 using Common.Protocol;
 using Common.World;
-using Controls.InGameControls;
 using InGameGUI;
 using Loader;
 using Message.Product;

@@ -1,6 +1,5 @@
 using Common.Protocol;
 using Common.World;
-using Controls.InGameControls;
 using InGameGUI;
 using Loader;
 using Message.Action;

@@ -11,7 +11,6 @@ using InGameGUI;
 using Loader;
 using Message.Action;
 using Message.Avatar;
-using Message.Service;
 using Message.User;
 using Player;
 using Player.Avatar;

@@ -1,19 +1,11 @@
 using UnityEngine;
 using Common.Generic;
-using Common.Text;
-using Common.Logic;
 using Player.Avatar;
 using Common.Avatar;
 using Common.Unit;
-using Common.Camera;
 using Common.Protocol;
 using Common.World;
-using Common.Transport;
-using Common.Camera.Trajectory;
-using Common.Tools;
-using Common.Arg;
 using Common.Interface;
-using Common.Trigger;
 using InGameGUI;
 using Message.User;
 

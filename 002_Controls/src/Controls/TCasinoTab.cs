@@ -5,7 +5,6 @@ using Controls;
 using Message.Avatar;
 using Message.Ressource;
 using Message.User;
-using Payment;
 using Player;
 using UnityEngine;
 using Loader;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common.Message;
 using Common.Interface;
 using InGameGUI;
 using ConcreteInterfaceBuilder;

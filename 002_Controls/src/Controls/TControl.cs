@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using Common.Geom;
-using Common.AttributeUse;
-using Common.FileAndLine;
 using InGameGUI;
 
 namespace Controls

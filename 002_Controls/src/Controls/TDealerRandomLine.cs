@@ -5,14 +5,11 @@ using Controls;
 using Message.Avatar;
 using Message.Ressource;
 using Message.User;
-using Message.Web;
-using Payment;
 using Player.Helper;
 using Player;
 using UnityEngine;
 using Loader;
 using Common.Protocol;
-using Chat;
 using InGameGUI;
 using Player.Avatar;
 

@@ -1,17 +1,13 @@
 using InGameGUI;
-using Common.Avatar.Helper;
 using Common.Avatar;
 using Controls;
-using Message.Kernel;
 using Message.Ressource;
-using Message.Web;
 using Player.Avatar;
 using Player.Helper;
 using Player;
 using UnityEngine;
 using Loader;
 using Common.Protocol;
-using Payment;
 
 namespace Controls
 {

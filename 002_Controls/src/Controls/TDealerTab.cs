@@ -4,7 +4,6 @@ using Common.Avatar;
 using Common.ODX;
 using Message.Avatar;
 using Message.Ressource;
-using Message.Target;
 using Player;
 using Common.Unit;
 using Common.World;
@@ -16,8 +15,6 @@ using Message.User;
 using Loader;
 using Controls.Avatar;
 using Player.Helper;
-using Player.Bag;
-using Controls.Bag;
 
 namespace Controls
 {

@@ -1,7 +1,6 @@
 using System;
 using Common.Geom;
 using UnityEngine;
-using Common.AttributeUse;
 using InGameGUI;
 
 namespace Controls

@@ -7,7 +7,6 @@ using Common.Avatar;
 using UnityEngine;
 using Common.ODX;
 using Client.Loader;
-using Common.GUI;
 using Common.World;
 using Common.Protocol;
 using Message.Ressource;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Common.AttributeUse;
 using Common.Geom;
 using Loader;
 using Canvas;

@@ -4,10 +4,8 @@ namespace Controls
     using Client.Particle;
     using Common;
     using Common.Geom;
-    using Common.Item;
     using Common.Server;
     using InGameGUI;
-    using KeyboardByTouch;
     using Loader;
     using Message.Ressource;
     using Player;

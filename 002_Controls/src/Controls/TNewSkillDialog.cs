@@ -8,7 +8,6 @@ using UnityEngine;
 using Common.Unit;
 using Common.ODX;
 using Client.Loader;
-using Common.GUI;
 
 namespace Controls
 {

@@ -1,6 +1,5 @@
 using Common.Avatar;
 using Common.Geom;
-using Common.Localisation;
 using Common.Protocol;
 using Common.Unit;
 using Controls.Avatar;

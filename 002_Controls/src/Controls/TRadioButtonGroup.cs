@@ -9,7 +9,6 @@ namespace Controls
     using Message.Ressource;
     using System;
     using System.Runtime.CompilerServices;
-    using Tutorial;
     using UnityEngine;
 
     /// <summary>

@@ -1,11 +1,7 @@
-using ClientCommon.Gui;
 using Common.Avatar;
 using Common.Geom;
-using Common.Protocol.Unit;
 using Common.Unit;
 using Loader;
-using Message.FriendlyUnit;
-using Message.GameSetting;
 using Message.Unit;
 using Player;
 using Player.Avatar;

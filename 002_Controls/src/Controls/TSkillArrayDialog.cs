@@ -1,6 +1,5 @@
 using Common.Avatar;
 using Common.ODX;
-using Common.Protocol.Unit;
 using Common.Unit;
 using Player;
 using Player.Avatar;

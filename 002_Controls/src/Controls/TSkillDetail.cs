@@ -4,12 +4,10 @@ using Common.Geom;
 
 using UnityEngine;
 
-using ClientCommon.Gui;
 using Loader;
 using Message.Ressource;
 using Message.Unit;
 using Player;
-using Message.FriendlyUnit;
 
 namespace Controls
 {

@@ -3,36 +3,22 @@ using UnityEngine;
 using Common.Helper;
 using Common.Generic;
 using Common.Unit;
-using Common.Command;
 using Common.CommandBase;
-using Common.ExportEntity;
 using Common.World;
 using Common.Protocol;
 using Common.Geom;
 using Common.Avatar;
-using Message.Union;
 using Message.Unit;
 using Message.Image;
 using Message.Sound;
-using Message.Effect;
 using Message.Avatar;
-using Message.Unit.SubClass;
-using Message.UnitConfiguration;
 using Message.Ressource;
-using Message.Inventory;
-using CommandParameter;
 using Client.CommandRendering;
-using PlayerS;
-using Message.Arcanite;
 using Client.Loader;
 using Controls;
 using Player;
 using InGameGUI;
 using Loader;
-using ClientS;
-using UnitTemplate.Debris;
-using Message.Unit.Event;
-using UnitTemplate.Unit;
 
 namespace Controls
 {

@@ -1,6 +1,5 @@
 using Common.Interface;
 using Message.Ressource;
-using Sound;
 using UnityEngine;
 
 namespace Controls

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Player;
 using Canvas;
-using Common.AttributeUse;
 using Message.Ressource;
-using Common.FileAndLine;
 using Loader;
 using Message;
 using Common.Geom;

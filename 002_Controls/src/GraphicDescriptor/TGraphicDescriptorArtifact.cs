@@ -2,7 +2,6 @@ using Client;
 using Client.Loader;
 using Client.Mobile;
 using Client.Particle;
-using Client.Quad;
 using Client.View;
 
 using Common.CommandBase;

@@ -5,16 +5,11 @@ using Common.Unit;
 using Controls;
 using Loader;
 using Player;
-using Player.Company;
-using Invitation;
 using Player.Helper;
 using Player.UnitType;
-using Player.World;
-using Report;
 using Message.Ressource;
 using Message.Unit;
 using Message.User;
-using Common.Input;
 
 
 namespace GraphicDescriptor

@@ -1,5 +1,4 @@
 using Canvas;
-using Client.Frame;
 using Client.Loader;
 using Client.Mobile;
 using Client.View;

@@ -1,29 +1,19 @@
 using Common.Base;
 using Common.ODX;
-using Client.View.Live2D.Model;
 using Common.Geom;
 using Common.Unit;
 using Message.Unit;
-using Message.Company;
-using Common.Effect;
 using Common.CommandBase;
 using Common.Generic;
 using Message.Ressource;
-using Client.Algorithm;
 using Common.Helper;
 using Common.RealTime;
-using Common.Binary;
-using Message.Scenery;
 using Message.Map;
-using Message.Computing;
 using Player;
 using Message.User;
 using Client.View;
 using Message.Image;
-using Message.Geom;
-using Message.Vertical;
 using Loader;
-using Message.Languages;
 
 namespace GraphicDescriptor
 {

@@ -1,5 +1,4 @@
 using Client.View;
-using Client.View.Live2D;
 using Common.ODX;
 using Message.Ressource;
 using Common.Unit;

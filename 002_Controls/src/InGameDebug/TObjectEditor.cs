@@ -1,14 +1,8 @@
 using System;
 using UnityEngine;
-using Common.Binder;
 using Common.Generic;
-using Message.Event;
-using Message.Stat;
 using Loader;
-using Type.Status;
 using Client;
-using Client.GUIState;
-using Message.Message;
 
 namespace InGameDebug
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Client.Language;
 
 namespace InGameGUI
 {

@@ -1,6 +1,5 @@
 using Client;
 using UnityEngine;
-using Message.Stat;
 
 namespace InGameGUI
 {

@@ -1,8 +1,6 @@
 using Common.Generic;
 using Loader;
-using Message.Event;
 using System.Collections.Generic;
-using Message.Stat;
 
 using UnityEngine;
 

@@ -1,6 +1,3 @@
-using Client.Language;
-using Common.Ressource;
-using Common.File;
 
 namespace Loader
 {

@@ -1,11 +1,9 @@
 using System;
 using Common.Base;
 using Canvas;
-using Player.Engine;
 using Common.Geom;
 using Client.Particle;
 using Common.Generic;
-using Client.Bitmap;
 using Client.Loader;
 using UnityEngine;
 using Common.RealTime;

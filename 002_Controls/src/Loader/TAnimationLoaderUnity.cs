@@ -1,12 +1,6 @@
 using Message.Image;
 using Message.Map;
-using Message.Session;
-using Message.Stat;
-using Message.Geolocalisation.Segmentation;
-using Message.Identification;
-using Message.Phasing;
 using Player.Loader;
-using Player.Engine;
 using Client.Loader;
 using UnityEngine;
 using Common.Base;

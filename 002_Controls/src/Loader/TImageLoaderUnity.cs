@@ -2,28 +2,18 @@ using System;
 using Client.Loader;
 using Color = UnityEngine.Color;
 using Message.Image;
-using Common.Serialization;
-using Common.Struct;
 using Common.Geom;
-using Player.Engine;
 using Player.Helper;
 using Message.Map;
 using Common.Base;
-using Common.Message;
-using Common.ExtensionMethod;
-using Common.Sound;
-using Common.Convertor;
 using Canvas;
 using Common.Interface;
-using Message.Factory;
 using System.Collections.Generic;
-using Client.Bitmap;
 using Client.View;
 using Message.DataPack;
 using Player.Loader;
 using Client.Particle;
 using Common.Generic;
-using Client.Radar;
 
 namespace Loader
 {

@@ -5,7 +5,6 @@ using Common.Compress;
 using Common.Generic;
 using Common.Interface;
 using Common.ODX;
-using Common.Serialization;
 using Common.Server;
 using Message.User;
 using Player;

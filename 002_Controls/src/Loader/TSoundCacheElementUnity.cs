@@ -9,7 +9,6 @@ using Player;
 using Client.Loader;
 
 
-using LitJson;
 using UnityEngine;
 
 namespace Loader

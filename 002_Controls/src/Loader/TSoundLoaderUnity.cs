@@ -6,7 +6,6 @@ using Common.Generic;
 using Message.Sound;
 
 using Client.Loader;
-using LitJson;
 using UnityEngine;
 
 using Player.Loader;

@@ -1,6 +1,5 @@
 using Common.Generic;
 using UnityEngine;
-using Common.Logger;
 
 namespace Misc
 {

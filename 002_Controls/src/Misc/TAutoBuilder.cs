@@ -1,6 +1,4 @@
 using UnityEngine;
-using Media;
-using Common.Logger;
 using Common.Helper;
 using Common.Generic;
 

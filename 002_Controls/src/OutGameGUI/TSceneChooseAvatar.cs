@@ -20,8 +20,6 @@ using Common.Helper;
 using Controls.Help;
 using Message.Unit;
 using Common.Unit;
-using Common.Bonus;
-using Message.Expression;
 using Client.Loader;
 using Common.ODX;
 

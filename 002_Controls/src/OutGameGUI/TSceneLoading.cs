@@ -1,21 +1,14 @@
-using Client.Controls.GUICore.Scene;
 using Client.Loader;
 using Common.Avatar;
 using Common.Geom;
 using Controls;
 using InGameGUI;
 using Loader;
-using Message.Detail;
 using Message.Ressource;
 using OutGameGUI;
 using Player;
-using Player.ODX;
-using Server;
-using Server.Database;
-using Server.ODX;
 using System;
 using UnityEngine;
-using Client.InGame.Map;
 
 namespace OutGameGUI
 {

@@ -1,6 +1,5 @@
 using Client.Loader;
 using Common.Avatar;
-using Common.Collections.Pooling;
 using Common.Geom;
 using Controls;
 using InGameGUI;
@@ -8,10 +7,6 @@ using Loader;
 using Message.Ressource;
 using OutGameGUI;
 using Player;
-using Player.ODX;
-using Server;
-using Server.Database;
-using Server.ODX;
 using UnityEngine;
 namespace OutGameGUI
 {

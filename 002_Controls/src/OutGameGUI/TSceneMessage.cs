@@ -3,7 +3,6 @@ using Common.Geom;
 using Controls;
 using InGameGUI;
 using Player;
-using Server.ODX;
 
 namespace OutGameGUI
 {

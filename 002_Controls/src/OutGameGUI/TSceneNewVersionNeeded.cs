@@ -1,10 +1,8 @@
 using Common.Generic;
 using Common.Geom;
-using Message.NullableT;
 using Controls;
 using InGameGUI;
 using Player;
-using Server.ODX;
 
 namespace OutGameGUI
 {

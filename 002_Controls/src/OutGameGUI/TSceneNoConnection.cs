@@ -1,12 +1,9 @@
 using Common.Generic;
 using Common.Geom;
-using Message.NullableT;
 using Controls;
 using InGameGUI;
 using Loader;
 using Player;
-using Server.ODX;
-using Common.Collections.Pooling;
 
 namespace OutGameGUI
 {

@@ -1,20 +1,14 @@
 using Client.Misc;
-using Client.Query;
 using Common.Avatar;
 using Common.Delaunay;
-using Common.Factory;
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
-using Common.MarkerProtocol;
-using Common.Message;
 using Common.ODX;
-using Common.Trigger;
 using Common.Unit;
 using Common.World;
 using Loader;
 using Message.Ressource;
-using Player.Interface;
 using Player.OrderTree;
 using System;
 

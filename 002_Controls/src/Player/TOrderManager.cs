@@ -1,16 +1,11 @@
 using Client.Misc;
-using Client.Query;
 using Common.CommandBase;
 using Common.CommandProtocol;
 using Common.Delaunay;
-using Common.Factory;
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
-using Common.MarkerProtocol;
-using Common.Message;
 using Common.ODX;
-using Common.Trigger;
 using Common.Unit;
 using Common.World;
 using Loader;

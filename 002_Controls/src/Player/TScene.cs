@@ -15,17 +15,10 @@ using UnitTemplate;
 using Common;
 using Common.Generic;
 using UnityEngine;
-using Common.Range;
-using Player.Storage;
 using Common.Avatar;
-using Client.Audio;
-using Common.MapEditor;
 using Controls;
 using Message.Action;
 using Message.Directory;
-using Message.Gfx;
-using Message.Reward;
-using Player.NetMessageReceived;
 
 namespace Player
 {

@@ -12,12 +12,9 @@ using Common.Unit;
 using Common.World;
 using UnityEngine;
 using Client.Service;
-using Message.Protocol;
-using Message.Protocol.Serial;
 using OutGameGUI;
 using InGameGUI;
 using InGameDebug;
-using Client.Sound;
 using Canvas;
 using Client.Rendering;
 using Common.Filter;
@@ -26,14 +23,10 @@ using Client.View;
 using Common.CommandBase;
 using Client.Loader;
 using Common.CommandProtocol;
-using Common.Message;
-using Common.Server.XP;
 using Player.UnitType;
 using Player.Helper;
 using Controls;
 using Controls.Help;
-using StreamAnalyzer;
-using Controls.Basic;
 
 namespace Player
 {

@@ -4,13 +4,10 @@ using UnityEngine;
 
 using Common;
 using Common.Interface;
-using Common.Ressource;
 using Common.ODX;
 using Common.RealTime;
 using Common.Unit;
 using Common.World;
-using Common.Consolable;
-using Common.Client;
 using Common.Base;
 using Common.Geom;
 using Common.Generic;
@@ -20,7 +17,6 @@ using Client;
 using Client.Protocol;
 using Client.CommandRendering;
 using Client.Rendering;
-using Client.Bitmap;
 using Client.Service;
 using Client.View;
 

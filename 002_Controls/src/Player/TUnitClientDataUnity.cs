@@ -1,13 +1,10 @@
 using UnityEngine;
 
-using Message.ODXKeyword;
-using Message.Defaultz;
 
 using Client;
 
 using Common.Geom;
 using Common.ODX;
-using Common.Consolable;
 using Common.Unit;
 using Common.World;
 

@@ -1,25 +1,18 @@
 using UnityEngine;
 
 using Message;
-using Message.ODXKeyword;
 using Message.Ressource;
 
 using Common;
-using Common.Ressource;
 using Common.Geom;
 using Common.ODX;
 using Common.Unit;
 using Common.World;
-using Common.Node;
 using Common.RealTime;
 using Common.Interface;
 using Common.CommandBase;
 using Common.CommandIAClient;
-using Common.Radio;
-using Common.CommandWorldAI;
-using Common.Visitor;
 
-using Client.AI;
 using Client.CommandRendering;
 
 using Player;

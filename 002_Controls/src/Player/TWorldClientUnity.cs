@@ -3,49 +3,34 @@ using System.Threading;
 
 using UnityEngine;
 
-using Message.ODXKeyword;
 
 using Client;
-using Client.CommandLib;
 using Client.CommandRendering;
-using Client.Bitmap;
 using Client.Rendering;
 using Client.Loader;
 using Client.Protocol;
-using Client.AI;
 using Client.Service;
 using Client.View;
 
 using Canvas;
-using Canvas.Monitor;
-using Canvas.Animation;
 
 using InGameGUI;
 using InGameDebug;
 
-using Client.VisitorImp;
 
 using Common.Helper;
 using Common.World;
 using Common.Geom;
-using Common.Visitor;
 using Common.Interface;
-using Common.Ressource;
 using Common.RealTime;
-using Common.CommandWorldAI;
 using Common.ODX;
 using Common.Unit;
-using Common.Consolable;
 using Common.CommandBase;
-using Common.Node;
-using Common.Client;
 using Common.Base;
 using Common.Avatar;
 
 using Player;
 using Player.Map;
-using Player.Sniper;
-using Player.Group;
 using Player.UnitType;
 
 using Loader;

@@ -7,11 +7,6 @@ using Message.Ressource;
 using Common.ODX;
 using Common.Protocol;
 using Message.User;
-using Tools.Storyboard;
-using Message.Server;
-using Message.Ranking;
-using Message.Scramble;
-using Message.Goal;
 
 namespace SlotManager
 {

@@ -3,10 +3,8 @@ using Common;
 using Common.Generic;
 using Common.Geom;
 using Common.Interface;
-using Common.Message;
 using Common.ODX;
 using Common.Unit;
-using Common.Utils;
 
 namespace Common.Avatar
 {

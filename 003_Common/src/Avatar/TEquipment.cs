@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Common.Generic;
-using Common.Math;
-using Common.RString;
 using Common.Unit;
 using Common.ODX;
 

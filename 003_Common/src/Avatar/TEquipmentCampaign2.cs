@@ -1,5 +1,4 @@
 using Common.Generic;
-using Common.Util;
 using Common.Unit;
 
 namespace Common.Avatar

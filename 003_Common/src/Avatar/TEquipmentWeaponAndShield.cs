@@ -1,15 +1,7 @@
 using System;
 using Common.Unit;
-using Common.Artifact;
 using Common.ODX;
-using Common.Enum;
-using Common.GenericAccess.Editor;
-using Common.Game.Position.TerrainMap;
 using Common.Game;
-using Common.Game.Enum;
-using Common.Avatar.Stuff.AttributeStuff;
-using Common.Campaign;
-using Common.Physic;
 
 namespace Common.Avatar
 {

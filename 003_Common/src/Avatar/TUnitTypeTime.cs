@@ -1,6 +1,5 @@
 using System;
 using Common.ODX;
-using Common.GenericAccess;
 
 namespace Common.Avatar
 {

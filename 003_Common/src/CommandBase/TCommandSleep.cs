@@ -4,7 +4,6 @@ using Common.RealTime;
 using Common.World;
 using Common.Geom;
 using Common.ODX;
-using Common.Collision;
 using Common.Unit;
 using Common.CommandScript;
 

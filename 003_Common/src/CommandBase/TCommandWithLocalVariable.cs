@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Common.Generic;
 using Common.ODX;
-using Common.Stat;
 using Common.World;
 using Common.Unit;
 

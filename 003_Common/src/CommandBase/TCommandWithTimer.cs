@@ -1,7 +1,6 @@
 using Common.RealTime;
 using Common.World;
 
-using Common.Stat;
 
 namespace Common.CommandBase
 {

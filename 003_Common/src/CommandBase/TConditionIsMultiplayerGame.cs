@@ -1,6 +1,5 @@
 using Common.Unit;
 using Common.ODX;
-using Common.Propertie;
 using Common.Geom;
 using Common.World;
 

@@ -1,8 +1,6 @@
 using Common.Generic;
-using Common.Catalog;
 using Common.ODX;
 using Common.World;
-using Common.Patriarch;
 using Common.Unit;
 using Common.Geom;
 

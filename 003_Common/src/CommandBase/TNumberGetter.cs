@@ -1,5 +1,4 @@
 using Common.ODX;
-using Common.Stat;
 using Common.World;
 using Common.Unit;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Common.World;
-using Common.Resource;
 using Common.Unit;
 using Common.Avatar;
 using Common.Helper;

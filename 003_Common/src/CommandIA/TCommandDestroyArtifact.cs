@@ -1,9 +1,7 @@
 using Common.World;
 using Common.Avatar;
 using Common.Unit;
-using Common.Resource;
 using Common.Helper;
-using Common.Drawing;
 using Common.RealTime;
 
 namespace Common.CommandIA

@@ -1,5 +1,4 @@
 using Common.World;
-using Common.Resource;
 using Common.Unit;
 using Common.CommandBase;
 using Common.Avatar;

@@ -1,6 +1,5 @@
 using System;
 using Common.CommandBase;
-using Common.Network;
 using Common.Unit;
 using Common.World;
 using Common.ODX;

@@ -1,6 +1,5 @@
 using Common.Base;
 using Common.CommandBase;
-using Common.Graphics;
 using Common.World;
 using Common.Geom;
 using Common.Generic;

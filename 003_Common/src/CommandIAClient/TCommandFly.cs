@@ -5,7 +5,6 @@ using Common.Base;
 using Common.CommandBase;
 using Common.Delaunay;
 using Common.Geom;
-using Common.Graphics;
 using Common.RealTime;
 using Common.World;
 using Common.ODX;

@@ -1,7 +1,6 @@
 using System;
 using Common.Base;
 using Common.CommandBase;
-using Common.Graphics;
 using Common.World;
 using Common.Geom;
 using Common.Unit;

@@ -8,7 +8,6 @@ namespace Common.Delaunay {
     using Common.Geom;
     using Common.Helper;
     using Common.RealTime;
-    using Common.Tools;
 
     public partial class TDelaunayMesh : TSuper {
 

@@ -1,7 +1,6 @@
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
-using Common.RealTime.TPerf;
 
 namespace Common.Delaunay
 {

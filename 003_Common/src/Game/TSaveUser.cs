@@ -6,10 +6,8 @@ namespace Common.Game
     using Common.Generic;
     using Common.CommandProtocol;
     using Common.World;
-    using Common.PathFinding;
     using Common.ODX;
     using Common.Interface;
-    using Common.GameAction;
 
     #endregion
 

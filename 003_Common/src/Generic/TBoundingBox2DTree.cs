@@ -5,7 +5,6 @@ namespace Common.Generic
     using System;
     using System.Collections.Generic;
     using Common.Geom;
-    using Common.Jobs;
     using Common.Helper;
 
     #endregion

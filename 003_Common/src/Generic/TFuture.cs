@@ -1,6 +1,5 @@
 using Common.Base;
 using Common.RealTime;
-using Common.Multithread;
 using System;
 using System.Threading;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common.Multithread;
 using Common.Base;
 using Common.RealTime;
 

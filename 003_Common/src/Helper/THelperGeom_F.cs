@@ -4,8 +4,6 @@ using System;
 
 using Common;
 using Common.Geom;
-using Common.Libraries;
-using Common.PathFinding;
 
 #endregion
 

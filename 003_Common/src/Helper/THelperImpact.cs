@@ -3,9 +3,7 @@
 
 using Common;
 using Common.Geom;
-using Common.Libraries;
 using Common.Unit;
-using Common.PathFinding;
 
 #endregion
 

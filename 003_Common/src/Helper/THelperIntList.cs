@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 
-using Common.Libraries;
 using Common.Generic;
 using Common.ODX;
 

@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using Common.Base;
 using Common.Unit;
 using Common.Geom;
-using Common.AI;
-using Common.Property;
 using Common.ODX;
 using Common.World;
-using Common.Order.Skill;
 
 namespace Common.Helper
 {

@@ -4,12 +4,7 @@ using Common.Base;
 using Common.Unit;
 using Common.Geom;
 using Common.World;
-using Common.AI;
-using Common.Property;
 using Common.ODX;
-using Common.Shape;
-using Common.Order.Body;
-using Common.Order.Skill;
 
 namespace Common.Helper
 {

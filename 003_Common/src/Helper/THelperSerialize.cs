@@ -3,27 +3,9 @@ using System.Linq;
 using System.Text;
 using Common.Base;
 using Common.ODX;
-using Common.AI;
-using Common.Enumeration;
-using Common.Format;
 using Common.Geom;
-using Common.Shape;
 using Common.Generic;
-using Common.Graph;
-using Common.Json;
-using Common.Map;
-using Common.Misc;
-using Common.Order;
-using Common.Order.Body;
-using Common.Order.Skill;
-using Common.People;
-using Common.Property;
-using Common.Resource;
-using Common.Scheduling;
-using Common.SharpGL;
-using Common.UI;
 using Common.Unit;
-using Common.Widget;
 using Common.World;
 
 namespace Common.Helper

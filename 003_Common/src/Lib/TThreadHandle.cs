@@ -8,7 +8,6 @@ using Common.World;
 using Common.Interface;
 using Common.Generic;
 using Common.CommandBase;
-using Common.Network;
 
 namespace Common.Lib
 {

@@ -7,7 +7,6 @@ using Common.World;
 using Common.Interface;
 using Common.Generic;
 using Common.CommandBase;
-using Common.Network;
 
 namespace Common.Lib
 {

@@ -1,5 +1,4 @@
 using Common.Geom;
-using Common.Hash;
 using Common.Unit;
 using Common.ODX;
 

@@ -8,10 +8,7 @@ using Common.Base;
 using Common.CommandBase;
 using Common.Generic;
 using Common.Geom;
-using Common.Hull;
-using Common.Race;
 using Common.Unit;
-using Common.Util;
 using Common.World;
 
 using Common;

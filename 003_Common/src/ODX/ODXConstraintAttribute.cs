@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using Common.Generic;
 using Common.Helper;
-using Common.Hash;
 using Common.Unit;
 using Common.World;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Common.Generic;
 using Common.Helper;
-using Common.Hash;
 using Common.Unit;
 using Common.World;
 using Common.Geom;

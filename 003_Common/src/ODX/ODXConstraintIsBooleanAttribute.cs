@@ -1,6 +1,5 @@
 using Common.Generic;
 using Common.Helper;
-using Common.Hash;
 using Common.Unit;
 using Common.World;
 using Common.Geom;

@@ -1,7 +1,6 @@
 using System;
 using Common.Generic;
 using Common.Helper;
-using Common.Hash;
 using Common.Unit;
 using Common.World;
 using Common.Geom;

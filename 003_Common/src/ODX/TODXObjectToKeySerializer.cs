@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Collections;
 using System.Text;
-using Common.DesignByContract;
 using Common.Base;
 using Common.Helper;
 using Common.Geom;

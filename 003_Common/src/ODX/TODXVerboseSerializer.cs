@@ -6,7 +6,6 @@ using System.IO;
 using Common.Geom;
 using Common.Generic;
 using Common.Base;
-using Common.Base.Xml;
 using Common.Helper;
 using System.Collections;
 

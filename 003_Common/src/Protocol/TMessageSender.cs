@@ -1,4 +1,3 @@
-using Common.Network;
 using Common.World;
 
 namespace Common.Protocol

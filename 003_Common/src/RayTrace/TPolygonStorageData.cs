@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common.Network;
 using Common.Geom;
 using Common.Player;
 using Common.RealTime;

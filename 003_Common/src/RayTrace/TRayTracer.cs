@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Network;
 using Common.Geom;
 using Common.Player;
 using Common.RealTime;

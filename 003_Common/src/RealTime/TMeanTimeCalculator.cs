@@ -1,5 +1,4 @@
 using System;
-using Common.Network;
 using Common.Generic;
 using Common.Interface;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using System.Globalization;
-using Common.Xml;
 using Common.Generic;
 using Common.Base;
-using Common.Util;
 
 namespace Common.RealTime
 {

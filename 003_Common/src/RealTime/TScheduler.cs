@@ -1,5 +1,4 @@
 using Common.CommandBase;
-using Common.Util;
 using Common.World;
 using System;
 using Common.RealTime;

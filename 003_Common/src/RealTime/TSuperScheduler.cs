@@ -1,7 +1,6 @@
 using System;
 using Common.World;
 using Common.CommandBase;
-using Common.Util;
 using Common.Generic;
 using Common.Unit;
 

@@ -1,7 +1,5 @@
 using System;
-using Common.Xml;
 using Common.RealTime;
-using Common.Util;
 using Common.Base;
 using Common.World;
 using Common.Generic;

@@ -1,6 +1,4 @@
 using System;
-using Common.Util;
-using Common.Xml;
 using Common.Generic;
 using Common.Base;
 using Common.World;

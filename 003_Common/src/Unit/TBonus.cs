@@ -7,7 +7,6 @@ using Common.Generic;
 
 using Common.Interface;
 
-using Common.Graph;
 using Common.Lib;
 using Common.Server;
 using Common.ODX;

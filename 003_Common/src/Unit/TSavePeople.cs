@@ -1,7 +1,6 @@
 using Common.Generic;
 using Common.CommandProtocol;
 using Common.ODX;
-using Common.People;
 
 namespace Common.Unit
 {

@@ -3,8 +3,6 @@ using Common.Generic;
 using Common.Geom;
 using Common.Helper;
 using Common.ODX;
-using Common.CellGraph;
-using Common.People;
 
 namespace Common.Unit
 {

@@ -3,7 +3,6 @@ using Common.Geom;
 using Common.Generic;
 using Common.ODX;
 using Common.Delaunay;
-using Common.People;
 
 namespace Common.Unit
 {

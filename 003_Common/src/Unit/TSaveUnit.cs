@@ -1,7 +1,6 @@
 using Common.Generic;
 using Common.Geom;
 using Common.Delaunay;
-using Common.People;
 using Common.ODX;
 
 namespace Common.Unit

@@ -4,7 +4,6 @@ using Common.Generic;
 using Common.Geom;
 using Common.CommandBase;
 using Common.Delaunay;
-using Common.Serialize;
 using Common.CommandIAClient;
 using Common.Helper;
 

@@ -3,7 +3,6 @@ using Common.Base;
 using Common.Geom;
 using Common.ODX;
 using Common.Unit;
-using Common.Database;
 
 namespace Common.World
 {

@@ -9,8 +9,6 @@ using Common.Helper;
 using Common.Unit;
 using Common.Delaunay;
 using Math = System.Math;
-using Common.Struct;
-using Common.Pathfinding;
 using Common.ODX;
 
 

@@ -5,7 +5,6 @@ using Common. ODX ;
 using Common. Unit ;
 using Common.CommandBase;
 using Common.Generic;
-using Common.Database;
 using Common.Geom;
 using Common.Game;
 

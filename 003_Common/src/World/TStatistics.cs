@@ -1,5 +1,4 @@
 using Common.Base;
-using Common.Database;
 using Common.Unit;
 using Common.Generic;
 using Common.ODX;

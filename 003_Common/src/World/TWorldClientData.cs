@@ -2,8 +2,6 @@ using System;
 using Common.Base;
 using Common.CommandBase;
 using Common.CommandIAClient;
-using Common.CommandSlaveClient;
-using Common.Constants;
 using Common.Delaunay;
 using Common.Filter;
 using Common.Generic;

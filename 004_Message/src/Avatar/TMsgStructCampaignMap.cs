@@ -2,11 +2,8 @@ using Common.ODX;
 using Common.Protocol;
 using Common.Generic;
 using Common.Geom;
-using Common.Const;
-using Common.Instance;
 using Common.Avatar;
 using Common.World;
-using Common.CommunGUI;
 
 namespace Message.Avatar
 {

@@ -1,7 +1,6 @@
 using System;
 using Common.ODX;
 using Common.Protocol;
-using Common.Enum;
 
 namespace Message.Base
 {

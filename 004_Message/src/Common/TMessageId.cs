@@ -1,7 +1,5 @@
 using Common.ODX;
 using Common.Protocol;
-using Common.Environment;
-using Common.Enum;
 
 namespace Message.Common
 {

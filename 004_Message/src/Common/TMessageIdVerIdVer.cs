@@ -1,8 +1,6 @@
 using System;
 using Common.ODX;
 using Common.Protocol;
-using Common.Environment;
-using Common.Enum;
 
 namespace Message.Common
 {

@@ -1,7 +1,5 @@
 using Common.ODX;
 using Common.Protocol;
-using Common.Environment;
-using Common.Enum;
 using Message.Action;
 using Message.Ressource;
 using Common.Generic;

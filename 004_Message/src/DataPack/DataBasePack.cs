@@ -9,9 +9,7 @@ using Message.Animation;
 using Message.Common;
 using Message.Directory;
 using Message.FX;
-using Message.GUI;
 using Message.Interface;
-using Message.Server;
 using Message.Unit;
 
 namespace Message.DataPack

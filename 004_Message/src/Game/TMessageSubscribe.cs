@@ -1,7 +1,6 @@
 using Common.Generic;
 using Common.ODX;
 using Common.Protocol;
-using Common.MapLogic;
 using Message.Game;
 
 namespace Message.Game {

@@ -2,7 +2,6 @@ using System;
 using Common.Generic;
 using Common.ODX;
 using Common.Protocol;
-using Common.Map;
 
 namespace Message.Image {
 /// <summary>

@@ -4,14 +4,12 @@ using Common.ODX;
 using Common.Avatar;
 using Common.Geom;
 using Common.Game;
-using Common.Serialization;
 using Common.World;
 using Common.Generic;
 using Common.CommandScript;
 using Common.Unit;
 using Message.Animation;
 using Message.Avatar;
-using Message.Codex;
 
 namespace Message.Interface
 {

@@ -1,9 +1,7 @@
 using Common.Protocol;
 using Common.ODX;
 using Common.CommandBase;
-using Common.Gui;
 using Common.Base;
-using Common.MessageManagement;
 
 namespace Message.Text {
 	/// <summary>

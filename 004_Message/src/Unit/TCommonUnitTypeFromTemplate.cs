@@ -1,20 +1,10 @@
-using Common.Animation;
 using Common.CommandBase;
 using Common.Generic;
 using Common.Geom;
-using Common.Gui;
-using Common.MapEditor;
 using Common.ODX;
-using Common.Network;
 using Common.Protocol;
-using Common.Resource;
-using Common.Rule;
 using Common.Unit;
 using Common.World;
-using Common.Team;
-using Common.FX;
-using Common.Message.Common;
-using Common.Event;
 using Message.Ressource;
 
 

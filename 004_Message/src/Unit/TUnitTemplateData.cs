@@ -1,16 +1,8 @@
 using Common.CommandBase;
 using Common.Geom;
-using Common.Event;
-using Common.Message.Common;
-using Common.Network;
 using Common.ODX;
-using Common.Resource;
-using Common.Rule;
-using Common.Team;
 using Common.Unit;
-using Common.Util;
 using Common.World;
-using Common.Animation;
 using Common.Localization;
 using Message.FX;
 using Message.Animation;

@@ -1,7 +1,6 @@
 using Common.CommandBase;
 using Common.Protocol;
 using Common.ODX;
-using Common.Resource;
 
 namespace Message.User {
 	/// <summary>

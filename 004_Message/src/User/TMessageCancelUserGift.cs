@@ -2,7 +2,6 @@ using Common.CommandBase;
 using Common.Protocol;
 using Common.ODX;
 using Message.Common;
-using Common.Resource;
 using Common.World;
 using Common.Generic;
 

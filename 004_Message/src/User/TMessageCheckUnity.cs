@@ -1,7 +1,6 @@
 using Common.Protocol;
 using Common.Generic;
 using Common.ODX;
-using Common.Resource;
 
 namespace Message.User {
 	/// <summary>

@@ -1,8 +1,6 @@
 using Common.Avatar;
-using Common.Bank;
 using Common.ODX;
 using Common.Protocol;
-using Common.Title;
 
 namespace Message.User
 {

@@ -1,4 +1,3 @@
-using Alias = Common.Bank;
 using Common.ODX;
 using Common.Protocol;
 

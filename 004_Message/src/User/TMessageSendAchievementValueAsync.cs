@@ -1,4 +1,3 @@
-using Common.Exception;
 using Common.ODX;
 using Common.Protocol;
 

@@ -1,7 +1,6 @@
 using Common.ODX;
 using Common.Protocol;
 using Common.Avatar;
-using Common.Bank;
 
 namespace Message.User
 {

@@ -1,7 +1,6 @@
 using Common.ODX;
 using Common.Protocol;
 using Message.Common;
-using Message.MapEditor;
 
 namespace Message.User
 {

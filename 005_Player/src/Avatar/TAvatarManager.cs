@@ -9,7 +9,6 @@ using Common.World;
 using Message.Avatar;
 using Message.Ressource;
 using Message.User;
-using Message.User.ToHide;
 
 namespace Player.Avatar
 {

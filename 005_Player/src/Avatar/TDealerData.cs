@@ -7,7 +7,6 @@ using Common.Avatar;
 using Common.World;
 using Common.ODX;
 using Message.Avatar;
-using Message.Db;
 using Common.Protocol;
 using Message.Ressource;
 

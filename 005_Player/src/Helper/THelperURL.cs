@@ -1,10 +1,8 @@
 using System;
 using Message.Animation;
 using Message.Avatar;
-using Message.Going;
 using Message.Image;
 using Message.Map;
-using Client.Squence;
 using Client.Protocol;
 using Message.Sound;
 

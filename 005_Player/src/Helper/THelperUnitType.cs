@@ -2,7 +2,6 @@ using Common;
 using Common.Unit;
 using Message.Unit;
 using Player.UnitType;
-using UnitTemplate.Generic;
 using Client.Loader;
 using UnitTemplate.Common;
 

@@ -17,7 +17,6 @@ using Common.Helper;
 using Common.Interface;
 using Common.ODX;
 using Common.Protocol;
-using Common.Script;
 using Common.Unit;
 using Common.World;
 using Message.Animation;

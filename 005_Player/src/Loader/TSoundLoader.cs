@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common.Generic;
 using Client;
-using Client.Directory;
-using Common.Layers;
 using Common.World;
 using Common.Interface;
 using Message.Sound;
@@ -11,7 +9,6 @@ using Client.Loader;
 using Message.Directory;
 using Message.DataPack;
 using Common.Helper;
-using Client.SoundSourcePool;
 
 namespace Player.Loader
 {

@@ -1,25 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Common.Layers;
 using Client;
 using Message.Unit;
 using Message.Directory;
-using Message.Robot;
-using Player.Driver;
 using Common.Generic;
-using Client.Directory;
 using Common.CommandBase;
 using Common.ODX;
-using Client.CA;
 using Message.DataPack;
 using Client.Loader;
 using Common.World;
 using Common.Interface;
-using Client.CMU;
 using Common.Helper;
-using Client.Animation;
-using Client.SoundSourcePool;
-using Client.Screen;
 
 namespace Player.Loader
 {

@@ -11,7 +11,6 @@ using Common.Generic;
 using Common.Interface;
 using Common.Protocol;
 using Common.World;
-using Common.Record;
 using Common.Unit;
 using Common.ODX;
 using Common.Server;
@@ -26,8 +25,6 @@ using Message.Sound;
 using Message.Image;
 using Common.Geom;
 using Common.Helper;
-using Common.World.Achievement;
-using Common.CommandMessage;
 
 namespace Player.Map
 {

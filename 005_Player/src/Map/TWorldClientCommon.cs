@@ -1,31 +1,20 @@
 using System;
 using System.Linq;
 
-using TRotation2D = Common.Geom.TRotation2D;
-using TVector2D = Common.Geom.TVector2D;
-using TVector3D = Common.Geom.TVector3D;
-using TMatrix = Common.Geom.TMatrix;
-using TBoundingBox2D = Common.Geom.TBoundingBox2D;
 
-using TDelaunayTriangle = Common.Delaunay.TDelaunayTriangle;
-using TDelaunayPoint = Common.Delaunay.TDelaunayPoint;
 using TTrajectory = Common.Delaunay.TTrajectory;
 
-using TGame = Common.Game.TGame;
+using TGame = Common.TGame;
 using TUser = Common.Game.TUser;
 
 using TUnit = Common.Unit.TUnit;
 using TPeople = Common.Unit.TPeople;
 using TWorld = Common.World.TWorld;
 using TWorldClient = Client.Protocol.TWorldClient;
-using TWorldPhysic = Common.World.TWorldPhysic;
 using TChannel = Client.Protocol.TChannel;
 using TMessage = Common.Protocol.TMessage;
 
-using ECoalition = Common.Game.ECoalition;
 
-using TViewer = Client.View.TViewer;
-using TCameraBase = Player.Camera.TCameraBase;
 
 namespace Player.Map
 {

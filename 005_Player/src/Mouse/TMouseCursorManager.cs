@@ -1,7 +1,5 @@
 namespace Player.Mouse
 {
-    using EKindImage = Message.Ressource.EKindImage;
-    using EKindEffect = Message.Ressource.EKindEffect;
 
     using TConst = Message.Ressource.TConst;
 

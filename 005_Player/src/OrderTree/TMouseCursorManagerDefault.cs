@@ -7,22 +7,14 @@ namespace Player.OrderTree
     using TUnit = Common.Unit.TUnit;
     using TUnitType = Common.Unit.TUnitType;
 
-    using TMoverZoneTemplate = UnitTemplate.TMoverGroundCollision;
     using TMoverShooterTemplate = UnitTemplate.UnitType.TUnitTemplateMoverShooter;
     using TMoverKamikazeTemplate = UnitTemplate.UnitType.TUnitTemplateMoverKamikaze;
     using TMoverHealerTemplate = UnitTemplate.UnitType.TUnitTemplateMoverHealer;
     using TMoverTemplate = UnitTemplate.UnitType.TUnitTemplateMover;
     using TFlyerTemplate = UnitTemplate.UnitType.TUnitTemplateFlyer;
-    using TBuildingTemplate = UnitTemplate.UnitType.TUnitTemplateBuilding;
 
-    using TTempleTemplate = UnitTemplate.UnitType.TUnitTemplateTemple;
-    using TWallTemplate = UnitTemplate.UnitType.TUnitTemplateWallTower;
-    using TAmmoUsineTemplate = UnitTemplate.UnitType.TUnitTemplateAmmoFactory;
-    using TReloaderFromAmmoTemplate = UnitTemplate.UnitType.TUnitTemplateReloaderFromAmmo;
     using TTotemTemplate = UnitTemplate.UnitType.TUnitTemplateTotem;
     using TNexusTemplate = UnitTemplate.UnitType.TUnitTemplateNexus;
-    using TLightUsineTemplate = UnitTemplate.UnitType.TUnitTemplateLightFactory;
-    using TSpawnerTemplate = UnitTemplate.UnitType.TUnitTemplateSpawner;
 
     using TAvatarTemplate = UnitTemplate.UnitType.TUnitTemplateAvatar;
 
@@ -38,12 +30,7 @@ namespace Player.OrderTree
     using TCommonUnitTypeFromTemplate = Message.Unit.TCommonUnitTypeFromTemplate;
     using TUnitTemplateData = Message.Unit.TUnitTemplateData;
 
-    using TRessourceLoaderClient = Message.Ressource.TRessourceLoaderClient;
 
-    using TBuildingTypeTytan = UnitTemplate.Tytan.TBuildingTypeTytan;
-    using TDeckTypeTytan = UnitTemplate.Tytan.TDeckTypeTytan;
-    using TAmmoTypeTytan = UnitTemplate.Tytan.TAmmoTypeTytan;
-    using TMoverRobotTypeTytan = UnitTemplate.Tytan.TMoverRobotTypeTytan;
 
     using TMouseCursorManager = Player.Mouse.TMouseCursorManager;
     using TConst = Message.Ressource.TConst;

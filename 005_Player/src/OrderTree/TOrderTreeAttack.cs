@@ -23,9 +23,7 @@ using CommonHelper = Common.Helper;
 
 using CommonInterface = Common.Interface;
 
-using CommonMissionObjective = Common.MissionObjective;
 
-using CommonRessource = Common.Ressource;
 
 using CommonUnit = Common.Unit;
 

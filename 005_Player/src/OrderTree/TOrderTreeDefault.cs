@@ -15,7 +15,6 @@ using CommonHelper = Common.Helper;
 
 using CommonInterface = Common.Interface;
 
-using CommonRessource = Common.Ressource;
 
 using CommonUnit = Common.Unit;
 

@@ -1,20 +1,13 @@
 using Common.Geom;
 using Common.Unit;
 using Client.View;
-using Common.Ressource;
 using Common.CommandProtocol;
 using Common.Unit;
-using Common.Building;
 using Common.Game;
 using Common.Generic;
 using Common.Helper;
 using Common.World;
-using Client.Param;
-using Common.Resource;
-using Client.SafeArea;
 using Common.ODX;
-using Common.Manufacture;
-using Common.Fog;
 using Common.Interface;
 using Message.Interface;
 

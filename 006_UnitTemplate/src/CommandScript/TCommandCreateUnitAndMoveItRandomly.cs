@@ -1,7 +1,6 @@
 using System;
 using Common.Base;
 using Common.CommandBase;
-using Common.Debug;
 using Common.Generic;
 using Common.Interface;
 using Common.ODX;

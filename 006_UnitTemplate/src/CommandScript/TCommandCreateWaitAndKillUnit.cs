@@ -1,7 +1,6 @@
 using System;
 using Common.Base;
 using Common.CommandBase;
-using Common.Debug;
 using Common.Generic;
 using Common.Interface;
 using Common.ODX;
@@ -14,7 +13,6 @@ using Common.CommandProtocol;
 using Common.Avatar;
 using Message.Ressource;
 using Common.Helper;
-using Common.CommandData;
 using UnitTemplate.Common;
 using UnitTemplate.UnitType;
 using UnitTemplate.Helper;

@@ -1,6 +1,5 @@
 using Common.Base;
 using Common.CommandBase;
-using Common.Debug;
 using Common.Generic;
 using Common.Interface;
 using Common.ODX;

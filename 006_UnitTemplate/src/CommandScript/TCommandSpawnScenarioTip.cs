@@ -1,6 +1,5 @@
 using Common.CommandBase;
 using Common.CommandScript;
-using Common.Expr;
 using Common.Geom;
 using Common.Interface;
 using Common.ODX;

@@ -1,11 +1,9 @@
 using Common.CommandBase;
 using Common.CommandScript;
-using Common.Expr;
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
 using Common.Interface;
-using Common.Log;
 using Common.ODX;
 using Common.Unit;
 using Common.World;

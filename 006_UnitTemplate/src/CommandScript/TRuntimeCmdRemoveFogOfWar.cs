@@ -4,7 +4,6 @@ using Common.Helper;
 using Common.Interface;
 using Common.Unit;
 using Common.World;
- using Common.I18N;
 
 
 namespace UnitTemplate.CommandScript

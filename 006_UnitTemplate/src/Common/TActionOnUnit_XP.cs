@@ -2,7 +2,6 @@ using Common.Avatar;
 using Common.Helper;
 using Common.Interface;
 using Common.ODX;
-using Common.Spell;
 using Common.Unit;
 
 namespace UnitTemplate.Common

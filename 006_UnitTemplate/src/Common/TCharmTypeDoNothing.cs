@@ -3,7 +3,6 @@ using Common.Helper;
 using Common.Avatar;
 using Common.Unit;
 using Message.Ressource;
-using Common.Equipment;
 using Common.Interface;
 
 namespace UnitTemplate.Common

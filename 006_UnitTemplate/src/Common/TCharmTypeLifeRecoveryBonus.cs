@@ -3,12 +3,10 @@ using Common.Helper;
 using Common.Avatar;
 using Common.Unit;
 using Message.Ressource;
-using Common.Equipment;
 using Message.Ressource;
 using Common.Interface;
 using Common.CommandBase;
 using Common.CommandIA;
-using Common.GameSessionData;
 
 namespace UnitTemplate.Common
 {

@@ -3,13 +3,9 @@ using Common.Helper;
 using Common.Avatar;
 using Common.Unit;
 using Message.Ressource;
-using Common.Equipment;
 using Message.Ressource;
 using Common.Interface;
 using Common.CommandIA;
-using Common.GameData;
-using Common.Action;
-using Common.ActionParameter;
 
 namespace UnitTemplate.Common
 {

@@ -1,4 +1,3 @@
-using Common.Extensions;
 using Common.ODX;
 using Common.Unit;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using Common.Extensions;
 using Common;
 using Common.Generic;
 using Common.Geom;

@@ -1,5 +1,4 @@
 using Common;
-using Common.Extensions;
 using Common.Unit;
 using Message.Unit;
 

@@ -1,22 +1,13 @@
 using System;
-using Common.CommandAction;
-using Common.Host;
 using Common.ODX;
-using Common.Plot;
-using Common.TagsSystem;
 using Common.Unit;
 using Common.World;
 using Common.Generic;
-using Common.GameAction;
-using Common.Path;
 using UnitTemplate.ScenarioType;
 using UnitTemplate.Skill;
 using UnitTemplate.UnitType;
 using Common.CommandBase;
-using Common.Plot;
-using UnitTemplate.Expression;
 using Common.CommandIAClient;
-using Common.CommandIAServer;
 using Common.CommandIA;
 
 namespace UnitTemplate.ScenarioType

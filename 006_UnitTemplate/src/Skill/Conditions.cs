@@ -1,23 +1,15 @@
 using Common.Avatar;
-using Common.CorePE;
 using Common.Unit;
 using Common.World;
 using Common.ODX;
-using Common.GameAction;
 using Common.CommandBase;
-using Common.CommandGame;
 using Common.ODX;
 using Common.Helper;
-using Common.Path;
-using Common.TableMessage;
 using Message.Ressource;
-using Common.TagsSystem;
 using Common.Generic;
 using UnitTemplate.ScenarioType;
 using UnitTemplate.UnitType;
-using Common.Projectile;
 using Common.CommandIA;
-using Common.CommandIAServer;
 using Common.CommandIAClient;
 
 

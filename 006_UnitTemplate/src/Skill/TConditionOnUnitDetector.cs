@@ -1,10 +1,8 @@
 using System.Linq;
 using Common.ODX;
 using Common.Unit;
-using Common.Tools;
 using UnitTemplate.Common;
 using Common.CommandBase;
-using Message.UserData;
 using Common.Geom;
 using UnitTemplate.UnitType;
 using Message.Ressource;

@@ -1,6 +1,4 @@
 using Common.ODX;
-using Message.UserData;
-using Common.Tools;
 using Common.Unit;
 using UnitTemplate.Common;
 using Common.CommandBase;
@@ -9,9 +7,7 @@ using UnitTemplate.Skill;
 using Common.Interface;
 using Common.Helper;
 using Common.Geom;
-using Common.SceneAtom;
 using Common.Avatar;
-using Common.FixedPoint;
 using Common;
 using Common.Generic;
 using Message.Ressource;

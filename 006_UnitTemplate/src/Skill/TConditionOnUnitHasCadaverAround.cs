@@ -1,7 +1,6 @@
 using System.Linq;
 using Common.ODX;
 using Common.Unit;
-using Common.Tools;
 using UnitTemplate.Common;
 using Common.CommandBase;
 using Common.CommandProtocol;
@@ -9,9 +8,7 @@ using UnitTemplate.Skill;
 using Common.Interface;
 using Common.Helper;
 using Common.Geom;
-using Common.SceneAtom;
 using Common.Avatar;
-using Common.FixedPoint;
 using Common;
 using Common.Generic;
 using Message.Ressource;

@@ -1,6 +1,5 @@
 using Common.ODX;
 using Common.Unit;
-using Common.Tools;
 using UnitTemplate.Common;
 using Common.CommandBase;
 using Common.CommandProtocol;
@@ -8,14 +7,11 @@ using UnitTemplate.Skill;
 using Common.Interface;
 using Common.Helper;
 using Common.Geom;
-using Common.SceneAtom;
 using Common.Avatar;
-using Common.FixedPoint;
 using Common;
 using Common.Generic;
 using Message.Ressource;
 using UnitTemplate.UnitType;
-using Message.UserData;
 
 namespace UnitTemplate.Skill {
   [ODXDoc(Name = "Is controled by player?", Tip = "Test if the unit is controled by a player.")]

@@ -1,6 +1,4 @@
 using Common.ODX;
-using Common.Tools;
-using Message.UserData;
 using Common.Unit;
 using UnitTemplate.UnitType;
 using UnitTemplate.Common;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Common.ODX;
-using Common.Tools;
-using Message.UserData;
 using Common.Unit;
 using UnitTemplate.UnitType;
 using UnitTemplate.Common;

@@ -4,8 +4,6 @@ using Common.Unit;
 using Common.ODX;
 using UnitTemplate.Common;
 using Common.CommandProtocol;
-using Common.Tools;
-using Message.UserData;
 using UnitTemplate.UnitType;
 using Common.Avatar;
 using Message.Ressource;

@@ -1,7 +1,5 @@
 using Common.Unit;
 using Common.ODX;
-using Common.Tools;
-using Message.UserData;
 using Common.Avatar;
 using Common.Helper;
 using Common.Interface;

@@ -3,11 +3,8 @@ using System.Linq;
 using Common;
 using Common.Unit;
 using Common.ODX;
-using Common.Tools;
-using Message.UserData;
 using Common.Avatar;
 using Common.Interface;
-using Common.SceneAtom;
 
 namespace UnitTemplate.Skill {
   [ODXDoc(Name = "ConditionOnUnit", Tip = "Condition to test on Unit.")]

@@ -1,7 +1,5 @@
 using System;
-using Message.UserData;
 using Common.Unit;
-using Common.Tools;
 using UnitTemplate.Common;
 using Common.ODX;
 using Common.Helper;

@@ -1,8 +1,6 @@
 using System;
 using Common.Unit;
 using Common.ODX;
-using Common.Tools;
-using Message.UserData;
 using Common.Avatar;
 using Common.Helper;
 using Common.Interface;

@@ -1,9 +1,7 @@
 using Common.Unit;
 using Common.ODX;
 using UnitTemplate.Common;
-using Message.UserData;
 using Common.CommandBase;
-using Common.Tools;
 using Common.CommandProtocol;
 using Common.Avatar;
 using Common;

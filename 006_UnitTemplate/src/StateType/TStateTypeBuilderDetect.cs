@@ -1,5 +1,4 @@
 using System;
-using Common.Collision;
 using Common.Generic;
 using Common.CommandBase;
 using Common.CommandIA;

@@ -8,7 +8,6 @@ using Common;
 using Common.CommandBase;
 using Common.CommandIA;
 using Common.CommandIAClient;
-using Common.Costs;
 using Common.Generic;
 
 namespace UnitTemplate.StateType

@@ -4,12 +4,10 @@ using Common.Geom;
 using Common.Unit;
 using Common.CommandBase;
 using Common.CommandProtocol;
-using Common.GIS;
 using Common.Helper;
 using Common.World;
 using UnitTemplate.Common;
 using Common.CommandIAClient;
-using Common.Tuning;
 namespace UnitTemplate.StateType
 {
     /// <summary>

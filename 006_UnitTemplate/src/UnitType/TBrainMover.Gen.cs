@@ -2,37 +2,19 @@ using Common;
 using Common.Base;
 using Common.CommandBase;
 using Common.CommandIA;
-using Common.Csv;
-using Common.EffectGround;
-using Common.Engine;
-using Common.Engine.Moveable;
-using Common.Engine.Shootable;
-using Common.FX;
-using Common.FX.Handler;
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
 using Common.Interface;
-using Common.Multi;
-using Common.Network;
 using Common.ODX;
-using Common.Path;
-using Common.Path.BFS;
 using Common.Protocol;
-using Common.Sound;
-using Common.Thread;
-using Common.Trajectory;
 using Common.Unit;
-using Common.Util;
 using Common.World;
 using Message;
-using Message.Csv;
 using Message.Helper;
 using Message.Interface;
-using Message.Interface.Gui;
 using Message.Ressource;
 using Message.Unit;
-using Message.World;
 
 namespace UnitTemplate.UnitType
 {

@@ -5,8 +5,6 @@ using Common;
 using Common.Unit;
 using Common.Geom;
 using Common.Helper;
-using Common.Combat;
-using Common.Ressource;
 
 namespace UnitTemplate.UnitType
 {

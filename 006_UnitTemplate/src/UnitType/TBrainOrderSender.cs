@@ -1,7 +1,6 @@
 using Common;
 using Common.CommandBase;
 using Common.CommandIA;
-using Common.OrderBase;
 using Common.Geom;
 using Common.Unit;
 using Common.World;
@@ -10,7 +9,6 @@ using Message.Ressource;
 using Message.Unit;
 using Message.Interface;
 
-using Common.UnitTypeOrderSender;
 using Common.Helper;
 using Common.Generic;
 

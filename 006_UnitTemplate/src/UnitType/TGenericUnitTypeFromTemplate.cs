@@ -17,8 +17,6 @@ namespace UnitTemplate.UnitType
     using Message.Base;
     using Message.Helper;
     using Message.Interface;
-    using Message.MiscGUI.Interface;
-    using Message.NetworkInitHelper;
     using Message.Unit;
     using UnitTemplate.Common;
 

@@ -8,12 +8,10 @@ using Message.Ressource;
 using Common.ODX;
 using Common.CommandProtocol;
 using UnitTemplate.Common;
-using UnitTemplate.Graphic;
 using UnitTemplate.StateType;
 using UnitTemplate.Helper;
 using Common.Geom;
 using Common.CommandBase;
-using Common.GraphicData;
 using Common.Helper;
 using Message.Interface;
 

@@ -16,9 +16,6 @@ namespace UnitTemplate.UnitType
     using Message.Base;
     using Message.Helper;
     using Message.Interface;
-    using Message.MiscGUI.Interface;
-    using Message.NetworkInitHelper;
-    using Message.ODX;
     using Message.Ressource;
     using Message.Unit;
     using UnitTemplate.Common;

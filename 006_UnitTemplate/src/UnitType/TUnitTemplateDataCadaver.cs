@@ -3,13 +3,10 @@ using Common.Geom;
 using Common.Unit;
 
 using Message.Unit;
-using Message.XSD;
 using Message.Interface;
 
 using Common.ODX;
-using Common.ODX.Constraint;
 using Message.Ressource;
-using Common.Error;
 using Common.Generic;
 using Common.World;
 

@@ -2,14 +2,9 @@ using Message.Unit;
 using Common.CommandBase;
 using Common.Generic;
 using Common.ODX;
-using Common.Attributes;
 using Common.Geom;
-using Common.Physic;
 using Common.Unit;
-using Common.Script;
-using Common.Net;
 using Message.Interface;
-using Common.Log;
 using UnitTemplate.StateType;
 using UnitTemplate.Common;
 

@@ -14,7 +14,6 @@ namespace UnitTemplate.UnitType
     using Message.Interface;
     using Message.Ressource;
     using Message.Unit;
-    using Message.XSD;
 
     /// <summary>
     /// Decorative ground image with no collision, not selectable and not shootable.

@@ -18,7 +18,6 @@ namespace UnitTemplate.UnitType
     using Message.Interface;
     using Message.Ressource;
     using Message.Unit;
-    using Message.XSD;
 
     using UnitTemplate.Common;
 

@@ -17,7 +17,6 @@ namespace UnitTemplate.UnitType
     using Message.Base;
     using Message.Helper;
     using Message.Interface;
-    using Message.NetworkInitHelper;
     using Message.Ressource;
     using Message.Unit;
     using UnitTemplate.Common;

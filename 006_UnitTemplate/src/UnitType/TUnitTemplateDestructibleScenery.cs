@@ -2,10 +2,8 @@ using Message.Unit;
 using Common.CommandBase;
 using Common.Generic;
 using Common.ODX;
-using Common.Attributes;
 using Common.Geom;
 using Common.Unit;
-using Common.Script;
 using Message.Interface;
 using UnitTemplate.Common;
 

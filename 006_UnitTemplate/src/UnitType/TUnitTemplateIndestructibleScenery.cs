@@ -4,15 +4,10 @@ using Common.Generic;
 using Common.Geom;
 using Common.Interface;
 using Common.ODX;
-using Common.ODX.Constraint;
-using Common.Projection;
-using Common.Tools;
 using Common.Unit;
 using Message.Interface;
-using Message.Network;
 using Message.Unit;
 using UnitTemplate.Common;
-using IWaiterWithResult = Common.CommandBase.IWaiterWithResult;
 
 
 namespace UnitTemplate.UnitType

@@ -1,23 +1,15 @@
 using System;
 using Common;
 using Common.CommandBase;
-using Common.Event;
 using Common.Generic;
 using Common.Geom;
 using Common.Interface;
 using Common.ODX;
-using Common.ODX.Constraint;
-using Common.Projection;
-using Common.Tools;
 using Common.Unit;
 using Message.Interface;
-using Message.Network;
 using Message.Unit;
 using UnitTemplate.Common;
-using IWaiter = Common.CommandBase.IWaiter;
-using IWaiterWithResult = Common.CommandBase.IWaiterWithResult;
 using Math = System.Math;
-using IEvent = Common.Event.IEvent;
 
 
 namespace UnitTemplate.UnitType

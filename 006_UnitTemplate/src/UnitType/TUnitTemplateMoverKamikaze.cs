@@ -3,7 +3,6 @@ using Common;
 using Common.Unit;
 using Common.Generic;
 using Common.Helper;
-using Common.Area;
 using Common.ODX;
 using Common.Geom;
 using Common.CommandBase;

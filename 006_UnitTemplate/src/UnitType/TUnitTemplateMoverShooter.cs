@@ -10,7 +10,6 @@ using Message.Interface;
 using Message.Ressource;
 using Message.Unit;
 using System;
-using UnitTemplate.SkillEffect;
 using UnitTemplate.StateType;
 
 namespace UnitTemplate.UnitType {

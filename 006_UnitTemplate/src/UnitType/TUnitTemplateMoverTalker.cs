@@ -1,19 +1,15 @@
 using System;
 using Common.Unit;
 using Common.ODX;
-using Unit;
 using Common;
 using Common.Helper;
 using Common.Interface;
 using UnitTemplate.StateType;
-using Common.Ressource;
 using Common.Geom;
-using Common.Sound;
 using UnitTemplate.Common;
 using Common.Generic;
 using Common.CommandBase;
 using UnitTemplate.CommandScript;
-using Modifier;
 using Common.Lib;
 
 

@@ -9,7 +9,6 @@ namespace UnitTemplate.UnitType
 
     using Message.Interface;
     using Message.Unit;
-    using Message.XSD;
 
     /// <summary>
     /// Temporary revealer that lights up the fog of war for Time seconds within Radius, then kills

@@ -13,10 +13,8 @@ namespace UnitTemplate.UnitType
     using global::Common.ODX.Constraint;
     using global::Common.Unit;
 
-    using Message.Error;
     using Message.Interface;
     using Message.Unit;
-    using Message.XSD;
 
     /// <summary>
     /// Short-lived helper that sends a formation move order to its stored units at its destination,

@@ -8,8 +8,6 @@ using Common.Unit;
 using Common.Generic;
 using Common.Geom;
 using Common.World;
-using Common.UnitTypePolygon;
-using Common.Ressource;
 
 using Message.Interface;
 using Message.Unit;

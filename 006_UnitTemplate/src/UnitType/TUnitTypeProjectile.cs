@@ -3,7 +3,6 @@ using System;
 using Common;
 using Common.CommandIA;
 using Common.CommandIAClient;
-using Common.OrderBase;
 using Common.CommandBase;
 using Common.ODX;
 using Common.Player;
@@ -11,13 +10,11 @@ using Common.Unit;
 using Common.Generic;
 using Common.Geom;
 using Common.World;
-using Common.UnitTypeProjectile;
 using Common.Helper;
 
 using Message.Interface;
 using Message.Unit;
 using Message.Ressource;
-using Message.Client.CommandClient;
 
 namespace UnitTemplate.UnitType
 {

@@ -7,12 +7,10 @@ using Common.Geom;
 using Common.Unit;
 using Common.ODX;
 using Message.Unit;
-using Message.People;
 using Message.Interface;
 
 using UnitTemplate.StateType;
 using UnitTemplate.Common;
-using UnitTemplate.OrderType;
 
 namespace UnitTemplate.UnitType
 {
