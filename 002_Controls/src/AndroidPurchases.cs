@@ -1,4 +1,5 @@
 using UnityEngine;
+using Player;
 using System;
 using ConcreteInterfaceBuilder;
 using Common.Generic;

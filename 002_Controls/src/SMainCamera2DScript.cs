@@ -21,6 +21,7 @@ using Common.Geom;
 using Player;
 
 using Loader;
+using InGameGUI;
 
 /// <summary>
 /// Main camera driver: sets up the 2D camera, starts menu music once, scrolls or follows the

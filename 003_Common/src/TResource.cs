@@ -1,5 +1,4 @@
 using Common.Base;
-using Common. Shm ;
 using Common. Generic ;
 using Common. Unit;
 

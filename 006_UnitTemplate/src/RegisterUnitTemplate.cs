@@ -273,10 +273,7 @@ namespace UnitTemplate
       odx.RegisterType(typeof (TActionOnUnit_Mana), true);
       odx.RegisterType(typeof (TActionOnUnit_XP), true);
       odx.RegisterType(typeof (TActionOnUnit_Resource), true);
-      odx.RegisterType(typeof (TActionOnUnit_SpawnFriendUnit), true);
-      odx.RegisterType(typeof (TActionOnUnit_RaiseTheDeads), true);
       odx.RegisterType(typeof (TActionOnUnit_LaunchCharm), true);
-      odx.RegisterType(typeof (TActionOnUnit_Invulnerability), true);
 
       //--------------------------
       //     WeaponXPCategory
@@ -315,13 +312,11 @@ namespace UnitTemplate
       //--------------------------
       odx.RegisterType(typeof (TArmorCommon), true);
       odx.RegisterType(typeof (TArmorConstant), true);
-      odx.RegisterType(typeof (TArmorDependingOnWeapon), true);
 
       //--------------------------
       //     CharmType
       //--------------------------
       odx.RegisterType(typeof (TCharmTypeArmor), true);
-      odx.RegisterType(typeof (TCharmTypeInstant), true);
       odx.RegisterType(typeof (TCharmTypeDamageBonus), true);
       odx.RegisterType(typeof (TCharmTypeDexterityBonus), true);
       odx.RegisterType(typeof (TCharmTypeManaRecoveryBonus), true);
@@ -464,13 +459,6 @@ namespace UnitTemplate
       //    ArtifactCreation
       //--------------------------
       odx.RegisterType(typeof (TArtifactGetter), true);
-      odx.RegisterType(typeof (TArtifactGetterConstant), true);
-      // Chooses an artifact depending on the avatar type.
-      odx.RegisterType(typeof (TArtifactGetterTestAvatarType), true);
-      odx.RegisterType(typeof (TAbstractArtifactAndProbability), true);
-      odx.RegisterType(typeof (TArtifactAndProbability), true);
-      odx.RegisterType(typeof (TArtifactGetterAndProbability), true);
-      odx.RegisterType(typeof (TArtifactGetterRandom), true);
 
       //--------------------------
       //    XP

@@ -1,6 +1,7 @@
 using System;
 using Common.CommandBase;
 using Common.World;
+using Common.Geom;
 using Common.RealTime;
 using Common.ODX;
 

@@ -2,6 +2,7 @@ using System;
 using Common.Lib;
 using Common.ODX;
 using Common.Geom;
+using Client.Bitmap;
 
 namespace Client.Particle
 {
@@ -110,7 +111,7 @@ namespace Client.Particle
 
                     int radiusX = (int)(scale*(particleRectangle.RadiusX + 0.5*increase));
                     int radiusY = (int)(scale*(particleRectangle.RadiusY + 0.5*increase));
-                    bitmapCommon.DrawRectangle(new TRect(centerX-radiusX, centerY-radiusY, centerX+radiusX, centerY+radiusY), color);
+                    bitmapCommon.DrawRectangle(new TRect(centerX-radiusX, centerY-radiusY, 2*radiusX, 2*radiusY), color);
                 }
             }
         }

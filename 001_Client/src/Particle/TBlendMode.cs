@@ -4,6 +4,7 @@ namespace Client.Particle {
 	using Common.Geom;
 	using Common.Lib;
 	using Common.ODX;
+	using Client.Bitmap;
 
 	/// <summary>
 	/// Each subclass maps to a single blit call on the destination, tinted by the fading colour

@@ -4,6 +4,7 @@ using Common.Generic;
 using Common.Geom;
 using Common.Lib;
 using Common.ODX;
+using Client.Bitmap;
 
 namespace Client.Particle {
 	public abstract class TColorTransform : TAbstractColorTransform {

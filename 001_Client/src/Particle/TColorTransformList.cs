@@ -6,6 +6,7 @@ using Common.Generic;
 using Common.Geom;
 using Common.ODX;
 using Client;
+using Client.Bitmap;
 
 namespace Client.Particle
 {

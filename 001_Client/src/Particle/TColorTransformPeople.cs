@@ -4,6 +4,8 @@ using Common.Base;
 using Common.Geom;
 using Common.ODX;
 using Client;
+using Client.Bitmap;
+using Client.ColorLib;
 
 namespace Client.Particle
 {

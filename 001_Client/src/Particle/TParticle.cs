@@ -2,6 +2,7 @@ using Common;
 using Common.Base;
 using Common.Geom;
 using Common.ODX;
+using Client.Bitmap;
 
 namespace Client.Particle
 {

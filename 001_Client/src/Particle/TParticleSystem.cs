@@ -4,6 +4,7 @@ using Common.Base;
 using Common.Geom;
 using Common.Generic;
 using Client;
+using Client.Bitmap;
 using Client.View;
 
 namespace Client.Particle

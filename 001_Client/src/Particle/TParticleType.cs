@@ -3,6 +3,7 @@ using Common.Base;
 using Common.Geom;
 using Common.ODX;
 using Client;
+using Client.Bitmap;
 
 using Client.View;
 

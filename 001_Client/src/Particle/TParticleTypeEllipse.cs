@@ -3,6 +3,7 @@ using Common.Base;
 using Common.Geom;
 using Common.ODX;
 using Client;
+using Client.Bitmap;
 
 namespace Client.Particle
 {
@@ -123,11 +124,11 @@ namespace Client.Particle
                     {
                         if (IsFilled)
                         {
-                            bitmapCommon.FillEllipseCentered(new TRect(posOnScreenX - scaleRadiusX, posOnScreenY - scaleRadiusY, posOnScreenX + scaleRadiusX, posOnScreenY + scaleRadiusY), color);
+                            bitmapCommon.FillEllipseCentered(new TRect(posOnScreenX - scaleRadiusX, posOnScreenY - scaleRadiusY, 2 * scaleRadiusX, 2 * scaleRadiusY), color);
                         }
                         else
                         {
-                            bitmapCommon.DrawEllipseCentered(new TRect(posOnScreenX - scaleRadiusX, posOnScreenY - scaleRadiusY, posOnScreenX + scaleRadiusX, posOnScreenY + scaleRadiusY), color);
+                            bitmapCommon.DrawEllipseCentered(new TRect(posOnScreenX - scaleRadiusX, posOnScreenY - scaleRadiusY, 2 * scaleRadiusX, 2 * scaleRadiusY), color);
                         }
                     }
                 }

@@ -5,6 +5,7 @@ using Common.Generic;
 using Common.Geom;
 using Common.ODX;
 using Client;
+using Client.Bitmap;
 
 using Client.View;
 

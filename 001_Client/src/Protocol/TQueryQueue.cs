@@ -432,6 +432,54 @@ namespace Client.Protocol
         }
 
         /// <summary>
+        /// Handles the answer to a sent packet: Base64 text of a compressed, serialized response
+        /// packet. The packet leaves the sent dictionary, so the next one can go, and its buffer goes
+        /// back to the cache. Each answer goes on the UI thread to the callback registered under its
+        /// query cookie, which is then forgotten; alerts and error messages also go to their actions.
+        /// </summary>
+        protected void ReceiveResponse(string response, TQuerySent querySent)
+        {
+            TCompressor compressor = new TCompressor();
+            TPaquetResponseList paquetResponseList = TODX.GetSingleton().DeserializeFastBinary(compressor.DeCompress(Convert.FromBase64String(response)))[0] as TPaquetResponseList;
+            lock (m_QueryQueue)
+            {
+                TPair<byte[], int> paquetSent;
+                if (m_QuerySentDico.TryGetValue(querySent.Cookie, out paquetSent))
+                {
+                    m_QuerySentDico.Remove(querySent.Cookie);
+                    lock (m_Cache)
+                    {
+                        m_Cache.Add(paquetSent.First);
+                    }
+                }
+            }
+            foreach (TResponse answer in paquetResponseList.List)
+            {
+                if (answer.Alert != null && m_ActionOnAlertReceived != null)
+                {
+                    m_ActionOnAlertReceived(answer.Alert);
+                }
+                if (answer.Message is Message.Base.TMessageError && m_ActionOnError != null)
+                {
+                    m_ActionOnError(answer.Message as Message.Base.TMessageError);
+                }
+                IOnMessageReceived onMessageReceived;
+                lock (m_QueryQueue)
+                {
+                    if (m_DicoCallback.TryGetValue(answer.Cookie, out onMessageReceived))
+                    {
+                        m_DicoCallback.Remove(answer.Cookie);
+                    }
+                }
+                if (onMessageReceived != null && answer.Message != null)
+                {
+                    TMessage message = answer.Message;
+                    m_UIThreadDispatcher.Dispatch(false, () => onMessageReceived.OnMessageReceived(message));
+                }
+            }
+        }
+
+        /// <summary>
         /// Sends already in progress are not stopped; only later SendPaquet calls are dropped.
         /// </summary>
         public void Shutdown()

@@ -1,4 +1,5 @@
 using System;
+using Client.Bitmap;
 using Common.Base;
 using Common.Geom;
 

@@ -14,6 +14,7 @@ using Common.RayTrace;
 using Common.RealTime;
 using Common.Unit;
 using Common.World;
+using Client.Bitmap;
 
 namespace Client.Service
 {
@@ -150,7 +151,7 @@ namespace Client.Service
             {
                 for (int j = 0; j < imagePixelBuffer.PixelWidth; j++)
                 {
-                    imagePixelBuffer.SetPixel(i, j,  COLOR_BLACK);
+                    imagePixelBuffer.SetPixel(j, i,  COLOR_BLACK);
                 }
             }
         

@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using Client.Loader;
 using Client.Particle;
 using Common;

@@ -149,7 +149,7 @@ namespace Client.View
             bool isVisible;
             if (this.Mobile.Unit != null)
             {
-                isVisible = this.Mobile.Unit.UnitClientData.IsVisibleForPlayer(fastBecauseCachedInCommandSynchro: true);
+                isVisible = this.Mobile.Unit.UnitClientData.IsVisibleForPlayer(true);
             }
             else
             {

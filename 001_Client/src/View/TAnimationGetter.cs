@@ -1,4 +1,3 @@
-using System.Windows;
 using Client.Loader;
 using Client.Particle;
 using Common;

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Windows;
 using Common.Geom;
 
 namespace Client.View

@@ -1,3 +1,4 @@
+using Client.Bitmap;
 using Client.CommandRendering;
 using Client.Loader;
 using Client.Particle;

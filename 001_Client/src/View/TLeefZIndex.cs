@@ -27,6 +27,29 @@ namespace Client.View {
     Text,
     FogOfWar,
     MouseCursor,
-    ScenarioTip
+    ScenarioTip,
+    // The names below are placed by THelperLeef.ZIndex, not by their order: most share the layer
+    // of a member above, INFINITE lies under the ground and OVER above the movers.
+    INFINITE,
+    BACKGROUND_0,
+    Sticker,
+    StickerLow,
+    StickerMedium,
+    StickerHigh,
+    StickerUI,
+    FootprintShadow,
+    UnitStatik,
+    UnitShadow,
+    SelectionCircle,
+    CLOTHING_PLUS,
+    UnitSign,
+    BUILDING,
+    OVER,
+    ProjectileFX,
+    LifeBar,
+    Particle2D,
+    TowerCaption,
+    TileCenterBasedSorting0,
+    Scenario
   }
 }

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Common.Geom;
 using Client.View;
+using Client.Bitmap;
 using Client.Loader;
 using Message.Ressource;
 using Message.Image;

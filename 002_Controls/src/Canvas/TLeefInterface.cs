@@ -7,6 +7,7 @@ using Common.Unit;
 using System.Runtime.CompilerServices;
 using Common.Server;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 using Common.CommandProtocol;
 using Player;
 

@@ -3,6 +3,7 @@ using Common;
 using Common.Geom;
 using UnityEngine;
 using Common.Unit;
+using Client.View;
 using Loader;
 
 namespace Canvas

@@ -7,6 +7,7 @@ using Message.Ressource;
 using Player.Avatar;
 using System;
 using UnityEngine;
+using Player;
 
 namespace Controls
 {

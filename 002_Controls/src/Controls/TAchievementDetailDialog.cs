@@ -5,6 +5,7 @@ using Common.Avatar;
 using Common.Interface;
 using Common.Unit;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 using UnityEngine;
 using InGameGUI;
 using Common.ODX;

@@ -4,6 +4,7 @@ using Common.Avatar;
 using Common.Geom;
 using Common.Interface;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 using InGameGUI;
 using Loader;
 using Message.Ressource;

@@ -7,6 +7,7 @@ using Loader;
 using Message.Ressource;
 using Player.Avatar;
 using UnityEngine;
+using Player;
 
 namespace Controls
 {

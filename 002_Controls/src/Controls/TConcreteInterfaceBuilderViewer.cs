@@ -3,6 +3,7 @@ using UnityEngine;
 using Common.Interface;
 using InGameGUI;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 
 namespace Controls
 {

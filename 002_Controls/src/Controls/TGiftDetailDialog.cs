@@ -1,8 +1,8 @@
 using UnityEngine;
 using Player;
+using Loader;
 using Common.World;
 using Client.Loader;
-using Loader = Client.Loader;
 using Common.Protocol;
 using Message.User;
 using InGameGUI;
@@ -18,7 +18,7 @@ namespace Controls
 	/// Modal that shows one received gift: an artifact, an amount of diamonds, or otherwise an
 	/// amount of gold, followed by a Close button.
 	/// </summary>
-	public class TGiftDetailDialog : TDialogModal, Loader.IOnArtifactLoaded
+	public class TGiftDetailDialog : TDialogModal, Client.Loader.IOnArtifactLoaded
 	{
 		private TMsgStructUserGift m_MsgStructUserGift;
 		private TImageViewer m_ImageViewer;

@@ -4,6 +4,7 @@ using InGameGUI;
 using Loader;
 using Common.Interface;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 
 namespace Controls
 {

@@ -6,7 +6,6 @@ using InGameGUI;
 using Common.Geom;
 using Common.World;
 using Player;
-using Loader = Client.Loader;
 using Common.Generic;
 
 namespace Controls

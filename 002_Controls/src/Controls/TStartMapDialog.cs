@@ -91,52 +91,52 @@ namespace Controls
 
             // Default selection: the lowest difficulty not yet completed. Easy done moves it to
             // Normal, Easy and Normal done move it to Hard; Normal done alone leaves it at Easy.
-            m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.EASY);
+            m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.Easy);
 
             if (m_MsgStructCampaignMap.CompletedEasy)
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedEasy));
                 // Buttons are always added in the order Easy, Normal, Hard, so indices 0, 1 and 2
                 // match that order in the switch below.
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.EASY), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Easy"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0f, 0.7f, 0.3f));
-                m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.NORMAL);
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Easy), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Easy"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0f, 0.7f, 0.3f));
+                m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.Normal);
             }
             else
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedNot));
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.EASY), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Easy"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0f, 0.7f, 0.3f));
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Easy), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Easy"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0f, 0.7f, 0.3f));
             }
 
             if (m_MsgStructCampaignMap.CompletedNormal)
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0.35f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedNormal));
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.NORMAL), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Normal"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.35f, 0.7f, 0.3f));
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Normal), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Normal"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.35f, 0.7f, 0.3f));
 
                 // Only moves on to Hard if Easy was also completed, i.e. the default had already
                 // advanced to Normal.
                 if (m_BoxMapDifficultyOrNull != null)
                 {
-                    if (m_BoxMapDifficultyOrNull.Object == EMapDifficulty.NORMAL)
+                    if (m_BoxMapDifficultyOrNull.Object == EMapDifficulty.Normal)
                     {
-                        m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.HARD);
+                        m_BoxMapDifficultyOrNull = new TBox<EMapDifficulty>(EMapDifficulty.Hard);
                     }
                 }
             }
             else
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0.35f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedNot));
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.NORMAL), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Normal"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.35f, 0.7f, 0.3f));
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Normal), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Normal"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.35f, 0.7f, 0.3f));
             }
 
             if (m_MsgStructCampaignMap.CompletedHard)
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0.7f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedHard));
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.HARD), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Hard"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.7f, 0.7f, 0.3f));
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Hard), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Hard"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.7f, 0.7f, 0.3f));
             }
             else
             {
                 AddControl(new TImageViewer(THelperRect.SubRect(radioButton.MyRect, 0f, 0.7f, 0.3f, 0.3f), TConst.GetSingleton().Image.OutGameGUI.CompletedNot));
-                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.HARD), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Hard"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.7f, 0.7f, 0.3f));
+                radioButton.AddButton(new TBox<EMapDifficulty>(EMapDifficulty.Hard), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Hard"), THelperRect.SubRect(radioButton.MyRect, 0.3f, 0.7f, 0.7f, 0.3f));
             }
 
             switch (m_BoxMapDifficultyOrNull.Object)
@@ -144,9 +144,9 @@ namespace Controls
                 // Only the Easy case calls OnSelected by hand; for Normal and Hard the start
                 // button and label are left as built unless setting SelectedIndice triggers the
                 // callback.
-                case EMapDifficulty.EASY: radioButton.SelectedIndice = 0; OnSelected(m_BoxMapDifficultyOrNull); break;
-                case EMapDifficulty.NORMAL: radioButton.SelectedIndice = 1; break;
-                case EMapDifficulty.HARD: radioButton.SelectedIndice = 2; break;
+                case EMapDifficulty.Easy: radioButton.SelectedIndice = 0; OnSelected(m_BoxMapDifficultyOrNull); break;
+                case EMapDifficulty.Normal: radioButton.SelectedIndice = 1; break;
+                case EMapDifficulty.Hard: radioButton.SelectedIndice = 2; break;
             }
         }
 
@@ -168,21 +168,21 @@ namespace Controls
 
                 switch (m_BoxMapDifficultyOrNull.Object)
                 {
-                    case EMapDifficulty.EASY:
+                    case EMapDifficulty.Easy:
                         m_ButtonStart.IsEnabled = m_CanStartEasy;
                         if (m_IsFinalMap && m_CanStartEasy == false)
                         {
                             m_LabelMessage.Text = TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Please complete all other missions in {0} mode before starting final mission in this mode", TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Easy"));
                         }
                         break;
-                    case EMapDifficulty.NORMAL:
+                    case EMapDifficulty.Normal:
                         m_ButtonStart.IsEnabled = m_CanStartNormal;
                         if (m_IsFinalMap && m_CanStartNormal == false)
                         {
                             m_LabelMessage.Text = TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Please complete all other missions in {0} mode before starting final mission in this mode", TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Normal"));
                         }
                         break;
-                    case EMapDifficulty.HARD:
+                    case EMapDifficulty.Hard:
                         m_ButtonStart.IsEnabled = m_CanStartHard;
                         if (m_IsFinalMap && m_CanStartHard == false)
                         {
@@ -221,19 +221,19 @@ namespace Controls
             // difficulty yet.
             switch (m_BoxMapDifficultyOrNull.Object)
             {
-                case EMapDifficulty.EASY:
+                case EMapDifficulty.Easy:
                     if (m_MsgStructCampaignMap.CompletedEasy == false && m_MsgStructCampaignMap.AlreadyCompletedEasyByOtherAvatarOfSameType == false)
                     {
                         favoriteUnitTypeGained = 1;
                     }
                     break;
-                case EMapDifficulty.NORMAL:
+                case EMapDifficulty.Normal:
                     if (m_MsgStructCampaignMap.CompletedNormal == false && m_MsgStructCampaignMap.AlreadyCompletedNormalByOtherAvatarOfSameType == false)
                     {
                         favoriteUnitTypeGained = 2;
                     }
                     break;
-                case EMapDifficulty.HARD:
+                case EMapDifficulty.Hard:
                     if (m_MsgStructCampaignMap.CompletedHard == false && m_MsgStructCampaignMap.AlreadyCompletedHardByOtherAvatarOfSameType == false)
                     {
                         favoriteUnitTypeGained = 3;

@@ -67,7 +67,7 @@ namespace Controls
             TLoaderSingleton.GetSingleton().RessourceLoader.GetMap_IFP(IdMapVer, null);
             // Survival always runs at Easy with no campaign map id, no rewards and no persistent
             // world data.
-            TSceneSolo sceneSolo = new TSceneSolo(IdMapVer, EMapDifficulty.EASY, m_Avatar, 0, 392, false,
+            TSceneSolo sceneSolo = new TSceneSolo(IdMapVer, EMapDifficulty.Easy, m_Avatar, 0, 392, false,
                 new TMapConfigurationCampaign(0, 0, false), null);
 
             // Both branches push the same loading scene.

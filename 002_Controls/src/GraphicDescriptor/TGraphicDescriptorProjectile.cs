@@ -2,6 +2,7 @@ using Common;
 using Common.Geom;
 using Common.Generic;
 using Client.View;
+using Client.Mobile;
 using UnitTemplate.UnitType;
 using Loader;
 using Message.Interface;

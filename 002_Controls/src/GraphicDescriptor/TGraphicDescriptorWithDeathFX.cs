@@ -84,7 +84,7 @@ namespace GraphicDescriptor
 			base.Init(unitType);
 		}
 
-		public override void SetFreeValue(TUnit unit, Common.Base.TSuper freeValue)
+		public override void SetFreeValue(TUnit unit, TSuper freeValue)
 		{
 			base.SetFreeValue(unit, freeValue);
 

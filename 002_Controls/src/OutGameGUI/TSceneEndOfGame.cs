@@ -183,7 +183,7 @@ namespace OutGameGUI
 
         bool m_IsAttemptToCompleteCampaign = false;
 
-        EMapDifficulty m_MapDifficulty = EMapDifficulty.MDEasy;        
+        EMapDifficulty m_MapDifficulty = EMapDifficulty.Easy;        
 
 		/// <summary>
 		/// Draws one result row: an optional icon, a text or a text plus a description on two
@@ -249,13 +249,13 @@ namespace OutGameGUI
 					string difficulty = "Easy";
 					int imageToShow = TConst.GetSingleton().Image.OutGameGUI.CompletedEasy;
 
-					if (m_MapDifficulty == EMapDifficulty.MDNormal)
+					if (m_MapDifficulty == EMapDifficulty.Normal)
 					{
 						difficulty = "Normal";
 						imageToShow = TConst.GetSingleton().Image.OutGameGUI.CompletedNormal;
 					}
 
-					if (m_MapDifficulty == EMapDifficulty.MDHard)
+					if (m_MapDifficulty == EMapDifficulty.Hard)
 					{
 						difficulty = "Hard";
 						imageToShow = TConst.GetSingleton().Image.OutGameGUI.CompletedHard;

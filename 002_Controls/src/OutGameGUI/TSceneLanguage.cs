@@ -6,6 +6,7 @@ using Common.Interface;
 using Common.ODX;
 using Common.Protocol;
 using ConcreteInterfaceBuilder;
+using TConcreteInterfaceBuilder = ConcreteInterfaceBuilder.TConcreteInterfaceBuilder;
 using Controls;
 using InGameGUI;
 using Loader;

@@ -6,6 +6,7 @@ using InGameGUI;
 using Loader;
 using Message.Ressource;
 using Player;
+using Player.Avatar;
 using System;
 using Common.Generic;
 using Message.User;

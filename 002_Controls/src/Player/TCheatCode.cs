@@ -1,3 +1,4 @@
+using Loader;
 namespace Player
 {
     using Client.Loader;

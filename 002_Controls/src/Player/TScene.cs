@@ -196,7 +196,7 @@ namespace Player
 
         private void Show()
         {
-            Loader.TLoaderSingleton.GetSingleton().Logger.Log(PriorityLevel.Debug, delegate()
+            global::Loader.TLoaderSingleton.GetSingleton().Logger.Log(Common.Helper.eLogLevel.eDebug, delegate()
             {
                 return "CurrentScene is " + CurrentScene.GetType().Name + ", Stack has " + m_SceneStack.Count + " elements";
             });

@@ -115,14 +115,14 @@ namespace Player
                 TStorageSingleton.GetSingleton().DealerDataDico[5].ResetSpecialOffer(0, avatarContainer);
             }
 
-            Loader.TLoaderSingleton.GetSingleton().Logger.Log(PriorityLevel.Debug, delegate()
+            global::Loader.TLoaderSingleton.GetSingleton().Logger.Log(Common.Helper.eLogLevel.eDebug, delegate()
             {
                 return "Load map " + IdMapVer;
             });
             // A non-null result means the map is already cached, so loading finishes here.
             // Otherwise the loader is expected to call OnMapLoaded itself. Forcing async defers
             // the call to the next update.
-            TMapCacheElement mapCacheElement = Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetMap_IFP(IdMapVer, this);
+            TMapCacheElement mapCacheElement = global::Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetMap_IFP(IdMapVer, this);
             if (mapCacheElement != null)
             {
                 // The id is captured now so the deferred call uses the id this show started with.
@@ -136,17 +136,17 @@ namespace Player
 
         public void OnMapLoaded(int idMapVer)
         {
-            Loader.TLoaderSingleton.GetSingleton().Logger.Log(PriorityLevel.Debug, delegate()
+            global::Loader.TLoaderSingleton.GetSingleton().Logger.Log(Common.Helper.eLogLevel.eDebug, delegate()
             {
                 return "OnMapLoaded";
             });
 
             // Avatar id 0 plays with the whole map revealed and never waits on a server fog reply.
-            EFogOfWarType fogOfWarType = EFogOfWarType.ALL_MAP_IS_REVEALED;
+            EFogOfWarType fogOfWarType = EFogOfWarType.Grey;
             if (m_Avatar.Id != 0)
             {
 
-                fogOfWarType = EFogOfWarType.MAP_IS_HIDDEN_FROM_EXPLORER;
+                fogOfWarType = EFogOfWarType.Black;
 
                 // Only campaign maps have saved exploration. Until TMessageAskExploredMap returns,
                 // DoOnUpdate does not tick the world.
@@ -167,11 +167,11 @@ namespace Player
                 m_FOWReceived = true;
             }
 
-            m_StandaloneMapHandler = new TStandaloneMapHandlerUnity("Player", Loader.TLoaderSingleton.GetSingleton().Logger, true, OnMapLoadingStarted, OnMapLoadingEnded, this);
-            m_StandaloneMapHandler.AddWorldClient("WorldClient", Loader.TLoaderSingleton.GetSingleton().Logger, false, 0, fogOfWarType);
+            m_StandaloneMapHandler = new TStandaloneMapHandlerUnity("Player", global::Loader.TLoaderSingleton.GetSingleton().Logger, true, OnMapLoadingStarted, OnMapLoadingEnded, this);
+            m_StandaloneMapHandler.AddWorldClient("WorldClient", global::Loader.TLoaderSingleton.GetSingleton().Logger, false, 0, fogOfWarType);
             m_StandaloneMapHandler.Start();
 
-            m_StandaloneMapHandler.LoadMap(idMapVer, m_Avatar, false, Loader.TLoaderSingleton.GetSingleton().Logger, m_WorldPersistentData, this.MapDifficulty);
+            m_StandaloneMapHandler.LoadMap(idMapVer, m_Avatar, false, global::Loader.TLoaderSingleton.GetSingleton().Logger, m_WorldPersistentData, this.MapDifficulty);
         }
 
         internal void SetChannel(TChannelLocal channel)
@@ -181,14 +181,14 @@ namespace Player
 
         public void OnMapLoadingStarted()
         {
-            Loader.TLoaderSingleton.GetSingleton().Logger.Log(PriorityLevel.Debug, delegate()
+            global::Loader.TLoaderSingleton.GetSingleton().Logger.Log(Common.Helper.eLogLevel.eDebug, delegate()
             {
                 return "OnMapLoadingStarted";
             });
         }
         public void OnMapLoadingEnded(Message.Directory.TMsgStructDirectoryItem backgroundImage, int limitPixelDefinition, byte[] compressedMinimapOrNull)
         {
-            Loader.TLoaderSingleton.GetSingleton().Logger.Log(PriorityLevel.Debug, delegate()
+            global::Loader.TLoaderSingleton.GetSingleton().Logger.Log(Common.Helper.eLogLevel.eDebug, delegate()
             {
                 return "OnMapLoadingEnded";
             });
@@ -226,8 +226,8 @@ namespace Player
             TMessageCreateSoloGame messageCreateSoloGame = new TMessageCreateSoloGame();
             // Wire encoding of the difficulty: easy or other is 0, normal is 1, hard is 2.
             messageCreateSoloGame.Difficulty = 0;
-            if (this.MapDifficulty == EMapDifficulty.NORMAL) messageCreateSoloGame.Difficulty = 1;
-            if (this.MapDifficulty == EMapDifficulty.HARD) messageCreateSoloGame.Difficulty = 2;
+            if (this.MapDifficulty == EMapDifficulty.Normal) messageCreateSoloGame.Difficulty = 1;
+            if (this.MapDifficulty == EMapDifficulty.Hard) messageCreateSoloGame.Difficulty = 2;
             messageCreateSoloGame.IdAvatar = m_Avatar.Id;
             messageCreateSoloGame.IdMapVer = m_StandaloneMapHandler.IdMapVer;
             TStorageSingleton.GetSingleton().SendDataAsync(this, messageCreateSoloGame);
@@ -339,13 +339,13 @@ namespace Player
                     messageSetFinishedMap.IdCampaignMap = m_IdCampaignMapOrZero;
                     switch (this.MapDifficulty)
                     {
-                        case EMapDifficulty.EASY:
+                        case EMapDifficulty.Easy:
                             messageSetFinishedMap.CompletedEasy = true;
                             break;
-                        case EMapDifficulty.NORMAL:
+                        case EMapDifficulty.Normal:
                             messageSetFinishedMap.CompletedNormal = true;
                             break;
-                        case EMapDifficulty.HARD:
+                        case EMapDifficulty.Hard:
                             messageSetFinishedMap.CompletedHard = true;
                             break;
                     }
@@ -372,7 +372,7 @@ namespace Player
                             // this difficulty was not completed before.
                             if (MapConfiguration != null && !MapConfiguration.AlreadyCompletedAtThisDifficulty(out idFirstWonMap))
                             {
-                                reelPlayerPeople.World.AchievementEngine.OnMapCompleted(reelPlayerPeople.AchievementUserData, this.MapDifficulty == EMapDifficulty.EASY, this.MapDifficulty == EMapDifficulty.NORMAL, this.MapDifficulty == EMapDifficulty.HARD);
+                                reelPlayerPeople.World.AchievementEngine.OnMapCompleted(reelPlayerPeople.AchievementUserData, this.MapDifficulty == EMapDifficulty.Easy, this.MapDifficulty == EMapDifficulty.Normal, this.MapDifficulty == EMapDifficulty.Hard);
                                 reelPlayerPeople.World.AchievementEngine.OnDiamondWon(reelPlayerPeople.AchievementUserData, idFirstWonMap);
                             }
                         }
@@ -409,7 +409,7 @@ namespace Player
                 m_IntroHasBeenDisplayed++;
                 if (m_IntroHasBeenDisplayed == 3)
                 {
-                    string text = Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "UnityIntroCampaignMap_" + m_IdCampaignMapOrZero);
+                    string text = global::Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "UnityIntroCampaignMap_" + m_IdCampaignMapOrZero);
                     // A missing or empty translation shows no dialog. The dialog is expected to
                     // register itself when constructed.
                     if (text != null && text != String.Empty)

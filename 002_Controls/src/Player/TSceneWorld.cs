@@ -409,6 +409,14 @@ namespace Player
 			get { return m_MapConfiguration; }
 		}
 
+		/// <summary>
+		/// Called once the map has started; keeps the map configuration that EndGame uses for the XP.
+		/// </summary>
+		internal virtual void StartGame(TMapConfiguration mapConfiguration, TScenarioType scenarioType)
+		{
+			m_MapConfiguration = mapConfiguration;
+		}
+
 		#region fog of War
 
 		private TFogOfWarManager m_FogOfWarManager;

@@ -71,7 +71,7 @@ namespace Player
 
             // Fog is skipped when the map has none or the debug config hides it, and then no fog
             // manager decides position visibility.
-            if (fogOfWarType != EFogOfWarType.NO_FOG_OF_WAR && !TDebugConfig.GetSingleton().HideFOW)
+            if (fogOfWarType != EFogOfWarType.None && !TDebugConfig.GetSingleton().HideFOW)
             {
                 TFogOfWarManager fowManager = new TFogOfWarManager(worldClient.WorldSlave, TDebugConfig.GetSingleton().FOWGranularity(), TDebugConfig.GetSingleton().FOWGranularity(), logger, fogOfWarType);
                 // Texture size matches the fog manager's grid, since both dimensions come from

@@ -105,6 +105,11 @@ namespace Player
         }
 
         #region Overriden
+        public override void OnEndOfFrame()
+        {
+            ManageStaticBackground_IFN();
+        }
+
         public override void OnMapStarted()
         {
             // Only a map with a scenario starts the scene's game here.

@@ -8,7 +8,7 @@ namespace Common.Avatar
     public enum EArtifactInstanceQuality
     {
         Common,
-        UnCommon,
+        Uncommon,
         Rare,
         Epic,
         Legendary

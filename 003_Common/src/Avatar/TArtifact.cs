@@ -516,12 +516,12 @@ namespace Common.Avatar
 
 			// Quality is derived from the rolled bonuses minus the points IncreaseWithEchelon adds
 			// (7 per echelon), so echelon alone never raises the grade. Example: echelon 2 with
-			// bonuses summing 20 gives 20 - 14 = 6, UnCommon.
+			// bonuses summing 20 gives 20 - 14 = 6, Uncommon.
 			int results = BonusAgility + BonusIntelligence + BonusStrength + BonusDamage + BonusLuck + BonusWisdom - Echelon * 7;
             
-			// Thresholds: up to 0 Common, 1..10 UnCommon, 11..24 Rare, above 24 Epic.
+			// Thresholds: up to 0 Common, 1..10 Uncommon, 11..24 Rare, above 24 Epic.
 			if (results <= 0) return EArtifactInstanceQuality.Common;
-			if (results <= 10) return EArtifactInstanceQuality.UnCommon;
+			if (results <= 10) return EArtifactInstanceQuality.Uncommon;
 			if (results <= 24) return EArtifactInstanceQuality.Rare;
             
 			return EArtifactInstanceQuality.Epic;
@@ -543,13 +543,13 @@ namespace Common.Avatar
 			switch (quality)
 			{
 				case EArtifactInstanceQuality.Epic:
-					// Epic rolls 30..44, Rare 17..22, UnCommon 6..10 total points.
+					// Epic rolls 30..44, Rare 17..22, Uncommon 6..10 total points.
 					totalBonus = 30 + rand.Next(15);
 					break;
 				case EArtifactInstanceQuality.Rare:
 					totalBonus = 17 + rand.Next(6);
 					break;
-				case EArtifactInstanceQuality.UnCommon:
+				case EArtifactInstanceQuality.Uncommon:
 					totalBonus = 6 + rand.Next(5);
 					break;
 			}

@@ -51,7 +51,7 @@ namespace Common.Avatar
         /// <summary>
         /// This equipment never reports a left-hand artifact, even when a shield is set.
         /// </summary>
-        public override Common.Artifact.TArtifact CurrentLeftHand(IGetArtifactById getArtifactById)
+        public override Common.Avatar.TArtifact CurrentLeftHand(IGetArtifactById getArtifactById)
         {
             return null;
         }
@@ -89,7 +89,7 @@ namespace Common.Avatar
         /// Works on a clone, so this equipment is left unchanged. The bag is tried first; a slot is
         /// emptied only when the bag held no match.
         /// </summary>
-        public override Common.Avatar.TEquipment CloneAndRemoveArtifact(Common.Artifact.TArtifactInstance artifactInstance, Int32 quantity)
+        public override Common.Avatar.TEquipment CloneAndRemoveArtifact(Common.Avatar.TArtifactInstance artifactInstance, Int32 quantity)
         {
             TEquipmentWeaponAndShield newEquipment = TODX.GetSingleton().Clone<TEquipmentWeaponAndShield>(this);
             if (!newEquipment.RemoveGoldOrArtifactFromBag_IFP(artifactInstance, quantity))
@@ -164,7 +164,7 @@ namespace Common.Avatar
         /// <summary>
         /// An occupied slot is never replaced: the new armor goes to the bag instead.
         /// </summary>
-        public override void AddArmor(Common.Artifact.TArtifactInstance artifactInstance)
+        public override void AddArmor(Common.Avatar.TArtifactInstance artifactInstance)
         {
             if (CurrentArmorArtifactInstance == null)
             {
@@ -218,7 +218,7 @@ namespace Common.Avatar
         /// Right hand is tried before left hand, so an artifact that fits either lands in the
         /// weapon slot while it is free. isTwoHandWeapon does not change placement.
         /// </summary>
-        public override void AddWeapon(Common.Artifact.TArtifact artifact, TArtifactInstance artifactInstance, Boolean isTwoHandWeapon)
+        public override void AddWeapon(Common.Avatar.TArtifact artifact, TArtifactInstance artifactInstance, Boolean isTwoHandWeapon)
         {
             if (this.CurrentWeaponArtifactInstance == null && artifact.CanBeInRightHand())
             {

@@ -73,7 +73,7 @@ namespace Common.CommandBase
                 return Command2;
             if (PercentChoiceCommand1 == 100d)
                 return Command1;
-            double randNum = Common.TSuper.RandomDoubleBetweenZeroAndOne() * 100d;
+            double randNum = TSuper.RandomDoubleBetweenZeroAndOne() * 100d;
             // The random value is scaled to 0 to 100 and compared with <=. For example, with 30,
             // values up to 30 pick Command1, which is about 30 percent.
             if (randNum <= PercentChoiceCommand1)

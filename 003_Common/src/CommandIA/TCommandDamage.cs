@@ -83,7 +83,7 @@ namespace Common.CommandIA
                 }
                 // Example: dice 42.7 against 40 plus a bonus of 5 is a critical hit.
                 isCritical = (dice < m_PercentCritical + bonus);
-                contextGetter.World.Log(TLog.ZOne, () => "IsCritical test: " + dice + "/" + (m_PercentCritical + bonus) + "=>" + isCritical);
+                contextGetter.World.Log(1, () => "IsCritical test: " + dice + "/" + (m_PercentCritical + bonus) + "=>" + isCritical);
             }
 
             if (m_TargetUnitRef.Get() != null)
@@ -165,19 +165,19 @@ namespace Common.CommandIA
                 {
                     // A critical hit triples positive damage only. Example: 37 becomes 111.
                     damage *= 3;
-                    targetUnit.World.Log(TLog.ZOne, () => "Critical Damage");
+                    targetUnit.World.Log(1, () => "Critical Damage");
                 }
             }
             // Any mez on the target is cancelled by every hit, including friendly and splash hits.
             THelperRootMez.CancelMez_IFP(targetUnit);
-            targetUnit.World.Log(TLog.ZOne, () => " ");
+            targetUnit.World.Log(1, () => " ");
             if (m_ShooterUnitRef.Get() != null)
             {
-                targetUnit.World.Log(TLog.ZOne, () => damage + " damage to be applied to " + targetUnit.Log() + " from " + m_ShooterUnitRef.Get().Log());
+                targetUnit.World.Log(1, () => damage + " damage to be applied to " + targetUnit.Log() + " from " + m_ShooterUnitRef.Get().Log());
             }
             else
             {
-                targetUnit.World.Log(TLog.ZOne, () => damage + " damage to be applied to " + targetUnit.Log() + " from unknown unit");
+                targetUnit.World.Log(1, () => damage + " damage to be applied to " + targetUnit.Log() + " from unknown unit");
             }
             // bonus de dégat pour le calcul en PV
             if (m_ShooterUnitRef.Get() != null)
@@ -196,21 +196,21 @@ namespace Common.CommandIA
                                     (int)
                                     Math.Floor((damage*
                                                 m_ShooterUnitRef.Get().World.Tuning.DamageDoneMultiplicator.Level1));
-                                targetUnit.World.Log(TLog.ZOne, () => "damage increased to " + damage + " because of Unit Level 1");
+                                targetUnit.World.Log(1, () => "damage increased to " + damage + " because of Unit Level 1");
                                 break;
                             case 2:
                                 damage =
                                     (int)
                                     Math.Floor((damage*
                                                 m_ShooterUnitRef.Get().World.Tuning.DamageDoneMultiplicator.Level2));
-                                targetUnit.World.Log(TLog.ZOne, () => "damage increased to " + damage + " because of Unit Level 2");
+                                targetUnit.World.Log(1, () => "damage increased to " + damage + " because of Unit Level 2");
                                 break;
                             case 3:
                                 damage =
                                     (int)
                                     Math.Floor((damage*
                                                 m_ShooterUnitRef.Get().World.Tuning.DamageDoneMultiplicator.Level3));
-                                targetUnit.World.Log(TLog.ZOne, () => "damage increased to " + damage + " because of Unit Level 3");
+                                targetUnit.World.Log(1, () => "damage increased to " + damage + " because of Unit Level 3");
                                 break;
                         }
                     }

@@ -85,7 +85,7 @@ namespace Common.CommandIA
 
         #region IOnKillableElementKilled Members
 
-        public void OnKillableElementKilled(TKillable killable, Common.Unit.TKillableRefBase sender)
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             var command = Command as Common.CommandIA.TCommandWaitKillableIsKilledBase;
             if (!this.Killed)

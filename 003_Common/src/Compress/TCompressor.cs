@@ -36,7 +36,7 @@ namespace Common.Compress
             {
                 // Level 1 favours speed over ratio; true selects raw deflate with no zlib header,
                 // so the inflater must also be created with noHeader set.
-                m_Deflater = new Deflater( 1, true, m_DeflaterBuffer );
+                m_Deflater = new Deflater( 1, true );
             }
             
             // The stream is shared between calls, so it is truncated and rewound first; otherwise

@@ -77,7 +77,7 @@ namespace Common.Delaunay
 			lock (m_CriticalSection)
 			{
 				// A line constrainted that represents the Land. All polygons must be inside it.
-				m_PolygonLand = new TDelaunayPolygon(poCouldBeDynamicGroundOcc: false);
+				m_PolygonLand = new TDelaunayPolygon(isStaticGroundOccupation: false);
 				m_PolygonLand.Polygon.AddPoint(XMin, YMin);
 				m_PolygonLand.Polygon.AddPoint(XMin, YMax);
 				m_PolygonLand.Polygon.AddPoint(XMax, YMax);
@@ -772,7 +772,7 @@ namespace Common.Delaunay
 
 			switch (locres)
 			{
-				case EDelaunayLocateResult.OutsideTriangleMap: break; /* point is outside the map */
+				case EDelaunayLocateResult.NotFound: break; /* point is outside the map */
 				case EDelaunayLocateResult.VertexFound: v = findse.Vertex; break; /* point is equal a vertex */
 				case EDelaunayLocateResult.EdgeFound: v = this.InsertPointInEdge(findse.Edge, p); break;  /* point is on a edge */
 				default: v = this.InsertPointInFace(findse.Face, p); break; /* point is strictly inside the face */

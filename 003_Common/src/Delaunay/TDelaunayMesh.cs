@@ -129,7 +129,7 @@ namespace Common.Delaunay {
             if (delFaceKillable == null)
             {
                 TDelaunaySymEdge result;
-                TDelaunayMesh.EDelaunayLocateResult eDelaunayLocResult = this.LocatePoint(FirstSymEdge.Face, position, out result);
+                EDelaunayLocateResult eDelaunayLocResult = this.LocatePoint(FirstSymEdge.Face, position, out result);
                 delFaceKillable = new TDelaunayFaceKillable(result.Face);
                 elt.Set(delFaceKillable);
             }
@@ -281,14 +281,14 @@ namespace Common.Delaunay {
             // The search runs from the end point back to the begin point: pEnd is located first
             // and A* is seeded from the edges around pBegin, so each node's Parent chain leads
             // back to the start and the path is rebuilt from pBegin forward.
-            TDelaunayMesh.EDelaunayLocateResult locResultBegin = this.LocatePoint(iniface, pEnd, out ream);
+            EDelaunayLocateResult locResultBegin = this.LocatePoint(iniface, pEnd, out ream);
             iniface = ream.Face;
 
             TDelaunaySymEdge endSymEdge;
 
             // Starting from the face found for pEnd keeps the second walk short when the two
             // points are close.
-            TDelaunayMesh.EDelaunayLocateResult locResultEnd = this.LocatePoint(iniface, pBegin, out endSymEdge);
+            EDelaunayLocateResult locResultEnd = this.LocatePoint(iniface, pBegin, out endSymEdge);
 
             // begin and end are in fact in the same triangle. No need to calculate a path, they are directly connected
             if (THelperGeom.IsPointInTriangle(endSymEdge.Vertex.Point, endSymEdge.Nxt.Vertex.Point, endSymEdge.Pri.Vertex.Point, pEnd, false))
@@ -530,7 +530,7 @@ namespace Common.Delaunay {
                     if (!m_FaceNotCCWList.Contains(symEdge.Face.Id))
                     {
                         double distance = THelperGeom.CCW(symEdge.Vertex.Point, symEdge.Nxt.Vertex.Point, symEdge.Nxt.Nxt.Vertex.Point);
-                        Debug.ASSERT(THelperGeom.Epsilon() < distance || !symEdge.IsTriangle());
+                        Contract.Assert(THelperGeom.Epsilon() < distance || !symEdge.IsTriangle());
                     }
                 }
 
@@ -541,9 +541,9 @@ namespace Common.Delaunay {
         internal bool IsConstraintInArc(TDelaunayFace iniface, TArc2DWithRadius arc2D)
         {
             TDelaunaySymEdge result;
-            TDelaunayMesh.EDelaunayLocateResult eDelaunayLocResult = this.LocatePoint(iniface, arc2D.Arc.Center, out result);
+            EDelaunayLocateResult eDelaunayLocResult = this.LocatePoint(iniface, arc2D.Arc.Center, out result);
             // A centre that lies outside the mesh is counted as blocked.
-            if (eDelaunayLocResult == TDelaunayMesh.EDelaunayLocateResult.NotFound)
+            if (eDelaunayLocResult == EDelaunayLocateResult.NotFound)
             {
                 return true;
             }
@@ -891,18 +891,18 @@ namespace Common.Delaunay {
 
             foreach (TDelaunayVertex vertex in m_AllVertexList)
             {
-                Debug.ASSERT(vertex.SymEdge.Vertex == vertex);
+                Contract.Assert(vertex.SymEdge.Vertex == vertex);
             }
 
             foreach (TDelaunayEdge edge in m_AllEdgeList)
             {
-                Debug.ASSERT(edge.SymEdge.Edge == edge);
-                Debug.ASSERT(edge.SymEdge.Sym.Edge == edge);
+                Contract.Assert(edge.SymEdge.Edge == edge);
+                Contract.Assert(edge.SymEdge.Sym.Edge == edge);
             }
 
             foreach (TDelaunayFace face in m_AllFaceList)
             {
-                Debug.ASSERT(face.SymEdge.Face == face);
+                Contract.Assert(face.SymEdge.Face == face);
             }
 
 

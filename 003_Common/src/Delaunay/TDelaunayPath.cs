@@ -223,7 +223,7 @@ namespace Common.Delaunay
     /// </summary>
     internal void Prepare( double epsilon, TDelaunayMesh mesh )
     {
-      long tick = TickGenerator.GetCurrentTick();
+      long tick = Common.RealTime.TPerf.TickGenerator.GetCurrentTick();
       m_IsPrepared = true;
 
       bool hasChannelGoneTooThin = false;
@@ -308,7 +308,7 @@ namespace Common.Delaunay
           InsertFinalVertexInFunnel( m_Curve.End, ref previousLeftVertex, ref previousRightVertex, funnelLeft, funnelRight, epsilon, ref apex, ref isApexOnTheLeft, ref isApexAPoint, mesh );
       }
 
-      m_PrepareTimeMs = TickGenerator.GetMillisecondsFromTick( TickGenerator.GetCurrentTick()-tick );
+      m_PrepareTimeMs = Common.RealTime.TPerf.TickGenerator.GetMillisecondsFromTick( Common.RealTime.TPerf.TickGenerator.GetCurrentTick()-tick );
     }
 
     /// <summary>

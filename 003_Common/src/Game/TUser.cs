@@ -63,7 +63,7 @@ namespace Common.Game
                 if(!value.IsEqual(m_Color))
                 {
                     m_Color=value;
-                    m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" has new color "+m_Color.ToString());
+                    m_World.Log(2,() => Log()+" has new color "+m_Color.ToString());
                     // A command is queued only when the world prepares an action log. Otherwise
                     // the change stays local.
                     if(World.PrepareLog)
@@ -89,7 +89,7 @@ namespace Common.Game
                 if(value!=m_PeopleColorIndice)
                 {
                     m_PeopleColorIndice=value;
-                    m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" has new PeopleColorIndice "+m_PeopleColorIndice.ToString());
+                    m_World.Log(2,() => Log()+" has new PeopleColorIndice "+m_PeopleColorIndice.ToString());
                     if(World.PrepareLog)
                     {
                         TCommandSetUser commandSetUser=CreateCommandSetUser();
@@ -111,7 +111,7 @@ namespace Common.Game
                 if(value!=m_Team)
                 {
                     m_Team=value;
-                    m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" has new Team "+m_Team.ToString());
+                    m_World.Log(2,() => Log()+" has new Team "+m_Team.ToString());
                     if(World.PrepareLog)
                     {
                         TCommandSetUser commandSetUser=CreateCommandSetUser();
@@ -139,7 +139,7 @@ namespace Common.Game
                     m_MsgStructLadder=value;
                     // The lambda reads m_MsgStructLadder when the log line is built. A null value
                     // would throw only at that point.
-                    m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" has new MsgStructLadder "+m_MsgStructLadder.ToString());
+                    m_World.Log(2,() => Log()+" has new MsgStructLadder "+m_MsgStructLadder.ToString());
                     if(World.PrepareLog)
                     {
                         TCommandSetUser commandSetUser=CreateCommandSetUser();
@@ -165,11 +165,11 @@ namespace Common.Game
                     m_HasValidatedGame=value;
                     if(m_HasValidatedGame)
                     {
-                        m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" validates game");
+                        m_World.Log(2,() => Log()+" validates game");
                     }
                     else
                     {
-                        m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" unvalidates game");
+                        m_World.Log(2,() => Log()+" unvalidates game");
                     }
                     if(World.PrepareLog)
                     {
@@ -249,7 +249,7 @@ namespace Common.Game
             // Each user starts with an empty game reference.
             m_World.GameManager.DicoUserToGame[this]=new TKillableRef<TGame>();
             m_World.GameManager.InitUserStats(this);
-            m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" created");
+            m_World.Log(2,() => Log()+" created");
             // Only id and login are sent on creation. The other fields reach the receiver through
             // set-user commands from the setters.
             if(World.PrepareLog)
@@ -267,7 +267,7 @@ namespace Common.Game
         /// </summary>
         protected override void OnKilled()
         {
-            m_World.Log(Common.World.TWorld.ECategoryLog.Command,() => Log()+" killed");
+            m_World.Log(2,() => Log()+" killed");
             if(World.PrepareLog)
             {
                 TCommandKillUser commandKillUser=new TCommandKillUser();

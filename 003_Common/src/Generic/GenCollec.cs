@@ -345,7 +345,7 @@ namespace Common.Generic
   {
     public TDictionary() { TSuper.AddAllocateCounter_IFN(GetType()); TSuper.IncHeapCounter(this); }
     public void           Clear()              { base.Clear(); TSuper.RemoveFromBigContainerStatistics_IFN(this,Count); }
-    public void           Remove(K key)        { base.Remove(key);  TSuper.RemoveFromBigContainerStatistics_IFN(this,Count); }
+    public bool           Remove(K key)        { bool b=base.Remove(key);  TSuper.RemoveFromBigContainerStatistics_IFN(this,Count); return b; }
     public void           Add(K key,V value)   { base.Add(key,value); TSuper.AddToBigContainerStatistics_IFN(this,Count); }
     /// <summary>
     /// The key is checked before assigning, so only a new key is counted. Count is read before the

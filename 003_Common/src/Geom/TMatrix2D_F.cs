@@ -117,7 +117,7 @@ namespace Common.Geom
 		/// <summary>
 		/// Narrowing to float loses precision; a value outside float range becomes infinity.
 		/// </summary>
-		public static explicit operator TMatrix2D_F(TMatrix2D m)
+		public static implicit operator TMatrix2D_F(TMatrix2D m)
 		{
 			TMatrix2D_F ret = new TMatrix2D_F(
 				Convert.ToSingle(m.L1C1),

@@ -33,7 +33,7 @@ namespace Common.Geom
             get { return new TVector2D_F(0f, 0f); }            
         }
 
-        public static explicit operator TVector2D(TVector2D_F v)
+        public static implicit operator TVector2D(TVector2D_F v)
         {
             return new TVector2D(v.X, v.Y);
         }

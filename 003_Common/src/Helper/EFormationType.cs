@@ -4,6 +4,8 @@ namespace Common.Helper
     {
         Square,
         Line,
-        Column
+        Column,
+        Trapezoidal,
+        Arc120
     }
 }

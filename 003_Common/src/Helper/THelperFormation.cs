@@ -350,6 +350,23 @@ namespace Common.Helper
 					}
 				}
 				break;
+
+				case EFormationType.Arc120:
+				{
+					// The units stand one step apart on an arc of 120 degrees around the
+					// destination, on the side the group comes from; the radius grows with the
+					// count so that they fit.
+					double arc = 2 * Math.PI / 3;
+					double radius = Math.Max( step, step * (nb - 1) / arc );
+					double backAngle = verticalMove.Angle();
+
+					for ( int i = 0; i < nb; i++ )
+					{
+						double angle = backAngle + ( nb == 1 ? 0 : arc * i / (nb - 1) - arc / 2 );
+						result.Add( destination.Add( new TVector2D( Math.Cos( angle ), Math.Sin( angle ) ).Multiply( radius ) ) );
+					}
+				}
+				break;
 			}
 
 			return result;

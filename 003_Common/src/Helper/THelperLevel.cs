@@ -113,5 +113,6 @@ namespace Common.Helper
 			nbKillDoneForNextLevel = 0;
 			return 0;
 		}
+		static TString m_StringLevel = "/CommonProperty/Level";
 	}
 }

@@ -243,7 +243,7 @@ namespace Common.ODX
                         object[] attributes = fieldInfo.GetCustomAttributes(typeof(ODXAttribute), true);
                         object[] constraints = fieldInfo.GetCustomAttributes(typeof(ODXConstraintAttribute), true);
 
-                        if (attributes.Length > 0)
+                        if (attributes.Length > 0 || fieldInfo.IsDefined(typeof(ODXPropertyOrFieldAttribute), true))
                         {
                             // Getter/Setter optimization for objects of type 'int'
                             if (fieldInfo.FieldType == typeof(Int32))

@@ -616,11 +616,11 @@ namespace Common.ODX
                     continue;
                 }
 
-                TSuper val = fieldInfo.GetValue(objectToSave) as TSuper;
-                if (val != null)
+                TSuper value = fieldInfo.GetValue(objectToSave) as TSuper;
+                if (value != null)
                 {
                     this.SerializeString(fieldInfo.Name, stream);
-                    this.SerializeObject(val, stream);
+                    this.SerializeObject(value, stream);
                 }
             }
             

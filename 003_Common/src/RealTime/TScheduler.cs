@@ -111,7 +111,7 @@ namespace Common.RealTime
             // frames sees the AI phase.
             m_CurrentPhase = m_PhaseAI;
 
-            MeanCalculatorFrameDurationInSeconds = new TMeanTimeCalculator(5);
+            MeanCalculatorFrameDurationInSeconds = new TMeanTimeCalculator(5, null);
         }
 
         /// <summary>

@@ -130,7 +130,7 @@ namespace Common.Service
                 {
                     if (!m_ThreadIdHasBeenDisplayed)
                     {
-                        m_WorldSlave.Log(LogVerbose.LOW, () => "TScannerManager threadId = " + Thread.CurrentThread.ManagedThreadId);
+                        m_WorldSlave.Log(2, () => "TScannerManager threadId = " + Thread.CurrentThread.ManagedThreadId);
                         m_ThreadIdHasBeenDisplayed = true;
                     }
                     busy = true;
@@ -416,7 +416,7 @@ namespace Common.Service
                     list = new TList<TUnit>();
                 }
             }
-            shooter.World.WorldClientData.FillWithAllUnitInRadius(list, shooter.Position2D, visionRadius);
+            shooter.World.WorldClientData.FillWithAllUnitInRadius(list, shooter.Position2D, visionRadius, null);
             if (list.Count > 0)
             {
                 // The collision space is built only when there are candidates, over the box of

@@ -4,7 +4,7 @@ namespace Common.Unit
     /// A timed effect on one unit. Killing it kills the commands it launched, its FX and any charms
     /// linked to it, and logs the kill while the unit is alive.
     /// </summary>
-    public class TCharm : Generic.TKillable, Generic.IOnKillableElementKilled, Common.World.IContextGetter
+    public class TCharm : TKillable, IOnKillableElementKilled, Common.World.IContextGetter
     {
         public TCharm(TCharmType charmType, int id, TUnit unit, bool isFromCaracteristics, TUnit shooterUnitOrNull)
         {
@@ -18,7 +18,7 @@ namespace Common.Unit
 
             if (shooterUnitOrNull != null)
             {
-                m_ShooterUnitRef = new Common.Generic.TKillableRef<Unit.TUnit>();
+                m_ShooterUnitRef = new TKillableRef<Unit.TUnit>();
                 m_ShooterUnitRef.Set(shooterUnitOrNull);
             }
 
@@ -45,7 +45,7 @@ namespace Common.Unit
             {
                 if (m_RuntimeCmdList == null)
                 {
-                    m_RuntimeCmdList = new Common.Generic.TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
+                    m_RuntimeCmdList = new TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
                 }
 
                 // A duration of 0 means infinite: a sleep command holds the charm until something
@@ -66,7 +66,7 @@ namespace Common.Unit
             {
                 if (m_RuntimeCmdList == null)
                 {
-                    m_RuntimeCmdList = new Common.Generic.TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
+                    m_RuntimeCmdList = new TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
                 }
 
                 if (CharmType.DurationInSeconds == 0f)
@@ -94,10 +94,10 @@ namespace Common.Unit
         
         private int m_Id;
         private Unit.TUnit m_Unit;
-        private Common.Generic.TKillableList<TCharm> m_CharmListToKillOnKill;
-        private Common.Generic.TKillableListWithEvent<CommandBase.TRuntimeCmd> m_RuntimeCmdList;
+        private TKillableList<TCharm> m_CharmListToKillOnKill;
+        private TKillableListWithEvent<CommandBase.TRuntimeCmd> m_RuntimeCmdList;
         private readonly CommandBase.TRuntimeCmd m_RuntimeCmdFX;
-        private Common.Generic.TKillableRef<TUnit> m_ShooterUnitRef;
+        private TKillableRef<TUnit> m_ShooterUnitRef;
         public readonly bool IsFromCaracteristics;
 
         public int Id { get { return m_Id; } }
@@ -115,7 +115,7 @@ namespace Common.Unit
         {
             if (m_CharmListToKillOnKill == null)
             {
-                m_CharmListToKillOnKill = new Common.Generic.TKillableList<TCharm>();
+                m_CharmListToKillOnKill = new TKillableList<TCharm>();
             }
             m_CharmListToKillOnKill.Add(charm);
         }
@@ -124,7 +124,7 @@ namespace Common.Unit
         {
             if (m_RuntimeCmdList == null)
             {
-                m_RuntimeCmdList = new Common.Generic.TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
+                m_RuntimeCmdList = new TKillableListWithEvent<CommandBase.TRuntimeCmd>(this);
             }
             m_RuntimeCmdList.Add(runtimeCmd);
         }
@@ -162,8 +162,8 @@ namespace Common.Unit
             }
         }
 
-        //----------------- void Common.Generic.IOnKillableElementKilled-------
-        public void OnKillableElementKilled(Generic.TKillable killable, Generic.TKillableRefBase sender)
+        //----------------- void IOnKillableElementKilled-------
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             // Any tracked command or charm ending kills this charm, for example when the wait
             // command finishes after DurationInSeconds.

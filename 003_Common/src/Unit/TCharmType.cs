@@ -40,9 +40,9 @@ namespace Common.Unit
         /// The constructor may kill the charm at once, for example through its own action; a charm
         /// already killed is left out, so the list can be empty.
         /// </summary>
-        public virtual Generic.TKillableList<TCharm> CreateCharmList(int id, TUnit unit, bool isFromCaracteristics, TUnit shooterUnitOrNull)
+        public virtual TKillableList<TCharm> CreateCharmList(int id, TUnit unit, bool isFromCaracteristics, TUnit shooterUnitOrNull)
         {
-            Generic.TKillableList<TCharm> killableList = new Generic.TKillableList<TCharm>();
+            TKillableList<TCharm> killableList = new TKillableList<TCharm>();
             TCharm charm = new TCharm(this, id, unit, isFromCaracteristics, shooterUnitOrNull);
             if (charm.Killed == false)
             {

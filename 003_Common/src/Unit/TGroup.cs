@@ -4,9 +4,9 @@ namespace Common.Unit
     /// A named set of units; it kills itself when its last unit dies and then leaves the world's
     /// group dictionary.
     /// </summary>
-    public class TGroup : Generic.TKillable, Generic.IOnKillableElementKilled
+    public class TGroup : TKillable, IOnKillableElementKilled
     {
-        public readonly Generic.TKillableListWithEvent<TUnit> UnitList;
+        public readonly TKillableListWithEvent<TUnit> UnitList;
         public readonly World.TWorld World;
         public readonly int Id;
         public string Name;
@@ -15,7 +15,7 @@ namespace Common.Unit
         {
             Id = id;
             World = world;
-            UnitList = new Generic.TKillableListWithEvent<TUnit>(this);
+            UnitList = new TKillableListWithEvent<TUnit>(this);
             Name = name;
         }
 
@@ -26,7 +26,7 @@ namespace Common.Unit
             World.GroupDico.Remove(Id);
         }
 
-        public void OnKillableElementKilled(Generic.TKillable killable, Generic.TKillableRefBase sender)
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             // Only an empty list kills the group; a dead unit with others left keeps it alive.
             if (Killed == false && UnitList.Count == 0)

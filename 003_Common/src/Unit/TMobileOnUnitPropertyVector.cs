@@ -37,7 +37,7 @@ namespace Common.Unit
 
             Geom.TMatrix2D matrix = Common.Geom.TMatrix2D.CreateTranslate(addedPosition);
             MatrixLocalToParent = matrix;
-            m_KillableRef = new Common.Generic.TKillableRefWithEvent<TKillable>(this);
+            m_KillableRef = new TKillableRefWithEvent<TKillable>(this);
             m_KillableRef.Set(property.WillBeKilledOnPropertyChanged);
         }
 
@@ -88,7 +88,7 @@ namespace Common.Unit
         /// A dead unit kills this mobile; any other tracked death means the property changed, so
         /// the offset is read again.
         /// </summary>
-        public void OnKillableElementKilled(TKillable killable, Generic.TKillableRefBase sender)
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             if (Killed == false)
             {

@@ -4,18 +4,18 @@ namespace Common.Unit
     /// An order given to one unit, with an id, a received time and the other units given the same
     /// order.
     /// </summary>
-    public class TOrder : Generic.TKillable
+    public class TOrder : TKillable
     {
         public int Id { get { return m_Id; } }
         public TOrderType OrderType { get { return m_OrderType; } }
         public TUnit Unit { get { return m_Unit; } }
-        public Generic.TKillableList<TUnit> OtherUnitInOrderGroupOrNull { get { return m_OtherUnitInOrderGroupOrNull; } }
+        public TKillableList<TUnit> OtherUnitInOrderGroupOrNull { get { return m_OtherUnitInOrderGroupOrNull; } }
         public double ReceivedTime { get { return m_ReceivedTime; } }
 
         private int m_Id;
         private Unit.TOrderType m_OrderType;
         private Unit.TUnit m_Unit;
-        private Generic.TKillableList<TUnit> m_OtherUnitInOrderGroupOrNull; // the other ordered units that should execute the same order
+        private TKillableList<TUnit> m_OtherUnitInOrderGroupOrNull; // the other ordered units that should execute the same order
         private double m_ReceivedTime;
 
         internal TOrder(TOrderType orderType)
@@ -36,7 +36,7 @@ namespace Common.Unit
         /// Must be called once before the order is used; Id, Unit and ReceivedTime stay unset until
         /// then.
         /// </summary>
-        internal void SetUnit(TUnit unit, int orderId, Generic.TKillableList<TUnit> orderGroupOrNull, double receivedTimeOrLessThanZero)
+        internal void SetUnit(TUnit unit, int orderId, TKillableList<TUnit> orderGroupOrNull, double receivedTimeOrLessThanZero)
         {
             m_Unit = unit;
             // A negative time means now; zero or more, as when restoring, is kept as given.
@@ -62,7 +62,7 @@ namespace Common.Unit
 
             if (orderGroupOrNull != null && orderGroupOrNull.Count > 0)
             {
-                m_OtherUnitInOrderGroupOrNull = new Generic.TKillableList<TUnit>();
+                m_OtherUnitInOrderGroupOrNull = new TKillableList<TUnit>();
                 m_OtherUnitInOrderGroupOrNull.AddRange(orderGroupOrNull);
                 // The unit itself is removed, so the list holds only the others. A group of just
                 // this unit leaves an empty list, not null.

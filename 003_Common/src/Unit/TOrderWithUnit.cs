@@ -4,9 +4,9 @@ namespace Common.Unit
     /// Order that targets another unit; it remembers where that unit was so a target position is
     /// left after it dies.
     /// </summary>
-    public class TOrderWithUnit : TOrder, Generic.IOnKillableElementKilled
+    public class TOrderWithUnit : TOrder, IOnKillableElementKilled
     {
-        private Common.Generic.TKillableRefWithEvent<TUnit> m_UnitRef;
+        private TKillableRefWithEvent<TUnit> m_UnitRef;
         private Geom.TVector2D m_UnitPositionIfKilled;
 
         public Geom.TVector2D UnitPositionIfKilled
@@ -17,7 +17,7 @@ namespace Common.Unit
 
         internal TOrderWithUnit(TOrderType orderType) : base(orderType) 
         {
-            m_UnitRef = new Common.Generic.TKillableRefWithEvent<TUnit>(this);
+            m_UnitRef = new TKillableRefWithEvent<TUnit>(this);
         }
 
         public override bool IsValid()
@@ -74,7 +74,7 @@ namespace Common.Unit
             return saveOrderWithUnit;
         }
 
-        public void OnKillableElementKilled(Generic.TKillable killable, Generic.TKillableRefBase sender)
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             // The last position is taken before the kill check, so it is updated even if this
             // order is already dead.

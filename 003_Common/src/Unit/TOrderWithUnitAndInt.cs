@@ -4,9 +4,9 @@ namespace Common.Unit
     /// Order with a target unit and an integer; it behaves like TOrderWithUnit and also compares,
     /// logs and saves the integer.
     /// </summary>
-    public class TOrderWithUnitAndInt : TOrder, Generic.IOnKillableElementKilled
+    public class TOrderWithUnitAndInt : TOrder, IOnKillableElementKilled
     {
-        private Common.Generic.TKillableRefWithEvent<TUnit> m_UnitRef;
+        private TKillableRefWithEvent<TUnit> m_UnitRef;
         private Geom.TVector2D m_UnitPositionIfKilled;
         private int m_Int;
 
@@ -18,7 +18,7 @@ namespace Common.Unit
 
         internal TOrderWithUnitAndInt(TOrderType orderType) : base(orderType) 
         {
-            m_UnitRef = new Common.Generic.TKillableRefWithEvent<TUnit>(this);
+            m_UnitRef = new TKillableRefWithEvent<TUnit>(this);
             m_Int = 0;
         }
 
@@ -77,7 +77,7 @@ namespace Common.Unit
             return saveOrderWithUnitAndInt;
         }
 
-        public void OnKillableElementKilled(Generic.TKillable killable, Generic.TKillableRefBase sender)
+        public void OnKillableElementKilled(TKillable killable, TKillableRefBase sender)
         {
             // The position is saved even if this order is already dead; it is the fallback target
             // position.

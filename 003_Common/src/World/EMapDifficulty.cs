@@ -9,6 +9,7 @@ namespace Common.World
     {
         Easy,
         Normal,
-        Hard
+        Hard,
+        Boss
     }
 }

@@ -380,7 +380,7 @@ namespace Common.World
 
                 foreach (TUnit unit in people.UnitList)
                 {
-                    if (unit.HasPV())
+                    if (THelperPV.HasPV(unit))
                     {
                         listUnitHasPV.Add(unit);
                     }
@@ -398,7 +398,7 @@ namespace Common.World
 
                 foreach (TUnit unit in people.UnitList)
                 {
-                    if (unit.HasPV())
+                    if (THelperPV.HasPV(unit))
                     {
                         if (unit.IsSlaveOnly)
                         {

@@ -7,6 +7,7 @@ using Common.Localization;
 using Message.FX;
 using Message.Animation;
 using Message.Interface;
+using Message.Ressource;
 using Common.Base;
 using Common.Generic;
 

@@ -385,7 +385,7 @@ namespace Player.Avatar
         if(m_AvatarUnitRef.Get() != null)
         {
           // A live unit already has its type, so the callback fires synchronously.
-          onUnitTypeLoaded(m_AvatarUnitRef.Get().UnitType.GetIdUnitTypeVerOrZero());
+          onUnitTypeLoaded(THelperUnitType.GetIdUnitTypeVerOrZero(m_AvatarUnitRef.Get().UnitType));
           return;
         }
       }

@@ -139,7 +139,7 @@ namespace Player.Helper
             #endregion
 
             #region UnitType
-            TCommandSetPropertyUnitType commandUnitType = new TCommandSetPropertyUnitType();
+            TCommandSetPropertyIntList commandUnitType = new TCommandSetPropertyIntList();
             commandUnitType.UnitLocalVariableId = 1;
             commandUnitType.PropertyIndice = commandArtifact.UnitType.PropertyList.IndexOf(TODX.GetSingleton().ODXDatabase.GetObject<TPropertyType>("/CommonProperty/AutoAttachedUnitType"));
             // An empty int list clears this property. The Kills block below does the same with the
@@ -150,7 +150,7 @@ namespace Player.Helper
             #endregion
             
             #region Kills
-            commandUnitType = new TCommandSetPropertyUnitType();
+            commandUnitType = new TCommandSetPropertyIntList();
             commandUnitType.UnitLocalVariableId = 1;
             commandUnitType.PropertyIndice = commandArtifact.UnitType.PropertyList.IndexOf(TODX.GetSingleton().ODXDatabase.GetObject<TPropertyType>("/CommonProperty/Kills"));
             commandUnitType.IntListAsString = THelperIntList.ConvertToString(new TList<int>());

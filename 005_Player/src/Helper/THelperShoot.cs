@@ -1,3 +1,4 @@
+using Common;
 using Common.CommandBase;
 using Common.CommandIA;
 using Common.Helper;

@@ -10,7 +10,7 @@ namespace Player.Loader
     /// Loads FX descriptions by versioned id through the generic loader, and saves or restores its
     /// cache in a data pack.
     /// </summary>
-    public class TFXLoader : Client.Loader.TGenericLoader<Client.Loader.TFXCacheElement, Client.Loader.IOnFXLoaded, int>
+    public class TFXLoader : TGenericLoader<Client.Loader.TFXCacheElement, Client.Loader.IOnFXLoaded, int>
     {
         public TFXLoader()
             : base()
@@ -21,7 +21,7 @@ namespace Player.Loader
         {
             var msg = new TMessageGetFX();
             msg.IdFXVer = idVer;
-            Storage.TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
+            TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
         }
         protected override void SendEvent(Client.Loader.IOnFXLoaded onLoaded, int idVer)
         {

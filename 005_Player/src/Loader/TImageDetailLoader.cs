@@ -10,7 +10,7 @@ namespace Player.Loader
     /// Loads image details (name, colour, size, rectangle) by versioned id, and saves or restores
     /// them in a data pack.
     /// </summary>
-    public class TImageDetailLoader : Client.Loader.TGenericLoader<Client.Loader.TImageCacheElement, Client.Loader.IOnImageDetailLoaded, int>
+    public class TImageDetailLoader : TGenericLoader<Client.Loader.TImageCacheElement, Client.Loader.IOnImageDetailLoaded, int>
     {
         public TImageDetailLoader()
             : base()
@@ -21,7 +21,7 @@ namespace Player.Loader
         {
             var msg = new TMessageGetImageDetail();
             msg.ImageVerId = idVer;
-            Storage.TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
+            TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
         }
         protected override void SendEvent(Client.Loader.IOnImageDetailLoaded onLoaded, int idVer)
         {

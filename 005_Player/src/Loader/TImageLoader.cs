@@ -15,7 +15,7 @@ namespace Player.Loader
     /// Cached image of type T, kept both compressed and expanded; ManageCache is called in turn for
     /// each cached element to trim its state.
     /// </summary>
-    public abstract class TCacheImageElement<T> : Common.World.TSuper
+    public abstract class TCacheImageElement<T> : TSuper
     {
         public abstract int PixelWidth { get; }
         public abstract int PixelHeight { get; }
@@ -31,7 +31,7 @@ namespace Player.Loader
     /// Base image loader. Keys are (idVer, pixel limit) pairs, so one idVer can be cached once per
     /// size. All shared state is guarded by m_CriticalSection.
     /// </summary>
-    public abstract class TImageLoader<T, U> : Common.World.TSuper
+    public abstract class TImageLoader<T, U> : TSuper
         where U : class
     {
         #region Variables Privées

@@ -8,7 +8,7 @@ namespace Player.Loader
     /// Loads maps by versioned id through the generic loader; maps are not saved in data packs
     /// here.
     /// </summary>
-    public class TMapLoader : Client.Loader.TGenericLoader<Client.Loader.TMapCacheElement, Client.Loader.IOnMapLoaded, int>
+    public class TMapLoader : TGenericLoader<Client.Loader.TMapCacheElement, Client.Loader.IOnMapLoaded, int>
     {
         public TMapLoader()
             : base()
@@ -19,7 +19,7 @@ namespace Player.Loader
         {
             var msg = new TMessageGetMap();
             msg.IdMapVer = idVer;
-            Storage.TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
+            TStorageSingleton.GetSingleton().SendDataAsync(onMessageReceived, msg);
         }
         protected override void SendEvent(Client.Loader.IOnMapLoaded onLoaded, int idVer)
         {

@@ -139,7 +139,7 @@ namespace Player.Loader
         {
             TMessageGetAssetDetail msgGetAssetDetail = new TMessageGetAssetDetail();
             msgGetAssetDetail.IdVer = idSoundVer;
-            msgGetAssetDetail.Type = (int)Message.Description.Directory.EType.eSound;
+            msgGetAssetDetail.Type = Message.Directory.TMsgStructDirectoryItem.SOUND;
             // Sent before the entry is recorded, so a reply handler that runs first must take the
             // lock that the caller already holds.
             TStorageSingleton.GetSingleton().SendDataAsync(soundCacheElement, msgGetAssetDetail);

@@ -344,7 +344,7 @@ namespace Player.Map
 									// On hard, level 0 units get one raise attempt and level 1 or
 									// 2 units get two. Units at level 3 or higher are left as they
 									// are.
-									if (m_MapDifficulty == EMapDifficulty.hard)
+									if (m_MapDifficulty == EMapDifficulty.Hard)
 									{
 										if (!unit.People.IsPlayer)
 										{
@@ -371,9 +371,9 @@ namespace Player.Map
 											}
 										}
 									}
-									else if (m_MapDifficulty == EMapDifficulty.boss)
+									else if (m_MapDifficulty == EMapDifficulty.Boss)
 									{
-										// On boss, every non-player unit that tracks kills gets a
+										// On Boss, every non-player unit that tracks kills gets a
 										// kill count of 6, with mana spent set to match.
 										if (!unit.People.IsPlayer && THelperLevel.HasNbKill(unit))
 										{

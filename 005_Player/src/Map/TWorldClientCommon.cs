@@ -4,7 +4,7 @@ using System.Linq;
 
 using TTrajectory = Common.Delaunay.TTrajectory;
 
-using TGame = Common.TGame;
+using TGame = Common.Game.TGame;
 using TUser = Common.Game.TUser;
 
 using TUnit = Common.Unit.TUnit;
@@ -193,7 +193,7 @@ namespace Player.Map
             polygon.AddPoint(boundingBox.MaxXMinY);
             polygon.SetOpen(false);
 
-            bool b = WorldSlave.WorldClientData.AddPolygonToCDT_IFP(polygon, true, true, true, out polygonCreated, out foundPolygon);
+            WorldSlave.WorldClientData.AddPolygonToCDT_IFP(polygon, true, true, true, out polygonCreated, out foundPolygon);
         }
         #endregion
     }

@@ -38,13 +38,21 @@ namespace Player.OrderTree
     using TView = Client.View.TView;
 
     /// <summary>
-    /// Shared base for order tree nodes; adds nothing yet beyond the constructor.
+    /// Shared base for order tree nodes: gives them the template data of a unit.
     /// </summary>
     public abstract class TOrderTreeCommon : TOrderTree
     {
         #region Method
 
         public TOrderTreeCommon(TInterfaceBuilder doc, TOrderTree parent) : base(doc, parent) { }
+
+        /// <summary>
+        /// The template data of the unit's type, which tells what kind of unit it is.
+        /// </summary>
+        protected TUnitTemplateData UnitTemplateData(TUnit unit)
+        {
+            return Player.Helper.THelperUnitType.GetUnitTemplateDataOrNull(unit.UnitType);
+        }
 
         #endregion
     }

@@ -189,7 +189,7 @@ namespace Player.OrderTree
                         , 1.0D
                         , new CommonGeom.TVector2D(1, 1)
                         , null
-                        , world, false, ref world.Map.G_NullUnitMovable);
+                        , world, false, out _);
 
                     if (unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                     {
@@ -205,7 +205,7 @@ namespace Player.OrderTree
                                 , 1.0D
                                 , new CommonGeom.TVector2D(1, 1)
                                 , null
-                                , world, false, ref world.Map.G_NullUnitMovable);
+                                , world, false, out _);
                         }
                     }
                 }

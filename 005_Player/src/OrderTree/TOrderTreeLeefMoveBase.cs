@@ -258,7 +258,7 @@ namespace Player.OrderTree
                                                     null,
                                                     world,
                                                     false,
-                                                    ref mobile);
+                                                    out mobile);
                         }
                         if (unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                         {
@@ -277,7 +277,7 @@ namespace Player.OrderTree
                                                             null,
                                                             world,
                                                             false,
-                                                            ref mobile);
+                                                            out mobile);
 
                             }
                         }

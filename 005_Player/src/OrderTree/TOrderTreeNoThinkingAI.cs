@@ -294,7 +294,7 @@ namespace Player.OrderTree
                                 commandInsidePair.List.Add(commandCreateOrderUnit);
 
                                 view.PlayFX_IFP(Message.Ressource.TConst.GetSingleton().FX.FeedbackAttack, targetUnit.Position2D,
-                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);                                
+                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);                                
                                 if (unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                                 {
                                     // Unit-specific feedback is skipped only when the same unit id
@@ -310,7 +310,7 @@ namespace Player.OrderTree
                                         m_UnitIdLastFeedback = unit.Id;
                                         m_DateLastFeedback = DateTime.UtcNow;
                                         view.PlayFX_IFP(unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetUnit.Position2D,
-                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);
+                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);
                                     }
                                 }
                             }
@@ -365,7 +365,7 @@ namespace Player.OrderTree
                                 commandInsidePair.List.Add(commandCreateOrderUnit);
 
                                 view.PlayFX_IFP(Message.Ressource.TConst.GetSingleton().FX.FeedbackAttack, targetUnit.Position2D,
-                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);
+                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);
                                 if (unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                                 {
                                     if (m_UnitIdLastFeedback == unit.Id && !(m_DateLastFeedback < DateTime.UtcNow.AddSeconds(-30)))
@@ -376,7 +376,7 @@ namespace Player.OrderTree
                                         m_UnitIdLastFeedback = unit.Id;
                                         m_DateLastFeedback = DateTime.UtcNow;
                                         view.PlayFX_IFP(unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetUnit.Position2D,
-                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);
+                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);
                                     }
                                 }
                             }
@@ -417,7 +417,7 @@ namespace Player.OrderTree
                                 commandInsidePair.List.Add(commandCreateOrderUnit);
 
                                 view.PlayFX_IFP(Message.Ressource.TConst.GetSingleton().FX.FeedbackUse, targetUnit.Position2D,
-                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);
+                                    new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);
                                 if (unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                                 {
                                     if (m_UnitIdLastFeedback == unit.Id && !(m_DateLastFeedback < DateTime.UtcNow.AddSeconds(-30)))
@@ -428,7 +428,7 @@ namespace Player.OrderTree
                                         m_UnitIdLastFeedback = unit.Id;
                                         m_DateLastFeedback = DateTime.UtcNow;
                                         view.PlayFX_IFP(unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetUnit.Position2D,
-                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, ref mobileFX);
+                                        new TVector2D(1.0, 0.0), 1, new TVector2D(1.0, 1.0), null, world, false, out mobileFX);
                                     }
                                 }
                             }

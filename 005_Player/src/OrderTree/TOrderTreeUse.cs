@@ -139,7 +139,7 @@ namespace Player.OrderTree
                         command.List.Add(order);
 
                         //Feedback Done
-                        view.PlayFX_IFP(TConst.GetSingleton().FX.FeedbackUse, targetUnit.Position2D, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false);
+                        view.PlayFX_IFP(TConst.GetSingleton().FX.FeedbackUse, targetUnit.Position2D, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, out _);
                         // The unit-specific feedback effect is throttled per unit: the same unit
                         // id again within 30 seconds skips it. Only the last unit is remembered,
                         // so switching units resets the throttle.
@@ -157,7 +157,7 @@ namespace Player.OrderTree
                             m_UnitIdLastFeedback = unit.Id;
                             m_DateLastFeedback = DateTime.UtcNow;
 
-                            view.PlayFX_IFP(unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetUnit.Position2D, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false);
+                            view.PlayFX_IFP(unit.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetUnit.Position2D, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, out _);
                         }
                     }
                     sendAIRequest.SendAIRequest(command);

@@ -44,7 +44,7 @@ namespace Player.UnitType
             base.OnKilled();
             // Quand le serveur simule une unité, il peut tuer des unités en mode logiciel avec natureDeath = 0 pour éviter d'envoyer l'information au client
             // Dans ce cas aucun FX de mort et d'aura de vision n'est à afficher.
-            if (Unit.IsNaturalDeath && Unit.UnitType.SelectionCategory() !=EUnitTypeSelectionCategory.MapCollider)
+            if (Unit.IsNaturalDeath && Unit.UnitType.SelectionCategory() !=EUnitTypeSelectionCategory.Polygon)
             {
                 int idFXDeath = Helper.THelperUnitType.GetGraphicDescriptorNotNull(Unit.UnitType).GetDeathFX();
                 if (idFXDeath > 0)
@@ -105,7 +105,7 @@ namespace Player.UnitType
         {
             get
             {
-                return THelperLeef.ZIndex(TLeefZIndex.Selection);
+                return THelperLeef.ZIndex(TLeefZIndex.SelectionUnit);
             }
         }
     }

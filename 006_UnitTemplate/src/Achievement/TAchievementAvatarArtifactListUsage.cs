@@ -66,7 +66,7 @@ namespace UnitTemplate.Achievement
             return false;
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             TInterfaceBuilderImage iconBuilder = new TInterfaceBuilderImage();
             // Uses a configured icon, since a list of artifacts has no single image of its own.

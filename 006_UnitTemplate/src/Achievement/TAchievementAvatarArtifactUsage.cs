@@ -51,7 +51,7 @@ namespace UnitTemplate.Achievement
             return false;
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             // Looks up the artifact only to show its image next to the count.
             TArtifact artifact = getArtifactById.GetArtifact(this.Artifact);

@@ -45,7 +45,7 @@ namespace UnitTemplate.Achievement
             return this.ReturnCommonPlusN(userAchievement, quantity);
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             TInterfaceBuilderImage iconBuilder = new TInterfaceBuilderImage();
             iconBuilder.Image = TConst.GetSingleton().Image.Unit.DiamondIcon;

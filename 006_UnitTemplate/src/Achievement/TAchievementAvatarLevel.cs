@@ -59,7 +59,7 @@ namespace UnitTemplate.Achievement
             return WeaponXPCategory == weaponXPCategory && ReturnCommonMax(userAchievement, newLevel);
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             if (WeaponXPCategory == null)
             {

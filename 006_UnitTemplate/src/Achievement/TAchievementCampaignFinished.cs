@@ -39,7 +39,7 @@ namespace UnitTemplate.Achievement
             // Every completion event adds one; the count itself does not check for duplicates.
             return ReturnCommonPlusOne(userAchievement);
         }
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             // Targets above one mention different avatars in the text.
             if (this.NumberOfCampaigns == 1)

@@ -53,7 +53,7 @@ namespace UnitTemplate.Achievement
             messageSendAchievementValueAsync.Year = this.Year;
             messageSendAchievementValueAsync.Day = this.Day;
             // send the message
-            Common.Protocol.TMessageSender.GetSingleton().FireMessageAsync(messageSendAchievementValueAsync);
+            global::Common.Protocol.TMessageSender.GetSingleton().FireMessageAsync(messageSendAchievementValueAsync);
 
             // check if completed
             double proportionDone;
@@ -98,7 +98,7 @@ namespace UnitTemplate.Achievement
             messageSendAchievementValueAsync.Year = this.Year;
             messageSendAchievementValueAsync.Day = this.Day;
             // send the message
-            Common.Protocol.TMessageSender.GetSingleton().FireMessageAsync(messageSendAchievementValueAsync);
+            global::Common.Protocol.TMessageSender.GetSingleton().FireMessageAsync(messageSendAchievementValueAsync);
 
             // check if completed
             double proportionDone;

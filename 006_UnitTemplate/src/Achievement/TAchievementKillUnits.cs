@@ -40,7 +40,7 @@ namespace UnitTemplate.Achievement
             return this.ReturnCommonPlusOne(userAchievement);
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             return new TInterfaceBuilderNotTranslatedText(getI18NValue.GetI18NValue(true, "Kill {0} units", this.NumberOfUnitToKill), true);
         }

@@ -47,7 +47,7 @@ namespace UnitTemplate.Achievement
             return (shooterWeaponOrNull != null && shooterWeaponOrNull.XPCategory.GetType() == WeaponXPCategory.GetType() && ReturnCommonPlusOne(userAchievement));
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             // The category name is translated separately and inserted into the sentence.
             return new TInterfaceBuilderNotTranslatedText(getI18NValue.GetI18NValue(true, "Kill {0} units using {1} weapon", NumberOfUnitToKill, getI18NValue.GetI18NValue(true, WeaponXPCategory.Text())), true);

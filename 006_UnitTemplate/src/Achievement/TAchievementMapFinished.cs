@@ -114,7 +114,7 @@ namespace UnitTemplate.Achievement
             return false;
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             // Relies on exactly one flag being set. If none is set, the text falls back to Hard
             // mode.

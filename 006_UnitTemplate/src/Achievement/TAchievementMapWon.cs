@@ -39,7 +39,7 @@ namespace UnitTemplate.Achievement
             return ReturnCommonPlusOne(userAchievement);
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             // Plural text is used only for more than one map.
             if (this.NumberOfMaps > 1)

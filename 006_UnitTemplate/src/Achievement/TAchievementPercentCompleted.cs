@@ -35,7 +35,7 @@ namespace UnitTemplate.Achievement
             toDo = Percent;
             return done >= Percent;
         }
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             return new TInterfaceBuilderNotTranslatedText(getI18NValue.GetI18NValue(true, "Complete {0}% of all achievements", this.Percent), true);
         }

@@ -39,7 +39,7 @@ namespace UnitTemplate.Achievement
             return ReturnCommonMax(userAchievement, (int)gameTime);
         }
 
-        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
+        public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, global::Common.Unit.IGetUnitTypeById getUnitTypeById, IGetArtifactById getArtifactById)
         {
             return new TInterfaceBuilderNotTranslatedText(getI18NValue.GetI18NValue(true, "Survive {0} seconds in Arena Mode", this.BestTime), true);
         }

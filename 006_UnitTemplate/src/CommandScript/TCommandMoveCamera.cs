@@ -145,7 +145,7 @@ namespace UnitTemplate.CommandScript
         {
         }
 
-        public override void Run(Common.World.IContextGetter contextGetter)
+        public override void Run(global::Common.World.IContextGetter contextGetter)
         {
             TCommandMoveCamera command = Command as TCommandMoveCamera;
 

@@ -198,7 +198,7 @@ namespace UnitTemplate.CommandScript
             m_UnitList = new TKillableListWithEvent<TUnit>(this);
         }
 
-        public override void Run(Common.World.IContextGetter contextGetter)
+        public override void Run(global::Common.World.IContextGetter contextGetter)
         {
             m_World = contextGetter.World;
             TAbstractCommandPatrol command = Command as TAbstractCommandPatrol;

@@ -1,4 +1,5 @@
 using Common.CommandBase;
+using Common.RealTime;
 using Common.ODX;
 using Common.World;
 using Common.CommandScript;

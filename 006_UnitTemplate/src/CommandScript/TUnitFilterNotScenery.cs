@@ -5,7 +5,7 @@ using Common.Unit;
 namespace UnitTemplate.CommandScript
 {
   /// <summary>
-  /// Keeps kill or shield selection units and every unit that does not belong to the neutral
+  /// Keeps soldier or building selection units and every unit that does not belong to the neutral
   /// people.
   /// </summary>
   public class TUnitFilterNotScenery : TUnitFilterBase
@@ -17,8 +17,8 @@ namespace UnitTemplate.CommandScript
 
     public override bool KeepUnit(TUnit unit)
     {
-      // A neutral unit passes only when its category is Kill or Shield.
-      return (unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.Kill) || (unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.Shield) || (unit.People.IsNeutral() == false);
+      // A neutral unit passes only when its category is UnitSoldier or UnitBuilding.
+      return (unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier) || (unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitBuilding) || (unit.People.IsNeutral() == false);
     }
     
     public override string UnitTitle(TUnit unit)

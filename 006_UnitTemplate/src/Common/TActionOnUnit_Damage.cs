@@ -70,9 +70,9 @@ namespace UnitTemplate.Common
 
 		public override bool DoIt(TUnit shooterUnit, TUnit targetUnit)
 		{
-			// The action goes ahead only when the target is uncategorized or no drain is set. A
-			// categorized target with a drain set returns false before any damage is dealt.
-			bool remove = targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UNCATEGORIZED ||
+			// The action goes ahead only when the target is a soldier or no drain is set. A
+			// non-soldier target with a drain set returns false before any damage is dealt.
+			bool remove = targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier ||
 				(ManaDrainMultiplicatorPercent == 0 && LifeDrainMultiplicatorPercent == 0);
 			if (remove == false)
 				return false;
@@ -162,14 +162,14 @@ namespace UnitTemplate.Common
 				if (shooterUnit.World.Statistics == null)
 					shooterUnit.World.Statistics = new global::Common.World.TStatistics();
 				shooterUnit.World.Statistics.AddKilledUnit(shooterUnit.People, targetUnit.UnitType);
-				shooterUnit.UnitType.SetFreeValue((TFowCompatible)shooterUnit, new TFreeValueEnemyKilled());
+				shooterUnit.UnitType.SetFreeValue(shooterUnit, new TFreeValueEnemyKilled());
 				TCommandDamage.AddXPIfTargetKilled_IFP(shooterUnit, xpIfTargetKilled, targetUnit);
 			}
 
 			//drain stuff
 			if (damage > 0
 				&& shooterUnit != null && shooterUnit.Killed == false
-				&& targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UNCATEGORIZED)
+				&& targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier)
 			{
 				if (LifeDrainMultiplicatorPercent > 0 && THelperPV.HasPV(shooterUnit))
 				{

@@ -82,9 +82,9 @@ namespace UnitTemplate.Common
 
 		public override bool IsUseless(TUnit targetUnit)
 		{
-			// A categorized target is never healed directly, so the action counts as useless for
+			// A non-soldier target is never healed directly, so the action counts as useless for
 			// it.
-			if (targetUnit.UnitType.SelectionCategory() != EUnitTypeSelectionCategory.UNCATEGORIZED)
+			if (targetUnit.UnitType.SelectionCategory() != EUnitTypeSelectionCategory.UnitSoldier)
 				return true;
 
 			// A wounded target is enough. Otherwise the action is useful only if a splash ally is
@@ -145,7 +145,7 @@ namespace UnitTemplate.Common
 			}
 
 			bool ret = false;
-			if (targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UNCATEGORIZED)
+			if (targetUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier)
 				ret = THelperPV.AddOrRemovePV(targetUnit, healAmount, shooterUnit.People, true);
 
 			if (SplashRadius > 0)
@@ -161,7 +161,7 @@ namespace UnitTemplate.Common
 
 					if (unit.Killed == false
 						&& (unit.UnitType.IsShootable && unit.Started)
-						&& unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UNCATEGORIZED)
+						&& unit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier)
 						if (THelperGeom.Distance2D(targetUnit.Position2D, unit.Position2D) <= (SplashRadius + (unit.Scale * unit.UnitType.RetrieveRadius())))
 							if (unit.People.IsTeamWith(shooterUnit.People))
 							{

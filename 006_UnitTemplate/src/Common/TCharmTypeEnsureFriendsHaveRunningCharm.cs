@@ -68,7 +68,7 @@ namespace UnitTemplate.Common
             foreach (TUnit unitTarget in charm.Unit.People.UnitList)
             {
                 // Skips the carrier and any unit that is not a friendly troop.
-                if (unitTarget != charm.Unit && unitTarget.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.TroopFriend)
+                if (unitTarget != charm.Unit && unitTarget.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier)
                 {
                     if (Radius == 0 || radiusSquared >= THelperGeom.SquaredDistance2D(unitTarget.Position2D, charm.Unit.Position2D))
                     {

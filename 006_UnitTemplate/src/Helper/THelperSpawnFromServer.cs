@@ -20,15 +20,13 @@ namespace UnitTemplate.Helper
         /// Adjust kills number depending on difficulty (easy, normal, hard) set in the map.
         /// </summary>
         static public int AdjustKillsWithMapDifficulty(int kills, TWorld world) {
-            // Unlisted difficulties fall through to default and return kills unchanged, the same
-            // as TO_SET_IN_MAP.
+            // Unlisted difficulties fall through to default and return kills unchanged.
             switch (world.MapDifficulty) {
-                case EMapDifficulty.TO_SET_IN_MAP:
                 default:
                     return kills;
                 // Easy maps give at least one kill; for example 2 becomes 4, and 4 or more is
                 // capped at 6.
-                case EMapDifficulty.EASY:
+                case EMapDifficulty.Easy:
                     switch (kills) {
                         case 0: return 1;
                         case 1: return 3;
@@ -37,7 +35,7 @@ namespace UnitTemplate.Helper
                         default: return 6;
                     }
                 // Normal maps ignore the given kills and always use 6.
-                case EMapDifficulty.NORMAL:
+                case EMapDifficulty.Normal:
                     return 6;
             }
         }

@@ -6,6 +6,7 @@ using Common.CommandProtocol;
 using Common.Avatar;
 using Message.Ressource;
 using Common;
+using Common.Generic;
 using Common.Geom;
 
 namespace UnitTemplate.Skill {

@@ -17,7 +17,7 @@ namespace UnitTemplate.Skill
         public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue)
         {
             // Shows a fixed translated label; the descriptor has no settings to describe.
-            return new TInterfaceBuilderTranslatedText("Do Nothing", true);
+            return new TInterfaceBuilderTranslatedText("Do Nothing", true, false);
         }
                 
         public override void ModifyWeapon(TUnit unit, TWeapon weapon)

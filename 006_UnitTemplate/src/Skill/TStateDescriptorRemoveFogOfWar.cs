@@ -27,7 +27,7 @@ namespace UnitTemplate.Skill
         
         public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue)
         {
-            return new TInterfaceBuilderTranslatedText("Temporary remove Fog Of War", true);
+            return new TInterfaceBuilderTranslatedText("Temporary remove Fog Of War", true, false);
         }
         
         public override bool IsSpecificState

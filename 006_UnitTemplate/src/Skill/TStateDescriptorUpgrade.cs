@@ -151,7 +151,7 @@ namespace UnitTemplate.Skill
 
         public override TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue)
         {
-            return new TInterfaceBuilderTranslatedText("Upgrade", true);
+            return new TInterfaceBuilderTranslatedText("Upgrade", true, false);
         }
 	}
 }

@@ -14,8 +14,8 @@ namespace UnitTemplate.StateType
         private bool m_PeriodicThink;
         
         public TStateTypeBuilderDoNothing(
-            bool thinkOnEnemyDetected,
-            bool periodicThink)
+            bool thinkOnEnemyDetected = false,
+            bool periodicThink = false)
         {
             m_ThinkOnEnemyDetected = thinkOnEnemyDetected;
             m_PeriodicThink = periodicThink;

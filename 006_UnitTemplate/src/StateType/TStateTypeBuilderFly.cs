@@ -22,8 +22,8 @@ namespace UnitTemplate.StateType
         private bool m_PeriodicThink;
 
 		public TStateTypeBuilderFly(
-            Func<TUnit, bool> shouldThinkIfScannerChange,
-            bool periodicThink)
+            Func<TUnit, bool> shouldThinkIfScannerChange = null,
+            bool periodicThink = false)
         {
             m_PeriodicThink = periodicThink;
             m_ShouldThinkIfScannerChange = shouldThinkIfScannerChange;

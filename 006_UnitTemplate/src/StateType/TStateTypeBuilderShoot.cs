@@ -21,7 +21,7 @@ namespace UnitTemplate.StateType
 
         private IGetWeapon m_GetWeapon;
         private bool m_SetUnitOrientation;
-        public TStateTypeBuilderShoot(IGetShootDuration getShootDuration, IGetWeapon getWeapon, bool setUnitOrientation)
+        public TStateTypeBuilderShoot(IGetShootDuration getShootDuration, IGetWeapon getWeapon, bool setUnitOrientation = true)
         {
             m_GetWeapon = getWeapon;
             m_GetShootDuration = getShootDuration;

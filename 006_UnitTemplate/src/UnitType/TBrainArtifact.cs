@@ -17,7 +17,7 @@ namespace UnitTemplate.UnitType
             
         }
 
-        protected override Common.Unit.TStateType LaunchThink(TUnit unit, out TStateParam stateParam)
+        protected override global::Common.Unit.TStateType LaunchThink(TUnit unit, out TStateParam stateParam)
         {
             TUnitTemplateArtifact unitTemplate = unit.UnitType as TUnitTemplateArtifact;
 

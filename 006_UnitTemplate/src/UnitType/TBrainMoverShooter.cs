@@ -1,4 +1,5 @@
 using Common;
+using Common.Geom;
 using Common.Helper;
 using Common.Unit;
 

@@ -2,16 +2,10 @@ namespace UnitTemplate.UnitType
 {
     using System;
     using global::Common;
-    using global::Common.AI;
-    using global::Common.CommandAI;
     using global::Common.CommandBase;
-    using global::Common.CommandBridge;
-    using global::Common.FXInterface;
     using global::Common.Generic;
     using global::Common.Helper;
     using global::Common.ODX;
-    using global::Common.Ressource;
-    using global::Common.TreeAI;
     using global::Common.Unit;
     using global::Common.World;
     using Message.Base;

@@ -14,6 +14,7 @@ using Common.Geom;
 using Common.CommandBase;
 using Common.Helper;
 using Message.Interface;
+using Message.Unit;
 
 namespace UnitTemplate.UnitType
 {
@@ -313,10 +314,10 @@ namespace UnitTemplate.UnitType
             double rand = TUnitTemplateArtifact.RandomDoubleBetweenZeroAndOne() * 100;
 
             // The bands add up: with Epic 5, Rare 10, Uncommon 20, a rand of 3 is Epic, 12 is
-            // Rare, 30 is Uncommon and 40 stays Normal. If the sum is 100 or more, Normal never
+            // Rare, 30 is Uncommon and 40 stays Common. If the sum is 100 or more, Common never
             // occurs.
-            EArtifactInstanceQuality quality = EArtifactInstanceQuality.Normal;
-            // Unique items and gold, which is checked through the same flag, keep Normal quality
+            EArtifactInstanceQuality quality = EArtifactInstanceQuality.Common;
+            // Unique items and gold, which is checked through the same flag, keep Common quality
             // with no bonuses.
             if (!artifactToGenerate.IsUniqueForPlayer)
             {
@@ -333,14 +334,12 @@ namespace UnitTemplate.UnitType
                     quality = EArtifactInstanceQuality.Uncommon;
                 }
 
-                bool result = artifactInstance1.IncreaseWithRandomRareBonus(artifactToGenerate, quality, TUnitTemplateArtifact.RandomIntBetweenZeroAnd(10000000), unit.World.IsArcadeMode);
-                System.Diagnostics.Debug.Assert(result);
+                artifactInstance1.IncreaseWithRandomRareBonus(artifactToGenerate, quality, TUnitTemplateArtifact.RandomIntBetweenZeroAnd(10000000), unit.World.IsArcadeMode);
 
                 // The echelon is picked uniformly from 0 to LevelToEchelon(level), including both
                 // ends; at level 25 that is 0, 1 or 2.
                 int type = TUnitTemplateArtifact.RandomIntBetweenZeroAnd(LevelToEchelon(level) + 1);
-                bool result2 = artifactInstance1.IncreaseWithEchelon(artifactToGenerate, type, TUnitTemplateArtifact.RandomIntBetweenZeroAnd(10000000), unit.World.IsArcadeMode);
-                System.Diagnostics.Debug.Assert(result2);
+                artifactInstance1.IncreaseWithEchelon(artifactToGenerate, type, TUnitTemplateArtifact.RandomIntBetweenZeroAnd(10000000), unit.World.IsArcadeMode);
             }
 
             TPropertyObject prop = unit.FindProperty(PropertyTypeArtifactInstance) as TPropertyObject;

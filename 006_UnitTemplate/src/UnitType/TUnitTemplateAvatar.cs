@@ -784,7 +784,7 @@ namespace UnitTemplate.UnitType
                     int damageReduced = armorSynthetic.ReduceDamage(damage, weaponOrNull);
 
                     targetUnit.World.Log(
-                       ELogLevel.eDebug,
+                       eLogLevel.eDebug,
                        delegate()
                        {
                            return string.Format(
@@ -926,15 +926,13 @@ namespace UnitTemplate.UnitType
             {
                 switch (graphicCategory.Category)
                 {
-                    case EWeaponGraphicCategory.eSword:
+                    case EWeaponGraphicCategory.Sword:
                         return UnitTemplateData.SwordFX;
-                    case EWeaponGraphicCategory.eDagger:
-                        return UnitTemplateData.SwordFX;
-                    case EWeaponGraphicCategory.eAxe:
+                    case EWeaponGraphicCategory.Axe:
                         return UnitTemplateData.AxeFX;
-                    case EWeaponGraphicCategory.eBow:
+                    case EWeaponGraphicCategory.Bow:
                         return UnitTemplateData.BowFX;
-                    case EWeaponGraphicCategory.eMagic:
+                    case EWeaponGraphicCategory.Magic:
                         return UnitTemplateData.MagicFX;
                     default:
                         return UnitTemplateData.SwordFX;

@@ -1,17 +1,10 @@
 namespace UnitTemplate.UnitType
 {
     using global::Common;
-    using global::Common.AI;
-    using global::Common.CommandAction;
-    using global::Common.CommandAI;
     using global::Common.CommandBase;
-    using global::Common.CommandBridge;
-    using global::Common.FXInterface;
     using global::Common.Generic;
     using global::Common.Helper;
     using global::Common.ODX;
-    using global::Common.Ressource;
-    using global::Common.TreeAI;
     using global::Common.Unit;
     using Message.Base;
     using Message.Helper;

@@ -145,7 +145,7 @@ namespace UnitTemplate.UnitType
             }
         }
 
-        protected override Common.Unit.TUnitType CreateUnitType(Common.Generic.TDictionary<int, Common.CommandBase.TTimeInterval> dicoFXToTimeInterval)
+        protected override global::Common.Unit.TUnitType CreateUnitType(global::Common.Generic.TDictionary<int, global::Common.CommandBase.TTimeInterval> dicoFXToTimeInterval)
         {
             return new TUnitTemplateAvatar(this, dicoFXToTimeInterval);
         }

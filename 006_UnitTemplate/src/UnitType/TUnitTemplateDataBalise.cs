@@ -85,7 +85,7 @@ namespace UnitTemplate.UnitType
     /// </summary>
     public override EUnitTypeSelectionCategory SelectionCategory()
     {
-      return EUnitTypeSelectionCategory.Resource;
+      return EUnitTypeSelectionCategory.Polygon;
     }
     /// <summary>
     /// Called once at load. Init ODX properties.

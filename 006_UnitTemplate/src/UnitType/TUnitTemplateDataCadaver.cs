@@ -115,7 +115,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.eUnitType9;
+            return EUnitTypeSelectionCategory.Polygon;
         }
 
         public override void InitOnMaster()

@@ -1,13 +1,11 @@
 namespace UnitTemplate.UnitType
 {
     using global::Common.CommandBase;
-    using global::Common.Error;
     using global::Common.Generic;
     using global::Common.Geom;
     using global::Common.Interface;
     using global::Common.Lib;
     using global::Common.ODX;
-    using global::Common.ODX.Constraint;
     using global::Common.Unit;
     using global::Common.World;
 
@@ -66,27 +64,27 @@ namespace UnitTemplate.UnitType
         }
 
         /// <summary>
-        /// ZIndex 0 to 3 map to categories 4 to 7, and 4 or any value out of range falls back to
-        /// category 8.
+        /// ZIndex 0 to 3 map to Sticker0 to Sticker3, and 4 or any value out of range falls back to
+        /// Sticker4.
         /// </summary>
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
             switch (UnitTemplateData.ZIndex)
             {
             case 0:
-                return (EUnitTypeSelectionCategory.eUnitType4);
+                return (EUnitTypeSelectionCategory.Sticker0);
 
             case 1:
-                return (EUnitTypeSelectionCategory.eUnitType5);
+                return (EUnitTypeSelectionCategory.Sticker1);
 
             case 2:
-                return (EUnitTypeSelectionCategory.eUnitType6);
+                return (EUnitTypeSelectionCategory.Sticker2);
 
             case 3:
-                return (EUnitTypeSelectionCategory.eUnitType7);
+                return (EUnitTypeSelectionCategory.Sticker3);
 
             default:
-                return (EUnitTypeSelectionCategory.eUnitType8);
+                return (EUnitTypeSelectionCategory.Sticker4);
             }
         }
 

@@ -4,14 +4,12 @@ namespace UnitTemplate.UnitType
 
     using global::Common;
     using global::Common.CommandBase;
-    using global::Common.Error;
     using global::Common.Generic;
     using global::Common.Geom;
     using global::Common.Helper;
     using global::Common.Interface;
     using global::Common.Lib;
     using global::Common.ODX;
-    using global::Common.ODX.Constraint;
     using global::Common.Unit;
     using global::Common.World;
 
@@ -127,7 +125,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.eUnitType0;
+            return EUnitTypeSelectionCategory.UnitBuilding;
         }
 
         public override bool HasGroundCollision()

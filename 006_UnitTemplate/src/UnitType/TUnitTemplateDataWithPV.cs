@@ -2,16 +2,12 @@ namespace UnitTemplate.UnitType
 {
     using System;
     using global::Common;
-    using global::Common.AI;
     using global::Common.Base;
     using global::Common.CommandBase;
-    using global::Common.CommandBridge;
     using global::Common.CommandIA;
     using global::Common.Generic;
     using global::Common.Helper;
     using global::Common.ODX;
-    using global::Common.Ressource;
-    using global::Common.TreeAI;
     using global::Common.Unit;
     using Message;
     using Message.Base;
@@ -148,11 +144,11 @@ namespace UnitTemplate.UnitType
                 UnitTemplateData.PostDeathAction.DoItOnMaster(deadUnit);
 
             // if FX played when killed is not None and unit is raisable
-            if (UnitTemplateData.DeathFX != 0 && deadUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.Raisable
+            if (UnitTemplateData.DeathFX != 0 && deadUnit.UnitType.SelectionCategory() == EUnitTypeSelectionCategory.UnitSoldier
                 && !UnitTemplateData.DoNotGenerateRaisableCadaverWhenDying)
             {
                 // All three conditions must hold: DeathFX is non-zero, the dead unit's type is in
-                // the Raisable category, and the opt-out flag is false. The cadaver template is
+                // the UnitSoldier category, and the opt-out flag is false. The cadaver template is
                 // looked up by path on every such death.
                 TUnitType cadaverTemplate = TODX.GetSingleton().ODXDatabase.GetObject<TUnitType>((TString)"/UTV/Cadaver");
 

@@ -336,7 +336,7 @@ namespace UnitTemplate.UnitType
         #endregion
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.Collectable;
+            return EUnitTypeSelectionCategory.UnitBuilding;
         }
     }
 

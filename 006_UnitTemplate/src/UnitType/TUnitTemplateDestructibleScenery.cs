@@ -109,11 +109,11 @@ namespace UnitTemplate.UnitType
             int val = UnitTemplateData.EditorSelectionLevel;
             if (val == 0)
             {
-                return EUnitTypeSelectionCategory.Normal;
+                return EUnitTypeSelectionCategory.Scenery0;
             }
             else
             {
-                return EUnitTypeSelectionCategory.Special;
+                return EUnitTypeSelectionCategory.Scenery1;
             }
         }
 
@@ -253,7 +253,7 @@ namespace UnitTemplate.UnitType
         /// </summary>
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.Collectable;
+            return EUnitTypeSelectionCategory.UnitBuilding;
         }
     }
 

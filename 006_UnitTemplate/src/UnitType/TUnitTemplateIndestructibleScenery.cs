@@ -123,9 +123,9 @@ namespace UnitTemplate.UnitType
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
             if (UnitTemplateData.EditorSelectionLevel == 0)
-                return EUnitTypeSelectionCategory.StreetDecoration;
+                return EUnitTypeSelectionCategory.Scenery0;
             else
-                return EUnitTypeSelectionCategory.Building;
+                return EUnitTypeSelectionCategory.Scenery1;
         }
 
         /// <summary>

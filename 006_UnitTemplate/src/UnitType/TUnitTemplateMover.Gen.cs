@@ -1,6 +1,7 @@
 using System;
 using Common;
 using Common.Base;
+using Common.Generic;
 using Common.Geom;
 using Common.Helper;
 using Common.Interface;

@@ -28,7 +28,7 @@ namespace UnitTemplate.UnitType
    /// Base type for units that move: the Level property stores a kill count (0 to 6) that maps to
    /// levels 0 to 3 and drives agility, damage taken and XP given.
    /// </summary>
-   public abstract class TUnitTemplateMoverBase<T> : global::Common.Unit.TGenericUnitTypeFromTemplateWithPV<T> where T : TUnitTemplateDataMoverBase
+   public abstract class TUnitTemplateMoverBase<T> : TGenericUnitTypeFromTemplateWithPV<T> where T : TUnitTemplateDataMoverBase
    {
       /// <summary>
       /// Called at regular interval, to regive life to the unit (or not)
@@ -354,7 +354,7 @@ namespace UnitTemplate.UnitType
          //add armor
          if (overridedArmor != null)
          {
-            overridedArmor.CreateArmorSynthetic().FillDynamicInfo(dynamicInfoInit);
+            THelperArmor.FillDynamicInfo(overridedArmor.CreateArmorSynthetic(), dynamicInfoInit);
          }
 
          return dynamicInfoInit;
@@ -432,7 +432,7 @@ namespace UnitTemplate.UnitType
          bool canBeAvoidedWithAgility,
          out int damageDone)
       {
-         //test if unit is dodging the damage (see Common.Unit.TUnitType)
+         //test if unit is dodging the damage (see global::Common.Unit.TUnitType)
          int shooterAgilityMinusOne = -1;
          if (weaponOrNull != null)
          {

@@ -196,48 +196,48 @@ namespace UnitTemplate.UnitType
 
             //--- States ---
 
-            m_StateDoNothing = AddState(odx, "Do Nothing", "Z", UnitTemplateData.RootDatabaseName + "/DoNothing");
+            m_StateDoNothing = AddState(odx, "Do Nothing", "Z", UnitTemplateData.RootDatabaseName + "/DoNothing", false);
             new StateType.TStateTypeBuilderDoNothing(true, true)
                 .Build(m_StateDoNothing);
 
-            m_StateMove = AddState(odx, "Move", "M", UnitTemplateData.RootDatabaseName + "/Move");
+            m_StateMove = AddState(odx, "Move", "M", UnitTemplateData.RootDatabaseName + "/Move", false);
             new StateType.TStateTypeBuilderMove(null, UnitTemplateData.Weapon.ShootRadius)
                 .Build(m_StateMove);
 
-            m_StateMoveAndAttack = AddState(odx, "MoveAndAttack", "MA", UnitTemplateData.RootDatabaseName + "/MoveAndAttack");
+            m_StateMoveAndAttack = AddState(odx, "MoveAndAttack", "MA", UnitTemplateData.RootDatabaseName + "/MoveAndAttack", false);
             new StateType.TStateTypeBuilderMove(ShouldThinkIfScannerChange_MoveAndAttack, UnitTemplateData.Weapon.ShootRadius)
                 .Build(m_StateMoveAndAttack);
 
-            m_StateMoveToAttack = AddState(odx, "MoveToAttack", "A", UnitTemplateData.RootDatabaseName + "/MoveToAttack");
+            m_StateMoveToAttack = AddState(odx, "MoveToAttack", "A", UnitTemplateData.RootDatabaseName + "/MoveToAttack", false);
             new StateType.TStateTypeBuilderMove(ShouldThinkIfScannerChange_MoveToAttack, UnitTemplateData.Weapon.ShootRadius)
                 .Build(m_StateMoveToAttack);
 
-            m_StateHeal = AddState(odx, "Heal", "S", UnitTemplateData.RootDatabaseName + "/Heal");
+            m_StateHeal = AddState(odx, "Heal", "S", UnitTemplateData.RootDatabaseName + "/Heal", true);
             new StateType.TStateTypeBuilderShoot(this, this, true)
                 .Build(m_StateHeal);
 
-            m_StatePuppet = AddState(odx, "Puppet", "P", UnitTemplateData.RootDatabaseName + "/Puppet");
+            m_StatePuppet = AddState(odx, "Puppet", "P", UnitTemplateData.RootDatabaseName + "/Puppet", false);
             new StateType.TStateTypeBuilderPuppet()
                 .Build(m_StatePuppet);
 
-            m_StateRooted = AddState(odx, "Rooted", "R", UnitTemplateData.RootDatabaseName + "/Rooted");
+            m_StateRooted = AddState(odx, "Rooted", "R", UnitTemplateData.RootDatabaseName + "/Rooted", false);
             new StateType.TStateTypeBuilderDoNothing(true, true)
                 .Build(m_StateRooted);
 
-            m_StateMesmerized = AddState(odx, "Mesmerized", "Mz", UnitTemplateData.RootDatabaseName + "/Mesmerized");
+            m_StateMesmerized = AddState(odx, "Mesmerized", "Mz", UnitTemplateData.RootDatabaseName + "/Mesmerized", false);
             // Unlike DoNothing and Rooted, this passes false as its first flag.
             new StateType.TStateTypeBuilderDoNothing(false, true)
                 .Build(m_StateMesmerized);
 
-            m_StateHealRooted = AddState(odx, "HealRooted", "Sr", UnitTemplateData.RootDatabaseName + "/HealRooted");
+            m_StateHealRooted = AddState(odx, "HealRooted", "Sr", UnitTemplateData.RootDatabaseName + "/HealRooted", true);
             new StateType.TStateTypeBuilderShoot(this, this, true)
                 .Build(m_StateHealRooted);
 
-            m_StateSkill = AddState(odx, "Skill", "K", UnitTemplateData.RootDatabaseName + "/Skill");
+            m_StateSkill = AddState(odx, "Skill", "K", UnitTemplateData.RootDatabaseName + "/Skill", false);
             new StateType.TStateTypeBuilderSkill(ressourceLoader)
                 .Build(m_StateSkill);
 
-            m_StateSkillRooted = AddState(odx, "SkillRooted", "Kr", UnitTemplateData.RootDatabaseName + "/SkillRooted");
+            m_StateSkillRooted = AddState(odx, "SkillRooted", "Kr", UnitTemplateData.RootDatabaseName + "/SkillRooted", false);
             new StateType.TStateTypeBuilderSkill(ressourceLoader)
                 .Build(m_StateSkillRooted);
 
@@ -382,7 +382,7 @@ namespace UnitTemplate.UnitType
 
             if (unitOrNull != null)
             {
-                if (Helper.THelperMana.HasMana(unitOrNull))
+                if (global::Common.Helper.THelperMana.HasMana(unitOrNull))
                 {
                     TDynamicInfoItemProportion itemMana = new TDynamicInfoItemProportion((unitOrNull.FindProperty(PropertyTypeMana) as TPropertyInt).IntValue,
                                                                                          (unitOrNull.FindProperty(PropertyTypeManaMax) as TPropertyInt).IntValue);
@@ -395,7 +395,7 @@ namespace UnitTemplate.UnitType
                 result.AddItem(Message.Ressource.TDynamicInfoKeyConst.Mana, itemMana);
             }
 
-            TDynamicInfoItem itemHeal = UnitTemplateData.Weapon.GetDynamicInfo();
+            TDynamicInfoItem itemHeal = UnitTemplateData.Weapon.GetDynamicInfo(1.0);
             result.AddItem(Message.Ressource.TDynamicInfoKeyConst.Heal, itemHeal);
 
             AddDynamicInfoForLevel_IFN(unitOrNull, result);
@@ -605,7 +605,7 @@ namespace UnitTemplate.UnitType
                     // with a max shoot radius of 6.0, an enemy 7.5 away is dropped and one 6.8
                     // away is kept.
                     double maxShootRadius = enemyUnitToFleeFromOrNull.UnitType.RetrieveMaxShootRadius(enemyUnitToFleeFromOrNull, out minShootRadiusOrZero);
-                    if (maxShootRadius + 1.0 < Helper.THelperGeom.Distance2D(unit.Position2D, enemyUnitToFleeFromOrNull.Position2D))
+                    if (maxShootRadius + 1.0 < global::Common.Helper.THelperGeom.Distance2D(unit.Position2D, enemyUnitToFleeFromOrNull.Position2D))
                     {
                         enemyUnitToFleeFromOrNull = null;
                     }
@@ -613,7 +613,7 @@ namespace UnitTemplate.UnitType
             }
 
             //---
-            bool hasMana = Helper.THelperMana.GetMana(unit) >= unitType.UnitTemplateData.Weapon.ManaCost;
+            bool hasMana = global::Common.Helper.THelperMana.GetMana(unit) >= unitType.UnitTemplateData.Weapon.ManaCost;
             // This is evaluated before the puppet and mesmerized checks, so the formation test
             // runs on every think, even when its result is not used.
             bool shouldWaitInsteadOfMove = ShouldWaitInsteadOfMove(unit, enemyUnitToFleeFromOrNull);
@@ -626,7 +626,7 @@ namespace UnitTemplate.UnitType
             }
 
             // Mesmerized?
-            if (Helper.THelperRootMez.IsMesmerized(unit))
+            if (global::Common.Helper.THelperRootMez.IsMesmerized(unit))
             {
                 stateParam = null;
                 return unitType.StateMesmerized;
@@ -649,7 +649,7 @@ namespace UnitTemplate.UnitType
                 {
                     if (hasMana)
                     {
-                        if (Helper.THelperRootMez.IsRooted(unit))
+                        if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                         {
                             stateParam = new TStateParamUnit(friendUnitToHerorOrNull);
                             return unitType.StateHealRooted;
@@ -677,7 +677,7 @@ namespace UnitTemplate.UnitType
                 else if (hasMana &&
                          m_UnitFilterInjured.KeepUnit(unit))
                 {
-                    if (Helper.THelperRootMez.IsRooted(unit))
+                    if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                     {
                         stateParam = new TStateParamUnit(unit);
                         return unitType.StateHealRooted;
@@ -703,20 +703,20 @@ namespace UnitTemplate.UnitType
                     // Guard only narrows targets for player units, or for AI units above half
                     // health. For example, with a reaction radius of 10, a target more than 20
                     // from the guard point and more than 5 from the healer is dropped.
-                    if (unit.People.IsPlayer || Helper.THelperPV.GetPVProportion(unit) > 0.5)
+                    if (unit.People.IsPlayer || global::Common.Helper.THelperPV.GetPVProportion(unit) > 0.5)
                     {
                         TVector2D guardDestination = (unit.FirstOrder as TOrderWithDestination).Destination;
 
                         if (friendUnitToHerorOrNull != null &&
-                            Helper.THelperGeom.Distance2D(friendUnitToHerorOrNull.Position2D, guardDestination) > 2.0 * unitType.UnitTemplateData.ReactionRadius &&
-                            Helper.THelperGeom.Distance2D(friendUnitToHerorOrNull.Position2D, unit.Position2D) > 0.5 * unitType.UnitTemplateData.ReactionRadius) // not too far in groupe
+                            global::Common.Helper.THelperGeom.Distance2D(friendUnitToHerorOrNull.Position2D, guardDestination) > 2.0 * unitType.UnitTemplateData.ReactionRadius &&
+                            global::Common.Helper.THelperGeom.Distance2D(friendUnitToHerorOrNull.Position2D, unit.Position2D) > 0.5 * unitType.UnitTemplateData.ReactionRadius) // not too far in groupe
                         {
                             friendUnitToHerorOrNull = null;
                         }
 
                         if (friendUnitToMoveTowardsOrNull != null &&
-                            Helper.THelperGeom.Distance2D(friendUnitToMoveTowardsOrNull.Position2D, guardDestination) > 2.0 * unitType.UnitTemplateData.ReactionRadius &&
-                            Helper.THelperGeom.Distance2D(friendUnitToMoveTowardsOrNull.Position2D, unit.Position2D) > 0.5 * unitType.UnitTemplateData.ReactionRadius) // not too far in groupe
+                            global::Common.Helper.THelperGeom.Distance2D(friendUnitToMoveTowardsOrNull.Position2D, guardDestination) > 2.0 * unitType.UnitTemplateData.ReactionRadius &&
+                            global::Common.Helper.THelperGeom.Distance2D(friendUnitToMoveTowardsOrNull.Position2D, unit.Position2D) > 0.5 * unitType.UnitTemplateData.ReactionRadius) // not too far in groupe
                         {
                             friendUnitToMoveTowardsOrNull = null;
                         }
@@ -727,7 +727,7 @@ namespace UnitTemplate.UnitType
                 {
                     if (hasMana)
                     {
-                        if (Helper.THelperRootMez.IsRooted(unit))
+                        if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                         {
                             stateParam = new TStateParamUnit(friendUnitToHerorOrNull);
                             return unitType.StateHealRooted;
@@ -762,7 +762,7 @@ namespace UnitTemplate.UnitType
                     TOrderWithDestination order = unit.FirstOrder as TOrderWithDestination;
                     // The unit is treated as arrived within 0.2 of the destination, which keeps it
                     // from jittering around the exact point.
-                    if (Helper.THelperGeom.Distance2D(unit.Position2D, order.Destination) < 0.2)
+                    if (global::Common.Helper.THelperGeom.Distance2D(unit.Position2D, order.Destination) < 0.2)
                     {
                         return LaunchThinkNothing(unit, unitType.StateDoNothing, unitType.StateRooted, out stateParam);
                     }
@@ -792,7 +792,7 @@ namespace UnitTemplate.UnitType
                     {
                         if (hasMana)
                         {
-                            if (Helper.THelperRootMez.IsRooted(unit))
+                            if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                             {
                                 stateParam = new TStateParamUnit(otherUnit);
                                 return unitType.StateHealRooted;
@@ -830,7 +830,7 @@ namespace UnitTemplate.UnitType
                 {
                     if (hasMana)
                     {
-                        if (Helper.THelperRootMez.IsRooted(unit))
+                        if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                         {
                             stateParam = new TStateParamUnit(friendUnitToHerorOrNull);
                             return unitType.StateHealRooted;
@@ -862,13 +862,13 @@ namespace UnitTemplate.UnitType
                     // When a skill needs range and the target is beyond it, the unit first walks
                     // there with MoveToAttack, and the skill is chosen on a later think.
                     if (skill.TargetType.IsRangeNecessary &&
-                        Helper.THelperGeom.Distance2D(unit.Position2D, skill.CurrentTargetPosition(unit, orderWithAll)) > skill.TargetType.RangeToTarget)
+                        global::Common.Helper.THelperGeom.Distance2D(unit.Position2D, skill.CurrentTargetPosition(unit, orderWithAll)) > skill.TargetType.RangeToTarget)
                     {
                         return LaunchThinkGoTo(unit, skill.CurrentTargetPosition(unit, orderWithAll), unitType.StateMoveToAttack, unitType.StateRooted, out stateParam);
                     }
                     else
                     {
-                        if (Helper.THelperRootMez.IsRooted(unit))
+                        if (global::Common.Helper.THelperRootMez.IsRooted(unit))
                         {
                             stateParam = new TStateParamAll(orderWithAll.UnitValue, orderWithAll.IntValue, orderWithAll.Destination);
                             return unitType.StateSkillRooted;

@@ -459,7 +459,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.ORDINARY;
+            return EUnitTypeSelectionCategory.UnitBuilding;
         }
 
         private TList<TSkill> m_SkillListRallyPoint;

@@ -6,7 +6,6 @@ namespace UnitTemplate.UnitType
     using global::Common.Helper;
     using global::Common.Interface;
     using global::Common.ODX;
-    using global::Common.ODX.Constraint;
     using global::Common.Unit;
 
     using Message.Interface;
@@ -81,7 +80,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.eUnitType0;
+            return EUnitTypeSelectionCategory.UnitBuilding;
         }
 
         public override void Init(IRessourceLoader ressourceLoader)

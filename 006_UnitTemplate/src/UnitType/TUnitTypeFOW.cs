@@ -4,7 +4,6 @@ namespace UnitTemplate.UnitType
     using global::Common.Generic;
     using global::Common.Geom;
     using global::Common.ODX;
-    using global::Common.ODX.Constraint;
     using global::Common.Unit;
 
     using Message.Interface;
@@ -60,7 +59,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.eUnitType9;
+            return EUnitTypeSelectionCategory.Polygon;
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ namespace UnitTemplate.UnitType
     using global::Common.Interface;
     using global::Common.Lib;
     using global::Common.ODX;
-    using global::Common.ODX.Constraint;
     using global::Common.Unit;
 
     using Message.Interface;
@@ -71,7 +70,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return (EUnitTypeSelectionCategory.eUnitType9);
+            return (EUnitTypeSelectionCategory.Polygon);
         }
 
         /// <summary>
@@ -193,7 +192,7 @@ namespace UnitTemplate.UnitType
                     // to confirm that a free spot exists.
                     if (res)
                     {
-                        this.m_SendMoveOrderWithFormation_WithoutLock(unitList[0].UnitClientData, unitListAfterFilterKillable, unitList, destination, EFormationType.eFormationTypeArc120, TAIConst.OrderMoveAndAttackWithDestination);
+                        this.m_SendMoveOrderWithFormation_WithoutLock(unitList[0].UnitClientData, unitListAfterFilterKillable, unitList, destination, EFormationType.Arc120, TAIConst.OrderMoveAndAttackWithDestination);
                     }
                 }
             }

@@ -65,7 +65,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeLoadOrder LoadOrder()
         {
-            return EUnitTypeLoadOrder.Unfixed;
+            return EUnitTypeLoadOrder.Ground;
         }
 
         public TPropertyTypeString PropertyTypePolygon
@@ -81,7 +81,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
 		{
-			return EUnitTypeSelectionCategory.NotSelectionnable;
+			return EUnitTypeSelectionCategory.Polygon;
 		}
 
         public TPropertyTypeBool PropertyTypeIsGroundBlockedForLightUnit

@@ -187,7 +187,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
 		{
-			return EUnitTypeSelectionCategory.NotSelectionnable;
+			return EUnitTypeSelectionCategory.Polygon;
 		}
 
         public override void Init(IRessourceLoader ressourceLoader)
@@ -467,7 +467,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
 		{
-			return EUnitTypeSelectionCategory.NotSelectionnable;
+			return EUnitTypeSelectionCategory.Polygon;
 		}
 
 		public override bool HasGroundCollision()
@@ -481,7 +481,7 @@ namespace UnitTemplate.UnitType
 			IsShootable = false;
 			IsAlwaysVisibleIfNeutral = false;
 
-            AddOrReUsePropertyObject(TODX.GetSingleton(), "/CommonProperty/ScenarioTip", false, "ScenarioTip", typeof(Common.Interface.TInterfaceBuilder));
+            AddOrReUsePropertyObject(TODX.GetSingleton(), "/CommonProperty/ScenarioTip", false, "ScenarioTip", typeof(global::Common.Interface.TInterfaceBuilder));
             AddOrReUsePropertyUnit(TODX.GetSingleton(), "/CommonProperty/UnitOrigin", false, "UnitOrigin");
         }
 

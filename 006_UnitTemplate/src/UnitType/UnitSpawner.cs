@@ -50,7 +50,7 @@ namespace UnitTemplate.UnitType
 
         public override EUnitTypeSelectionCategory SelectionCategory()
         {
-            return EUnitTypeSelectionCategory.NotSelectable;
+            return EUnitTypeSelectionCategory.Polygon;
         }
 
         public override void Init(Message.Interface.IRessourceLoader ressourceLoader)

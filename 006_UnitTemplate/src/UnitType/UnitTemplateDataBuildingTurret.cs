@@ -216,7 +216,7 @@ public class TUnitTemplateBuildingTurret : TGenericUnitTypeFromTemplateWithPV<TU
     public double                       GetDurationPostShoot(TUnit unit)                        { return UnitTemplateData.Turret_ShootFX.DurationPostShoot(DicoFXToTimeInterval); }
     
     // from TUnitType
-    public override EUnitTypeSelectionCategory  SelectionCategory()                             { return EUnitTypeSelectionCategory.NeverSelectable; }
+    public override EUnitTypeSelectionCategory  SelectionCategory()                             { return EUnitTypeSelectionCategory.UnitBuilding; }
     }
     
     

@@ -204,7 +204,7 @@ public class TUnitTemplateDestructibleOneShotTrap : TGenericUnitTypeFromTemplate
                                                                                                 }
                                                                                               
     // from TUnitType
-    public override EUnitTypeSelectionCategory  SelectionCategory()                             { return EUnitTypeSelectionCategory.NeverSelectable; }
+    public override EUnitTypeSelectionCategory  SelectionCategory()                             { return EUnitTypeSelectionCategory.UnitBuilding; }
 
     }
     

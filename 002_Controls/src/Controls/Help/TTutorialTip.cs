@@ -135,16 +135,16 @@ namespace Controls.Help
           // Hint box is 350x110 next to the target, shrunk by 10 pixels on each side.
           UnityEngine.Rect hintRect = InGameGUI.THelperRect.Grow(InGameGUI.THelperGUI.HintRect(rectTarget, 350f, 110f, false), -10f);
 
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, InGameGUI.THelperRect.Grow(hintRect, 0), z, Common.Geom.TColor.Purple));
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, InGameGUI.THelperRect.Grow(hintRect, -3), z + 1, Common.Geom.TColor.Black));
+          result.Add(new InGameGUI.TGUITexture(guiManager, InGameGUI.THelperRect.Grow(hintRect, 0), z, Common.Geom.TColor.Purple));
+          result.Add(new InGameGUI.TGUITexture(guiManager, InGameGUI.THelperRect.Grow(hintRect, -3), z + 1, Common.Geom.TColor.Black));
 
-          result.Add(new Controls.InGameGUI.TGUIText(guiManager, hintRect, z + 2, msg, false));
+          result.Add(new InGameGUI.TGUIText(guiManager, hintRect, z + 2, msg, false));
 
           Rect closeRect = hintRect;
           // Close button is square, sized to 4.5% of screen width, at the hint's top-left corner.
           closeRect.width = 0.045f * Screen.width;
           closeRect.height = 0.045f * Screen.width;
-          InGameGUI.TGUIButton tGUIbutton = new Controls.InGameGUI.TGUIButton(guiManager, closeRect, z + 3, Message.Ressource.TConst.GetSingleton().Image.InGameGUI.CloseIcon,
+          InGameGUI.TGUIButton tGUIbutton = new InGameGUI.TGUIButton(guiManager, closeRect, z + 3, Message.Ressource.TConst.GetSingleton().Image.InGameGUI.CloseIcon,
             () =>
             {
               ClosePriority(page, priority);
@@ -161,10 +161,10 @@ namespace Controls.Help
 
           // Four 3-pixel bars outline the target; the -2 offsets keep the right and bottom bars
           // inside it.
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMin, 3f, rectTarget.height), z + 1, Common.Geom.TColor.Purple));
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMax - 2, rectTarget.yMin, 3f, rectTarget.height), z + 1, Common.Geom.TColor.Purple));
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMin, rectTarget.width, 3f), z + 1, Common.Geom.TColor.Purple));
-          result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMax - 2, rectTarget.width, 3f), z + 1, Common.Geom.TColor.Purple));
+          result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMin, 3f, rectTarget.height), z + 1, Common.Geom.TColor.Purple));
+          result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMax - 2, rectTarget.yMin, 3f, rectTarget.height), z + 1, Common.Geom.TColor.Purple));
+          result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMin, rectTarget.width, 3f), z + 1, Common.Geom.TColor.Purple));
+          result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.xMin, rectTarget.yMax - 2, rectTarget.width, 3f), z + 1, Common.Geom.TColor.Purple));
 
           // The connector starts from the centre of whichever rectangle is narrower, so it lands
           // within both.
@@ -174,22 +174,22 @@ namespace Controls.Help
             {
               // Hint below the target: vertical bar from target bottom to hint top, plus 1 pixel
               // to close the gap.
-              result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.center.x - 1, rectTarget.yMax, 3, 1 + hintRect.yMin - rectTarget.yMax), z + 1, Common.Geom.TColor.Purple));
+              result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.center.x - 1, rectTarget.yMax, 3, 1 + hintRect.yMin - rectTarget.yMax), z + 1, Common.Geom.TColor.Purple));
             }
             else
             {
-              result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.center.x - 1, hintRect.yMax, 3, 1 + rectTarget.yMin - hintRect.yMax), z + 1, Common.Geom.TColor.Purple));
+              result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(rectTarget.center.x - 1, hintRect.yMax, 3, 1 + rectTarget.yMin - hintRect.yMax), z + 1, Common.Geom.TColor.Purple));
             }
           }
           else
           {
             if (hintRect.yMin > rectTarget.yMax)
             {
-              result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(hintRect.center.x - 1, rectTarget.yMax, 3, 1 + hintRect.yMin - rectTarget.yMax), z + 1, Common.Geom.TColor.Purple));
+              result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(hintRect.center.x - 1, rectTarget.yMax, 3, 1 + hintRect.yMin - rectTarget.yMax), z + 1, Common.Geom.TColor.Purple));
             }
             else
             {
-              result.Add(new Controls.InGameGUI.TGUITexture(guiManager, new Rect(hintRect.center.x - 1, hintRect.yMax, 3, 1 + rectTarget.yMin - hintRect.yMax), z + 1, Common.Geom.TColor.Purple));
+              result.Add(new InGameGUI.TGUITexture(guiManager, new Rect(hintRect.center.x - 1, hintRect.yMax, 3, 1 + rectTarget.yMin - hintRect.yMax), z + 1, Common.Geom.TColor.Purple));
             }
           }
         }

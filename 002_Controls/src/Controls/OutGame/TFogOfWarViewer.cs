@@ -5,6 +5,7 @@ using Common.Lib;
 using InGameDebug;
 using Message.Avatar;
 using UnityEngine;
+using InGameGUI;
 
 namespace Controls.OutGame
 {

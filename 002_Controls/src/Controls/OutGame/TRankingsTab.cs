@@ -2,7 +2,6 @@ using System;
 using Common.Geom;
 using Common.Protocol;
 using Common.World;
-using Loader = Client.Loader;
 using Player;
 using UnityEngine;
 using Message.Ressource;

@@ -1,0 +1,317 @@
+using System;
+using System.Reflection;
+using Client;
+using Client.Bitmap;
+using Client.CommandRendering;
+using Client.Loader;
+using Client.Misc;
+using Client.Particle;
+using Client.Protocol;
+using Client.Rendering;
+using Client.Service;
+using Client.View;
+using Common.Compress;
+using Common.CommandBase;
+using Common.CommandIAClient;
+using Common.Generic;
+using Common.Geom;
+using Common.Lib;
+using Common.ODX;
+using Common.RealTime;
+using Common.Protocol;
+using Common.Server;
+using Common.Unit;
+using Common.World;
+using Message.Animation;
+using Message.Common;
+using Message.User;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The jobs of 001_Client as the client joins them: its types registered after Common's and
+    /// Message's, a query carried to its answer, particles, shortcuts and animation frames.
+    /// </summary>
+    public class ClientTests
+    {
+        private static readonly object m_Lock = new object();
+        private static TODX m_ODX;
+
+        /// <summary>
+        /// One TODX with Common's, Message's and Client's types, in SPageStart's order.
+        /// </summary>
+        private static TODX ODX()
+        {
+            lock (m_Lock)
+            {
+                if (m_ODX == null)
+                {
+                    m_ODX = new TODX(new TODXDatabase(), null);
+                    Common.RegisterCommon.RegisterAll(m_ODX);
+                    Message.RegisterMessage.RegisterAll(m_ODX);
+                    RegisterClient.RegisterAll(m_ODX);
+                }
+                return m_ODX;
+            }
+        }
+
+        [Fact]
+        public void RegisterAllNumbersClientTypesFrom1100AndTheyReadBackEqual()
+        {
+            TODX odx = ODX();
+            Assert.Equal(1100, odx.GetTypeData(typeof(TAbstractCommandPlayAnimationTime)).TypeId);
+            Assert.Equal(1101, odx.GetTypeData(typeof(TCommandPlayAnimationTime)).TypeId);
+
+            TParticleTypeEllipse ellipse = new TParticleTypeEllipse();
+            ellipse.MaxRadiusX = 3;
+            ellipse.MaxColor = new TColor(255, 10, 20, 30);
+            ellipse.IsFilled = true;
+            TCommandIconInGUI icon = new TCommandIconInGUI();
+            icon.Image = 42;
+            icon.DisplayCountdown = true;
+            foreach (TSuper super in new TSuper[] { ellipse, icon })
+            {
+                TList<TSuper> back = odx.DeserializeFastBinary(odx.SerializeFastBinary(super));
+                Assert.True(odx.AreClones(super, back[0]));
+            }
+        }
+
+        private class TImmediateDispatcher : IUIThreadDispatcher
+        {
+            public void Dispatch(bool forceAsyncIfMainThread, Action action)
+            {
+                action();
+            }
+        }
+
+        private class TCallback : IOnMessageReceived
+        {
+            public TMessage Received;
+
+            public void OnMessageReceived(TMessage message)
+            {
+                Received = message;
+            }
+        }
+
+        /// <summary>
+        /// Stands for the web layer: it keeps the packet the queue hands it and lets the test
+        /// answer it the way the server does.
+        /// </summary>
+        private class TQueryQueueTest : TQueryQueue
+        {
+            public TQuerySent LastQuerySent;
+
+            protected override TQuerySent CreateWebQuery(int paquetCookie, int nbAttempt, Uri uri)
+            {
+                LastQuerySent = new TQuerySent(uri, paquetCookie);
+                return LastQuerySent;
+            }
+
+            public TPaquetQueryList ReadSentPaquet()
+            {
+                int length;
+                byte[] bytes = GetPaquetToSend(LastQuerySent.Cookie, out length);
+                byte[] paquet = new byte[length];
+                Array.Copy(bytes, paquet, length);
+                return TODX.GetSingleton().DeserializeFastBinary(new TCompressor().DeCompress(paquet))[0] as TPaquetQueryList;
+            }
+
+            public void Answer(TPaquetResponseList paquetResponseList)
+            {
+                ReceiveResponse(Convert.ToBase64String(new TCompressor().Compress(TODX.GetSingleton().SerializeFastBinary(paquetResponseList))), LastQuerySent);
+            }
+        }
+
+        [Fact]
+        public void QueryQueueCarriesAQueryToItsAnswerAndFreesTheWayForTheNextPaquet()
+        {
+            ODX();
+            TQueryQueueTest queue = new TQueryQueueTest();
+            queue.SetServerUri(new Uri("http://localhost:3001/"));
+            queue.Init(null, new TImmediateDispatcher(), null, null, "build", null);
+            TCallback callback = new TCallback();
+            TQueryMessage query = new TQueryMessage();
+            query.Message = new TMessageGetVersion();
+            queue.Enqueue(query, callback, new TMsgStructUserAuth(23, null));
+            queue.Send_IFP();
+
+            Assert.Equal("http://localhost:3001/QueryQueue.ashx", (queue.LastQuerySent.HttpWebRequest as Uri).AbsoluteUri);
+            TPaquetQueryList sent = queue.ReadSentPaquet();
+            Assert.Equal(1, queue.NbPendingQueries);
+            TMessageGetVersion reply = new TMessageGetVersion();
+            reply.MinimalClientVersion = 1;
+            TResponse response = new TResponse();
+            response.Cookie = sent.List[0].Cookie;
+            response.Message = reply;
+            TPaquetResponseList answer = new TPaquetResponseList();
+            answer.PaquetCookie = sent.PaquetCookie;
+            answer.List = new TList<TResponse>();
+            answer.List.Add(response);
+            queue.Answer(answer);
+
+            Assert.Equal(1, Assert.IsType<TMessageGetVersion>(callback.Received).MinimalClientVersion);
+            Assert.Equal(0, queue.NbPendingQueries);
+            Assert.Equal(0, queue.NbWaitingCallback);
+        }
+
+        [Fact]
+        public void ParticleMovesUnderGravityWhileAliveAndIsDroppedAtItsEndTime()
+        {
+            TParticleTypeEllipse ellipse = new TParticleTypeEllipse();
+            ellipse.MinRadiusX = ellipse.MaxRadiusX = 2;
+            ellipse.MinRadiusY = ellipse.MaxRadiusY = 2;
+            TParticleSystem particleSystem = new TParticleSystem(1);
+            particleSystem.AddParticle(ellipse.CreateParticule_IFP(0, 1, 0, new TVector2D_F(0, 0), new TVector2D_F(10, 0), 0));
+
+            particleSystem.Run(0.1, new TVector2D_F(0, 100));
+            Assert.Equal(1, particleSystem.Count);
+            // One 0.1 s step: speed (10, 10), so the particle stands at (1, 1).
+            Assert.Equal(1f, particleSystem.BoundingBox.Center.X, 3);
+            Assert.Equal(1f, particleSystem.BoundingBox.Center.Y, 3);
+
+            particleSystem.Run(1.0, new TVector2D_F(0, 100));
+            Assert.Equal(0, particleSystem.Count);
+        }
+
+        [Fact]
+        public void ShortcutsMapKeysToUnitGroupsAndRejectAKeyBoundTwice()
+        {
+            ODX();
+            TKeyboardShortcuts shortcuts = new TKeyboardShortcuts();
+            shortcuts.ResetToDefault();
+            Assert.Equal(2, shortcuts.GetUnitGroup("D3"));
+            Assert.Equal("D0", shortcuts.GetUnitGroupKey(9));
+            Assert.Equal(-1, shortcuts.GetUnitGroup("Q"));
+            Assert.True(shortcuts.IsValid());
+
+            shortcuts.UnitGroup1 = "A";
+            string duplicateKey;
+            Assert.False(shortcuts.IsValid(out duplicateKey));
+            Assert.Equal("A", duplicateKey);
+        }
+
+        /// <summary>
+        /// Resource loader that only knows one animation; every other call returns the default.
+        /// </summary>
+        public class TRessourceLoaderProxy : DispatchProxy
+        {
+            public TAnimationCacheElement Animation;
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == "GetAnimationKeyList_IFP")
+                {
+                    return Animation;
+                }
+                return targetMethod.ReturnType.IsValueType ? Activator.CreateInstance(targetMethod.ReturnType) : null;
+            }
+        }
+
+        private class TImageLoader : IImageLoader<string>
+        {
+            public string GetOrCreateBitmapSourceGetter(int idImageVer, int limitPixelSize, TColorTransform colorTransform, TColor peopleColor, out bool isAlreadyLoaded) { isAlreadyLoaded = true; return "image" + idImageVer; }
+            public string GetMinimap(int idMapVer) { return null; }
+            public string GetOrCreateBitmapSourceGetter(int idImageVer, TColorTransform colorTransform, TColor peopleColor, out bool isAlreadyLoaded) { isAlreadyLoaded = true; return "image" + idImageVer; }
+            public string GetOrCreateBitmapSourceGetter(int idImageVer, out bool isAlreadyLoaded) { isAlreadyLoaded = true; return "image" + idImageVer; }
+            public string GetOrCreateBitmapSourceGetterWithLimitPixel(int idImageVer, int limitPixelSize, out bool isAlreadyLoaded) { isAlreadyLoaded = true; return "image" + idImageVer; }
+        }
+
+        private static TMsgStructAnimationKey Key(int idImageVer, double key)
+        {
+            TMessageIdVerIdVer idVer = new TMessageIdVerIdVer();
+            idVer.IdVer = idImageVer;
+            return new TMsgStructAnimationKey(idVer, key);
+        }
+
+        [Fact]
+        public void AnimationComputerGivesTheFrameOfTheKeyReachedAndTheWaitToTheNextOne()
+        {
+            TList<TMsgStructAnimationKey> keys = new TList<TMsgStructAnimationKey>();
+            keys.Add(Key(11, 0.5));
+            keys.Add(Key(10, 0));
+            IRessourceLoaderClient ressourceLoader = DispatchProxy.Create<IRessourceLoaderClient, TRessourceLoaderProxy>();
+            (ressourceLoader as TRessourceLoaderProxy).Animation = new TAnimationCacheElement(7, 7, 1, keys, "walk", "", 0, false);
+            TAnimationGetter<string> getter = new TAnimationGetter<string>(new TImageLoader(), ressourceLoader, 7);
+            // A 2 s loop with no random spread.
+            TAnimationComputerTime<string> computer = new TAnimationComputerTime<string>(new TAnimationGetterGetterWithDirection1<string>(getter), 2, 0, 0, true);
+            DateTime start = DateTime.UtcNow;
+
+            double wait;
+            Assert.Equal("image10", computer.GetBitmapImage(start.AddSeconds(0.4), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            Assert.Equal(0.6, wait, 1);
+            // 1.5 s is past key 0.5 of the first cycle; 2.5 s is back before it in the second.
+            Assert.Equal("image11", computer.GetBitmapImage(start.AddSeconds(1.5), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            Assert.Equal("image10", computer.GetBitmapImage(start.AddSeconds(2.5), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+        }
+
+        /// <summary>
+        /// A unit type whose units see 10 world units around them, through obstacles.
+        /// </summary>
+        private class TUnitTypeEye : TUnitType
+        {
+            public override double RetrieveRadius()
+            {
+                return 1;
+            }
+
+            public override double RetrieveVisionRadius(TUnit unit, out bool isStopByObstacles)
+            {
+                isStopByObstacles = false;
+                return 10;
+            }
+        }
+
+        private class TWorldClientDataTest : TWorldClientData
+        {
+            public TWorldClientDataTest(TWorld worldSlave) : base(false, worldSlave, 0, null) { }
+            public override TSuper ViewAsSuper { get { return null; } }
+            public override double MinHalfPing { get { return 0; } }
+            public override TMeanTimeCalculator MeanTimeCalculatorHalfPingOrNull { get { return null; } }
+            public override void AddPing(double halfPingMs, bool isReal) { }
+            public override TRuntimeCmd PlayFX_IFP(TCommand command, TVector2D position2D, TVector2D orientation2D, double scale, TVector2D defaultSize, TPeople launcherPeople, bool launchEvenIfInvisible) { return null; }
+            public override TKillable PlayMinimapBlip_IFP(TMinimapBlip minimapBlip, TVector2D position2D, TPeople launcherPeople) { return null; }
+            public override void DisplayTextMessage(string translatedText, TColor color, TVector2D positionOnMapOrZero) { }
+        }
+
+        [Fact]
+        public void FogOfWarShowsAndExploresTheZoneAroundAUnitAndNothingElse()
+        {
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            // A master world, so the unit needs no client data of its own to be placed.
+            TWorld world = new TWorld("Fog", true, false, 0, 2, null, null);
+            world.Size = new TVector2D(100, 100);
+            world.WorldClientData = new TWorldClientDataTest(world);
+            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
+            TUnit unit = new TUnitTypeEye().CreateUnit(world, people, new TVector2D(20, 20), new TVector2D(1, 0), 1, -1);
+            world.WorldClientData.VisionUnitList.Add(unit);
+            // 50 x 50 pixels over a 100 x 100 world: the unit stands on pixel (10, 10) and sees 5 pixels around.
+            TFogOfWarManager fogOfWarManager = new TFogOfWarManager(world, 50, 50, null, EFogOfWarType.Black);
+            byte[] exploredZone = null;
+            fogOfWarManager.InitExplorerZone(data => exploredZone = data, null);
+            TImagePixelBuffer target = new TImagePixelBuffer(TColor.Black, new TBitmapInMemory(50, 50));
+            fogOfWarManager.AddTarget(target);
+            target.Render(null);
+            fogOfWarManager.Start();
+            TThreadScheduler.GetSingleton().Tick();
+
+            Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(20, 20)));
+            Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(27, 20)));
+            Assert.False(fogOfWarManager.IsPositionVisible(new TVector2D(40, 20)));
+            Assert.False(fogOfWarManager.IsPositionVisible(new TVector2D(80, 80)));
+            // One bit per pixel, row by row: explored around the unit only.
+            TBitStreamReader bitStream = new TBitStreamReader(new TCompressor().DeCompress(exploredZone));
+            bool[] explored = new bool[50 * 50];
+            for (int i = 0; i < explored.Length; i++)
+            {
+                explored[i] = bitStream.ReadBit();
+            }
+            Assert.True(explored[10 * 50 + 10]);
+            Assert.True(explored[10 * 50 + 13]);
+            Assert.False(explored[10 * 50 + 20]);
+            Assert.False(explored[40 * 50 + 40]);
+            fogOfWarManager.Stop();
+        }
+    }
+}

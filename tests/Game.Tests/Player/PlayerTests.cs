@@ -1,0 +1,361 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Client.Loader;
+using Client.Protocol;
+using Client.View;
+using Common;
+using Common.CommandBase;
+using Common.CommandProtocol;
+using Common.Generic;
+using Common.Geom;
+using Common.Helper;
+using Common.ODX;
+using Common.Server;
+using Common.Unit;
+using Common.World;
+using Message.DataPack;
+using Message.Image;
+using Message.Ressource;
+using Message.Unit;
+using Common.Lib;
+using Common.Protocol;
+using Message.Common;
+using Message.Map;
+using Player.Loader;
+using Player.Map;
+using Player.OrderTree;
+using UnitTemplate.UnitType;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The jobs of 005_Player: the resource loader and its cache, the order trees and the solo map
+    /// handler.
+    /// </summary>
+    public class PlayerTests
+    {
+        #region Loader doubles (the engine-side loaders live in 002_Controls)
+
+        /// <summary>
+        /// Keeps every query it is given; nothing goes to a server.
+        /// </summary>
+        private class TQueryQueueKept : TQueryQueue
+        {
+            public TList<TQuery> Queries()
+            {
+                TList<TQuery> result = new TList<TQuery>();
+                foreach (var pair in m_QueryQueue)
+                {
+                    result.Add(pair.First);
+                }
+                return result;
+            }
+
+            protected override TQuerySent CreateWebQuery(int paquetCookie, int nbAttempt, Uri uri) { return null; }
+        }
+
+        private class TImageLoaderNone : TImageLoader<object, object>
+        {
+            public override object GetMinimap(int idMapVer) { return null; }
+            public override void FillDataPack(TDataPack dataPack, TImageDetailLoader imageDetailLoader) { }
+            public override void LoadDataPack(TDataPack dataPack, TImageDetailLoader imageDetailLoader, int indiceToLoad, int nbIndiceToLoad) { }
+            protected override object SendQueryGroup(string idsAsString, string limitSizePixelAsString) { return null; }
+            protected override object SendQueryAndCreateBitmapImage(TImageKey key, int idImageVer, int limitSizePixel) { return null; }
+        }
+
+        private class TSoundNone : TSoundCacheElement
+        {
+            public TSoundNone() : base(null) { }
+        }
+
+        private class TSoundLoaderNone : TSoundLoader<object, TSoundNone>
+        {
+            protected override TSoundNone SendQueryAndCreateSound(int idSoundVer) { return null; }
+        }
+
+        private class TUnitTypeLoaderNone : TUnitTypeLoader
+        {
+            public override TUnitTypeCacheElement CreateUnitTypeCacheElement(TMsgStructUnitTemplate msgStructUnitTemplate, TMessageGetUnitType messageGetUnitType, IRessourceLoaderClient ressourceLoaderClient) { return null; }
+            public override void LoadDataPack(TDataPack dataPack, TFXLoader fxLoader, IRessourceLoaderClient ressourceLoaderClient) { }
+        }
+
+        private class TImageDetailListener : IOnImageDetailLoaded
+        {
+            public int NbCalls;
+
+            public void OnImageLoaded(int idImageVer)
+            {
+                NbCalls++;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the commands the order trees send.
+        /// </summary>
+        private class TSendAIRequestKept : ISendAIRequest
+        {
+            public readonly TList<TCommandAtomic> Commands = new TList<TCommandAtomic>();
+
+            public void SendAIRequest(TCommandAtomic commandAtomic) { Commands.Add(commandAtomic); }
+            public void SendCommandServer(TCommandServer command) { }
+        }
+
+        /// <summary>
+        /// Lets a logged exception fail the test.
+        /// </summary>
+        private class TLogThrow : Common.Interface.ILog
+        {
+            public int Level { get { return 0; } }
+            public void Log(int logLevel, Func<string> messageFunc) { }
+            public void LogException(Exception e, Func<string> messageFunc) { throw new Exception(messageFunc(), e); }
+            public void AddOnExceptionLogged(Common.Interface.OnExceptionLogged onExceptionLogged) { }
+        }
+
+        /// <summary>
+        /// The client side of the world, without a screen.
+        /// </summary>
+        private class TWorldClientDataNone : TWorldClientData
+        {
+            public TWorldClientDataNone(TWorld world) : base(false, world, 0, null) { }
+            public override TSuper ViewAsSuper { get { return null; } }
+            public override double MinHalfPing { get { return 0; } }
+            public override Common.RealTime.TMeanTimeCalculator MeanTimeCalculatorHalfPingOrNull { get { return null; } }
+            public override void AddPing(double halfPingMs, bool isReal) { }
+            public override TRuntimeCmd PlayFX_IFP(TCommand command, TVector2D position2D, TVector2D orientation2D, double scale, TVector2D defaultSize, TPeople launcherPeople, bool launchEvenIfInvisible) { return null; }
+            public override TKillable PlayMinimapBlip_IFP(Common.CommandIAClient.TMinimapBlip minimapBlip, TVector2D position2D, TPeople launcherPeople) { return null; }
+            public override void DisplayTextMessage(string translatedText, TColor color, TVector2D positionOnMapOrZero) { }
+        }
+
+        private class TMapHandler : TStandaloneMapHandler
+        {
+            public TMapHandler(Common.Interface.ILog logger, OnMapLoadingEnded onMapLoadingEnded, IRessourceLoaderClient ressourceLoaderClient)
+                : base(null, logger, false, () => { }, onMapLoadingEnded, ressourceLoaderClient, new TDispatchNow())
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs a dispatched action at once, on the calling thread.
+        /// </summary>
+        private class TDispatchNow : IUIThreadDispatcher
+        {
+            public void Dispatch(bool forceAsyncIfMainThread, Action action) { action(); }
+        }
+
+        #endregion
+
+        private static readonly object m_Lock = new object();
+        private static TODX m_ODX;
+
+        /// <summary>
+        /// One TODX with every part's types and the global objects, as SPageStart builds it, and
+        /// the constants the order trees read.
+        /// </summary>
+        private static TODX ODX()
+        {
+            lock (m_Lock)
+            {
+                if (m_ODX == null)
+                {
+                    m_ODX = new TODX(new TODXDatabase(), null);
+                    Common.RegisterCommon.RegisterAll(m_ODX);
+                    Message.RegisterMessage.RegisterAll(m_ODX);
+                    Client.RegisterClient.RegisterAll(m_ODX);
+                    UnitTemplate.RegisterUnitTemplate.RegisterAll(m_ODX);
+                    UnitTemplate.RegisterUnitTemplate.CreateGlobalObjects(m_ODX);
+                    Player.RegisterPlayer.RegisterAll(m_ODX);
+                    TConst constants = new TConst();
+                    constants.FX = new TConstFX();
+                    constants.Campaign1 = new TConstCampaign();
+                    constants.Campaign1.Tuning = new TConstTuning();
+                    TConst.Init(constants);
+                }
+                return m_ODX;
+            }
+        }
+
+        /// <summary>
+        /// The client copy of a 40 by 40 world, where the order trees run, with a player side (id 2)
+        /// and an enemy side (id 3).
+        /// </summary>
+        private static TWorld ClientWorld()
+        {
+            TWorld world = new TWorld("test", false, false, 1, 2, null, new TConstTuning());
+            world.Logger = new TLogThrow();
+            world.WorldClientData = new TWorldClientDataNone(world);
+            world.Size = new TVector2D(40, 40);
+            world.CreateNewPeople(2, 0, 0, 255, true);
+            world.CreateNewPeople(3, 255, 0, 0, false);
+            return world;
+        }
+
+        private static TUnit Shooter(TWorld world, int idPeople, TVector2D position)
+        {
+            TUnitTemplateDataMoverShooter data = new TUnitTemplateDataMoverShooter();
+            data.IdUnitTypeVer = 9100 + idPeople;
+            data.DefaultSize = new TVector2D(1, 1);
+            data.Speed = 2;
+            data.LifePoints = 10;
+            data.VisionRadius = 5;
+            data.ReactionRadius = 5;
+            data.Weapon = new UnitTemplate.Common.TWeapon_Melee();
+            TUnitType unitType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), data.IdUnitTypeVer, data.IdUnitTypeVer);
+            // As TWorldClientCommon.OnUnitUpdated does for a unit new on the client.
+            TUnit unit = unitType.CreateUnitOnlyOnClient(world, world.GetPeopleFromId(idPeople));
+            unit.UnitClientData = new Player.UnitType.TUnitClientDataCommon(unit, null, true, true, true, null);
+            unit.SetPositionOrientation(position, new TVector2D(1, 0));
+            return unit;
+        }
+
+        private static TRessourceLoader<object, object, TSoundNone> Loader()
+        {
+            TRessourceLoader<object, object, TSoundNone> loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
+            loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
+            return loader;
+        }
+
+        private static TOrderType OrderTypeSent(TSendAIRequestKept sent)
+        {
+            TOrderType result = null;
+            foreach (TCommandAtomic command in sent.Commands)
+            {
+                foreach (TCommandAtomic atomic in (command as TCommandWithLocalVariable).List)
+                {
+                    if (atomic is TCommandCreateOrder)
+                    {
+                        result = (atomic as TCommandCreateOrder).OrderType;
+                    }
+                }
+            }
+            return result;
+        }
+
+        [Fact]
+        public void OrderTreeSendsMoveOnGroundAttackOnEnemyAndNothingWithoutSelection()
+        {
+            ODX();
+            TWorld world = ClientWorld();
+            TUnit mine = Shooter(world, 2, new TVector2D(5, 5));
+            TUnit enemy = Shooter(world, 3, new TVector2D(20, 5));
+            TKillableList<TUnit> selection = new TKillableList<TUnit>();
+            selection.Add(mine);
+            TView view = (TView)RuntimeHelpers.GetUninitializedObject(typeof(TView));
+            typeof(TView).GetField("m_GetFX_IFP", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new TRessourceLoader<object, object, TSoundNone>(null, null));
+            TOrderTreeDefault orderTree = new TOrderTreeDefault(new TOrderTreeHackAndSlash());
+
+            TSendAIRequestKept ground = new TSendAIRequestKept();
+            Assert.True(orderTree.SendOrder(ground, selection, selection, null, new TVector2D(15, 8), EFormationType.Line, view, null, false));
+            Assert.Same(TAIConst.OrderMoveWithDestination, OrderTypeSent(ground));
+
+            TSendAIRequestKept attack = new TSendAIRequestKept();
+            Assert.True(orderTree.SendOrder(attack, selection, selection, enemy, enemy.Position2D, EFormationType.Line, view, null, false));
+            Assert.Same(TAIConst.OrderAttackUnit, OrderTypeSent(attack));
+
+            TSendAIRequestKept none = new TSendAIRequestKept();
+            TKillableList<TUnit> empty = new TKillableList<TUnit>();
+            Assert.False(orderTree.SendOrder(none, empty, empty, enemy, enemy.Position2D, EFormationType.Line, view, null, false));
+            Assert.Empty(none.Commands);
+        }
+
+        [Fact]
+        public void MapHandlerBuildsTheWorldOfAMapAndItsUnitsRunUnderTheWorldTicks()
+        {
+            ODX();
+            TQueryQueue.InitSingleton(new TQueryQueueKept());
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            // The map: a saved 40 by 40 world holding one mover of the player side.
+            TWorld source = new TWorld("source", true, true, 1, 0, null, new TConstTuning());
+            source.Size = new TVector2D(40, 40);
+            TPeople people = source.CreateNewPeople(2, 0, 0, 255, true);
+            TUnitTemplateDataMover data = new TUnitTemplateDataMover();
+            data.IdUnitTypeVer = 9200;
+            data.DefaultSize = new TVector2D(1, 1);
+            data.Speed = 2;
+            data.LifePoints = 10;
+            TUnitType unitType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), 9200, 9200);
+            unitType.CreateUnit(source, people, new TVector2D(5, 5), new TVector2D(1, 0), 1.0, -1);
+            TMessageGetMap map = new TMessageGetMap();
+            map.IdMapVer = 500;
+            map.Size = new TVector2D(40, 40);
+            source.Save().SerializeCompressedSplit(out map.CompressedSavedWorldMain, out map.CompressedSavedWorldNeutral);
+            map.UsedUnitTypesIdVer = new TList<TMsgStructInt>();
+            map.IdScenarioType = 1;
+
+            TRessourceLoader<object, object, TSoundNone> loader = Loader();
+            int nbLoadingEnded = 0;
+            TMapHandler handler = new TMapHandler(new TLogThrow(), (background, limit, minimap) => nbLoadingEnded++, loader);
+            handler.WorldMaster.Logger = new TLogThrow();
+            handler.Start();
+            handler.LoadMap(500, null, true, null, new TWorldPersistentData(), EMapDifficulty.Normal);
+            loader.OnFrame();
+            loader.OnMessageReceived(map);
+            loader.OnFrame();
+            TThreadScheduler.GetSingleton().Tick();
+
+            Assert.Equal(1, nbLoadingEnded);
+            TUnit unit = Assert.Single(handler.WorldMaster.UnitList);
+            Assert.True(unit.Position2D.IsClose(new TVector2D(5, 5), 0.01));
+            TCommandCreateOrder order = new TCommandCreateOrder(unit.Id);
+            order.OrderType = TAIConst.OrderMoveWithDestination;
+            order.SetDestination(new TVector2D(15, 5));
+            handler.WorldMaster.ExecuteWithinWriterLock(() => order.ExecuteAtomic(handler.WorldMaster));
+            handler.WorldMaster.Scheduler.SetGameSpeed(10);
+            for (int i = 0; i < 60; i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                TThreadScheduler.GetSingleton().Tick();
+            }
+            Console.WriteLine("DBG order " + (unit.FirstOrder==null?"null":unit.FirstOrder.OrderType.ToString()) + " state " + (unit.State==null?"null":unit.State.StateType.Mnemonic) + " t=" + handler.WorldMaster.Scheduler.GameTimeInSeconds + " pos " + unit.Position2D.X + " started " + unit.IsStarted);
+            Assert.True(unit.Position2D.X > 6);
+            handler.Stop();
+        }
+
+        private static int NbImageDetailQueries(TQueryQueueKept queue, int imageVerId)
+        {
+            int nb = 0;
+            foreach (TQuery query in queue.Queries())
+            {
+                TMessageGetImageDetail message = (query as TQueryMessage).Message as TMessageGetImageDetail;
+                if (message != null && message.ImageVerId == imageVerId)
+                {
+                    nb++;
+                }
+            }
+            return nb;
+        }
+
+        [Fact]
+        public void RessourceLoaderAsksOnceAndAnswersLaterCallersFromItsCache()
+        {
+            TQueryQueueKept queue = new TQueryQueueKept();
+            TQueryQueue.InitSingleton(queue);
+            TRessourceLoader<object, object, TSoundNone> loader = Loader();
+            TImageDetailListener first = new TImageDetailListener();
+            TImageDetailListener second = new TImageDetailListener();
+
+            Assert.Null(loader.GetImageDetail_IFP(7, first));
+            Assert.Null(loader.GetImageDetail_IFP(7, second));
+            loader.OnFrame();
+            loader.OnFrame();
+            Assert.Equal(1, NbImageDetailQueries(queue, 7));
+
+            TMessageGetImageDetail answer = new TMessageGetImageDetail();
+            answer.ImageVerId = 7;
+            answer.SizeX = 32;
+            answer.SizeY = 16;
+            loader.OnMessageReceived(answer);
+            loader.OnFrame();
+
+            Assert.Equal(1, first.NbCalls);
+            Assert.Equal(1, second.NbCalls);
+            TImageCacheElement cached = loader.GetImageDetail_IFP(7, new TImageDetailListener());
+            Assert.NotNull(cached);
+            Assert.Equal(32, cached.SizeX);
+            loader.OnFrame();
+            Assert.Equal(1, NbImageDetailQueries(queue, 7));
+            Assert.False(loader.IsDuringLoading(true, false));
+        }
+    }
+}

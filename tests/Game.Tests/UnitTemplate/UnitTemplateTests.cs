@@ -1,0 +1,214 @@
+using System.Threading;
+using Common;
+using Common.Avatar;
+using Common.CommandBase;
+using Common.CommandProtocol;
+using Common.Delaunay;
+using Common.Generic;
+using Common.Geom;
+using Common.Helper;
+using Common.ODX;
+using Common.Protocol;
+using Common.Unit;
+using Common.World;
+using Message.User;
+using UnitTemplate.Achievement;
+using UnitTemplate.Common;
+using UnitTemplate.ScenarioType;
+using UnitTemplate.UnitType;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The unit templates of 006_UnitTemplate in a master TWorld, as the game runs them. The unit
+    /// types read the process-wide TODX singleton, so the tests of this class run one at a time.
+    /// </summary>
+    [Collection("TODX")]
+    public class UnitTemplateTests
+    {
+        private static TODX m_ODX;
+
+        /// <summary>
+        /// Sent progress messages are kept, where the game would send them to the server.
+        /// </summary>
+        private class TRecordingMessageSender : TMessageSender
+        {
+            public readonly TList<TMessage> MessageList = new TList<TMessage>();
+            public override void FireMessageAsync(TMessage message) { MessageList.Add(message); }
+            public override void OnMessageReceived(TMessage message) { }
+        }
+
+        /// <summary>
+        /// One TODX with Common's, Message's and UnitTemplate's types and global objects, as
+        /// SPageStart builds it; built again if another TODX took the singleton.
+        /// </summary>
+        private static TODX ODX()
+        {
+            if (m_ODX == null || TODX.GetSingleton() != m_ODX)
+            {
+                m_ODX = new TODX(new TODXDatabase(), null);
+                Common.RegisterCommon.RegisterAll(m_ODX);
+                Message.RegisterMessage.RegisterAll(m_ODX);
+                UnitTemplate.RegisterUnitTemplate.RegisterAll(m_ODX);
+                UnitTemplate.RegisterUnitTemplate.CreateGlobalObjects(m_ODX);
+            }
+            return m_ODX;
+        }
+
+        /// <summary>
+        /// A 40x40 master world, loaded from a save like a map, running ten times faster.
+        /// </summary>
+        private static TWorld World()
+        {
+            ODX();
+            TWorld world = new TWorld("test", true, false, 1, 2, null, new TConstTuning());
+            TSaveWorld saveWorld = new TSaveWorld();
+            saveWorld.Size = new TVector2D(40, 40);
+            saveWorld.WorldData = new TWorldData();
+            world.LoadSavedWorld(saveWorld);
+            world.Scheduler.SetGameSpeed(10);
+            return world;
+        }
+
+        private static void Tick(TWorld world, int nbTick)
+        {
+            for (int i = 0; i < nbTick; i++)
+            {
+                Thread.Sleep(5);
+                world.Scheduler.Tick();
+            }
+        }
+
+        private static TUnit CreateMover(TWorld world, TPeople people, int idUnitTypeVer, TVector2D position)
+        {
+            TUnitTemplateDataMover data = new TUnitTemplateDataMover();
+            data.IdUnitTypeVer = idUnitTypeVer;
+            data.DefaultSize = new TVector2D(1, 1);
+            data.Speed = 2;
+            data.LifePoints = 12;
+            data.VisionRadius = 5;
+            data.ReactionRadius = 5;
+            TUnitType unitType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), idUnitTypeVer, idUnitTypeVer);
+            TUnit unit = unitType.CreateUnit(world, people, position, new TVector2D(1, 0), 1.0, -1);
+            unit.Start();
+            return unit;
+        }
+
+        [Fact]
+        public void RegisterAllAndCreateGlobalObjectsStoreTheScenarioTypesAndSpecialUnitTypes()
+        {
+            TODX odx = ODX();
+            Assert.IsType<TScenarioTypeDuel>(odx.ODXDatabase.GetObject("/ScenarioType/1"));
+            Assert.IsType<TScenarioTypeSearchExitWithoutRandomUnit>(odx.ODXDatabase.GetObject("/ScenarioType/15"));
+            Assert.IsType<TUnitTypePolygon>(odx.ODXDatabase.GetObject("/UTV/Polygon"));
+            Assert.IsType<TUnitTemplateArtifact>(odx.ODXDatabase.GetObject("/UTV/Artifact"));
+        }
+
+        /// <summary>
+        /// The path the client world finds (a straight line here) comes back to the master as a
+        /// TCommandSetTrajectory, as TCommandFly sends it.
+        /// </summary>
+        [Fact]
+        public void MoverOrderedToADestinationMovesThereOverTicksThenRests()
+        {
+            TWorld world = World();
+            TUnit unit = CreateMover(world, world.CreateNewPeople(1, 255, 0, 0, true), 9001, new TVector2D(5, 5));
+            TVector2D destination = new TVector2D(15, 5);
+            TCommandCreateOrder createOrder = new TCommandCreateOrder(unit.Id);
+            createOrder.OrderType = TAIConst.OrderMoveWithDestination;
+            createOrder.SetDestination(destination);
+            world.ExecuteWithinWriterLock(() => createOrder.ExecuteAtomic(world));
+            Assert.True(((TStateParamPosition)unit.State.StateParam).Position.IsClose(destination, 0.01));
+
+            TDelaunayCurve curve = new TDelaunayCurve(unit.Position2D, destination, 0);
+            TTrajectory trajectory = new TTrajectory(destination);
+            trajectory.Init(curve, world.Scheduler.GameTimeInSeconds, unit.UnitType.RetrieveSpeed(unit), unit.Orientation2D, true, unit.UnitType.RetrieveRadius());
+            TCommandSetTrajectory commandSetTrajectory = new TCommandSetTrajectory();
+            commandSetTrajectory.SetTrajectory = true;
+            commandSetTrajectory.UnitId = unit.Id;
+            commandSetTrajectory.Trajectory = trajectory.Save();
+            world.ExecuteWithinWriterLock(() => commandSetTrajectory.ExecuteAtomic(world));
+
+            Tick(world, 15);
+            Assert.InRange(unit.Position2D.X, 5.5, 14.5);
+            Tick(world, 150);
+            Assert.True(unit.Position2D.IsClose(destination, 0.2));
+            Assert.Null(unit.FirstOrder);
+            Assert.Equal("Z", unit.State.StateType.Mnemonic);
+        }
+
+        /// <summary>
+        /// The enemy in range comes to the master as the client's scanner reports it
+        /// (TCommandUpdateScanner calls UpdateScanner).
+        /// </summary>
+        [Fact]
+        public void ShooterWeaponDamagesAnEnemyUntilItDies()
+        {
+            TWorld world = World();
+            TUnit target = CreateMover(world, world.CreateNewPeople(2, 0, 0, 255, false), 9002, new TVector2D(7, 5));
+            TUnitTemplateDataMoverShooter data = new TUnitTemplateDataMoverShooter();
+            data.IdUnitTypeVer = 9003;
+            data.DefaultSize = new TVector2D(1, 1);
+            data.Speed = 1;
+            data.LifePoints = 10;
+            data.VisionRadius = 6;
+            data.ReactionRadius = 6;
+            data.ShootFX = new TShootFX_FXAndProportion { ShootFX = 77, Proportion = 0.5 };
+            data.Weapon = new TWeapon_Melee { Damage = 5, ShootRadius = 3, ImpactLocation = new TWeaponImpactLocationCenterOfTarget(), XPCategory = new TWeaponXPCategoryMelee() };
+            TDictionary<int, TTimeInterval> dicoFXToTimeInterval = new TDictionary<int, TTimeInterval>();
+            dicoFXToTimeInterval[77] = TTimeInterval.CreateInterval(0.4, 0.4);
+            TUnitType shooterType = data.GetOrCreateUnitType(null, true, false, dicoFXToTimeInterval, 9003, 9003);
+            TUnit shooter = shooterType.CreateUnit(world, world.CreateNewPeople(1, 255, 0, 0, true), new TVector2D(5, 5), new TVector2D(1, 0), 1.0, -1);
+            shooter.Start();
+            TList<TUnit> enemyList = new TList<TUnit>();
+            enemyList.Add(target);
+            world.ExecuteWithinWriterLock(() => shooter.UpdateScanner(enemyList, enemyList, null, false, null, null, null, null, null, null, false, false, TVector2D.Zero));
+            TCommandCreateOrder createOrder = new TCommandCreateOrder(shooter.Id);
+            createOrder.OrderType = TAIConst.OrderAttackUnit;
+            createOrder.UnitRefId = target.Id;
+            world.ExecuteWithinWriterLock(() => createOrder.ExecuteAtomic(world));
+
+            for (int i = 0; i < 200 && THelperPV.GetPV(target) == 12; i++)
+                Tick(world, 1);
+            Assert.False(target.Killed);
+            Assert.Equal(7, THelperPV.GetPV(target));
+            for (int i = 0; i < 400 && !target.Killed; i++)
+                Tick(world, 1);
+            Assert.True(target.Killed);
+        }
+
+        [Fact]
+        public void CharmChangesTheStatItNamesAndEndsWhenItsTimeIsOver()
+        {
+            TWorld world = World();
+            TUnit unit = CreateMover(world, world.CreateNewPeople(1, 255, 0, 0, true), 9004, new TVector2D(5, 5));
+            TCharmTypeDexterityBonus charmType = new TCharmTypeDexterityBonus(2.0, 0, 3, null);
+            world.ExecuteWithinWriterLock(() => unit.LaunchCharm(charmType, 0, false, null));
+            Assert.Equal(13, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
+            Tick(world, 10);
+            Assert.Equal(13, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
+            Tick(world, 30);
+            Assert.Equal(10, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
+            Assert.Empty(unit.CharmListOrNull);
+        }
+
+        [Fact]
+        public void AchievementIsMetWhenItsConditionHoldsAndNotBefore()
+        {
+            TRecordingMessageSender messageSender = new TRecordingMessageSender();
+            TAchievementEngine achievementEngine = new TAchievementEngine();
+            TList<TAchievement> achievementList = new TList<TAchievement>();
+            achievementList.Add(new TAchievementKillUnits { Id = 4, NumberOfUnitToKill = 2 });
+            achievementEngine.InitAchievements(achievementList, new TList<TAchievement>());
+            TAchievementUserData achievementUserData = new TAchievementUserData();
+
+            achievementEngine.OnUnitKilled(achievementUserData, null, null);
+            Assert.Empty(achievementUserData.CompletedList);
+            achievementEngine.OnUnitKilled(achievementUserData, null, null);
+            Assert.Equal(4, Assert.Single(achievementUserData.CompletedList).IdAchievement);
+            Assert.Equal(2, messageSender.MessageList.Count);
+            Assert.Equal(4, ((TMessageSendAchievementValueAsync)messageSender.MessageList[0]).IdAchievement);
+        }
+    }
+}
