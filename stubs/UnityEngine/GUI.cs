@@ -118,7 +118,6 @@ namespace UnityEngine
     {
         public static GUISkin skin = new GUISkin();
         public static bool enabled = true;
-        public static Color color = Color.white;
 
         /// <summary>Click points queued by the host or a test, taken by the first enabled button they fall in.</summary>
         public static readonly List<Vector2> QueuedClicks = new List<Vector2>();

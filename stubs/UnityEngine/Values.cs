@@ -46,11 +46,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y)
-            : this(x, y, 0)
-        {
-        }
-
         public static bool operator ==(Vector3 a, Vector3 b)
         {
             return a.x == b.x && a.y == b.y && a.z == b.z;

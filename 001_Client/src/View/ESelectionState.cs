@@ -6,6 +6,6 @@ namespace Client.View {
     Nothing,
     Highlighted,
     Selected,
-    HightlightedInSelection
+    HighlightedInSelection
   }
 }

@@ -70,7 +70,7 @@ namespace Canvas
 			if (m_ImagePixelBuffer.IsDirty)
 			{
 				TPerf.Start("FogOfWar Render");
-				m_ImagePixelBuffer.Render(new TString("FogOfWar Render"));
+				m_ImagePixelBuffer.Render((TString)"FogOfWar Render");
 				Texture2D texture2D = (m_ImagePixelBuffer.BitmapCommon as TBitmapUnity).Texture2D;
 
 				m_Material.mainTexture = texture2D;

@@ -83,7 +83,7 @@ namespace Controls
                 AddControl(controlOrNull);
             }
             AddControl(new TLabel(InGameGUI.THelperRect.SubRect(rect, 0.6f, 0, 0.2f, 1), avancement));
-            AddControl(new TTextAndPrice(InGameGUI.THelperRect.SubRect(rect, 0.8f, 0.2f, 0.1f, 0.6f), text: null, price: diamond, isDiamond: true, sameLine: false));
+            AddControl(new TTextAndPrice(InGameGUI.THelperRect.SubRect(rect, 0.8f, 0.2f, 0.1f, 0.6f), text: null, price: diamond, isDiamond: true));
             if (isCompleted)
             {
                 AddControl(new TImageViewer(InGameGUI.THelperRect.SquareCenter(InGameGUI.THelperRect.SubRect(rect, 0.9f, 0, 0.1f, 1)), TConst.GetSingleton().Image.OutGameGUI.Checked));

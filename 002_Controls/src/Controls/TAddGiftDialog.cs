@@ -32,7 +32,7 @@ namespace Controls
         /// instantiate
         /// </summary>
         public TAddGiftDialog(TScene scene, TAvatarContainer avatarContainer, TList<TMsgStructGift> giftList)
-            : base(scene, avatarContainer: avatarContainer)
+            : base(scene, EQuantityStyle.None, EQuantityStyle.None, false, false, avatarContainer)
         {
             m_AvatarContainer = avatarContainer;
             m_GiftList = giftList;

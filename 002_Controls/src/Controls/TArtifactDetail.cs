@@ -116,7 +116,7 @@ namespace Controls {
                 // Hides the doc block whenever GetDoc returned null, which the constructor also
                 // allows.
                 if (interfaceBuilder != null) {
-                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilder, concreteInterfaceBuilder, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED_AND_NO_ERROR, false, null);
+                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilder, concreteInterfaceBuilder, 1, false, null);
                 }
 
                 Rect text;
@@ -139,7 +139,7 @@ namespace Controls {
 
                 THelperGUI.Label(THelperRect.SubRect(artifactRect, 0.25f, 0f, 0.75f, 0.125f), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(artifact.IdI18NKey), "CursedText");
                 if (interfaceBuilder != null) {
-                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(artifactRect, 0.25f, 0.125f, 0.75f, 0.125f), interfaceBuilder, concreteInterfaceBuilder, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED, false, null);
+                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(artifactRect, 0.25f, 0.125f, 0.75f, 0.125f), interfaceBuilder, concreteInterfaceBuilder, 1, false, null);
                 }
                 // The quality icon row sits just below the icon, from 25% to 35% of the height.
                 THelperGUI.Image(THelperRect.SquareCenter(THelperRect.SubRect(artifactRect, 0f, 0.25f, 0.1f, 0.1f)), THelperArtifact.QualityAsImage(artifactInstance.Quality(artifact)));
@@ -163,13 +163,13 @@ namespace Controls {
                 // doc below (65-100%). A single block fills 30-100% and also hides errors.
                 if (interfaceBuilderDescr != null) {
                     if (interfaceBuilder != null) {
-                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.65f, 1f, 0.35f), interfaceBuilder, concreteInterfaceBuilder, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED, false, null);
-                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.35f), interfaceBuilderDescr, concreteInterfaceBuilderDescr, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED, true, null);
+                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.65f, 1f, 0.35f), interfaceBuilder, concreteInterfaceBuilder, 1, false, null);
+                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.35f), interfaceBuilderDescr, concreteInterfaceBuilderDescr, 1, true, null);
                     } else {
-                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilderDescr, concreteInterfaceBuilderDescr, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED_AND_NO_ERROR, true, null);
+                        TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilderDescr, concreteInterfaceBuilderDescr, 1, true, null);
                     }
                 } else if (interfaceBuilder != null) {
-                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilder, concreteInterfaceBuilder, TInterfaceBuilder.HIDE_SHOULD_BE_ENABLED_AND_NO_ERROR, false, null);
+                    TConcreteInterfaceBuilderViewer.Draw(THelperRect.SubRect(rect1, 0f, 0.3f, 1f, 0.7f), interfaceBuilder, concreteInterfaceBuilder, 1, false, null);
                 }
 
                 Rect text;

@@ -100,7 +100,7 @@ namespace Controls
             }
             else
             {
-                TTextAndPrice.Draw(InGameGUI.THelperRect.SubRect(rectMargin, 0.6667f, 0.9f, 0.3133f, 0.1f), text: null, price: m_AvatarStaticInfo.Price, isDiamond: true, sameLine: false);
+                TTextAndPrice.Draw(InGameGUI.THelperRect.SubRect(rectMargin, 0.6667f, 0.9f, 0.3133f, 0.1f), text: null, price: m_AvatarStaticInfo.Price, isDiamond: true);
                 if (InGameGUI.THelperGUI.Button(InGameGUI.THelperRect.CreateButtonRect(InGameGUI.THelperRect.SubRect(rectMargin, 0.38f, 0.9f, 0.2867f, 0.1f)), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(IsTranslated: true, I18NPattern: "UnLock")))
                 {
                     // Diamonds are checked at click time and again on confirm, as the balance may

@@ -42,8 +42,8 @@ namespace Controls
 			this.AddControl(new TAvatarCaracteristics(THelperRect.SubRect(this.MyRect, 0, 0, 0.5f, 1), m_AvatarContainer));
 
 			this.AddControl(new TBox(THelperRect.SubRect(this.MyRect, 0.5f, 0, 0.5f, 1)));
-			this.AddControl(new TLabel(THelperRect.SubRect(this.MyRect, 0.5f, 0, 0.5f, 0.15f), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("SKILLS")));
-			this.AddControl(new TButton(THelperRect.SubRect(this.MyRect, 0.8f, 0.15f, 0.2f, 0.1f), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Details"), OpenSkillDetails));
+			this.AddControl(new TLabel(THelperRect.SubRect(this.MyRect, 0.5f, 0, 0.5f, 0.15f), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "SKILLS")));
+			this.AddControl(new TButton(THelperRect.SubRect(this.MyRect, 0.8f, 0.15f, 0.2f, 0.1f), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Details"), OpenSkillDetails));
 		}
 
 		protected override void OnGUI()
@@ -98,7 +98,7 @@ namespace Controls
 			THelperGUI.ProportionBarWithImages(THelperRect.SubRect(backgroudRect, 0.7f, 0.2f, 0.3f, 0.6f), (float)currentLevel / bonusAndSkillType.LevelList.Count, 5, Message.Ressource.TConst.GetSingleton().Image.Unit.SkillLevelOn, Message.Ressource.TConst.GetSingleton().Image.Unit.SkillLevelOff);
 
 			//Label
-			THelperGUI.Label(THelperRect.SubRect(backgroudRect, 0, 0f , 0.7f, 1), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(bonusAndSkillType.TypeNameToTranslate));
+			THelperGUI.Label(THelperRect.SubRect(backgroudRect, 0, 0f , 0.7f, 1), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, bonusAndSkillType.TypeNameToTranslate));
 		}
 
 		/// <summary>

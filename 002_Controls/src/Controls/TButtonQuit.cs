@@ -79,6 +79,27 @@ namespace Controls
       PrepareImageUnits();
     }
 
+    /// <summary>
+    /// Draws the units the player can see into m_Texture2D, one dot of their people's colour each,
+    /// at their place on the map (texture rows go upwards).
+    /// </summary>
+    private void PrepareImageUnits()
+    {
+      int size = InGameDebug.TDebugConfig.GetSingleton().FOWGranularity();
+      m_Texture2D = Canvas.THelperUnity.CreateTexture(size, size);
+      Common.Geom.TVector2D worldSize = Scene.WorldSlave.Size;
+      foreach (Common.Unit.TUnit unit in Scene.WorldSlave.UnitList)
+      {
+        if (unit.UnitClientData != null && unit.UnitClientData.IsVisibleForPlayer(true))
+        {
+          int x = (int)(unit.Position2D.X * size / worldSize.X);
+          int y = size - 1 - (int)(unit.Position2D.Y * size / worldSize.Y);
+          m_Texture2D.SetPixel(x, y, Canvas.THelperUnity.ConvertColor(new Common.Geom.TColor(255, unit.People.ColorR, unit.People.ColorG, unit.People.ColorB)));
+        }
+      }
+      m_Texture2D.Apply();
+    }
+
     protected override void OnGUI()
     {
       // Opaque background filling the whole control; the map and overlays below are inset by 20

@@ -14,7 +14,7 @@ namespace Controls
 {
 	public class TBuyDiamondDialog : TDialogModal, IOnMessageReceived, IComparer<TMsgStructProduct>
 	{
-		public TBuyDiamondDialog(TScene scene, TAvatarContainer avatarContainerOrNull, bool isVolontary) :
+		public TBuyDiamondDialog(TScene scene, TAvatarContainer avatarContainerOrNull = null, bool isVolontary = false) :
 			base(scene, EQuantityStyle.None, EQuantityStyle.Visible, false, false, avatarContainerOrNull)
 		{
             m_RadioButtonGroup = new TRadioButtonGroup<TFastBuyProductLine>(THelperRect.CreateRect(0.1f, 0.15f, 0.7f, 0.34f), delegate (TFastBuyProductLine theFast)

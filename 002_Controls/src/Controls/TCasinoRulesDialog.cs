@@ -38,7 +38,7 @@ namespace Controls
 				DrawTriplet(msgStructCasinoLine, THelperRect.GridRect(rect2, 2, rangeMax, 0.02f, i / rangeMax, i % rangeMax));
 			}
 
-			AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.4f, 0.5f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Close"), Close));
+			AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.4f, 0.5f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Close"), Close));
 			Modal.CenterAllControl();
 
         }

@@ -17,7 +17,7 @@ namespace Controls
         private Int32 m_MinNbLine;
         private Boolean m_IsSmallText;
 
-        public TConcreteInterfaceBuilderViewer(Rect rect, TConcreteInterfaceBuilder concreteInterfaceBuilder, TInterfaceBuilder interfaceBuilder, int minNbLine, Boolean isSmallText)
+        public TConcreteInterfaceBuilderViewer(Rect rect, TConcreteInterfaceBuilder concreteInterfaceBuilder, TInterfaceBuilder interfaceBuilder, int minNbLine, Boolean isSmallText = false)
             : base(rect)
         {
             this.m_ConcreteInterfaceBuilder = concreteInterfaceBuilder;

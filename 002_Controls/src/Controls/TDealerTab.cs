@@ -525,25 +525,25 @@ namespace Controls
                         messageLogAvatarTransactionAsync.IdAvatar           = m_AvatarContainer.IdOrZero;
                         messageLogAvatarTransactionAsync.Location           = TStorageSingleton.GetSingleton().DealerDataDico[m_DealerId].DealerId;
                         messageLogAvatarTransactionAsync.Price              = price; 
-                        // Level stays -1 for any quality not listed below. COMMON to UNIQUE map to
+                        // Level stays -1 for any quality not listed below. Common to Legendary map to
                         // 0 to 4 for the transaction log.
                         messageLogAvatarTransactionAsync.Level              = -1;
                         EArtifactInstanceQuality quality = m_ArtifactDetail.ArtifactInstance.Quality(artifact);     
                         switch (quality)
                         {
-                            case EArtifactInstanceQuality.COMMON:
+                            case EArtifactInstanceQuality.Common:
                                 messageLogAvatarTransactionAsync.Level = 0;
                                 break;
-                            case EArtifactInstanceQuality.UNCOMMON:
+                            case EArtifactInstanceQuality.Uncommon:
                                 messageLogAvatarTransactionAsync.Level = 1;
                                 break;
-                            case EArtifactInstanceQuality.RARE:
+                            case EArtifactInstanceQuality.Rare:
                                 messageLogAvatarTransactionAsync.Level = 2;
                                 break;
-                            case EArtifactInstanceQuality.LEGENDARY:
+                            case EArtifactInstanceQuality.Epic:
                                 messageLogAvatarTransactionAsync.Level = 3;
                                 break;
-                            case EArtifactInstanceQuality.UNIQUE:
+                            case EArtifactInstanceQuality.Legendary:
                                 messageLogAvatarTransactionAsync.Level = 4;
                                 break;
                         }
@@ -632,19 +632,19 @@ namespace Controls
                 EArtifactInstanceQuality quality = m_ArtifactDetail.ArtifactInstance.Quality(artifact);     
                 switch (quality)
                 {
-                    case EArtifactInstanceQuality.COMMON:
+                    case EArtifactInstanceQuality.Common:
                         messageLogAvatarTransactionAsync.Level = 0;
                         break;
-                    case EArtifactInstanceQuality.UNCOMMON:
+                    case EArtifactInstanceQuality.Uncommon:
                         messageLogAvatarTransactionAsync.Level = 1;
                         break;
-                    case EArtifactInstanceQuality.RARE:
+                    case EArtifactInstanceQuality.Rare:
                         messageLogAvatarTransactionAsync.Level = 2;
                         break;
-                    case EArtifactInstanceQuality.LEGENDARY:
+                    case EArtifactInstanceQuality.Epic:
                         messageLogAvatarTransactionAsync.Level = 3;
                         break;
-                    case EArtifactInstanceQuality.UNIQUE:
+                    case EArtifactInstanceQuality.Legendary:
                         messageLogAvatarTransactionAsync.Level = 4;
                         break;
                 }

@@ -95,7 +95,7 @@ namespace Controls
         /// Call this after all controls have been added, because centring uses their current
         /// bounding rect.
         /// </summary>
-        public void CenterAllControl(bool addCloseButton)
+        public void CenterAllControl(bool addCloseButton = true)
         {
             this.CenterAll();
             this.m_AddCloseButton = addCloseButton;
@@ -112,7 +112,7 @@ namespace Controls
             this.m_IsClosed = false;
         }
 
-        public void AddButtonClose(Rect rect, string textToTranslate)
+        public void AddButtonClose(Rect rect, string textToTranslate = "Close")
         {
             TButtonCloseModal control = new TButtonCloseModal(rect, this, textToTranslate);
             this.AddControl(control);

@@ -17,7 +17,7 @@ namespace Controls
         public readonly bool IsDiamond;
         public readonly bool IsEuro;
 
-        public TTextAndPrice(Rect rect, string text, int price, bool isDiamond, bool isEuro) : base(rect)
+        public TTextAndPrice(Rect rect, string text, int price, bool isDiamond, bool isEuro = false) : base(rect)
         {
             this.Text = text;
             this.Price = price;
@@ -25,7 +25,7 @@ namespace Controls
             this.IsEuro = isEuro;
         }
 
-        public static void Draw(Rect rect, string text, string priceAsString, bool isDiamond, bool isEuro)
+        public static void Draw(Rect rect, string text, string priceAsString, bool isDiamond, bool isEuro = false)
         {
             Rect rect2;
             Rect rect3 = THelperRect.SubRectSquaredRight(rect, out rect2);
@@ -73,7 +73,7 @@ namespace Controls
             }
         }
 
-        public static void Draw(Rect rect, string text, int price, bool isDiamond, bool isEuro)
+        public static void Draw(Rect rect, string text, int price, bool isDiamond, bool isEuro = false)
         {
             string str = price.ToString();
             // Whole multiples of one million at or above one million are shown as a translated

@@ -109,9 +109,9 @@ namespace GraphicDescriptor {
 				},
 				() => {
 					if (artifactInstance == null || UnitTemplateData.IsInABox && artifactInstance.IdArtifact != Common.Avatar.TArtifactConst.GOLD)
-						return new TColorTransformHalo (THelperArtifact.QualityAsColor (Common.Avatar.EArtifactInstanceQuality.Common), (uint)20, false);
+						return new TColorTransformHalo (THelperArtifact.QualityAsColor (Common.Avatar.EArtifactInstanceQuality.Common), 20, false);
 					var artifact = TLoaderSingleton.GetSingleton ().RessourceLoader.GetArtifact (artifactInstance.IdArtifact);
-					return new TColorTransformHalo (THelperArtifact.QualityAsColor (artifactInstance.Quality (artifact)), (uint)20, false);
+					return new TColorTransformHalo (THelperArtifact.QualityAsColor (artifactInstance.Quality (artifact)), 20, false);
 				}
 				));
 			s2.List.Add (new Client.CommandRendering.TCommandScale (() => {

@@ -735,7 +735,7 @@ namespace InGameGUI {
 					}
 					m_UnitListTemp.Clear();
 
-					cursorIdVer = Scene.OrderManager.CurrentOrderTree.GetMouseCursorIdVer(selectedList, unitPicked, pickedPositionOrNull, TLoaderSingleton.GetSingleton().RessourceLoader, ref fxIdVerNull);
+					cursorIdVer = Scene.OrderManager.CurrentOrderTree.GetMouseCursorIdVer(selectedList, unitPicked, pickedPositionOrNull, TLoaderSingleton.GetSingleton().RessourceLoader, out fxIdVerNull);
 				}
 				else {
 					fxIdVerNull = 0;
@@ -1060,6 +1060,19 @@ namespace InGameGUI {
 
 		}
 
+		/// <summary>
+		/// The text under the top bar names the selected unit when a single unit other than the
+		/// avatar is selected; it is empty otherwise.
+		/// </summary>
+		private void DrawBars(TKillableList<TUnit> selectedList) {
+			if(selectedList.Count == 1 && !selectedList[0].UnitType.IsAvatar()) {
+				m_GUITextBar.SetText(TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, selectedList[0].UnitType.Name.Key));
+			}
+			else {
+				m_GUITextBar.SetText(string.Empty);
+			}
+		}
+
 		private void DrawTopBarXPLifeMana(TKillableList<TUnit> selectedList) {
 			if(selectedList.Count == 1 && selectedList[0].UnitType.IsAvatar()) {
 				TUnit avatarUnit = selectedList[0];
@@ -1334,7 +1347,7 @@ namespace InGameGUI {
 						{
 							var subTree = m_OpenList[i];
 							bool isTreeEnable = false;
-							if (subTree.IsEnableNow(avatarUnit, TLoaderSingleton.GetSingleton().RessourceLoader, ref ratio))
+							if (subTree.IsEnableNow(avatarUnit, TLoaderSingleton.GetSingleton().RessourceLoader, out ratio))
 							{
 								isTreeEnable = true;
 							}

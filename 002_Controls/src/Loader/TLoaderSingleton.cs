@@ -48,6 +48,12 @@ namespace Loader
         public static string BASE_URL_RECEIVED = string.Empty;
         public static string BASE_URL { get { return BASE_URL_RECEIVED; } }
 
+        /// <summary>
+        /// First argument of GetI18NValue for the texts of the avatar and artifact cards: they are
+        /// keys given by the code.
+        /// </summary>
+        public const bool LANGUAGE_FOR_CARTOON = true;
+
         private static TLoaderSingleton m_This;
 
         /// <summary>

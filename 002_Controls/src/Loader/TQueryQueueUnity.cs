@@ -29,7 +29,7 @@ namespace Loader
 		override protected TQuerySent CreateWebQuery( int paquetCookie, int nbAttempt, Uri uri)
 		{
 				int subLen = -1;
-				byte[] paquet = GetPaquetToSend( paquetCookie, ref subLen);
+				byte[] paquet = GetPaquetToSend( paquetCookie, out subLen);
 				byte[] bytes = new byte[subLen];
 				Array.Copy(paquet,bytes,subLen);
 				

@@ -267,7 +267,7 @@ namespace Loader
 
             // Events wait until all loading is finished so that listeners see the unit type
             // together with its dependencies.
-            if (!TLoaderSingleton.GetSingleton().RessourceLoader.IsDuringLoading() && TConst.GetSingleton() != null)
+            if (!TLoaderSingleton.GetSingleton().RessourceLoader.IsDuringLoading(true, true) && TConst.GetSingleton() != null)
             {
                 while (m_SetUnitTypeLoadedAsDatapackToSendEvent.Count > 0)
                 {
@@ -399,8 +399,8 @@ namespace Loader
             TTriplet<string, int, int> x = base.GetAdvance();
             // Adds preloads that have completed (asked minus still queued or in flight) to the
             // done count, and all preloads plus pending downloads to the total.
-            x.m_Second += m_NbPreloadAsked - (m_BundlePreloadingDico.Count + m_BundleToPreloadList.Count);
-            x.m_Third += m_DicoIdToWWW.Count + m_NbPreloadAsked;
+            x.Second += m_NbPreloadAsked - (m_BundlePreloadingDico.Count + m_BundleToPreloadList.Count);
+            x.Third += m_DicoIdToWWW.Count + m_NbPreloadAsked;
             return x;
         }
 

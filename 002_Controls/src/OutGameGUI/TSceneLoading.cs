@@ -56,10 +56,10 @@ namespace OutGameGUI
 				// Leave a button empty to let the tapjoy button capture a click
 				Rect buttonRect = TapjoyButtonRect();
 
-				if (THelperGUI.Button(THelperRect.CreateRect(0, 0, buttonRect.xMin, 1), TImageConst.Transparent) ||
-					THelperGUI.Button(THelperRect.CreateRect(buttonRect.xMin + buttonRect.width, 0, 1f - (buttonRect.xMin + buttonRect.width), 1), TImageConst.Transparent) ||
-					THelperGUI.Button(THelperRect.CreateRect(buttonRect.xMin, 0, buttonRect.xMin + buttonRect.width, buttonRect.yMin), TImageConst.Transparent) ||
-					THelperGUI.Button(THelperRect.CreateRect(buttonRect.xMin, buttonRect.yMin + buttonRect.height, buttonRect.xMin + buttonRect.width, 0.8f - (buttonRect.yMin + buttonRect.height)), TImageConst.Transparent))
+				if (THelperGUI.Button(new Rect(0, 0, buttonRect.xMin, Screen.height), TImageConst.Transparent) ||
+					THelperGUI.Button(new Rect(buttonRect.xMax, 0, Screen.width - buttonRect.xMax, Screen.height), TImageConst.Transparent) ||
+					THelperGUI.Button(new Rect(buttonRect.xMin, 0, buttonRect.width, buttonRect.yMin), TImageConst.Transparent) ||
+					THelperGUI.Button(new Rect(buttonRect.xMin, buttonRect.yMax, buttonRect.width, 0.8f * Screen.height - buttonRect.yMax), TImageConst.Transparent))
 				{
 					m_CanHide = true;
 				}

@@ -285,14 +285,14 @@ namespace Player
                         if(m_UnitIdLastFeedback != u.Id || m_DateLastFeedback < DateTime.UtcNow.AddSeconds(-30) )
                         {
                             TMobile mobile = new TMobile();
-                            viewOrNull.PlayFX_IFP(idFeedbackFX, targetPositionD, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, ref mobile);
+                            viewOrNull.PlayFX_IFP(idFeedbackFX, targetPositionD, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, out mobile);
                             if (u.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero() != 0)
                             {
                                 // The throttle timestamp is only updated when the unit type has
                                 // its own feedback effect.
                                 m_UnitIdLastFeedback = u.Id;
                                 m_DateLastFeedback = DateTime.UtcNow;
-                                viewOrNull.PlayFX_IFP(u.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetPositionD, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, ref mobile);
+                                viewOrNull.PlayFX_IFP(u.UnitType.RetrieveOnNewOrderFXFeedbackCommand_OrZero(), targetPositionD, new TVector2D(1, 0), 1, new TVector2D(1, 1), null, world, false, out mobile);
                             }
                         }
                     }
@@ -311,6 +311,26 @@ namespace Player
             sendAIRequest.SendAIRequest(commandWithLocalVariable);
         }
 
+
+        /// <summary>
+        /// A skill or object button was pressed. The tree becomes the current one; when it runs at
+        /// once for the single selected unit, its order is sent now on its target (or the unit
+        /// itself), else it waits for the next order given on the map.
+        /// </summary>
+        public void OnOrderTreeUsed(TOrderTree orderTree)
+        {
+            m_CurrentOrderTree = orderTree;
+            if (Scene.SelectionManager.SelectedUnitList.Count == 1)
+            {
+                TUnit unit = Scene.SelectionManager.SelectedUnitList[0];
+                TUnit target;
+                if (orderTree.IsDirectExecution(unit, TLoaderSingleton.GetSingleton().RessourceLoader, out target))
+                {
+                    TUnit targetUnit = target ?? unit;
+                    SendOrder(target, targetUnit.Position2D, true);
+                }
+            }
+        }
 
         public bool SendOrder(TUnit targetUnit, TVector2D targetPosition, bool feedback)
         {

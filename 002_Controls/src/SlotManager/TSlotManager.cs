@@ -209,6 +209,36 @@ namespace SlotManager
             DicoSlotIdToArtifactSlot[slotId] = artifactSlot;
         }
 
+        /// <summary>
+        /// Lays the bag out as square places in 4 columns: one slot for each place of the bag
+        /// (SizeOfBag), filled in bag order with the items that take room, then one place for the
+        /// plus button, returned in rectPlusButton. Bag slot ids are negative (-1 for the first
+        /// place), which Move and CanArtifactBeAssignedToSlot take as the bag.
+        /// </summary>
+        private void DrawAvatarBag(Controls.TAvatarEquipmentViewer avatarEquipmentViewer, UnityEngine.Rect rectBag, bool displayHint, out UnityEngine.Rect rectPlusButton)
+        {
+            TEquipment equipment = avatarEquipmentViewer.AvatarContainer.Equipment;
+            Common.Generic.TList<TArtifactInstance> itemList = new Common.Generic.TList<TArtifactInstance>();
+            if (equipment.Bag != null)
+            {
+                foreach (TEquipmentItem item in equipment.Bag)
+                {
+                    if (!TLoaderSingleton.GetSingleton().RessourceLoader.GetArtifact(item.ArtifactInstance.IdArtifact).NoSpaceNeeded)
+                    {
+                        itemList.Add(item.ArtifactInstance);
+                    }
+                }
+            }
+            int nbPlace = equipment.SizeOfBag() + 1;
+            int nbLine = (nbPlace + 3) / 4;
+            for (int i = 0; i < equipment.SizeOfBag(); i++)
+            {
+                DrawSlot(-1 - i, THelperRect.GridRect(rectBag, 4, nbLine, 0.01f, i % 4, i / 4).SquareCenter(),
+                    i < itemList.Count ? itemList[i] : null, TConst.GetSingleton().Image.Unit.EquipmentIconEmpty, displayHint);
+            }
+            rectPlusButton = THelperRect.GridRect(rectBag, 4, nbLine, 0.01f, (nbPlace - 1) % 4, (nbPlace - 1) / 4);
+        }
+
         private void OnSlotClicked(int slotId, TArtifactInstance artifactInstance)
         {
             m_AvatarEquipmentViewer.OnArtifactSelected(slotId, artifactInstance);

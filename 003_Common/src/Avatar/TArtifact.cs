@@ -229,7 +229,7 @@ namespace Common.Avatar
 		 * Artifact description and wizard ability description.
 		 */
 		public TInterfaceBuilder GetDoc(IGetI18NValue getI18NValue, bool isArcadeMode,
-			bool isSmall, int echelon)
+			bool isSmall, int echelon = 0)
 		{
 			// Combines the subclass doc with the optional static filler; both stack vertically,
 			// either alone is returned as is, none gives null.

@@ -193,6 +193,17 @@ namespace Common.Geom
         }
 
         /// <summary>
+        /// A new son placed at the origin of this mobile, turning and scaling with it, drawn at
+        /// the given ZIndex.
+        /// </summary>
+        public TMobile CreateSon(int zIndex)
+        {
+            TMobile son = new TMobileWithZIndex(zIndex);
+            AddSon(son);
+            return son;
+        }
+
+        /// <summary>
         /// From now on the son is placed relative to this mobile, takes its unit, world, people and
         /// view, and dies with it.
         /// </summary>

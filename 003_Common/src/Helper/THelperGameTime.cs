@@ -16,7 +16,7 @@ namespace Common.Helper
         /// <param name="keepHours">        Keep hours in the output or remove them.</param>
         /// <param name="keepMilliseconds"> Keep hundredths of a second in the output or remove them.</param>
         /// <returns>   hh:mm:ss. </returns>
-        public static string ConvertGameTimeToString(double gameTimeInSeconds, bool keepHours, bool keepMilliseconds)
+        public static string ConvertGameTimeToString(double gameTimeInSeconds, bool keepHours = true, bool keepMilliseconds = true)
         {
             var gameTime = TimeSpan.FromSeconds(gameTimeInSeconds);
 

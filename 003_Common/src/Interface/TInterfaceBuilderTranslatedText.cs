@@ -30,7 +30,7 @@ namespace Common.Interface
         /// <summary>
         /// This is the only place IsFromCode is set; it cannot change afterwards.
         /// </summary>
-        public TInterfaceBuilderTranslatedText(string i18n_Key, bool isFromCode, bool isVerdana)
+        public TInterfaceBuilderTranslatedText(string i18n_Key, bool isFromCode = true, bool isVerdana = false)
         {
             I18N_Key = i18n_Key;
             IsFromCode = isFromCode;

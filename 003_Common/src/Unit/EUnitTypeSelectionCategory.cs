@@ -14,6 +14,7 @@ namespace Common.Unit
         Sticker2,
         Sticker3,
         Sticker4,
-        Polygon
+        Polygon,
+        Footprint
     }
 }

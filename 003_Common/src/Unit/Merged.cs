@@ -433,7 +433,7 @@ namespace Common.Unit
         { 
         }
 
-        public virtual Generic.TList<TSkill> SkillListOrNull(TUnit unit, bool includeLevel0)
+        public virtual Generic.TList<TSkill> SkillListOrNull(TUnit unit, bool includeLevel0 = false)
         {
             return null;
         }

@@ -62,7 +62,7 @@ namespace Common.World
 
         private TList<TRestrictedCollisionSpace> m_Cache;
 
-        public abstract TRuntimeCmd PlayFX_IFP(TCommand command, TVector2D position2D, TVector2D orientation2D, double scale, TVector2D defaultSize, TPeople launcherPeople, bool launchEvenIfInvisible);
+        public abstract TRuntimeCmd PlayFX_IFP(TCommand command, TVector2D position2D, TVector2D orientation2D, double scale, TVector2D defaultSize, TPeople launcherPeople, bool launchEvenIfInvisible = false);
 
         public abstract TKillable PlayMinimapBlip_IFP(TMinimapBlip minimapBlip, TVector2D position2D, TPeople launcherPeople);
 

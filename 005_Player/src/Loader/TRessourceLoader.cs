@@ -1112,7 +1112,7 @@ namespace Player.Loader
             return fxCacheElement.Command;
         }
 
-        public TFXCacheElement GetFX_IFP(int idFXVer, IOnFXLoaded onFXLoaded)
+        public TFXCacheElement GetFX_IFP(int idFXVer, IOnFXLoaded onFXLoaded = null)
         {
             lock (CriticalSection)
             {
@@ -1215,13 +1215,13 @@ namespace Player.Loader
             return message;
         }
 
-        public string GetI18NValue(bool isFromCode, string i18nKey, params object[] args)
+        public string GetI18NValue(bool IsTranslated, string I18NPattern, params object[] I18NParameterList)
         {
             // Keys are trimmed here and in RegisterI18NDico, so both sides match.
-            i18nKey = i18nKey.Trim();
+            I18NPattern = I18NPattern.Trim();
 
             Message.I18N.TMsgI18NDicoItem msgI18NDico;
-            if (m_DicoI18NByKey[CurrentLangageId].TryGetValue(i18nKey, out msgI18NDico) == true)
+            if (m_DicoI18NByKey[CurrentLangageId].TryGetValue(I18NPattern, out msgI18NDico) == true)
             {
                 string s;
                 try
@@ -1230,11 +1230,11 @@ namespace Player.Loader
                     // is not applied to the fallback path below.
                     if (FuncTransformStringToBeDisplayedOrNull != null)
                     {
-                        s = string.Format(CultureInfo.InvariantCulture, FuncTransformStringToBeDisplayedOrNull.Invoke(msgI18NDico.Value), args);
+                        s = string.Format(CultureInfo.InvariantCulture, FuncTransformStringToBeDisplayedOrNull.Invoke(msgI18NDico.Value), I18NParameterList);
                     }
                     else
                     {
-                        s = string.Format(CultureInfo.InvariantCulture, msgI18NDico.Value, args);
+                        s = string.Format(CultureInfo.InvariantCulture, msgI18NDico.Value, I18NParameterList);
                     }
                 }
                 catch (Exception ex)
@@ -1263,11 +1263,11 @@ namespace Player.Loader
             string stringFormat;
             // An unknown key is sent to the server as a new entry, with its core format extracted.
             // The key text itself is shown as the value.
-            THelperStringFormat.ExtractCoreFormat(i18nKey, out stringFormat);
+            THelperStringFormat.ExtractCoreFormat(I18NPattern, out stringFormat);
 
             Message.I18N.TMessageCreateI18NEntry_IFNAsync messageCreateI18NEntry_IFNAsync = new Message.I18N.TMessageCreateI18NEntry_IFNAsync();
-            messageCreateI18NEntry_IFNAsync.Entry = i18nKey;
-            messageCreateI18NEntry_IFNAsync.IsFromCode = isFromCode;
+            messageCreateI18NEntry_IFNAsync.Entry = I18NPattern;
+            messageCreateI18NEntry_IFNAsync.IsFromCode = IsTranslated;
             messageCreateI18NEntry_IFNAsync.StringFormat = stringFormat;
             messageCreateI18NEntry_IFNAsync.IdCampaign = TStorageSingleton.GetSingleton().IdCampaign;
             TStorageSingleton.GetSingleton().SendDataAsync(this, messageCreateI18NEntry_IFNAsync);
@@ -1275,7 +1275,7 @@ namespace Player.Loader
             string value;
             try
             {
-                value = string.Format(CultureInfo.InvariantCulture, i18nKey, args);
+                value = string.Format(CultureInfo.InvariantCulture, I18NPattern, I18NParameterList);
             }
             catch (Exception ex)
             {
@@ -1289,11 +1289,11 @@ namespace Player.Loader
 
             // The raw key is cached as its own value, so the create message is sent only once per
             // key. Admins see the "@" prefix only on this first call.
-            m_DicoI18NByKey[CurrentLangageId][i18nKey] = new Message.I18N.TMsgI18NDicoItem();
-            m_DicoI18NByKey[CurrentLangageId][i18nKey].IsOK = true;
-            m_DicoI18NByKey[CurrentLangageId][i18nKey].Key = i18nKey;
-            m_DicoI18NByKey[CurrentLangageId][i18nKey].Value = i18nKey;
-            m_DicoI18NByKey[CurrentLangageId][i18nKey].CampaignMask = 0;
+            m_DicoI18NByKey[CurrentLangageId][I18NPattern] = new Message.I18N.TMsgI18NDicoItem();
+            m_DicoI18NByKey[CurrentLangageId][I18NPattern].IsOK = true;
+            m_DicoI18NByKey[CurrentLangageId][I18NPattern].Key = I18NPattern;
+            m_DicoI18NByKey[CurrentLangageId][I18NPattern].Value = I18NPattern;
+            m_DicoI18NByKey[CurrentLangageId][I18NPattern].CampaignMask = 0;
 
             return value;
         }
@@ -1518,7 +1518,7 @@ namespace Player.Loader
             return unitType;
         }
 
-        public TUnitTypeCacheElement GetUnitType_IFP(int idUnitTypeVer, IOnUnitTypeLoaded onUnitTypeLoaded)
+        public TUnitTypeCacheElement GetUnitType_IFP(int idUnitTypeVer, IOnUnitTypeLoaded onUnitTypeLoaded = null)
         {
             lock (CriticalSection)
             {

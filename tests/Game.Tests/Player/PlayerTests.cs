@@ -7,21 +7,22 @@ using Client.View;
 using Common;
 using Common.CommandBase;
 using Common.CommandProtocol;
+using Common.Delaunay;
 using Common.Generic;
 using Common.Geom;
 using Common.Helper;
+using Common.Lib;
 using Common.ODX;
+using Common.Protocol;
 using Common.Server;
 using Common.Unit;
 using Common.World;
+using Message.Common;
 using Message.DataPack;
 using Message.Image;
+using Message.Map;
 using Message.Ressource;
 using Message.Unit;
-using Common.Lib;
-using Common.Protocol;
-using Message.Common;
-using Message.Map;
 using Player.Loader;
 using Player.Map;
 using Player.OrderTree;
@@ -36,7 +37,7 @@ namespace Game.Tests
     /// </summary>
     public class PlayerTests
     {
-        #region Loader doubles (the engine-side loaders live in 002_Controls)
+        #region Doubles for the engine side (002_Controls) and the server
 
         /// <summary>
         /// Keeps every query it is given; nothing goes to a server.
@@ -275,7 +276,7 @@ namespace Game.Tests
             data.Speed = 2;
             data.LifePoints = 10;
             TUnitType unitType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), 9200, 9200);
-            unitType.CreateUnit(source, people, new TVector2D(5, 5), new TVector2D(1, 0), 1.0, -1);
+            unitType.CreateUnit(source, people, new TVector2D(5, 5), new TVector2D(1, 0), 1.0, -1).Start();
             TMessageGetMap map = new TMessageGetMap();
             map.IdMapVer = 500;
             map.Size = new TVector2D(40, 40);
@@ -297,17 +298,25 @@ namespace Game.Tests
             Assert.Equal(1, nbLoadingEnded);
             TUnit unit = Assert.Single(handler.WorldMaster.UnitList);
             Assert.True(unit.Position2D.IsClose(new TVector2D(5, 5), 0.01));
+            // A move order and its path, as the client's order tree sends them.
+            TWorld world = handler.WorldMaster;
+            TVector2D destination = new TVector2D(15, 5);
             TCommandCreateOrder order = new TCommandCreateOrder(unit.Id);
             order.OrderType = TAIConst.OrderMoveWithDestination;
-            order.SetDestination(new TVector2D(15, 5));
-            handler.WorldMaster.ExecuteWithinWriterLock(() => order.ExecuteAtomic(handler.WorldMaster));
+            order.SetDestination(destination);
+            TTrajectory trajectory = new TTrajectory(destination);
+            trajectory.Init(new TDelaunayCurve(unit.Position2D, destination, 0), world.Scheduler.GameTimeInSeconds, unit.UnitType.RetrieveSpeed(unit), unit.Orientation2D, true, unit.UnitType.RetrieveRadius());
+            TCommandSetTrajectory path = new TCommandSetTrajectory();
+            path.SetTrajectory = true;
+            path.UnitId = unit.Id;
+            path.Trajectory = trajectory.Save();
+            world.ExecuteWithinWriterLock(() => { order.ExecuteAtomic(world); path.ExecuteAtomic(world); });
             handler.WorldMaster.Scheduler.SetGameSpeed(10);
             for (int i = 0; i < 60; i++)
             {
                 System.Threading.Thread.Sleep(5);
                 TThreadScheduler.GetSingleton().Tick();
             }
-            Console.WriteLine("DBG order " + (unit.FirstOrder==null?"null":unit.FirstOrder.OrderType.ToString()) + " state " + (unit.State==null?"null":unit.State.StateType.Mnemonic) + " t=" + handler.WorldMaster.Scheduler.GameTimeInSeconds + " pos " + unit.Position2D.X + " started " + unit.IsStarted);
             Assert.True(unit.Position2D.X > 6);
             handler.Stop();
         }

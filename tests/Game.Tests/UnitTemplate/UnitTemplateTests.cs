@@ -18,6 +18,10 @@ using UnitTemplate.ScenarioType;
 using UnitTemplate.UnitType;
 using Xunit;
 
+// Each test class builds its own TODX, and the newest one becomes the process-wide singleton that
+// the game code reads (TODX.GetSingleton), so test classes must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
     /// <summary>
@@ -57,9 +61,10 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A 40x40 master world, loaded from a save like a map, running ten times faster.
+        /// A 40x40 master world, loaded from a save like a map. A tick advances the game by at most
+        /// 0.2 s times the game speed.
         /// </summary>
-        private static TWorld World()
+        private static TWorld World(double gameSpeed)
         {
             ODX();
             TWorld world = new TWorld("test", true, false, 1, 2, null, new TConstTuning());
@@ -67,13 +72,16 @@ namespace Game.Tests
             saveWorld.Size = new TVector2D(40, 40);
             saveWorld.WorldData = new TWorldData();
             world.LoadSavedWorld(saveWorld);
-            world.Scheduler.SetGameSpeed(10);
+            world.Scheduler.SetGameSpeed(gameSpeed);
             return world;
         }
 
-        private static void Tick(TWorld world, int nbTick)
+        /// <summary>
+        /// Ticks until the condition holds, for at most 1000 ticks.
+        /// </summary>
+        private static void TickUntil(TWorld world, System.Func<bool> condition)
         {
-            for (int i = 0; i < nbTick; i++)
+            for (int i = 0; i < 1000 && !condition(); i++)
             {
                 Thread.Sleep(5);
                 world.Scheduler.Tick();
@@ -112,7 +120,7 @@ namespace Game.Tests
         [Fact]
         public void MoverOrderedToADestinationMovesThereOverTicksThenRests()
         {
-            TWorld world = World();
+            TWorld world = World(10);
             TUnit unit = CreateMover(world, world.CreateNewPeople(1, 255, 0, 0, true), 9001, new TVector2D(5, 5));
             TVector2D destination = new TVector2D(15, 5);
             TCommandCreateOrder createOrder = new TCommandCreateOrder(unit.Id);
@@ -130,10 +138,13 @@ namespace Game.Tests
             commandSetTrajectory.Trajectory = trajectory.Save();
             world.ExecuteWithinWriterLock(() => commandSetTrajectory.ExecuteAtomic(world));
 
-            Tick(world, 15);
-            Assert.InRange(unit.Position2D.X, 5.5, 14.5);
-            Tick(world, 150);
-            Assert.True(unit.Position2D.IsClose(destination, 0.2));
+            // One tick moves it at most 2 s * speed 2 = 4.
+            TickUntil(world, () => unit.Position2D.X > 5);
+            Assert.InRange(unit.Position2D.X, 5, 9.01);
+            Assert.Equal("M", unit.State.StateType.Mnemonic);
+            TickUntil(world, () => unit.FirstOrder == null);
+            // The order ends once the unit is within its own radius of the destination.
+            Assert.True(unit.Position2D.IsClose(destination, unit.UnitType.RetrieveRadius()));
             Assert.Null(unit.FirstOrder);
             Assert.Equal("Z", unit.State.StateType.Mnemonic);
         }
@@ -145,7 +156,7 @@ namespace Game.Tests
         [Fact]
         public void ShooterWeaponDamagesAnEnemyUntilItDies()
         {
-            TWorld world = World();
+            TWorld world = World(1.5);
             TUnit target = CreateMover(world, world.CreateNewPeople(2, 0, 0, 255, false), 9002, new TVector2D(7, 5));
             TUnitTemplateDataMoverShooter data = new TUnitTemplateDataMoverShooter();
             data.IdUnitTypeVer = 9003;
@@ -169,26 +180,25 @@ namespace Game.Tests
             createOrder.UnitRefId = target.Id;
             world.ExecuteWithinWriterLock(() => createOrder.ExecuteAtomic(world));
 
-            for (int i = 0; i < 200 && THelperPV.GetPV(target) == 12; i++)
-                Tick(world, 1);
-            Assert.False(target.Killed);
+            // A tick lasts at most 0.3 s of game, less than one 0.4 s shot.
+            TickUntil(world, () => THelperPV.GetPV(target) != 12);
             Assert.Equal(7, THelperPV.GetPV(target));
-            for (int i = 0; i < 400 && !target.Killed; i++)
-                Tick(world, 1);
+            TickUntil(world, () => target.Killed);
             Assert.True(target.Killed);
         }
 
         [Fact]
         public void CharmChangesTheStatItNamesAndEndsWhenItsTimeIsOver()
         {
-            TWorld world = World();
+            TWorld world = World(4);
             TUnit unit = CreateMover(world, world.CreateNewPeople(1, 255, 0, 0, true), 9004, new TVector2D(5, 5));
             TCharmTypeDexterityBonus charmType = new TCharmTypeDexterityBonus(2.0, 0, 3, null);
             world.ExecuteWithinWriterLock(() => unit.LaunchCharm(charmType, 0, false, null));
             Assert.Equal(13, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
-            Tick(world, 10);
+            // A tick lasts at most 0.8 s of game.
+            TickUntil(world, () => world.Scheduler.GameTimeInSeconds >= 1.0);
             Assert.Equal(13, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
-            Tick(world, 30);
+            TickUntil(world, () => world.Scheduler.GameTimeInSeconds >= 2.5);
             Assert.Equal(10, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
             Assert.Empty(unit.CharmListOrNull);
         }

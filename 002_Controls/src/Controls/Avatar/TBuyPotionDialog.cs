@@ -30,7 +30,7 @@ namespace Controls.Avatar
 			m_Artifact = artifact;
             Rect rect = THelperRect.CreateRect(0.2f, 0.2f, 0.7f, 0.45f);
 
-			AddControl(new TLabel(THelperRect.SubRect(rect, 0.0f, 0.0f, 0.6f,0.2f), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Buy {0}", Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(artifact.IdI18NKey))));
+			AddControl(new TLabel(THelperRect.SubRect(rect, 0.0f, 0.0f, 0.6f,0.2f), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Buy {0}", Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(artifact.IdI18NKey))));
 
 			Rect rectDoc = THelperRect.SubRect(rect, 0.6f, 0.0f, 0.4f, 0.2f);
 			AddControl(new TBox(THelperRect.Grow(rectDoc,5)));
@@ -48,12 +48,12 @@ namespace Controls.Avatar
 
 			if (m_AvatarContainer.IsUnit())
 			{
-				AddControl(new TLabel(THelperRect.CreateRect(0.2f, 0.65f, 0.5f, 0.1f), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Bonus: your Avatar will be healed")));
-				AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.7f, 0.65f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Close"), Close));
+				AddControl(new TLabel(THelperRect.CreateRect(0.2f, 0.65f, 0.5f, 0.1f), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Bonus: your Avatar will be healed")));
+				AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.7f, 0.65f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Close"), Close));
 			}
 			else
 			{
-				AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.45f, 0.65f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Close"), Close));
+				AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.CreateRect(0.45f, 0.65f, 0.2f, 0.1f)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Close"), Close));
 			}
 			Modal.CenterAllControl();
         }
@@ -68,11 +68,11 @@ namespace Controls.Avatar
 			}
 			else
 			{
-				AddControl(new TLabel(THelperRect.SubRect(rest, 0, 0, 0.4f, 1), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("{0} + {1} Free", quantity, freeQuantity)));
+				AddControl(new TLabel(THelperRect.SubRect(rest, 0, 0, 0.4f, 1), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "{0} + {1} Free", quantity, freeQuantity)));
 			}
 			AddControl(new TTextAndPrice(THelperRect.SubRect(rest, 0.4f, 0, 0.3f, 1), null, quantity * price, true, false));
 			// The lambda captures this call's parameters, so each button buys its own pack.
-			AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.SubRect(rest, 0.7f, 0, 0.3f, 1)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue("Buy"), () => Buy(quantity + freeQuantity, quantity * price)));
+			AddControl(new TButton(THelperRect.CreateButtonRect(THelperRect.SubRect(rest, 0.7f, 0, 0.3f, 1)), Loader.TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Buy"), () => Buy(quantity + freeQuantity, quantity * price)));
 		}
 
 		void Buy(int quantity, int price)

@@ -1,0 +1,115 @@
+// Stands in for the game's server: the users, avatars, diamonds and campaign progress it holds in memory.
+using System;
+using System.Collections.Generic;
+
+using Common.Generic;
+using Message.User;
+
+namespace GameServer
+{
+    /// <summary>
+    /// One avatar of a user and the maps it finished, per difficulty.
+    /// </summary>
+    public class TServerAvatar
+    {
+        public int Id;
+        public string Name;
+        public int IdAvatarUnitType;
+        public int IdCampaign;
+        public DateTime CreationDate;
+        public int Level;
+        public int XP;
+        public Dictionary<int, bool[]> CompletedMaps = new Dictionary<int, bool[]>();
+    }
+
+    /// <summary>
+    /// One user, created on its first TMessageCheckUnity.
+    /// </summary>
+    public class TServerUser
+    {
+        public int UserId;
+        public string UnityId;
+        public string AuthenticationData;
+        public string Login;
+        public int Diamond;
+        public DateTime LastLoginDay;
+        public int ConsecutiveDaysCount;
+        public TMsgStructUserConfig Config;
+        public int IdDefaultAvatar;
+        public List<TServerAvatar> Avatars = new List<TServerAvatar>();
+        public Dictionary<string, int> Statistics = new Dictionary<string, int>();
+        public List<int> BigBrotherActions = new List<int>();
+    }
+
+    /// <summary>
+    /// All users, by id and by device id. Ids start above the anonymous user (23).
+    /// </summary>
+    public class TServerState
+    {
+        private Dictionary<int, TServerUser> m_UserById = new Dictionary<int, TServerUser>();
+        private Dictionary<string, TServerUser> m_UserByUnityId = new Dictionary<string, TServerUser>();
+        private int m_NextUserId = 1000;
+        private int m_NextAvatarId = 1;
+        private int m_NextTrackingId = 1;
+
+        public object Lock = new object();
+
+        public int NewTrackingId()
+        {
+            return m_NextTrackingId++;
+        }
+
+        /// <summary>
+        /// The user of a packet: null unless its id and authentication data match.
+        /// </summary>
+        public TServerUser Authenticate(Common.Server.TMsgStructUserAuth userAuth)
+        {
+            TServerUser user;
+            if (userAuth != null && m_UserById.TryGetValue(userAuth.UserId, out user) && user.AuthenticationData == userAuth.AuthenticateData)
+            {
+                return user;
+            }
+            return null;
+        }
+
+        public TServerUser FindByUnityId(string unityId)
+        {
+            TServerUser user;
+            m_UserByUnityId.TryGetValue(unityId, out user);
+            return user;
+        }
+
+        public TServerUser CreateUser(string unityId, int diamond)
+        {
+            TServerUser user = new TServerUser();
+            user.UserId = m_NextUserId++;
+            user.UnityId = unityId;
+            user.AuthenticationData = Guid.NewGuid().ToString("N");
+            user.Login = "Player" + user.UserId;
+            user.Diamond = diamond;
+            m_UserById[user.UserId] = user;
+            m_UserByUnityId[unityId] = user;
+            // The user's own avatar, outside any campaign (TMessageGetDefaultAvatar).
+            user.IdDefaultAvatar = CreateAvatar(user, 0, user.Login, 0).Id;
+            return user;
+        }
+
+        public TServerAvatar CreateAvatar(TServerUser user, int idAvatarUnitType, string name, int idCampaign)
+        {
+            TServerAvatar avatar = new TServerAvatar();
+            avatar.Id = m_NextAvatarId++;
+            avatar.Name = name;
+            avatar.IdAvatarUnitType = idAvatarUnitType;
+            avatar.IdCampaign = idCampaign;
+            avatar.CreationDate = DateTime.UtcNow;
+            avatar.Level = 1;
+            user.Avatars.Add(avatar);
+            return avatar;
+        }
+
+        public TServerAvatar FindAvatar(TServerUser user, int idAvatar)
+        {
+            return user == null ? null : user.Avatars.Find(a => a.Id == idAvatar);
+        }
+    }
+}
