@@ -131,7 +131,7 @@ namespace GameServer
             }
             if (message is TMessageUpdateTrackingAsync || message is TMessageAssertAsync)
             {
-                m_Logger.Log(1, () => "Client report: " + m_ODX.SerializeObjectToString(message, new TODXEncoderAsStringOneLine()));
+                m_Logger.Log(1, () => "Client report: " + TODX.GetSingleton().SerializeObjectToString(message, new TODXEncoderAsStringOneLine()));
                 return message;
             }
             TMessage resource = AnswerResource(message);
@@ -232,7 +232,8 @@ namespace GameServer
             if (message is TMessageGetMap)
             {
                 int id = (message as TMessageGetMap).IdMapVer;
-                return (TMessage)m_Data.Assets.Maps.Find(m => m.IdMapVer == id) ?? Error("No map " + id);
+                TServerMap map = m_Data.Assets.Maps.Find(m => m.Map.IdMapVer == id);
+                return map != null ? map.Map : Error("No map " + id);
             }
             return null;
         }
@@ -403,7 +404,7 @@ namespace GameServer
             bool allCompleted = true;
             foreach (TMsgStructCampaignMap map in m_Data.Campaign.Maps)
             {
-                TMsgStructCampaignMap avatarMap = m_ODX.Clone(map);
+                TMsgStructCampaignMap avatarMap = TODX.GetSingleton().Clone(map);
                 bool[] completed;
                 avatar.CompletedMaps.TryGetValue(map.IdCampaignMap, out completed);
                 avatarMap.CompletedEasy = completed != null && completed[0];
@@ -429,6 +430,7 @@ namespace GameServer
                 item.Value = key;
                 item.IsOK = true;
                 m_Data.Texts.List.Add(item);
+                m_Logger.Log(0, () => "New I18N entry " + item.Id + ": " + key);
             }
         }
 

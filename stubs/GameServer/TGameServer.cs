@@ -20,11 +20,12 @@ namespace GameServer
 {
     /// <summary>
     /// Listens on http://localhost:port/ for POST /QueryQueue.ashx and GET /FileDownloader.ashx.
-    /// One request is served at a time.
+    /// One request is served at a time. Packets are read and written with TODX.GetSingleton(), as
+    /// the project's own serializers do (TODXFastSerializer's pool always uses it), so a client
+    /// started in the same process after the server shares its type ids.
     /// </summary>
     public partial class TGameServer
     {
-        private TODX m_ODX;
         private TServerData m_Data;
         private TServerState m_State;
         private ILog m_Logger;
@@ -32,9 +33,11 @@ namespace GameServer
         private Thread m_Thread;
         private string m_BaseUrl;
 
+        /// <summary>
+        /// odx is the TODX the data was read with (Program.CreateODX).
+        /// </summary>
         public TGameServer(TODX odx, TServerData data, int port, ILog logger)
         {
-            m_ODX = odx;
             m_Data = data;
             m_State = new TServerState();
             m_Logger = logger;
@@ -96,7 +99,13 @@ namespace GameServer
             {
                 MemoryStream input = new MemoryStream();
                 context.Request.InputStream.CopyTo(input);
-                body = Encoding.UTF8.GetBytes(AnswerQueryQueue(input.ToArray()));
+                string answer = AnswerQueryQueue(input.ToArray());
+                if (answer == null)
+                {
+                    context.Response.StatusCode = 400;
+                    return;
+                }
+                body = Encoding.UTF8.GetBytes(answer);
             }
             else if (path == "/FileDownloader.ashx")
             {
@@ -114,11 +123,18 @@ namespace GameServer
 
         /// <summary>
         /// Body: Compress(SerializeFastBinary(TPaquetQueryList)). Reply: Base64 text of
-        /// Compress(SerializeFastBinary(TPaquetResponseList)), one response per query.
+        /// Compress(SerializeFastBinary(TPaquetResponseList)), one response per query; null for a
+        /// body that is not exactly one packet.
         /// </summary>
         public string AnswerQueryQueue(byte[] body)
         {
-            TPaquetQueryList paquet = m_ODX.DeserializeFastBinary(new TCompressor().DeCompress(body))[0] as TPaquetQueryList;
+            TList<TSuper> objectList = TODX.GetSingleton().DeserializeFastBinary(new TCompressor().DeCompress(body));
+            TPaquetQueryList paquet = objectList.Count == 1 ? objectList[0] as TPaquetQueryList : null;
+            if (paquet == null)
+            {
+                m_Logger.Log(-1, () => "Bad packet: " + body.Length + " bytes, " + objectList.Count + " objects");
+                return null;
+            }
             TPaquetResponseList responseList = new TPaquetResponseList();
             responseList.PaquetCookie = paquet.PaquetCookie;
             responseList.List = new TList<TResponse>();
@@ -141,7 +157,7 @@ namespace GameServer
                     responseList.List.Add(response);
                 }
             }
-            return Convert.ToBase64String(new TCompressor().Compress(m_ODX.SerializeFastBinary(responseList)));
+            return Convert.ToBase64String(new TCompressor().Compress(TODX.GetSingleton().SerializeFastBinary(responseList)));
         }
 
         private Message.Base.TMessageError Error(string error)
@@ -167,7 +183,7 @@ namespace GameServer
                     language.IdLangage = m_Data.Texts.IdLangage;
                     language.List = m_Data.Texts.List;
                     dico.ListOfAllLanguages.Add(language);
-                    return new TCompressor().Compress(m_ODX.SerializeVerboseBinary(dico));
+                    return new TCompressor().Compress(TODX.GetSingleton().SerializeVerboseBinary(dico));
                 }
             }
             if (type == "img" || type == "minimap")
@@ -185,7 +201,7 @@ namespace GameServer
                     item.BinaryData = m_Data.PlaceholderPng;
                     group.List.Add(item);
                 }
-                return m_ODX.SerializeVerboseBinary(group);
+                return TODX.GetSingleton().SerializeVerboseBinary(group);
             }
             return null;
         }

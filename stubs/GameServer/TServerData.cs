@@ -74,7 +74,17 @@ namespace GameServer
         public TList<TMessageGetAnimation> Animations;
         public TList<TMessageGetFX> FXList;
         public TList<TMessageGetArtifact> Artifacts;
-        public TList<TMessageGetMap> Maps;
+        public TList<TServerMap> Maps;
+    }
+
+    /// <summary>
+    /// One map: the reply, whose two compressed parts are made at start from SavedWorld as the
+    /// project splits a world (TSaveWorld.SerializeCompressedSplit; people 1 is neutral).
+    /// </summary>
+    public class TServerMap
+    {
+        public TMessageGetMap Map;
+        public Common.World.TSaveWorld SavedWorld;
     }
 
     /// <summary>
@@ -119,6 +129,10 @@ namespace GameServer
                 {
                     throw new InvalidDataException("Assets.json: FX " + fx.IdFXVer + " is not a command: " + string.Join(", ", errorList));
                 }
+            }
+            foreach (TServerMap map in data.Assets.Maps)
+            {
+                map.SavedWorld.SerializeCompressedSplit(out map.Map.CompressedSavedWorldMain, out map.Map.CompressedSavedWorldNeutral);
             }
             data.Texts = reader.ReadFile<TServerTexts>(Path.Combine(folder, "I18N.json"));
             data.PlaceholderPng = File.ReadAllBytes(Path.Combine(folder, "Placeholder.png"));

@@ -35,8 +35,6 @@ namespace UnityEngine
         public string name = string.Empty;
         public TextAnchor alignment;
         public bool wordWrap;
-        public Font font;
-        public int fontSize;
         public GUIStyleState normal = new GUIStyleState();
         public GUIStyleState active = new GUIStyleState();
 
@@ -49,8 +47,6 @@ namespace UnityEngine
             name = other.name;
             alignment = other.alignment;
             wordWrap = other.wordWrap;
-            font = other.font;
-            fontSize = other.fontSize;
             normal = other.normal;
             active = other.active;
         }
@@ -122,8 +118,19 @@ namespace UnityEngine
         /// <summary>Click points queued by the host or a test, taken by the first enabled button they fall in.</summary>
         public static readonly List<Vector2> QueuedClicks = new List<Vector2>();
 
+        /// <summary>
+        /// Told of each text drawn (label, box, text area, button) with its rectangle in screen GUI
+        /// space and whether it is a button that takes clicks; set by the host to follow the GUI.
+        /// </summary>
+        public static System.Action<Rect, string, bool> Drawn;
+
         private static readonly Stack<Vector2> m_ScrollOffsets = new Stack<Vector2>();
         private static Vector2 m_Offset;
+
+        private static void OnDrawn(Rect position, string text, bool isClickable)
+        {
+            Drawn?.Invoke(new Rect(position.x + m_Offset.x, position.y + m_Offset.y, position.width, position.height), text, isClickable);
+        }
 
         public static bool Button(Rect position, string text)
         {
@@ -132,6 +139,7 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text, GUIStyle style)
         {
+            OnDrawn(position, text, enabled);
             if (!enabled)
             {
                 return false;
@@ -150,14 +158,17 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text)
         {
+            OnDrawn(position, text, false);
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            OnDrawn(position, text, false);
         }
 
         public static void Box(Rect position, string text, GUIStyle style)
         {
+            OnDrawn(position, text, false);
         }
 
         public static void DrawTexture(Rect position, Texture image)
@@ -166,11 +177,13 @@ namespace UnityEngine
 
         public static string TextArea(Rect position, string text)
         {
+            OnDrawn(position, text, false);
             return text;
         }
 
         public static string TextArea(Rect position, string text, GUIStyle style)
         {
+            OnDrawn(position, text, false);
             return text;
         }
 

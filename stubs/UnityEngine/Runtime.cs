@@ -1,6 +1,8 @@
 // Stands in for the Unity engine: application, screen, device, time, input and saved preferences.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -43,6 +45,9 @@ namespace UnityEngine
         /// <summary>Name of the last level asked for; no level is loaded here.</summary>
         public static string loadedLevelName = string.Empty;
 
+        /// <summary>The level LoadLevel asked for, until the host has loaded it (then null).</summary>
+        public static string levelToLoad;
+
         /// <summary>Set once Quit was asked for; the host ends the program.</summary>
         public static bool isQuitRequested;
 
@@ -61,6 +66,7 @@ namespace UnityEngine
         public static void LoadLevel(string name)
         {
             loadedLevelName = name;
+            levelToLoad = name;
         }
 
         public static void Quit()
@@ -144,24 +150,58 @@ namespace UnityEngine
         public static float deltaTime = 1f / 60;
     }
 
-    /// <summary>Values kept under string keys for the program's life.</summary>
+    /// <summary>
+    /// Values kept under string keys, saved by Save to PlayerPrefs.txt beside the program and read
+    /// back from it at the first use.
+    /// </summary>
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
+        private static Dictionary<string, int> m_Ints;
+
+        private static string FilePath
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt"); }
+        }
+
+        private static Dictionary<string, int> Ints
+        {
+            get
+            {
+                if (m_Ints == null)
+                {
+                    m_Ints = new Dictionary<string, int>();
+                    if (File.Exists(FilePath))
+                    {
+                        foreach (string line in File.ReadAllLines(FilePath))
+                        {
+                            int separator = line.LastIndexOf('=');
+                            m_Ints[line.Substring(0, separator)] = int.Parse(line.Substring(separator + 1), CultureInfo.InvariantCulture);
+                        }
+                    }
+                }
+                return m_Ints;
+            }
+        }
 
         public static int GetInt(string key)
         {
             int value;
-            return m_Ints.TryGetValue(key, out value) ? value : 0;
+            return Ints.TryGetValue(key, out value) ? value : 0;
         }
 
         public static void SetInt(string key, int value)
         {
-            m_Ints[key] = value;
+            Ints[key] = value;
         }
 
         public static void Save()
         {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, int> pair in Ints)
+            {
+                lines.Add(pair.Key + "=" + pair.Value.ToString(CultureInfo.InvariantCulture));
+            }
+            File.WriteAllLines(FilePath, lines);
         }
     }
 

@@ -127,13 +127,13 @@ namespace Common.Compress
 
         TCompressorBuffers m_CompressorBuffers;
 
+        internal static int BUFFER_SIZE = 2000;
+
         /// <summary>
         /// Shared by every instance when USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM is set; every use is
         /// done under a lock on it.
         /// </summary>
         static TCompressorBuffers m_StaticCompressorBuffers = new TCompressorBuffers();
-
-        internal static int BUFFER_SIZE = 2000;
 
         public static void ClearCompressorBuffers()
         {

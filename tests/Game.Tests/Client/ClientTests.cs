@@ -39,19 +39,14 @@ namespace Game.Tests
         private static TODX m_ODX;
 
         /// <summary>
-        /// One TODX with Common's, Message's and Client's types, in SPageStart's order.
+        /// One TODX with Common's, Message's and Client's types, in SPageStart's order; built again
+        /// when another test class made its own, since the game code reads TODX.GetSingleton().
         /// </summary>
         private static TODX ODX()
         {
             lock (m_Lock)
             {
-                if (m_ODX == null)
-                {
-                    m_ODX = new TODX(new TODXDatabase(), null);
-                    Common.RegisterCommon.RegisterAll(m_ODX);
-                    Message.RegisterMessage.RegisterAll(m_ODX);
-                    RegisterClient.RegisterAll(m_ODX);
-                }
+                m_ODX = TGameODX.Get();
                 return m_ODX;
             }
         }
@@ -70,9 +65,12 @@ namespace Game.Tests
             TCommandIconInGUI icon = new TCommandIconInGUI();
             icon.Image = 42;
             icon.DisplayCountdown = true;
+            // FX come from the server as ODX text.
             foreach (TSuper super in new TSuper[] { ellipse, icon })
             {
-                TList<TSuper> back = odx.DeserializeFastBinary(odx.SerializeFastBinary(super));
+                TList<string> errorList;
+                TList<TSuper> back = odx.DeserializeObjectListFromString(odx.SerializeObjectToString(super), out errorList);
+                Assert.Empty(errorList);
                 Assert.True(odx.AreClones(super, back[0]));
             }
         }

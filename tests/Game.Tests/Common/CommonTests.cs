@@ -24,17 +24,13 @@ namespace Game.Tests
         private static TODX m_ODX;
 
         /// <summary>
-        /// A TODX with Common's types, registered as SPageStart does.
+        /// The TODX with Common's types, registered as SPageStart does.
         /// </summary>
         private static TODX ODX()
         {
             lock (m_Lock)
             {
-                if (m_ODX == null)
-                {
-                    m_ODX = new TODX(new TODXDatabase(), null);
-                    RegisterCommon.RegisterAll(m_ODX);
-                }
+                m_ODX = TGameODX.Get();
                 return m_ODX;
             }
         }
@@ -48,13 +44,26 @@ namespace Game.Tests
             public int Value;
         }
 
-        [Fact]
-        public void CompressThenDecompressGivesTheInputBack()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CompressThenDecompressGivesTheInputBack(bool useSharedBuffers)
         {
-            byte[] input = Encoding.UTF8.GetBytes(new string('a', 3000) + "the end of a long message");
-            byte[] compressed = new TCompressor().Compress(input);
-            Assert.True(compressed.Length < input.Length);
-            Assert.Equal(input, new TCompressor().DeCompress(compressed));
+            // The client sets USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM, which makes every compressor use
+            // the static shared buffers.
+            bool old = TSuper.USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM;
+            TSuper.USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM = useSharedBuffers;
+            try
+            {
+                byte[] input = Encoding.UTF8.GetBytes(new string('a', 3000) + "the end of a long message");
+                byte[] compressed = new TCompressor().Compress(input);
+                Assert.True(compressed.Length > 0 && compressed.Length < input.Length);
+                Assert.Equal(input, new TCompressor().DeCompress(compressed));
+            }
+            finally
+            {
+                TSuper.USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM = old;
+            }
         }
 
         [Fact]

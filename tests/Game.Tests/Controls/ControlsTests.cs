@@ -30,6 +30,16 @@ namespace Game.Tests
             public override void DoOnGUI() { Calls.Add("gui"); }
         }
 
+        /// <summary>
+        /// What SPageStart.Start sets up before the first scene, with a server address that
+        /// answers nothing.
+        /// </summary>
+        private static void StartProgram()
+        {
+            TGameODX.Get();
+            Loader.TLoaderSingleton.BASE_URL_RECEIVED = "http://localhost:1";
+        }
+
         private static void Frame()
         {
             TScene.CurrentScene.OnUpdate(null, 1);
@@ -39,7 +49,7 @@ namespace Game.Tests
         [Fact]
         public void SceneStack_TheTopSceneIsShownAndGetsTheFrames()
         {
-            Loader.TLoaderSingleton.BASE_URL_RECEIVED = "http://localhost:1";
+            StartProgram();
             TNotedScene first = new TNotedScene();
             TNotedScene second = new TNotedScene();
             TNotedScene third = new TNotedScene();

@@ -23,12 +23,7 @@ namespace Game.Tests
         {
             lock (m_Lock)
             {
-                if (m_ODX == null)
-                {
-                    m_ODX = new TODX(new TODXDatabase(), null);
-                    Common.RegisterCommon.RegisterAll(m_ODX);
-                    Message.RegisterMessage.RegisterAll(m_ODX);
-                }
+                m_ODX = TGameODX.Get();
                 return m_ODX;
             }
         }

@@ -158,21 +158,13 @@ namespace Game.Tests
         {
             lock (m_Lock)
             {
-                if (m_ODX == null)
-                {
-                    m_ODX = new TODX(new TODXDatabase(), null);
-                    Common.RegisterCommon.RegisterAll(m_ODX);
-                    Message.RegisterMessage.RegisterAll(m_ODX);
-                    Client.RegisterClient.RegisterAll(m_ODX);
-                    UnitTemplate.RegisterUnitTemplate.RegisterAll(m_ODX);
-                    UnitTemplate.RegisterUnitTemplate.CreateGlobalObjects(m_ODX);
-                    Player.RegisterPlayer.RegisterAll(m_ODX);
-                    TConst constants = new TConst();
-                    constants.FX = new TConstFX();
-                    constants.Campaign1 = new TConstCampaign();
-                    constants.Campaign1.Tuning = new TConstTuning();
-                    TConst.Init(constants);
-                }
+                m_ODX = TGameODX.Get();
+                TConst constants = new TConst();
+                constants.FX = new TConstFX();
+                constants.Campaign1 = new TConstCampaign();
+                constants.Campaign1.Tuning = new TConstTuning();
+                constants.Campaign2 = constants.Campaign1;
+                TConst.Init(constants);
                 return m_ODX;
             }
         }

@@ -49,14 +49,7 @@ namespace Game.Tests
         /// </summary>
         private static TODX ODX()
         {
-            if (m_ODX == null || TODX.GetSingleton() != m_ODX)
-            {
-                m_ODX = new TODX(new TODXDatabase(), null);
-                Common.RegisterCommon.RegisterAll(m_ODX);
-                Message.RegisterMessage.RegisterAll(m_ODX);
-                UnitTemplate.RegisterUnitTemplate.RegisterAll(m_ODX);
-                UnitTemplate.RegisterUnitTemplate.CreateGlobalObjects(m_ODX);
-            }
+            m_ODX = TGameODX.Get();
             return m_ODX;
         }
 
