@@ -192,7 +192,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Assets looked up by id in Data/Assets.json; null when the message is not one of them.
+        /// Assets looked up by id in Data/Assets.json and Data/UnitTypes.json; null when the message is not one of them.
         /// </summary>
         private TMessage AnswerResource(TMessage message)
         {
@@ -228,6 +228,11 @@ namespace GameServer
             {
                 int id = (message as TMessageGetArtifact).Id;
                 return (TMessage)m_Data.Assets.Artifacts.Find(a => a.Id == id) ?? Error("No artifact " + id);
+            }
+            if (message is TMessageGetUnitType)
+            {
+                int id = (message as TMessageGetUnitType).IdUnitTypeVer;
+                return (TMessage)m_Data.UnitTypes.Find(u => u.IdUnitTypeVer == id) ?? Error("No unit type " + id);
             }
             if (message is TMessageGetMap)
             {
@@ -332,6 +337,8 @@ namespace GameServer
                     return Error("No avatar unit type " + create.IdAvatarUnitType);
                 }
                 TServerAvatar avatar = m_State.CreateAvatar(user, create.IdAvatarUnitType, create.Name, create.IdCampaign);
+                avatar.Equipment = TODX.GetSingleton().Clone(m_Data.Lists.StartEquipment);
+                avatar.Caracteristics = new TCaracteristics();
                 create.MsgStructAvatar = MsgStructAvatar(user, avatar);
                 return create;
             }
@@ -344,6 +351,19 @@ namespace GameServer
                 }
                 user.Avatars.Remove(avatar);
                 return message;
+            }
+            if (message is TMessageGetAvatarEquipment)
+            {
+                TMessageGetAvatarEquipment equipment = message as TMessageGetAvatarEquipment;
+                TServerAvatar avatar = m_State.FindAvatar(user, equipment.IdAvatar);
+                if (avatar == null)
+                {
+                    return Error("No avatar " + equipment.IdAvatar);
+                }
+                equipment.Avatar = MsgStructAvatar(user, avatar);
+                equipment.Equipment = avatar.Equipment;
+                equipment.Caracteristics = avatar.Caracteristics;
+                return equipment;
             }
             if (message is TMessageGetAvatarCampaign)
             {

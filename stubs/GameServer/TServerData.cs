@@ -32,6 +32,7 @@ namespace GameServer
         public TList<TMsgStructResource> Resources;
         public TList<int> ArtifactIdList;
         public TList<TServerDealer> Dealers;
+        public Common.Avatar.TEquipment StartEquipment;
         public TList<int> CampaignImages;
         public TList<Message.User.TMsgStructAchievement> Achievements;
         public TList<Message.User.TMsgStructAchievementSimple> DailyAchievements;
@@ -105,6 +106,7 @@ namespace GameServer
         public TConst Const;
         public TServerLists Lists;
         public TList<TMessageGetAvatarUnitType> AvatarUnitTypes;
+        public TList<TMessageGetUnitType> UnitTypes;
         public TServerCampaign Campaign;
         public TServerAssets Assets;
         public TServerTexts Texts;
@@ -119,6 +121,17 @@ namespace GameServer
             data.Const = reader.ReadFile<TConst>(Path.Combine(folder, "Const.json"));
             data.Lists = reader.ReadFile<TServerLists>(Path.Combine(folder, "Lists.json"));
             data.AvatarUnitTypes = reader.ReadFile<TList<TMessageGetAvatarUnitType>>(Path.Combine(folder, "AvatarUnitTypes.json"));
+            data.UnitTypes = reader.ReadFile<TList<TMessageGetUnitType>>(Path.Combine(folder, "UnitTypes.json"));
+            foreach (TMessageGetUnitType unitType in data.UnitTypes)
+            {
+                // The file names the template; the reply carries the whole one of Lists.json.
+                string templateName = unitType.UnitTemplate.Name;
+                unitType.UnitTemplate = data.Lists.UnitTemplates.Find(t => t.Name == templateName);
+                if (unitType.UnitTemplate == null)
+                {
+                    throw new InvalidDataException("UnitTypes.json: unit type " + unitType.IdUnitTypeVer + " names no unit template of Lists.json: " + templateName);
+                }
+            }
             data.Campaign = reader.ReadFile<TServerCampaign>(Path.Combine(folder, "Campaign.json"));
             data.Assets = reader.ReadFile<TServerAssets>(Path.Combine(folder, "Assets.json"));
             foreach (TMessageGetFX fx in data.Assets.FXList)

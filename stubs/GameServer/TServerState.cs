@@ -8,7 +8,7 @@ using Message.User;
 namespace GameServer
 {
     /// <summary>
-    /// One avatar of a user and the maps it finished, per difficulty.
+    /// One avatar of a user, its equipment and characteristics, and the maps it finished, per difficulty.
     /// </summary>
     public class TServerAvatar
     {
@@ -19,6 +19,8 @@ namespace GameServer
         public DateTime CreationDate;
         public int Level;
         public int XP;
+        public Common.Avatar.TEquipment Equipment;
+        public Common.Avatar.TCaracteristics Caracteristics;
         public Dictionary<int, bool[]> CompletedMaps = new Dictionary<int, bool[]>();
     }
 

@@ -46,6 +46,8 @@ namespace Host
             }
             bool isReached = host.Run();
             Console.WriteLine("end in " + host.SceneName);
+            // The game's own threads do not end by themselves: the player ends the process, as the engine does.
+            Environment.Exit(isReached ? 0 : 1);
             return isReached ? 0 : 1;
         }
     }
