@@ -387,7 +387,8 @@ namespace GameServer
                 completed[2] |= finished.CompletedHard;
                 return finished;
             }
-            return Error("Message " + message.GetType().Name + " is not served");
+            TMessage answer = AnswerShop(message, user) ?? AnswerGame(message, user);
+            return answer ?? Error("Message " + message.GetType().Name + " is not served");
         }
 
         private TMsgStructAvatar MsgStructAvatar(TServerUser user, TServerAvatar avatar)

@@ -1,8 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
-using System.Runtime.Loader;
-using GameServer;
 using Host;
 using Xunit;
 
@@ -15,41 +11,17 @@ namespace Game.Tests
     [Collection("Server")]
     public class StartTests
     {
-        /// <summary>Loads the game's assemblies afresh, so that the run starts from clean statics (singletons, scene stack) whatever other tests did.</summary>
-        private class TFreshContext : AssemblyLoadContext
-        {
-            protected override Assembly Load(AssemblyName assemblyName)
-            {
-                string path = Path.Combine(AppContext.BaseDirectory, assemblyName.Name + ".dll");
-                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
-            }
-        }
-
         [Fact]
         public void Start_ReachesChooseAvatar()
         {
-            Assembly tests = new TFreshContext().LoadFromAssemblyPath(typeof(StartTests).Assembly.Location);
-            string failure = (string)tests.GetType(typeof(StartTests).FullName).GetMethod(nameof(RunStart)).Invoke(null, null);
+            string failure = THostRun.InFreshContext(typeof(StartTests), nameof(RunStart));
             Assert.True(failure == null, failure);
         }
 
         /// <summary>Server and host as the two start commands run them; null once TSceneChooseAvatar shows, else the host's output.</summary>
         public static string RunStart()
         {
-            TServerLog logger = new TServerLog(0);
-            Common.ODX.TODX odx = GameServer.Program.CreateODX(logger);
-            TGameServer server = new TGameServer(odx, TServerData.Load(odx, Path.Combine(AppContext.BaseDirectory, "Data")), 3001, logger);
-            server.Start();
-            try
-            {
-                StringWriter output = new StringWriter();
-                THost host = new THost { UntilScene = "TSceneChooseAvatar", MaxFrames = 3000, Output = output };
-                return host.Run() ? null : output.ToString();
-            }
-            finally
-            {
-                server.Stop();
-            }
+            return THostRun.Play(new THost { UntilScene = "TSceneChooseAvatar", MaxFrames = 3000 });
         }
     }
 }
