@@ -387,7 +387,7 @@ namespace GameServer
                 completed[2] |= finished.CompletedHard;
                 return finished;
             }
-            TMessage answer = AnswerShop(message, user) ?? AnswerGame(message, user);
+            TMessage answer = AnswerAvatar(message, user) ?? AnswerShop(message, user) ?? AnswerGame(message, user);
             return answer ?? Error("Message " + message.GetType().Name + " is not served");
         }
 
