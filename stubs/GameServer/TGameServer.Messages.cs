@@ -16,6 +16,7 @@ using Message.I18N;
 using Message.Image;
 using Message.Map;
 using Message.Product;
+using Message.Ressource;
 using Message.Unit;
 using Message.User;
 
@@ -24,6 +25,21 @@ namespace GameServer
     public partial class TGameServer
     {
         private Random m_Random = new Random();
+
+        /// <summary>Whether the users are developers (TMsgStructUserDetail.IsDev: the client's debug panel and cheat codes).</summary>
+        public bool IsDevUser;
+
+        /// <summary>The content served, read from Data/ (a test may change it before the client comes).</summary>
+        public TServerData Data
+        {
+            get { return m_Data; }
+        }
+
+        /// <summary>The users, avatars and diamonds the server holds.</summary>
+        public TServerState State
+        {
+            get { return m_State; }
+        }
 
         /// <summary>
         /// The reply is the request message itself, filled with the fields the client reads, or a
@@ -88,7 +104,15 @@ namespace GameServer
             {
                 TMessageGetCampaignAchievement achievement = message as TMessageGetCampaignAchievement;
                 achievement.AchievementList = m_Data.Lists.Achievements;
-                achievement.AchievementDailyList = m_Data.Lists.DailyAchievements;
+                // The daily achievements are those of the request's day.
+                achievement.AchievementDailyList = new TList<TMsgStructAchievementSimple>();
+                foreach (TMsgStructAchievementSimple daily in m_Data.Lists.DailyAchievements)
+                {
+                    TMsgStructAchievementSimple item = TODX.GetSingleton().Clone(daily);
+                    item.Achievement.Year = achievement.Year;
+                    item.Achievement.Day = achievement.Day;
+                    achievement.AchievementDailyList.Add(item);
+                }
                 return achievement;
             }
             if (message is TMessageGetConfig)
@@ -169,7 +193,8 @@ namespace GameServer
                 {
                     checkUnity.GiftIndiceOrMinusOne = (user.ConsecutiveDaysCount - 1) % gifts.Count;
                     TMsgStructUserGiftDiamond diamondGift = gifts[checkUnity.GiftIndiceOrMinusOne] as TMsgStructUserGiftDiamond;
-                    if (diamondGift != null)
+                    // A gold or artifact gift waits in the user's gift list; a diamond gift is credited at once.
+                    if (!AddUserGift_IFP(user, gifts[checkUnity.GiftIndiceOrMinusOne]) && diamondGift != null)
                     {
                         user.Diamond += diamondGift.Amount;
                     }
@@ -187,6 +212,7 @@ namespace GameServer
             detail.MsgStructUserConfigOrNull = user.Config;
             detail.LockedCampaignMapList = m_Data.Campaign.LockedMaps;
             detail.IsFirstLogin = isFirstLogin;
+            detail.IsDev = IsDevUser;
             checkUnity.MsgStructUserDetail = detail;
             return checkUnity;
         }
@@ -262,12 +288,31 @@ namespace GameServer
                 {
                     return Error("Not enough diamonds");
                 }
+                if (spend.TargetProductType == TTargetProductTypeConst.AVATAR)
+                {
+                    TAvatarStaticInfo avatarStaticInfo = m_Data.GetAvatarStaticInfo(spend.TargetProductIndex);
+                    if (avatarStaticInfo == null || spend.Diamond < avatarStaticInfo.Price)
+                    {
+                        return Error("No avatar unit type " + spend.TargetProductIndex + " for " + spend.Diamond + " diamonds");
+                    }
+                    user.PaidAvatarUnitTypes.Add(spend.TargetProductIndex);
+                }
+                TMessage slotError = BuyAvatarSlot_IFN(spend, user);
+                if (slotError != null)
+                {
+                    return slotError;
+                }
                 user.Diamond -= spend.Diamond;
                 return spend;
             }
             if (message is TMessageSaveUserConfig)
             {
                 user.Config = (message as TMessageSaveUserConfig).MsgStructUserConfig;
+                if (user.Config.UnlockedAvatarList != null)
+                {
+                    // An avatar is unlocked only once its diamonds are spent.
+                    user.Config.UnlockedAvatarList.RemoveAll(id => !user.PaidAvatarUnitTypes.Contains(id));
+                }
                 return message;
             }
             if (message is TMessageGetDefaultAvatar)
@@ -286,8 +331,7 @@ namespace GameServer
             if (message is TMessageGetUserAchievement)
             {
                 TMessageGetUserAchievement achievement = message as TMessageGetUserAchievement;
-                achievement.List = new TList<TUserAchievement>();
-                achievement.ListDaily = new TList<TUserAchievement>();
+                UserAchievementLists(user, achievement.Year, achievement.Day, out achievement.List, out achievement.ListDaily);
                 return achievement;
             }
             if (message is TMessageBigBrother)
@@ -297,7 +341,7 @@ namespace GameServer
             }
             if (message is TMessageGetUserGiftList)
             {
-                (message as TMessageGetUserGiftList).GiftList = new TList<TMsgStructGift>();
+                (message as TMessageGetUserGiftList).GiftList = UserGiftList(user);
                 return message;
             }
             if (message is TMessageGetDealerPriceList)
@@ -406,8 +450,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The campaign's maps with this avatar's progress: a map is enabled once the map before
-        /// it in the list is completed in some difficulty; the first is always enabled.
+        /// The campaign's maps with this avatar's progress: a map is enabled when its
+        /// ConditionOnPreviousMap (ids of campaign maps, and/or) holds, an id being true once this
+        /// avatar completed that map in some difficulty; an empty condition always holds.
         /// </summary>
         private TMessage AvatarCampaign(TMessageGetAvatarCampaign campaign, TServerUser user)
         {
@@ -421,7 +466,6 @@ namespace GameServer
             campaign.SurvivalMap = m_Data.Campaign.SurvivalMap;
             campaign.DealerList = new TList<TMsgStructDealer>();
             campaign.CampaignMapList = new TList<TMsgStructCampaignMap>();
-            bool previousCompleted = true;
             bool allCompleted = true;
             foreach (TMsgStructCampaignMap map in m_Data.Campaign.Maps)
             {
@@ -431,15 +475,26 @@ namespace GameServer
                 avatarMap.CompletedEasy = completed != null && completed[0];
                 avatarMap.CompletedNormal = completed != null && completed[1];
                 avatarMap.CompletedHard = completed != null && completed[2];
-                avatarMap.IsEnabled = previousCompleted;
-                previousCompleted = completed != null;
-                allCompleted &= completed != null;
+                TOperationBoolean condition;
+                string error;
+                new TOperationBooleanParser().Parse(map.ConditionOnPreviousMap, TOperationBooleanParser.IsInt, out condition, out error);
+                avatarMap.IsEnabled = condition == null ? error == null : condition.IsTrue(id => IsMapCompleted(avatar, Convert.ToInt32(id)));
+                allCompleted &= IsMapCompleted(avatar, map.IdCampaignMap);
                 campaign.CampaignMapList.Add(avatarMap);
             }
             campaign.AlreadyCompletedByAvatarOrAvatarOfSameType = allCompleted;
             return campaign;
         }
 
+        private static bool IsMapCompleted(TServerAvatar avatar, int idCampaignMap)
+        {
+            bool[] completed;
+            return avatar.CompletedMaps.TryGetValue(idCampaignMap, out completed) && (completed[0] || completed[1] || completed[2]);
+        }
+
+        /// <summary>
+        /// A key the client does not know yet: a new entry, its value the key, in every language.
+        /// </summary>
         private void AddI18NEntry_IFN(string key)
         {
             key = key.Trim();
@@ -451,6 +506,10 @@ namespace GameServer
                 item.Value = key;
                 item.IsOK = true;
                 m_Data.Texts.List.Add(item);
+                foreach (TI18NDico language in m_Data.Texts.OtherLanguages)
+                {
+                    language.List.Add(TODX.GetSingleton().Clone(item));
+                }
                 m_Logger.Log(0, () => "New I18N entry " + item.Id + ": " + key);
             }
         }
@@ -461,7 +520,13 @@ namespace GameServer
         private int I18NHash()
         {
             uint hash = 2166136261;
-            foreach (TMsgI18NDicoItem item in m_Data.Texts.List)
+            TList<TMsgI18NDicoItem> items = new TList<TMsgI18NDicoItem>();
+            items.AddRange(m_Data.Texts.List);
+            foreach (TI18NDico language in m_Data.Texts.OtherLanguages)
+            {
+                items.AddRange(language.List);
+            }
+            foreach (TMsgI18NDicoItem item in items)
             {
                 foreach (char c in item.Key + "\n" + item.Value + "\n")
                 {

@@ -183,6 +183,7 @@ namespace GameServer
                     language.IdLangage = m_Data.Texts.IdLangage;
                     language.List = m_Data.Texts.List;
                     dico.ListOfAllLanguages.Add(language);
+                    dico.ListOfAllLanguages.AddRange(m_Data.Texts.OtherLanguages);
                     return new TCompressor().Compress(TODX.GetSingleton().SerializeVerboseBinary(dico));
                 }
             }

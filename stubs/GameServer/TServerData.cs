@@ -38,6 +38,9 @@ namespace GameServer
         public TList<Message.User.TMsgStructAchievementSimple> DailyAchievements;
         public int StartDiamond;
         public double FireMessageInterval;
+        /// <summary>The casino's reels (TMessageGetCasino) and the rankings' statistics, each named by the key the client submits (TMessageKongregateSubmitStatistic).</summary>
+        public TList<Message.User.TMsgStructCasinoLine> CasinoLines;
+        public TList<Message.User.TMsgStructStatistics> Statistics;
     }
 
     /// <summary>
@@ -89,13 +92,15 @@ namespace GameServer
     }
 
     /// <summary>
-    /// Data/I18N.json: the texts of one language.
+    /// Data/I18N.json: the texts of the first language, and the other languages of Lists.json
+    /// (the same ids and keys, translated values); the client gets all of them at once.
     /// </summary>
     public class TServerTexts
     {
         public int IdLangage;
         public string Code2;
         public TList<TMsgI18NDicoItem> List;
+        public TList<TI18NDico> OtherLanguages;
     }
 
     /// <summary>

@@ -22,6 +22,8 @@ namespace GameServer
         public Common.Avatar.TEquipment Equipment;
         public Common.Avatar.TCaracteristics Caracteristics;
         public Dictionary<int, bool[]> CompletedMaps = new Dictionary<int, bool[]>();
+        /// <summary>Purchases, sales and resets logged for this avatar (TMessageLogAvatarTransactionAsync).</summary>
+        public List<Message.Avatar.TMessageLogAvatarTransactionAsync> Transactions = new List<Message.Avatar.TMessageLogAvatarTransactionAsync>();
     }
 
     /// <summary>
@@ -37,10 +39,18 @@ namespace GameServer
         public DateTime LastLoginDay;
         public int ConsecutiveDaysCount;
         public TMsgStructUserConfig Config;
+        /// <summary>The avatar unit types this user paid for (TMessageSpendUserDiamond); its config can unlock no other.</summary>
+        public List<int> PaidAvatarUnitTypes = new List<int>();
         public int IdDefaultAvatar;
         public List<TServerAvatar> Avatars = new List<TServerAvatar>();
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
         public List<int> BigBrotherActions = new List<int>();
+        /// <summary>Gifts not yet taken (TMessageGetUserGiftList), each with its own IdUserGift (the next is NextUserGiftId).</summary>
+        public List<TMsgStructGift> Gifts = new List<TMsgStructGift>();
+        public int NextUserGiftId = 1;
+        /// <summary>Achievement progress sent by the client (TMessageSendAchievementValueAsync); the daily ones by Year * 1000 + Day.</summary>
+        public List<Common.Avatar.TUserAchievement> Achievements = new List<Common.Avatar.TUserAchievement>();
+        public Dictionary<int, List<Common.Avatar.TUserAchievement>> AchievementsDaily = new Dictionary<int, List<Common.Avatar.TUserAchievement>>();
     }
 
     /// <summary>
@@ -112,6 +122,12 @@ namespace GameServer
         public TServerAvatar FindAvatar(TServerUser user, int idAvatar)
         {
             return user == null ? null : user.Avatars.Find(a => a.Id == idAvatar);
+        }
+
+        /// <summary>Every user, in no order.</summary>
+        public ICollection<TServerUser> Users
+        {
+            get { return m_UserById.Values; }
         }
     }
 }

@@ -214,7 +214,23 @@ namespace UnityEngine
     /// <summary>A text drawn in screen space.</summary>
     public class GUIText : GUIElement
     {
-        public string text;
+        private string m_Text;
+
+        /// <summary>
+        /// The text; each new one is told to GUI.Drawn, at the place its object's transform gives
+        /// it (position: centre, localScale: size, both in screen proportions, y upwards).
+        /// </summary>
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                m_Text = value;
+                Vector3 center = transform.position;
+                Vector3 size = transform.localScale;
+                GUI.Drawn?.Invoke(new Rect((center.x - size.x / 2) * Screen.width, (1 - center.y - size.y / 2) * Screen.height, size.x * Screen.width, size.y * Screen.height), value, false);
+            }
+        }
         public Font font;
         public TextAnchor anchor;
         public Material material = new Material(Shader.Find("GUI/Text Shader"));

@@ -296,6 +296,11 @@ namespace InGameGUI
 
         public static void Image(Rect rect, int idImageVer, int limitPixelSize, TColorTransform colorTransform)
         {
+            if (colorTransform == null)
+            {
+                Image(rect, idImageVer, limitPixelSize);
+                return;
+            }
             bool isLoaded;
             IApplyTexture2D image = (ImageLoader as Client.View.IImageLoader<IApplyTexture2D>).GetOrCreateBitmapSourceGetter(idImageVer, limitPixelSize, colorTransform, TColor.White, out isLoaded);
             if (isLoaded)

@@ -107,6 +107,12 @@ namespace Player
         #region Overriden
         public override void OnEndOfFrame()
         {
+            // Units new on the client this frame get their graphics (the avatar also becomes the selection).
+            foreach (Common.Unit.TUnit unit in m_UnitCreatedList)
+            {
+                Scene.CreateLeeves(unit);
+            }
+            m_UnitCreatedList.Clear();
             ManageStaticBackground_IFN();
         }
 

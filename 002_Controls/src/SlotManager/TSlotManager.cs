@@ -157,7 +157,8 @@ namespace SlotManager
         {
             if (isYes)
             {
-                if (Player.TStorageSingleton.GetSingleton().UserData.Diamond >= m_AvatarEquipmentViewer.AvatarContainer.Equipment.PriceMoreSlotDiamond())
+                int diamondSpend = m_AvatarEquipmentViewer.AvatarContainer.Equipment.PriceMoreSlotDiamond();
+                if (Player.TStorageSingleton.GetSingleton().UserData.Diamond >= diamondSpend)
                 {
                     TEquipment newEquipment = TODX.GetSingleton().Clone(m_AvatarEquipmentViewer.AvatarContainer.Equipment);
                     newEquipment.BagSizeLevel ++;
@@ -166,7 +167,7 @@ namespace SlotManager
                     //Send to backend
                     TMessageSpendUserDiamond message = new TMessageSpendUserDiamond();
                     message.AvatarId = m_AvatarEquipmentViewer.AvatarContainer.IdOrZero;
-                    message.Diamond = m_AvatarEquipmentViewer.AvatarContainer.Equipment.PriceMoreSlotDiamond();
+                    message.Diamond = diamondSpend;
                     message.IdCampaign = Player.TStorageSingleton.GetSingleton().IdCampaign;
                     message.UserId = Player.TStorageSingleton.GetSingleton().UserAuth.UserId;
                     message.TargetProductIndex = 0; //Angel offer index

@@ -122,9 +122,10 @@ namespace Common.Geom
         }
 
         /// <summary>
-        /// Whether a disc of the given radius around position touches the polygon: a side closer
-        /// than radius, or position inside. closestPoint is the nearest point of the sides; when
-        /// needClosestPoint is false the search stops at the first side found near.
+        /// Whether a disc of the given radius around position touches a side of the polygon (a
+        /// side closer than radius; being inside is tested apart, and the land polygon holds
+        /// every point). closestPoint is the nearest point of the sides; when needClosestPoint is
+        /// false the search stops at the first side found near.
         /// </summary>
         public bool IsPointNearPolygon(TVector2D position, double radius, double epsilon, bool needClosestPoint, out TVector2D closestPoint)
         {
@@ -149,7 +150,7 @@ namespace Common.Geom
                     }
                 }
             }
-            return isNear || Contains(position);
+            return isNear;
         }
 
         /// <summary>

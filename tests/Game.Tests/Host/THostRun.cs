@@ -31,15 +31,17 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Starts the server, runs the host until its UntilScene, then check(server, host) while the
-        /// server still runs; null when both went well, else the failure and the host's output.
+        /// Starts the server, prepare(server) (state the job needs before the player comes), runs the
+        /// host until its UntilScene, then check(server, host) while the server still runs; null when
+        /// both went well, else the failure and the host's output.
         /// </summary>
-        public static string Play(THost host, Func<TGameServer, THost, string> check = null)
+        public static string Play(THost host, Func<TGameServer, THost, string> check = null, Action<TGameServer> prepare = null)
         {
             TServerLog logger = new TServerLog(0);
             Common.ODX.TODX odx = GameServer.Program.CreateODX(logger);
             TGameServer server = new TGameServer(odx, TServerData.Load(odx, Path.Combine(AppContext.BaseDirectory, "Data")), 3001, logger);
             server.Start();
+            prepare?.Invoke(server);
             StringWriter output = new StringWriter();
             host.Output = output;
             try

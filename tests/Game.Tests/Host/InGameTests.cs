@@ -1,0 +1,176 @@
+using System;
+using Common.Avatar;
+using Common.Geom;
+using Common.Helper;
+using Common.Unit;
+using Host;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The solo map as the player plays it: the server stand-in and the host in process, into
+    /// TSceneSolo, then taps and keys at the avatar and on the in-game GUI.
+    /// </summary>
+    [Collection("Server")]
+    public class InGameTests
+    {
+        /// <summary>The solo map's scene once its world ticks with the avatar selected; else null.</summary>
+        private static TSceneSolo Solo()
+        {
+            TSceneSolo scene = TScene.CurrentScene as TSceneSolo;
+            return scene != null && !scene.IsLoading && scene.WorldSlave != null && scene.SelectionManager.SelectedUnitList.Count == 1 ? scene : null;
+        }
+
+        /// <summary>Where a unit is drawn, in GUI space (as TInGameGUI places the target marker).</summary>
+        private static Vector2 ScreenPoint(TSceneSolo scene, TUnit unit)
+        {
+            TVector2D p = scene.View.ProjectionMatrix.Multiply(unit.Position2D);
+            return new Vector2((float)p.X, Screen.height * Canvas.TCanvasUnity.ProportionTopBar + (float)p.Y);
+        }
+
+        /// <summary>The host, with the clicks from the start to the solo map of the campaign's first map.</summary>
+        private static THost HostToSoloMap()
+        {
+            THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 3000, FramesAfterUntil = 420 };
+            host.Clicks.Add(new TClick { Text = "Start" });
+            // The first map's icon on the campaign map, then its dialog's button.
+            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 30, From = new Vector2(239, 326), To = new Vector2(239, 326), IsPress = true });
+            host.Clicks.Add(new TClick { Scene = "TSceneCampaignMap", Frame = 30, Text = "Start Map" });
+            // A touch on the loading screen starts the mission (not within 0.3 s of the closing of the map's dialog:
+            // THelperGUI drops such clicks); the map's intro dialog is closed.
+            host.Pointers.Add(new TPointer { Scene = "TSceneLoading", Frame = 30, From = new Vector2(100, 300), To = new Vector2(100, 300), IsPress = true });
+            host.Clicks.Add(new TClick { Scene = "TSceneSolo", Text = "Close" });
+            host.OnFrame = frame => { if (TScene.CurrentScene is TSceneWorld w && !w.IsLoading) typeof(TSceneWorld).GetField("m_FOWReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w, true); }; // HACK-FOW
+            return host;
+        }
+
+        [Fact]
+        public void SoloMap_ATapMovesTheAvatarItsSightOpensTheFogAndTheMenuButtonOpensItsSheet()
+        {
+            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunTapAndMenu));
+            Assert.True(failure == null, failure);
+        }
+
+        /// <summary>
+        /// Once the map ticks: a tap on the ground 240 pixels right of the avatar, then a tap on
+        /// the menu and equipment button (bottom centre).
+        /// </summary>
+        public static string RunTapAndMenu()
+        {
+            THost host = HostToSoloMap();
+            int startFrame = -1;
+            TVector2D start = TVector2D.Zero;
+            Action<int> hack = host.OnFrame; // HACK-FOW
+            host.OnFrame = frame =>
+            {
+                hack?.Invoke(frame); // HACK-FOW
+                TSceneSolo scene = Solo();
+                if (scene != null && startFrame < 0)
+                {
+                    startFrame = frame;
+                    TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                    start = avatar.Position2D;
+                    Vector2 point = ScreenPoint(scene, avatar);
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = new Vector2(point.x + 240, point.y), To = new Vector2(point.x + 240, point.y), IsPress = true });
+                    host.Pointers.Add(new TPointer { Frame = frame + 240, From = new Vector2(Screen.width / 2, Screen.height * 0.93f), To = new Vector2(Screen.width / 2, Screen.height * 0.93f), IsPress = true });
+                }
+            };
+            return THostRun.Play(host, (server, _) =>
+            {
+                TSceneSolo scene = TScene.CurrentScene as TSceneSolo;
+                if (scene == null || startFrame < 0)
+                {
+                    return "the solo map did not tick with its avatar selected";
+                }
+                TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                if (avatar.Position2D.X < start.X + 3)
+                {
+                    return "the avatar did not go where the tap was: " + start.ToDisplayableString() + " -> " + avatar.Position2D.ToDisplayableString();
+                }
+                if (scene.FogOfWarManager == null || !scene.FogOfWarManager.IsPositionVisible(avatar.Position2D) || scene.FogOfWarManager.IsPositionVisible(scene.WorldSlave.Size.Multiply(0.99)) && scene.FogOfWarManager.IsPositionVisible(new TVector2D(0.01, 0.01)))
+                {
+                    return "the fog of war is not open around the avatar only";
+                }
+                if (scene.ModalStack.Count != 1 || !host.Output.ToString().Contains("Minimap"))
+                {
+                    return "the menu button did not open the avatar's sheet";
+                }
+                return null;
+            });
+        }
+
+        [Fact]
+        public void SoloMap_ForADevUserShiftMinusHurtsTheUnitUnderThePointerAndTheDebugPanelShowsTheWorld()
+        {
+            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunDevUser));
+            Assert.True(failure == null, failure);
+        }
+
+        /// <summary>
+        /// A developer user (IsDev) with a life flask in a new avatar's bag: once the map ticks,
+        /// the pointer on the avatar and Shift+Minus (TCheatCode: half its life off), a tap on the
+        /// life flask's button (bottom left), then Space (the menu button's key), which opens a
+        /// modal, so the GUI manager draws the debug panel: "Debug", then its "World" section.
+        /// </summary>
+        public static string RunDevUser()
+        {
+            THost host = HostToSoloMap();
+            int startFrame = -1;
+            int hurt = -1;
+            Action<int> hack = host.OnFrame; // HACK-FOW
+            host.OnFrame = frame =>
+            {
+                hack?.Invoke(frame); // HACK-FOW
+                TSceneSolo scene = Solo();
+                if (scene != null && startFrame < 0)
+                {
+                    startFrame = frame;
+                    Vector2 point = ScreenPoint(scene, scene.SelectionManager.SelectedUnitList[0]);
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = point, To = point });
+                    host.Keys.Add(new TKeyPress { Frame = frame + 5, Keys = new[] { KeyCode.LeftShift, KeyCode.Minus } });
+                    host.OnFrame += later =>
+                    {
+                        if (later == frame + 60)
+                        {
+                            hurt = THelperPV.GetPV(scene.SelectionManager.SelectedUnitList[0]);
+                        }
+                    };
+                    Vector2 flask = new Vector2(Screen.height * 0.07f, Screen.height * 0.93f);
+                    host.Pointers.Add(new TPointer { Frame = frame + 61, From = flask, To = flask, IsPress = true });
+                    host.Keys.Add(new TKeyPress { Frame = frame + 150, Keys = new[] { KeyCode.Space } });
+                    host.Clicks.Add(new TClick { Frame = frame + 180, Text = "Debug" });
+                    host.Clicks.Add(new TClick { Frame = frame + 210, Text = "World" });
+                }
+            };
+            return THostRun.Play(host, (server, _) =>
+            {
+                TSceneSolo scene = TScene.CurrentScene as TSceneSolo;
+                if (scene == null || startFrame < 0)
+                {
+                    return "the solo map did not tick with its avatar selected";
+                }
+                TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                if (hurt < 0 || hurt > THelperPV.GetPVMax(avatar) - THelperPV.GetPVMax(avatar) / 2)
+                {
+                    return "Shift+Minus did not take half of the avatar's life: " + hurt + "/" + THelperPV.GetPVMax(avatar);
+                }
+                if (THelperPV.GetPV(avatar) < hurt + THelperPV.GetPVMax(avatar) / 3 || THelperAvatar.GetEquipment(avatar).CurrentBag().Exists(item => item.ArtifactInstance.IdArtifact == TArtifactConst.LIFE_FLASK))
+                {
+                    return "the life flask's button did not heal the avatar with the flask: " + hurt + " -> " + THelperPV.GetPV(avatar);
+                }
+                if (!host.Output.ToString().Contains("GameSpeed"))
+                {
+                    return "the debug panel did not show the world";
+                }
+                return null;
+            }, server =>
+            {
+                server.IsDevUser = true;
+                server.Data.Lists.StartEquipment.Bag.Add(new TEquipmentItem { Quantity = 1, ArtifactInstance = new TArtifactInstance { IdArtifact = TArtifactConst.LIFE_FLASK } });
+            });
+        }
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Linq;
+using GameServer;
+using Host;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The main menu's jobs as the player runs them: the server stand-in and the host in process.
+    /// Points tapped (GUI pixels of the 960x600 screen): the French flag, rightmost of the flags
+    /// at the top right (926,27); the Archer, second of the avatar grid (274,245); the campaign
+    /// map's close icon (40,34); campaign maps 22 (239,338) and 23 (480,268) (their X,Y of
+    /// Campaign.json on the campaign tab).
+    /// </summary>
+    [Collection("Server")]
+    public class MenuTests
+    {
+        private static void Check(string methodName)
+        {
+            string failure = THostRun.InFreshContext(typeof(MenuTests), methodName);
+            Assert.True(failure == null, failure);
+        }
+
+        [Fact]
+        public void LanguageFlag_SavesTheLanguageAndTranslatesTheMenu()
+        {
+            Check(nameof(RunLanguage));
+        }
+
+        [Fact]
+        public void FreeAvatar_StartCreatesItAndOpensTheCampaign_ItIsListedBackInTheMenu()
+        {
+            Check(nameof(RunFreeAvatar));
+        }
+
+        [Fact]
+        public void PricedAvatar_UnlockSpendsDiamondsOnlyWhenThereAreEnough()
+        {
+            Check(nameof(RunUnlockWithoutEnoughDiamonds));
+            Check(nameof(RunUnlockWithEnoughDiamonds));
+        }
+
+        [Fact]
+        public void PricedAvatar_TryOpensTheCampaign_ALockedMapOffersAnUnlock_AnOpenMapItsStartDialog()
+        {
+            Check(nameof(RunTry));
+        }
+
+        private static TPointer Tap(string scene, float x, float y, int frame)
+        {
+            return new TPointer { Scene = scene, From = new Vector2(x, y), To = new Vector2(x, y), IsPress = true, Frame = frame };
+        }
+
+        /// <summary>The only user the run made.</summary>
+        private static TServerUser User(TGameServer server)
+        {
+            return server.State.Users.Single();
+        }
+
+        public static string RunLanguage()
+        {
+            THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 60 };
+            host.Pointers.Add(Tap("TSceneChooseAvatar", 926, 27, 10));
+            return THostRun.Play(host, (server, h) =>
+            {
+                if (User(server).Config == null || User(server).Config.IdLanguage != 2)
+                {
+                    return "the language chosen is not saved";
+                }
+                return h.Output.ToString().Contains("Choisissez un personnage") ? null : "the menu is not in French";
+            });
+        }
+
+        public static string RunFreeAvatar()
+        {
+            THost host = new THost { UntilScene = "TSceneCampaignMap", FramesAfterUntil = 90 };
+            host.Clicks.Add(new TClick { Text = "Start" });
+            host.Pointers.Add(Tap("TSceneCampaignMap", 40, 34, 10));
+            host.Clicks.Add(new TClick { Text = "OK" });
+            return THostRun.Play(host, (server, h) =>
+            {
+                if (User(server).Avatars.Count(a => a.IdAvatarUnitType == 1 && a.IdCampaign == 2) != 1)
+                {
+                    return "no Knight created";
+                }
+                string backInMenu = h.Output.ToString().Split("scene TSceneChooseAvatar").Last();
+                return h.SceneName == "TSceneChooseAvatar" && backInMenu.Contains("Level 1") ? null : "the Knight is not listed back in the menu";
+            });
+        }
+
+        /// <summary>The user starts with 20 diamonds; the Archer costs 50.</summary>
+        public static string RunUnlockWithoutEnoughDiamonds()
+        {
+            THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 60 };
+            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Clicks.Add(new TClick { Text = "Unlock" });
+            return THostRun.Play(host, (server, h) =>
+            {
+                if (User(server).Diamond != 20 || (User(server).Config != null && User(server).Config.IsAvatarUnlocked(2)))
+                {
+                    return "diamonds spent or Archer unlocked: " + User(server).Diamond;
+                }
+                return h.Output.ToString().Contains("Google Play will convert the price") ? null : "no TBuyDiamondDialog";
+            }, server => server.Data.Lists.StartDiamond = 20);
+        }
+
+        /// <summary>The user starts with 60 diamonds; the Archer costs 50.</summary>
+        public static string RunUnlockWithEnoughDiamonds()
+        {
+            THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 90 };
+            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Clicks.Add(new TClick { Text = "Unlock" });
+            // The dialog's Unlock is clicked from the frame after the one that opened it, once the menu's own Unlock is disabled.
+            int askedFrame = -1;
+            host.OnFrame = frame =>
+            {
+                if (askedFrame < 0 && host.Output.ToString().Contains("Are you sure you want to unlock Archer?"))
+                {
+                    askedFrame = frame;
+                }
+                else if (askedFrame >= 0 && frame == askedFrame + 1)
+                {
+                    host.Clicks.Add(new TClick { Text = "Unlock" });
+                }
+            };
+            return THostRun.Play(host, (server, h) =>
+            {
+                if (User(server).Diamond != 10 || !User(server).Config.IsAvatarUnlocked(2))
+                {
+                    return "Archer not unlocked for 50 of 60 diamonds: " + User(server).Diamond + " left";
+                }
+                TStorageSingleton storage = TStorageSingleton.GetSingleton();
+                return storage.MsgStructUserDetail.MsgStructUserConfigOrNull.IsAvatarUnlocked(2) && storage.UserData.Diamond == 10 ? null : "the menu does not show the Archer unlocked";
+            }, server => server.Data.Lists.StartDiamond = 60);
+        }
+
+        public static string RunTry()
+        {
+            THost host = new THost { UntilScene = "TSceneCampaignMap", FramesAfterUntil = 150 };
+            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Clicks.Add(new TClick { Text = "Try" });
+            host.Pointers.Add(Tap("TSceneCampaignMap", 480, 268, 10));
+            host.Pointers.Add(Tap("TSceneCampaignMap", 239, 338, 80));
+            bool isClosed = false;
+            host.OnFrame = frame =>
+            {
+                if (!isClosed && host.Output.ToString().Contains("Unlock Archer?"))
+                {
+                    isClosed = true;
+                    host.Clicks.Add(new TClick { Text = "Close" });
+                }
+            };
+            return THostRun.Play(host, (server, h) =>
+            {
+                string[] taps = h.Output.ToString().Split("press ");
+                if (h.SceneName != "TSceneCampaignMap" || taps.Length != 4)
+                {
+                    return "the Archer's campaign map is not shown";
+                }
+                if (!taps[2].Contains("Unlock Archer?") || taps[2].Contains("Start Map"))
+                {
+                    return "the locked map 23 does not offer an unlock";
+                }
+                return taps[3].Contains("The Gate") && taps[3].Contains("[Start Map]") ? null : "no TStartMapDialog for map 22";
+            });
+        }
+    }
+}
