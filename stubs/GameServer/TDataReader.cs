@@ -12,7 +12,8 @@ namespace GameServer
 {
     /// <summary>
     /// Reads a JSON data file into objects: JSON names are the classes' field names, and an
-    /// object of a subclass names its ODX type in "$type" (e.g. "TArtifactTreasure").
+    /// object of a subclass names its ODX type in "$type" (e.g. "TArtifactTreasure"); a string
+    /// in place of an object names an object of the ODX database (e.g. "/UTV/5101").
     /// </summary>
     public class TDataReader
     {
@@ -40,6 +41,16 @@ namespace GameServer
             if (type == typeof(string))
             {
                 return element.GetString();
+            }
+            if (element.ValueKind == JsonValueKind.String && typeof(TSuper).IsAssignableFrom(type))
+            {
+                // A name of the ODX database (e.g. a unit type "/UTV/5101"): the object registered under it.
+                TSuper named = m_ODX.ODXDatabase.GetObject_IFP(element.GetString());
+                if (named == null)
+                {
+                    throw new InvalidDataException(where + ": no object named " + element.GetString());
+                }
+                return named;
             }
             if (type == typeof(byte[]))
             {

@@ -25,10 +25,10 @@ namespace GameServer
                     return Error("No avatar " + equipment.IdAvatar + " or no equipment");
                 }
                 // Bag places and gem slots come only with their diamonds (BuyAvatarSlot_IFN).
-                equipment.Equipment.BagSizeLevel = avatar.Equipment.BagSizeLevel;
-                if (equipment.Equipment is TEquipmentCampaign2 && avatar.Equipment is TEquipmentCampaign2)
+                equipment.Equipment.BagSizeLevel = avatar.Equipment == null ? 0 : avatar.Equipment.BagSizeLevel;
+                if (equipment.Equipment is TEquipmentCampaign2)
                 {
-                    ((TEquipmentCampaign2)equipment.Equipment).UnlockedSlots = ((TEquipmentCampaign2)avatar.Equipment).UnlockedSlots;
+                    ((TEquipmentCampaign2)equipment.Equipment).UnlockedSlots = avatar.Equipment is TEquipmentCampaign2 ? ((TEquipmentCampaign2)avatar.Equipment).UnlockedSlots : 0;
                 }
                 avatar.Equipment = equipment.Equipment;
                 return equipment;

@@ -452,7 +452,8 @@ namespace GameServer
         /// <summary>
         /// The campaign's maps with this avatar's progress: a map is enabled when its
         /// ConditionOnPreviousMap (ids of campaign maps, and/or) holds, an id being true once this
-        /// avatar completed that map in some difficulty; an empty condition always holds.
+        /// avatar completed that map in some difficulty; an empty condition always holds. Its
+        /// explored part and persistent data are those the avatar's games left there.
         /// </summary>
         private TMessage AvatarCampaign(TMessageGetAvatarCampaign campaign, TServerUser user)
         {
@@ -480,6 +481,9 @@ namespace GameServer
                 new TOperationBooleanParser().Parse(map.ConditionOnPreviousMap, TOperationBooleanParser.IsInt, out condition, out error);
                 avatarMap.IsEnabled = condition == null ? error == null : condition.IsTrue(id => IsMapCompleted(avatar, Convert.ToInt32(id)));
                 allCompleted &= IsMapCompleted(avatar, map.IdCampaignMap);
+                avatarMap.IdCampaignMapState = IsMapCompleted(avatar, map.IdCampaignMap) ? TCampaignMapStateConst.FINISHED : avatarMap.IsEnabled ? TCampaignMapStateConst.OPEN : TCampaignMapStateConst.CLOSED;
+                avatar.WorldPersistentData.TryGetValue(map.IdCampaignMap, out avatarMap.WorldPersistentData);
+                avatar.ExploredMaps.TryGetValue(map.IdCampaignMap, out avatarMap.CompressedExploredMap);
                 campaign.CampaignMapList.Add(avatarMap);
             }
             campaign.AlreadyCompletedByAvatarOrAvatarOfSameType = allCompleted;

@@ -1,4 +1,4 @@
-// Stands in for the game's server: the dealer, casino, lottery, gifts, achievements and rankings.
+// Stands in for the game's server: the dealer, casino, lottery, gifts, achievements, rankings and the purchases.
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +6,7 @@ using Common.Avatar;
 using Common.Generic;
 using Common.ODX;
 using Common.Protocol;
+using Message.Action;
 using Message.Avatar;
 using Message.User;
 
@@ -53,6 +54,10 @@ namespace GameServer
             {
                 user.Login = (message as TMessageSetUserName).Name;
                 return message;
+            }
+            if (message is TMessageExecuteServerAction)
+            {
+                return ExecuteServerAction(message as TMessageExecuteServerAction, user);
             }
             if (message is TMessageAddProduct)
             {
@@ -121,7 +126,7 @@ namespace GameServer
         private TMessage PlayCasino(TMessagePlayCasino play, TServerUser user)
         {
             TServerAvatar avatar = m_State.FindAvatar(user, play.IdAvatar);
-            if (avatar == null || play.Amount <= 0)
+            if (avatar == null || avatar.Equipment == null || play.Amount <= 0)
             {
                 return Error("No avatar " + play.IdAvatar + " or no stake");
             }
@@ -164,6 +169,34 @@ namespace GameServer
             }
             play.Equipment = avatar.Equipment;
             return play;
+        }
+
+        /// <summary>
+        /// A purchase of Lists.json's ServerActions (by its index, the order of the config's list):
+        /// gold for an avatar, paid with the user's diamonds, or else with the avatar's gold.
+        /// </summary>
+        private TMessage ExecuteServerAction(TMessageExecuteServerAction execute, TServerUser user)
+        {
+            TList<TServerAction> actions = m_Data.Lists.ServerActions;
+            TServerAction action = execute.ServerActionId >= 0 && execute.ServerActionId < actions.Count ? actions[execute.ServerActionId] : null;
+            TServerActionActionAddGoldToAvatar addGold = action == null ? null : action.ServerAction as TServerActionActionAddGoldToAvatar;
+            TServerAvatar avatar = m_State.FindAvatar(user, execute.AvatarIdOrZero);
+            if (addGold == null || avatar == null || avatar.Equipment == null)
+            {
+                return Error("No server action " + execute.ServerActionId + " for avatar " + execute.AvatarIdOrZero);
+            }
+            if (action.PriceDiamond > 0 ? user.Diamond < action.PriceDiamond : avatar.Equipment.Gold < action.PriceGold)
+            {
+                return Error("Server action " + execute.ServerActionId + " is not paid");
+            }
+            if (action.PriceDiamond > 0)
+            {
+                user.Diamond -= action.PriceDiamond;
+            }
+            avatar.Equipment = TODX.GetSingleton().Clone(avatar.Equipment);
+            avatar.Equipment.Gold += addGold.Amount - (action.PriceDiamond > 0 ? 0 : action.PriceGold);
+            execute.EquipmentOrNull = avatar.Equipment;
+            return execute;
         }
 
         /// <summary>

@@ -41,6 +41,8 @@ namespace GameServer
         /// <summary>The casino's reels (TMessageGetCasino) and the rankings' statistics, each named by the key the client submits (TMessageKongregateSubmitStatistic).</summary>
         public TList<Message.User.TMsgStructCasinoLine> CasinoLines;
         public TList<Message.User.TMsgStructStatistics> Statistics;
+        /// <summary>What diamonds buy (TMessageGetConfig.ServerActionList, TMessageExecuteServerAction by index): gold for an avatar.</summary>
+        public TList<Message.Action.TServerAction> ServerActions;
     }
 
     /// <summary>
@@ -136,6 +138,18 @@ namespace GameServer
                 {
                     throw new InvalidDataException("UnitTypes.json: unit type " + unitType.IdUnitTypeVer + " names no unit template of Lists.json: " + templateName);
                 }
+            }
+            foreach (TMessageGetUnitType unitType in data.UnitTypes)
+            {
+                // Each unit type stands in the server's database under the name the client gives
+                // it ("/UTV/<IdUnitTypeVer>"), so that the units of a saved world can name it; it is
+                // made from a copy, so that the data served stays as read.
+                TDictionary<int, TTimeInterval> dicoFXToTimeInterval = new TDictionary<int, TTimeInterval>();
+                foreach (TMsgStructFXTimeInterval fxTimeInterval in unitType.FXTimeIntervalList)
+                {
+                    dicoFXToTimeInterval[fxTimeInterval.IdFXVer] = TTimeInterval.Load(fxTimeInterval.TimeInterval);
+                }
+                odx.Clone(unitType.Data).GetOrCreateUnitType(null, false, false, dicoFXToTimeInterval, unitType.IdUnitType, unitType.IdUnitTypeVer);
             }
             data.Campaign = reader.ReadFile<TServerCampaign>(Path.Combine(folder, "Campaign.json"));
             data.Assets = reader.ReadFile<TServerAssets>(Path.Combine(folder, "Assets.json"));

@@ -24,6 +24,11 @@ namespace GameServer
         public Dictionary<int, bool[]> CompletedMaps = new Dictionary<int, bool[]>();
         /// <summary>Purchases, sales and resets logged for this avatar (TMessageLogAvatarTransactionAsync).</summary>
         public List<Message.Avatar.TMessageLogAvatarTransactionAsync> Transactions = new List<Message.Avatar.TMessageLogAvatarTransactionAsync>();
+        /// <summary>Per campaign map: the explored zone (TMessageSetExploredMap) and the world's persistent data.</summary>
+        public Dictionary<int, byte[]> ExploredMaps = new Dictionary<int, byte[]>();
+        public Dictionary<int, Common.World.TWorldPersistentData> WorldPersistentData = new Dictionary<int, Common.World.TWorldPersistentData>();
+        /// <summary>Set by TMessageSetFinishedCampaign.</summary>
+        public bool IsCampaignFinished;
     }
 
     /// <summary>
@@ -51,6 +56,22 @@ namespace GameServer
         /// <summary>Achievement progress sent by the client (TMessageSendAchievementValueAsync); the daily ones by Year * 1000 + Day.</summary>
         public List<Common.Avatar.TUserAchievement> Achievements = new List<Common.Avatar.TUserAchievement>();
         public Dictionary<int, List<Common.Avatar.TUserAchievement>> AchievementsDaily = new Dictionary<int, List<Common.Avatar.TUserAchievement>>();
+    }
+
+    /// <summary>
+    /// One solo game (TMessageCreateSoloGame) and its end (TMessageSaveSinglePlayerGameStats or
+    /// TMessageAbandonSoloGame); IdGameUserState is TGameUserStateConst (1 while playing).
+    /// </summary>
+    public class TServerGame
+    {
+        public int Id;
+        public int IdAvatar;
+        public int IdMapVer;
+        public int Difficulty;
+        public int IdGameUserState = 1;
+        public double LengthInSeconds;
+        public int XP;
+        public int XPFromKills;
     }
 
     /// <summary>
@@ -123,6 +144,9 @@ namespace GameServer
         {
             return user == null ? null : user.Avatars.Find(a => a.Id == idAvatar);
         }
+
+        /// <summary>The solo games, in creation order (ids from 1).</summary>
+        public List<TServerGame> Games = new List<TServerGame>();
 
         /// <summary>Every user, in no order.</summary>
         public ICollection<TServerUser> Users

@@ -184,6 +184,7 @@ namespace OutGameGUI
 			AddControl(new TButtonAchievements(THelperRect.FullWindow));
 			AddControl(new TButtonAchievementsDaily(THelperRect.FullWindow));
             AddControl(new TButtonRankings(THelperRect.FullWindow));
+			AddControl(new TButtonHelp(THelperRect.FullWindow, CreateTabHelp));
 
             #region LANGAGE
 

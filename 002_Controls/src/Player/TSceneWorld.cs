@@ -194,6 +194,13 @@ namespace Player
 				}
 				TPerf.Stop("MainScript: Update(): Render");
 			}
+
+			// The world's end-of-game info (avatar death, scenario end, abandon) ends the game,
+			// also behind the black screen of an abandon.
+			if (m_IsMapAllLoaded && m_FOWReceived && m_WorldSlave.EndOfGameInfo != null)
+			{
+				EndGame();
+			}
 		}
 
 		protected abstract void DisplayIntro_IFN();
