@@ -76,7 +76,12 @@ namespace GameServer
                 {
                     return Error("No game " + addXP.IdGame);
                 }
+                // The avatar keeps the XP of its kills whatever the end of the game.
                 game.XPFromKills += addXP.XPFromKillToAdd;
+                TServerAvatar avatar = m_State.FindAvatar(user, game.IdAvatar);
+                avatar.XP += addXP.XPFromKillToAdd;
+                int xpInLevel, remainingXP;
+                THelperAvatar.RecalculateLevel(avatar.XP, out avatar.Level, out xpInLevel, out remainingXP);
                 return addXP;
             }
             if (message is TMessageSaveSinglePlayerGameStats)

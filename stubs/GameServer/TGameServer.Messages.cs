@@ -119,7 +119,7 @@ namespace GameServer
             {
                 TMessageGetConfig config = message as TMessageGetConfig;
                 config.Const = m_Data.Const;
-                config.ServerActionList = new TList<TServerAction>();
+                config.ServerActionList = m_Data.Lists.ServerActions;
                 config.ArtifactIdList = THelperIntList.GetIntListAsBinary(m_Data.Lists.ArtifactIdList);
                 config.I18NHash = I18NHash();
                 return config;
@@ -421,6 +421,15 @@ namespace GameServer
                 {
                     return Error("No avatar " + finished.IdAvatar);
                 }
+                bool[] isFinished = { finished.CompletedEasy, finished.CompletedNormal, finished.CompletedHard };
+                for (int difficulty = 0; difficulty < 3; difficulty++)
+                {
+                    // A difficulty done for the first time by an avatar of this type wins 1, 2 or 3 diamonds, as TStartMapDialog shows.
+                    if (isFinished[difficulty] && !IsMapCompletedByType(user, avatar.IdAvatarUnitType, finished.IdCampaignMap, difficulty, null))
+                    {
+                        user.Diamond += difficulty + 1;
+                    }
+                }
                 bool[] completed;
                 if (!avatar.CompletedMaps.TryGetValue(finished.IdCampaignMap, out completed))
                 {
@@ -476,6 +485,9 @@ namespace GameServer
                 avatarMap.CompletedEasy = completed != null && completed[0];
                 avatarMap.CompletedNormal = completed != null && completed[1];
                 avatarMap.CompletedHard = completed != null && completed[2];
+                avatarMap.AlreadyCompletedEasyByOtherAvatarOfSameType = IsMapCompletedByType(user, avatar.IdAvatarUnitType, map.IdCampaignMap, 0, avatar);
+                avatarMap.AlreadyCompletedNormalByOtherAvatarOfSameType = IsMapCompletedByType(user, avatar.IdAvatarUnitType, map.IdCampaignMap, 1, avatar);
+                avatarMap.AlreadyCompletedHardByOtherAvatarOfSameType = IsMapCompletedByType(user, avatar.IdAvatarUnitType, map.IdCampaignMap, 2, avatar);
                 TOperationBoolean condition;
                 string error;
                 new TOperationBooleanParser().Parse(map.ConditionOnPreviousMap, TOperationBooleanParser.IsInt, out condition, out error);
@@ -494,6 +506,16 @@ namespace GameServer
         {
             bool[] completed;
             return avatar.CompletedMaps.TryGetValue(idCampaignMap, out completed) && (completed[0] || completed[1] || completed[2]);
+        }
+
+        /// <summary>
+        /// Whether an avatar of the user of that type, other than exceptAvatarOrNull, completed the map in that difficulty (0 easy, 1 normal, 2 hard).
+        /// </summary>
+        private static bool IsMapCompletedByType(TServerUser user, int idAvatarUnitType, int idCampaignMap, int difficulty, TServerAvatar exceptAvatarOrNull)
+        {
+            bool[] completed = null;
+            return user.Avatars.Exists(a => a != exceptAvatarOrNull && a.IdAvatarUnitType == idAvatarUnitType
+                && a.CompletedMaps.TryGetValue(idCampaignMap, out completed) && completed[difficulty]);
         }
 
         /// <summary>

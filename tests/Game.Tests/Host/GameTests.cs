@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Common.Unit;
 using GameServer;
 using Host;
 using Player;
@@ -10,10 +11,10 @@ namespace Game.Tests
 {
     /// <summary>
     /// A solo game from the start, as the player runs it: the server stand-in and the host in
-    /// process. Points tapped (GUI pixels of the 960x600 screen): campaign maps 22 (239,338) and
-    /// 23 (480,268) on the campaign tab; a point of TSceneLoading outside the Tapjoy box (50,50).
-    /// Map 22 (Data/Assets.json, map 1001) holds two goblins next to the avatar's start, which the
-    /// avatar kills by itself; map 23 (map 1002) three orcs that kill the avatar.
+    /// process. Points tapped (GUI pixels of the 960x600 screen): campaign maps 22 (239,338) and 23
+    /// (480,268) on the campaign tab; a point of TSceneLoading outside the Tapjoy box (50,50). Map 22
+    /// (map 1001 of Data/Assets.json) holds two goblins of 2 life points out of the avatar's sight;
+    /// map 23 (map 1002) three orcs next to the avatar's start, which kill it.
     /// </summary>
     [Collection("Server")]
     public class GameTests
@@ -25,9 +26,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CampaignMap_WonWhenTheEnemiesAreDead_TheServerRecordsIt()
+        public void CampaignMap_WonOnceTheEnemiesAreDead_TheServerRecordsTheFinishedMap()
         {
             Check(nameof(RunWon));
+        }
+
+        [Fact]
+        public void CampaignMap_LostWhenTheAvatarDies_NothingIsFinished()
+        {
+            Check(nameof(RunLost));
+        }
+
+        [Fact]
+        public void Survival_StartsTheArenaFromTheCampaignMap()
+        {
+            Check(nameof(RunSurvival));
         }
 
         private static TPointer Tap(string scene, float x, float y, int frame)
@@ -35,8 +48,12 @@ namespace Game.Tests
             return new TPointer { Scene = scene, From = new Vector2(x, y), To = new Vector2(x, y), IsPress = true, Frame = frame };
         }
 
-        /// <summary>Start, the map icon at (x,y), "Start Map", a tap on the loading screen (0.3 s after the dialog closed).</summary>
-        private static THost StartMap(float x, float y, string untilScene)
+        /// <summary>
+        /// Start, the map icon at (x,y), "Start Map", a tap on the loading screen (0.3 s after the
+        /// dialog closed), "Close" on the map's intro; then onSolo(scene, frame) each frame the
+        /// world ticks.
+        /// </summary>
+        private static THost StartMap(float x, float y, string untilScene, Action<TSceneSolo, int> onSolo)
         {
             THost host = new THost { UntilScene = untilScene, MaxFrames = 3600, FramesAfterUntil = 30 };
             host.Clicks.Add(new TClick { Text = "Start" });
@@ -47,25 +64,109 @@ namespace Game.Tests
             host.OnFrame = frame =>
             {
                 TSceneSolo solo = TScene.CurrentScene as TSceneSolo;
-                if (!isIntroClosed && solo != null && solo.ModalStack.Count > 0)
+                if (solo != null && !solo.IsLoading)
                 {
-                    isIntroClosed = true;
-                    host.Clicks.Add(new TClick { Text = "Close", Frame = frame + 20 });
-                }
-                if (frame % 120 == 0 && solo != null && solo.WorldSlave != null)
-                {
-                    var handler = (Player.Map.TStandaloneMapHandler)typeof(TSceneSolo).GetField("m_StandaloneMapHandler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(solo);
-                    host.Output.WriteLine("master t=" + (handler == null || handler.WorldMaster == null ? -1 : handler.WorldMaster.Scheduler.GameTimeInSeconds) + " paused " + solo.WorldSlave.Scheduler.IsPaused + " speed " + solo.WorldSlave.Scheduler.GameSpeed);
-                    host.Output.WriteLine("t=" + solo.WorldSlave.Scheduler.GameTimeInSeconds + " " + string.Join(", ", solo.WorldSlave.UnitList.Select(u => u.UnitType.GetType().Name + "/" + u.People.Id + "@" + u.Position2D.X.ToString("F1") + "," + u.Position2D.Y.ToString("F1") + " pv" + (Common.Helper.THelperPV.HasPV(u) ? Common.Helper.THelperPV.GetPV(u, out _) : -1) + " " + (u.State == null ? "" : u.State.StateType.GetType().Name))));
+                    if (!isIntroClosed && solo.ModalStack.Count > 0)
+                    {
+                        isIntroClosed = true;
+                        host.Clicks.Add(new TClick { Text = "Close", Frame = frame + 20 });
+                    }
+                    onSolo(solo, frame);
                 }
             };
             return host;
         }
 
+        /// <summary>
+        /// The user is a developer (IsDev), so the debug panel's cheats work: every 30 frames the
+        /// mouse goes over a live goblin and Shift+Minus takes half its life points.
+        /// </summary>
         public static string RunWon()
         {
-            THost host = StartMap(239, 338, "TSceneEndOfGame");
-            return THostRun.Play(host, (server, h) => "debug");
+            THost host = null;
+            host = StartMap(239, 338, "TSceneLoadingNoAd", (solo, frame) =>
+            {
+                TUnit goblin = solo.WorldSlave.UnitList.FirstOrDefault(u => u.People.Id == 3 && !u.Killed);
+                if (frame % 30 == 0 && solo.ModalStack.Count == 0 && goblin != null)
+                {
+                    Vector2 point = new Vector2((float)((goblin.Position2D.X - solo.View.Position2D.X) * solo.View.Scale),
+                        (float)((goblin.Position2D.Y - solo.View.Position2D.Y) * solo.View.Scale + Screen.height * Canvas.TCanvasUnity.ProportionTopBar));
+                    host.Pointers.Add(new TPointer { From = point, To = point, Frame = frame });
+                    host.Keys.Add(new TKeyPress { Keys = new[] { KeyCode.LeftShift, KeyCode.Minus }, Frame = frame + 2 });
+                }
+            });
+            host.FramesAfterUntil = 240;
+            host.OnFrame += frame =>
+            {
+                if (host.SceneName == "TSceneEndOfGame" && host.Clicks.Count == 0)
+                {
+                    host.Clicks.Add(new TClick { Text = "Back to Menu", Frame = frame + 30 });
+                }
+            };
+            return THostRun.Play(host, (server, h) =>
+            {
+                TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);
+                TServerGame game = server.State.Games.Single();
+                if (h.SceneName != "TSceneCampaignMap" || game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 100)
+                {
+                    return "not won with the map's 100 XP: game state " + game.IdGameUserState + ", XP " + game.XP;
+                }
+                bool[] completed;
+                if (!avatar.CompletedMaps.TryGetValue(22, out completed) || !completed[0])
+                {
+                    return "map 22 not completed in Easy";
+                }
+                return avatar.ExploredMaps.ContainsKey(22) ? null : "the explored zone of map 22 was not saved";
+            }, server => server.IsDevUser = true);
+        }
+
+        /// <summary>
+        /// A returning user whose Knight has a kill (the survival button shows only then): the
+        /// survival button, "Let's Die!!!", the loading screen, the arena (SurvivalMap 1004).
+        /// </summary>
+        public static string RunSurvival()
+        {
+            THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 1800, FramesAfterUntil = 30 };
+            host.Clicks.Add(new TClick { Text = "Start" });
+            host.Clicks.Add(new TClick { Text = "Let's Die!!!" });
+            host.Pointers.Add(Tap("TSceneLoading", 50, 50, 30));
+            bool isTapped = false;
+            host.OnFrame = frame =>
+            {
+                if (!isTapped && host.SceneName == "TSceneCampaignMap" && !TScene.CurrentScene.IsLoading)
+                {
+                    isTapped = true;
+                    Rect survival = InGameGUI.THelperRect.SubSquare2(InGameGUI.THelperRect.FullWindow, 0.335f + Controls.TButtonRankings.DecalNotKongregate(), 0.005f, 0.065f, 1f);
+                    host.Pointers.Add(new TPointer { From = survival.center, To = survival.center, IsPress = true, Frame = frame + 30 });
+                }
+            };
+            return THostRun.Play(host, (server, h) =>
+            {
+                TSceneSolo solo = TScene.CurrentScene as TSceneSolo;
+                TServerGame game = server.State.Games.SingleOrDefault();
+                return solo != null && solo.IsSurvival() && solo.IdMapVer == 1004 && game != null && game.IdMapVer == 1004 ? null : "the arena did not start";
+            }, server =>
+            {
+                TServerUser user = server.State.CreateUser(SystemInfo.deviceUniqueIdentifier, 0);
+                user.LastLoginDay = DateTime.UtcNow.Date;
+                TServerAvatar avatar = server.State.CreateAvatar(user, 1, "Knight", 2);
+                avatar.Equipment = Common.ODX.TODX.GetSingleton().Clone(server.Data.Lists.StartEquipment);
+                avatar.Caracteristics = new Common.Avatar.TCaracteristics();
+                avatar.Caracteristics.UnitKilledList = new Common.Generic.TList<Common.Avatar.TUnitKilledStatistics>();
+                avatar.Caracteristics.UnitKilledList.Add(new Common.Avatar.TUnitKilledStatistics { IdUnitTypeAbsolute = 5102, MaxIdUnitTypeVer = 5102, Number = 1 });
+            });
+        }
+
+        public static string RunLost()
+        {
+            THost host = StartMap(480, 268, "TSceneEndOfGame", (solo, frame) => { });
+            return THostRun.Play(host, (server, h) =>
+            {
+                TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);
+                TServerGame game = server.State.Games.Single();
+                return game.IdGameUserState == 3 && game.LengthInSeconds > 0 && avatar.XP == 0 && avatar.CompletedMaps.Count == 0 ? null
+                    : "not lost: game state " + game.IdGameUserState + ", avatar XP " + avatar.XP;
+            });
         }
     }
 }

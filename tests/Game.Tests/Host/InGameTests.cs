@@ -1,4 +1,3 @@
-using System;
 using Common.Avatar;
 using Common.Geom;
 using Common.Helper;
@@ -34,62 +33,102 @@ namespace Game.Tests
         /// <summary>The host, with the clicks from the start to the solo map of the campaign's first map.</summary>
         private static THost HostToSoloMap()
         {
-            THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 3000, FramesAfterUntil = 420 };
+            THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 3000, FramesAfterUntil = 600 };
             host.Clicks.Add(new TClick { Text = "Start" });
             // The first map's icon on the campaign map, then its dialog's button.
-            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 30, From = new Vector2(239, 326), To = new Vector2(239, 326), IsPress = true });
+            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 30, From = new Vector2(239, 338), To = new Vector2(239, 338), IsPress = true });
             host.Clicks.Add(new TClick { Scene = "TSceneCampaignMap", Frame = 30, Text = "Start Map" });
             // A touch on the loading screen starts the mission (not within 0.3 s of the closing of the map's dialog:
             // THelperGUI drops such clicks); the map's intro dialog is closed.
             host.Pointers.Add(new TPointer { Scene = "TSceneLoading", Frame = 30, From = new Vector2(100, 300), To = new Vector2(100, 300), IsPress = true });
             host.Clicks.Add(new TClick { Scene = "TSceneSolo", Text = "Close" });
-            host.OnFrame = frame => { if (TScene.CurrentScene is TSceneWorld w && !w.IsLoading) typeof(TSceneWorld).GetField("m_FOWReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w, true); }; // HACK-FOW
             return host;
         }
 
         [Fact]
-        public void SoloMap_ATapMovesTheAvatarItsSightOpensTheFogAndTheMenuButtonOpensItsSheet()
+        public void SoloMap_TapsOrderTheAvatarToAttackAndToMoveItsSightOpensTheFogAndTheMenuButtonOpensItsSheet()
         {
-            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunTapAndMenu));
+            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunTapsAndMenu));
             Assert.True(failure == null, failure);
         }
 
         /// <summary>
-        /// Once the map ticks: a tap on the ground 240 pixels right of the avatar, then a tap on
+        /// Once the map ticks and the camera follows the avatar (1 s later): a tap on the ground
+        /// where the nearest enemy stands (out of sight: a move), a tap on that enemy once it is
+        /// in sight (an attack), a tap on the ground 240 pixels left of the avatar, then a tap on
         /// the menu and equipment button (bottom centre).
         /// </summary>
-        public static string RunTapAndMenu()
+        public static string RunTapsAndMenu()
         {
             THost host = HostToSoloMap();
             int startFrame = -1;
+            int attackFrame = -1;
+            int moveFrame = -1;
             TVector2D start = TVector2D.Zero;
-            Action<int> hack = host.OnFrame; // HACK-FOW
+            TVector2D moved = TVector2D.Zero;
+            TUnit goblin = null;
+            TUnit target = null;
             host.OnFrame = frame =>
             {
-                hack?.Invoke(frame); // HACK-FOW
                 TSceneSolo scene = Solo();
-                if (scene != null && startFrame < 0)
+                if (scene == null)
+                {
+                    return;
+                }
+                TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                if (startFrame < 0)
                 {
                     startFrame = frame;
-                    TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                }
+                else if (frame == startFrame + 60)
+                {
+                    foreach (TUnit unit in scene.WorldSlave.UnitList)
+                    {
+                        if (unit.People.Id != scene.PlayerPeopleId && unit.UnitType.IsShootable && (goblin == null || THelperGeom.Distance2D(unit.Position2D, avatar.Position2D) < THelperGeom.Distance2D(goblin.Position2D, avatar.Position2D)))
+                        {
+                            goblin = unit;
+                        }
+                    }
+                    Vector2 point = ScreenPoint(scene, goblin);
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = point, To = point, IsPress = true });
+                }
+                else if (goblin != null && attackFrame < 0 && host.Pointers.Count == 0 && goblin.UnitClientData.IsVisibleForPlayer(true))
+                {
+                    attackFrame = frame;
+                    Vector2 point = ScreenPoint(scene, goblin);
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = point, To = point, IsPress = true });
+                }
+                else if (attackFrame >= 0 && frame == attackFrame + 10)
+                {
+                    TOrderWithUnit order = avatar.FirstOrder as TOrderWithUnit;
+                    target = order == null ? null : order.UnitValue;
+                    moveFrame = frame;
                     start = avatar.Position2D;
                     Vector2 point = ScreenPoint(scene, avatar);
-                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = new Vector2(point.x + 240, point.y), To = new Vector2(point.x + 240, point.y), IsPress = true });
-                    host.Pointers.Add(new TPointer { Frame = frame + 240, From = new Vector2(Screen.width / 2, Screen.height * 0.93f), To = new Vector2(Screen.width / 2, Screen.height * 0.93f), IsPress = true });
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = new Vector2(point.x - 240, point.y), To = new Vector2(point.x - 240, point.y), IsPress = true });
+                }
+                else if (moveFrame >= 0 && frame == moveFrame + 150)
+                {
+                    moved = avatar.Position2D;
+                    host.Pointers.Add(new TPointer { Frame = frame + 1, From = new Vector2(Screen.width / 2, Screen.height * 0.93f), To = new Vector2(Screen.width / 2, Screen.height * 0.93f), IsPress = true });
                 }
             };
             return THostRun.Play(host, (server, _) =>
             {
                 TSceneSolo scene = TScene.CurrentScene as TSceneSolo;
-                if (scene == null || startFrame < 0)
+                if (scene == null || startFrame < 0 || goblin == null)
                 {
-                    return "the solo map did not tick with its avatar selected";
+                    return "the solo map did not tick with its avatar selected and a goblin";
+                }
+                if (target != goblin)
+                {
+                    return "the tap on the goblin did not order the avatar to attack it";
+                }
+                if (moved.X > start.X - 2)
+                {
+                    return "the avatar did not go where the tap was: " + start.ToDisplayableString() + " -> " + moved.ToDisplayableString();
                 }
                 TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
-                if (avatar.Position2D.X < start.X + 3)
-                {
-                    return "the avatar did not go where the tap was: " + start.ToDisplayableString() + " -> " + avatar.Position2D.ToDisplayableString();
-                }
                 if (scene.FogOfWarManager == null || !scene.FogOfWarManager.IsPositionVisible(avatar.Position2D) || scene.FogOfWarManager.IsPositionVisible(scene.WorldSlave.Size.Multiply(0.99)) && scene.FogOfWarManager.IsPositionVisible(new TVector2D(0.01, 0.01)))
                 {
                     return "the fog of war is not open around the avatar only";
@@ -103,7 +142,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SoloMap_ForADevUserShiftMinusHurtsTheUnitUnderThePointerAndTheDebugPanelShowsTheWorld()
+        public void SoloMap_ForADevUserShiftMinusHurtsTheAvatarTheLifeFlaskHealsItAndTheDebugPanelShowsTheWorld()
         {
             string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunDevUser));
             Assert.True(failure == null, failure);
@@ -120,14 +159,16 @@ namespace Game.Tests
             THost host = HostToSoloMap();
             int startFrame = -1;
             int hurt = -1;
-            Action<int> hack = host.OnFrame; // HACK-FOW
+            int healed = -1;
             host.OnFrame = frame =>
             {
-                hack?.Invoke(frame); // HACK-FOW
                 TSceneSolo scene = Solo();
                 if (scene != null && startFrame < 0)
                 {
                     startFrame = frame;
+                }
+                if (scene != null && frame == startFrame + 60)
+                {
                     Vector2 point = ScreenPoint(scene, scene.SelectionManager.SelectedUnitList[0]);
                     host.Pointers.Add(new TPointer { Frame = frame + 1, From = point, To = point });
                     host.Keys.Add(new TKeyPress { Frame = frame + 5, Keys = new[] { KeyCode.LeftShift, KeyCode.Minus } });
@@ -136,6 +177,10 @@ namespace Game.Tests
                         if (later == frame + 60)
                         {
                             hurt = THelperPV.GetPV(scene.SelectionManager.SelectedUnitList[0]);
+                        }
+                        if (later == frame + 90)
+                        {
+                            healed = THelperPV.GetPV(scene.SelectionManager.SelectedUnitList[0]);
                         }
                     };
                     Vector2 flask = new Vector2(Screen.height * 0.07f, Screen.height * 0.93f);
@@ -157,9 +202,9 @@ namespace Game.Tests
                 {
                     return "Shift+Minus did not take half of the avatar's life: " + hurt + "/" + THelperPV.GetPVMax(avatar);
                 }
-                if (THelperPV.GetPV(avatar) < hurt + THelperPV.GetPVMax(avatar) / 3 || THelperAvatar.GetEquipment(avatar).CurrentBag().Exists(item => item.ArtifactInstance.IdArtifact == TArtifactConst.LIFE_FLASK))
+                if (healed < hurt + THelperPV.GetPVMax(avatar) / 3 || THelperAvatar.GetEquipment(avatar).CurrentBag().Exists(item => item.ArtifactInstance.IdArtifact == TArtifactConst.LIFE_FLASK))
                 {
-                    return "the life flask's button did not heal the avatar with the flask: " + hurt + " -> " + THelperPV.GetPV(avatar);
+                    return "the life flask's button did not heal the avatar with the flask: " + hurt + " -> " + healed;
                 }
                 if (!host.Output.ToString().Contains("GameSpeed"))
                 {

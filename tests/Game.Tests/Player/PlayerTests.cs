@@ -93,17 +93,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Keeps the commands the order trees send.
-        /// </summary>
-        private class TSendAIRequestKept : ISendAIRequest
-        {
-            public readonly TList<TCommandAtomic> Commands = new TList<TCommandAtomic>();
-
-            public void SendAIRequest(TCommandAtomic commandAtomic) { Commands.Add(commandAtomic); }
-            public void SendCommandServer(TCommandServer command) { }
-        }
-
-        /// <summary>
         /// Lets a logged exception fail the test.
         /// </summary>
         private class TLogThrow : Common.Interface.ILog
@@ -112,21 +101,6 @@ namespace Game.Tests
             public void Log(int logLevel, Func<string> messageFunc) { }
             public void LogException(Exception e, Func<string> messageFunc) { throw new Exception(messageFunc(), e); }
             public void AddOnExceptionLogged(Common.Interface.OnExceptionLogged onExceptionLogged) { }
-        }
-
-        /// <summary>
-        /// The client side of the world, without a screen.
-        /// </summary>
-        private class TWorldClientDataNone : TWorldClientData
-        {
-            public TWorldClientDataNone(TWorld world) : base(false, world, 0, null) { }
-            public override TSuper ViewAsSuper { get { return null; } }
-            public override double MinHalfPing { get { return 0; } }
-            public override Common.RealTime.TMeanTimeCalculator MeanTimeCalculatorHalfPingOrNull { get { return null; } }
-            public override void AddPing(double halfPingMs, bool isReal) { }
-            public override TRuntimeCmd PlayFX_IFP(TCommand command, TVector2D position2D, TVector2D orientation2D, double scale, TVector2D defaultSize, TPeople launcherPeople, bool launchEvenIfInvisible) { return null; }
-            public override TKillable PlayMinimapBlip_IFP(Common.CommandIAClient.TMinimapBlip minimapBlip, TVector2D position2D, TPeople launcherPeople) { return null; }
-            public override void DisplayTextMessage(string translatedText, TColor color, TVector2D positionOnMapOrZero) { }
         }
 
         private class TMapHandler : TStandaloneMapHandler
@@ -169,87 +143,11 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// The client copy of a 40 by 40 world, where the order trees run, with a player side (id 2)
-        /// and an enemy side (id 3).
-        /// </summary>
-        private static TWorld ClientWorld()
-        {
-            TWorld world = new TWorld("test", false, false, 1, 2, null, new TConstTuning());
-            world.Logger = new TLogThrow();
-            world.WorldClientData = new TWorldClientDataNone(world);
-            world.Size = new TVector2D(40, 40);
-            world.CreateNewPeople(2, 0, 0, 255, true);
-            world.CreateNewPeople(3, 255, 0, 0, false);
-            return world;
-        }
-
-        private static TUnit Shooter(TWorld world, int idPeople, TVector2D position)
-        {
-            TUnitTemplateDataMoverShooter data = new TUnitTemplateDataMoverShooter();
-            data.IdUnitTypeVer = 9100 + idPeople;
-            data.DefaultSize = new TVector2D(1, 1);
-            data.Speed = 2;
-            data.LifePoints = 10;
-            data.VisionRadius = 5;
-            data.ReactionRadius = 5;
-            data.Weapon = new UnitTemplate.Common.TWeapon_Melee();
-            TUnitType unitType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), data.IdUnitTypeVer, data.IdUnitTypeVer);
-            // As TWorldClientCommon.OnUnitUpdated does for a unit new on the client.
-            TUnit unit = unitType.CreateUnitOnlyOnClient(world, world.GetPeopleFromId(idPeople));
-            unit.UnitClientData = new Player.UnitType.TUnitClientDataCommon(unit, null, true, true, true, null);
-            unit.SetPositionOrientation(position, new TVector2D(1, 0));
-            return unit;
-        }
-
         private static TRessourceLoader<object, object, TSoundNone> Loader()
         {
             TRessourceLoader<object, object, TSoundNone> loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
             loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
             return loader;
-        }
-
-        private static TOrderType OrderTypeSent(TSendAIRequestKept sent)
-        {
-            TOrderType result = null;
-            foreach (TCommandAtomic command in sent.Commands)
-            {
-                foreach (TCommandAtomic atomic in (command as TCommandWithLocalVariable).List)
-                {
-                    if (atomic is TCommandCreateOrder)
-                    {
-                        result = (atomic as TCommandCreateOrder).OrderType;
-                    }
-                }
-            }
-            return result;
-        }
-
-        [Fact]
-        public void OrderTreeSendsMoveOnGroundAttackOnEnemyAndNothingWithoutSelection()
-        {
-            ODX();
-            TWorld world = ClientWorld();
-            TUnit mine = Shooter(world, 2, new TVector2D(5, 5));
-            TUnit enemy = Shooter(world, 3, new TVector2D(20, 5));
-            TKillableList<TUnit> selection = new TKillableList<TUnit>();
-            selection.Add(mine);
-            TView view = (TView)RuntimeHelpers.GetUninitializedObject(typeof(TView));
-            typeof(TView).GetField("m_GetFX_IFP", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new TRessourceLoader<object, object, TSoundNone>(null, null));
-            TOrderTreeDefault orderTree = new TOrderTreeDefault(new TOrderTreeHackAndSlash());
-
-            TSendAIRequestKept ground = new TSendAIRequestKept();
-            Assert.True(orderTree.SendOrder(ground, selection, selection, null, new TVector2D(15, 8), EFormationType.Line, view, null, false));
-            Assert.Same(TAIConst.OrderMoveWithDestination, OrderTypeSent(ground));
-
-            TSendAIRequestKept attack = new TSendAIRequestKept();
-            Assert.True(orderTree.SendOrder(attack, selection, selection, enemy, enemy.Position2D, EFormationType.Line, view, null, false));
-            Assert.Same(TAIConst.OrderAttackUnit, OrderTypeSent(attack));
-
-            TSendAIRequestKept none = new TSendAIRequestKept();
-            TKillableList<TUnit> empty = new TKillableList<TUnit>();
-            Assert.False(orderTree.SendOrder(none, empty, empty, enemy, enemy.Position2D, EFormationType.Line, view, null, false));
-            Assert.Empty(none.Commands);
         }
 
         [Fact]
