@@ -22,7 +22,8 @@ namespace Game.Tests
     /// The menu's shops and boards as the player runs them (server stand-in and host in process),
     /// then the server's rules they rest on. Points tapped (GUI pixels of the 960x600 screen): on
     /// the campaign map, the gift of TAddGiftDialog (480,306), the diamond counter (782,27), the
-    /// first product of TBuyDiamondDialog (306,291), the free diamonds (907,27), the first special
+    /// first product of TBuyDiamondDialog (306,291), the free diamonds (907,27), the gold counter
+    /// (633,27) and the first line of TBuyGoldDialog (278,312), the first special
     /// offer of the Shop tab (327,289), its gold button and the sell button (818,507), the first bag
     /// slot (92,471), the casino's 5 gold stake (148,215); on the main menu, the sound (103,34),
     /// achievements (165,34), rankings (290,34), help (614,27) and quit (40,34) icons, the first
@@ -57,14 +58,15 @@ namespace Game.Tests
 
         /// <summary>
         /// A user who played yesterday: the login gives day 2's gift, 400 gold (Const.json), taken
-        /// into the new avatar's equipment; with it a Rare Leather Cap of the special offers (200),
-        /// the Leather Armor of the bag sold (15) and a lottery spin (100); the casino takes a 5 gold stake. The diamond shop and the free
-        /// diamonds only reach the store and Tapjoy stand-ins.
+        /// into the new avatar's equipment; with it the first of the special offers (Rare, 200),
+        /// the Leather Armor of the bag sold (15) and a lottery spin (100); the casino takes a 5 gold
+        /// stake; 100 gold are bought for 2 diamonds. The diamond shop and the free diamonds only reach
+        /// the store and Tapjoy stand-ins.
         /// </summary>
         public static string RunShops()
         {
             const string map = "TSceneCampaignMap";
-            THost host = new THost { UntilScene = map, MaxFrames = 1500, FramesAfterUntil = 710 };
+            THost host = new THost { UntilScene = map, MaxFrames = 1500, FramesAfterUntil = 810 };
             host.Clicks.Add(new TClick { Text = "Close", Frame = 80 });
             host.Clicks.Add(new TClick { Text = "Continue", Frame = 130 });
             host.Clicks.Add(new TClick { Text = "Start", Frame = 130 });
@@ -75,20 +77,23 @@ namespace Game.Tests
             host.Clicks.Add(new TClick { Text = "Buy", Frame = 330 });
             host.Clicks.Add(new TClick { Text = "Close", Frame = 360 });
             host.Pointers.Add(Tap(map, 907, 27, 250));
-            host.Clicks.Add(new TClick { Text = "Shop", Frame = 420 });
-            host.Pointers.Add(Tap(map, 327, 289, 310));
-            host.Pointers.Add(Tap(map, 818, 507, 340));
-            host.Clicks.Add(new TClick { Text = "OK", Frame = 510 });
-            host.Pointers.Add(Tap(map, 92, 471, 400));
-            host.Pointers.Add(Tap(map, 818, 507, 430));
-            host.Clicks.Add(new TClick { Text = "OK", Frame = 600 });
-            host.Clicks.Add(new TClick { Text = "Lottery", Frame = 630 });
-            host.Clicks.Add(new TClick { Text = "Select", Frame = 650 });
-            host.Clicks.Add(new TClick { Text = "Spin", Frame = 670 });
-            host.Clicks.Add(new TClick { Text = "Close", Frame = 710 });
-            host.Clicks.Add(new TClick { Text = "Casino", Frame = 740 });
-            host.Pointers.Add(Tap(map, 148, 215, 630));
-            host.Clicks.Add(new TClick { Text = "Spin", Frame = 810 });
+            host.Pointers.Add(Tap(map, 633, 27, 280));
+            host.Pointers.Add(Tap(map, 278, 312, 310));
+            host.Clicks.Add(new TClick { Text = "Buy", Frame = 460 });
+            host.Clicks.Add(new TClick { Text = "Shop", Frame = 520 });
+            host.Pointers.Add(Tap(map, 327, 289, 410));
+            host.Pointers.Add(Tap(map, 818, 507, 440));
+            host.Clicks.Add(new TClick { Text = "OK", Frame = 610 });
+            host.Pointers.Add(Tap(map, 92, 471, 500));
+            host.Pointers.Add(Tap(map, 818, 507, 530));
+            host.Clicks.Add(new TClick { Text = "OK", Frame = 700 });
+            host.Clicks.Add(new TClick { Text = "Lottery", Frame = 730 });
+            host.Clicks.Add(new TClick { Text = "Select", Frame = 750 });
+            host.Clicks.Add(new TClick { Text = "Spin", Frame = 770 });
+            host.Clicks.Add(new TClick { Text = "Close", Frame = 810 });
+            host.Clicks.Add(new TClick { Text = "Casino", Frame = 840 });
+            host.Pointers.Add(Tap(map, 148, 215, 730));
+            host.Clicks.Add(new TClick { Text = "Spin", Frame = 910 });
             return THostRun.Play(host, (server, h) =>
             {
                 lock (server.State.Lock)
@@ -102,19 +107,19 @@ namespace Game.Tests
                     }
                     int caps = held.ContainsKey(101) ? held[101] : 0;
                     int armors = held.ContainsKey(100) ? held[100] : 0;
-                    if (caps < 1 || caps + armors != 2)
+                    if (caps + armors != 2)
                     {
-                        return "not in the equipment: the Leather Cap bought and the artifact won at the lottery, without the Leather Armor sold";
+                        return "not in the equipment: the offer bought and the artifact won at the lottery, without the Leather Armor sold";
                     }
                     int gold = held.ContainsKey(TArtifactConst.GOLD) ? held[TArtifactConst.GOLD] : 0;
-                    if (gold < 110 || (gold - 110) % 5 != 0 || user.Config == null || user.Config.NbCasinoPlays != 1)
+                    if (gold < 210 || (gold - 210) % 5 != 0 || user.Config == null || user.Config.NbCasinoPlays != 1)
                     {
-                        return "400 gold less 200, plus 15, less 100 and a 5 gold stake (plus its win) do not leave " + gold;
+                        return "400 gold plus 100 bought, less 200, plus 15, less 100 and a 5 gold stake (plus its win) do not leave " + gold;
                     }
                     bool isGamblerDone = user.Achievements.Exists(a => a.IdAchievement == 1 && a.IsCompleted);
-                    if (user.Diamond != 5 + (isGamblerDone ? 1 : 0))
+                    if (user.Diamond != 5 - 2 + (isGamblerDone ? 1 : 0))
                     {
-                        return "diamonds moved without a reason: " + user.Diamond;
+                        return "5 diamonds less the 2 paid for 100 gold do not leave " + user.Diamond;
                     }
                     string log = Loader.TLoggerUnity.GetLastLogLines();
                     return log.Contains("PurchaseItem diamonds_50") && log.Contains("Tapjoy.ShowOffers") ? null : "the store or Tapjoy was not reached";
