@@ -1,4 +1,5 @@
 using Common.Avatar;
+using Common.Generic;
 using Common.Geom;
 using Common.Helper;
 using Common.Unit;
@@ -142,17 +143,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SoloMap_ForADevUserShiftMinusHurtsTheAvatarTheLifeFlaskHealsItAndTheDebugPanelShowsTheWorld()
+        public void SoloMap_ForADevUserShiftMinusHurtsTheAvatarTheLifeFlaskHealsItTheSkillButtonCastsItAndTheDebugPanelShowsTheWorld()
         {
             string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunDevUser));
             Assert.True(failure == null, failure);
         }
 
         /// <summary>
-        /// A developer user (IsDev) with a life flask in a new avatar's bag: once the map ticks,
-        /// the pointer on the avatar and Shift+Minus (TCheatCode: half its life off), a tap on the
-        /// life flask's button (bottom left), then Space (the menu button's key), which opens a
-        /// modal, so the GUI manager draws the debug panel: "Debug", then its "World" section.
+        /// A developer user (IsDev) with a life flask in a new avatar's bag (the arcade campaign gives
+        /// the Knight the first level of its first skill, War Cry): once the map ticks, the pointer
+        /// on the avatar and Shift+Minus (TCheatCode: half its life off), a tap on the life flask's
+        /// button (bottom left), a tap on the skill button (bottom right), then Space (the menu
+        /// button's key), which opens a modal, so the GUI manager draws the debug panel: "Debug",
+        /// then its "World" section.
         /// </summary>
         public static string RunDevUser()
         {
@@ -160,6 +163,7 @@ namespace Game.Tests
             int startFrame = -1;
             int hurt = -1;
             int healed = -1;
+            bool isCasting = false;
             host.OnFrame = frame =>
             {
                 TSceneSolo scene = Solo();
@@ -182,9 +186,17 @@ namespace Game.Tests
                         {
                             healed = THelperPV.GetPV(scene.SelectionManager.SelectedUnitList[0]);
                         }
+                        if (later == frame + 120)
+                        {
+                            TUnit avatar = scene.SelectionManager.SelectedUnitList[0];
+                            TList<TSkill> skills = avatar.UnitType.SkillListOrNull(avatar, false);
+                            isCasting = skills != null && skills.Count == 1 && skills[0].StateOfUnit.IsRunning(skills[0], avatar, out _);
+                        }
                     };
                     Vector2 flask = new Vector2(Screen.height * 0.07f, Screen.height * 0.93f);
                     host.Pointers.Add(new TPointer { Frame = frame + 61, From = flask, To = flask, IsPress = true });
+                    Vector2 skill = new Vector2(Screen.width - Screen.height * 0.07f, Screen.height * 0.93f);
+                    host.Pointers.Add(new TPointer { Frame = frame + 91, From = skill, To = skill, IsPress = true });
                     host.Keys.Add(new TKeyPress { Frame = frame + 150, Keys = new[] { KeyCode.Space } });
                     host.Clicks.Add(new TClick { Frame = frame + 180, Text = "Debug" });
                     host.Clicks.Add(new TClick { Frame = frame + 210, Text = "World" });
@@ -205,6 +217,14 @@ namespace Game.Tests
                 if (healed < hurt + THelperPV.GetPVMax(avatar) / 3 || THelperAvatar.GetEquipment(avatar).CurrentBag().Exists(item => item.ArtifactInstance.IdArtifact == TArtifactConst.LIFE_FLASK))
                 {
                     return "the life flask's button did not heal the avatar with the flask: " + hurt + " -> " + healed;
+                }
+                if (host.Output.ToString().Contains("exception in"))
+                {
+                    return "an exception was logged";
+                }
+                if (!isCasting)
+                {
+                    return "the skill button did not make the avatar cast War Cry";
                 }
                 if (!host.Output.ToString().Contains("GameSpeed"))
                 {

@@ -226,7 +226,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OrdersOfTheSelectedUnitMoveItAndMakeItAttackAndItsSightOpensTheFog()
+        public void OrdersOfTheSelectedUnitMoveItMakeItAttackAndHoldItAndItsSightOpensTheFog()
         {
             TGameODX.Get();
             TConst constants = new TConst();
@@ -280,6 +280,19 @@ namespace Game.Tests
             Assert.True(orderTree.SendOrder(handler.Channel, selection, selection, enemy, enemy.Position2D, EFormationType.Line, view, loader, false));
             TickUntil(handler, () => THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
             Assert.True(THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
+
+            // A move far away, then, out of the enemy's reach, hold position (TOrderTreeStop): the
+            // unit stays where it was.
+            TUnit mineOnMaster = UnitOf(handler.WorldMaster, 2);
+            Assert.True(orderTree.SendOrder(handler.Channel, selection, selection, null, new TVector2D(90, 10), EFormationType.Line, view, loader, false));
+            TickUntil(handler, () => mine.Position2D.X > 46);
+            Assert.True(new TOrderTreeStop(null, null).SendOrder(handler.Channel, selection, selection, null, mine.Position2D, EFormationType.Line, view, loader, false));
+            TickUntil(handler, () => mineOnMaster.FirstOrder != null && mineOnMaster.FirstOrder.OrderType == TAIConst.OrderHoldPosition);
+            double x = mineOnMaster.Position2D.X;
+            int frames = 0;
+            TickUntil(handler, () => ++frames > 100);
+            Assert.Equal(TAIConst.OrderHoldPosition, mineOnMaster.FirstOrder?.OrderType);
+            Assert.InRange(mineOnMaster.Position2D.X, x - 1, x + 1);
             handler.Stop();
         }
     }
