@@ -492,8 +492,9 @@ namespace GameServer
                 string error;
                 new TOperationBooleanParser().Parse(map.ConditionOnPreviousMap, TOperationBooleanParser.IsInt, out condition, out error);
                 avatarMap.IsEnabled = condition == null ? error == null : condition.IsTrue(id => IsMapCompleted(avatar, Convert.ToInt32(id)));
-                allCompleted &= IsMapCompleted(avatar, map.IdCampaignMap);
-                avatarMap.IdCampaignMapState = IsMapCompleted(avatar, map.IdCampaignMap) ? TCampaignMapStateConst.FINISHED : avatarMap.IsEnabled ? TCampaignMapStateConst.OPEN : TCampaignMapStateConst.CLOSED;
+                bool isCompleted = IsMapCompleted(avatar, map.IdCampaignMap);
+                allCompleted &= isCompleted;
+                avatarMap.IdCampaignMapState = isCompleted ? TCampaignMapStateConst.FINISHED : avatarMap.IsEnabled ? TCampaignMapStateConst.OPEN : TCampaignMapStateConst.CLOSED;
                 avatar.WorldPersistentData.TryGetValue(map.IdCampaignMap, out avatarMap.WorldPersistentData);
                 avatar.ExploredMaps.TryGetValue(map.IdCampaignMap, out avatarMap.CompressedExploredMap);
                 campaign.CampaignMapList.Add(avatarMap);

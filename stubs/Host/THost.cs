@@ -261,12 +261,9 @@ namespace Host
             bool isHeld = m_Pointer.IsPress && m_PointerStep < m_Pointer.Frames;
             // The mouse follows the touches too (the engine simulates the mouse with them).
             Input.mousePosition = screenPoint;
-            if (!m_Pointer.IsTouch)
+            if (isHeld && !m_Pointer.IsTouch)
             {
-                if (isHeld)
-                {
-                    Input.MouseButtonsHeld.Add(0);
-                }
+                Input.MouseButtonsHeld.Add(0);
             }
             else if (isHeld)
             {

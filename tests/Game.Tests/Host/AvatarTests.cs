@@ -23,8 +23,7 @@ namespace Game.Tests
         [Fact]
         public void EquipmentTab_EquipsTheBagArmorAndBuysAFlask()
         {
-            string failure = THostRun.InFreshContext(typeof(AvatarTests), nameof(RunEquipment));
-            Assert.True(failure == null, failure);
+            THostRun.Check(typeof(AvatarTests), nameof(RunEquipment));
         }
 
         /// <summary>
@@ -37,7 +36,7 @@ namespace Game.Tests
             host.Clicks.Add(new TClick { Text = "Start" });
             host.Clicks.Add(new TClick { Text = "Equipment" });
             host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 60, From = new Vector2(455, 371), To = new Vector2(544, 193), Frames = 30, IsPress = true });
-            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 150, From = new Vector2(555, 461), To = new Vector2(555, 461), IsPress = true });
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 555, 461, 150));
             host.Clicks.Add(new TClick { Text = "Buy" });
             return THostRun.Play(host, (server, h) =>
             {
@@ -62,8 +61,7 @@ namespace Game.Tests
         [Fact]
         public void SkillsTab_LevelUpSpendsTheFreePoint()
         {
-            string failure = THostRun.InFreshContext(typeof(AvatarTests), nameof(RunLevelUp));
-            Assert.True(failure == null, failure);
+            THostRun.Check(typeof(AvatarTests), nameof(RunLevelUp));
         }
 
         /// <summary>
@@ -77,10 +75,10 @@ namespace Game.Tests
             host.Clicks.Add(new TClick { Text = "Continue" });
             host.Clicks.Add(new TClick { Text = "Skills" });
             host.Clicks.Add(new TClick { Text = "Details" });
-            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 60, From = new Vector2(600, 403), To = new Vector2(600, 403), IsPress = true });
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 600, 403, 60));
             host.Clicks.Add(new TClick { Text = "Upgrade" });
             // OK, tapped once the upgrade dialog is gone (a click right after a dialog closes is ignored).
-            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 150, From = new Vector2(538, 526), To = new Vector2(538, 526), IsPress = true });
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 538, 526, 150));
             return THostRun.Play(host, (server, h) =>
             {
                 lock (server.State.Lock)

@@ -19,33 +19,22 @@ namespace Game.Tests
     [Collection("Server")]
     public class GameTests
     {
-        private static void Check(string methodName)
-        {
-            string failure = THostRun.InFreshContext(typeof(GameTests), methodName);
-            Assert.True(failure == null, failure);
-        }
-
         [Fact]
         public void CampaignMap_WonOnceTheEnemiesAreDead_TheServerRecordsTheFinishedMap()
         {
-            Check(nameof(RunWon));
+            THostRun.Check(typeof(GameTests), nameof(RunWon));
         }
 
         [Fact]
         public void CampaignMap_LostWhenTheAvatarDies_NothingIsFinished()
         {
-            Check(nameof(RunLost));
+            THostRun.Check(typeof(GameTests), nameof(RunLost));
         }
 
         [Fact]
         public void Survival_StartsTheArenaFromTheCampaignMap()
         {
-            Check(nameof(RunSurvival));
-        }
-
-        private static TPointer Tap(string scene, float x, float y, int frame)
-        {
-            return new TPointer { Scene = scene, From = new Vector2(x, y), To = new Vector2(x, y), IsPress = true, Frame = frame };
+            THostRun.Check(typeof(GameTests), nameof(RunSurvival));
         }
 
         /// <summary>
@@ -57,9 +46,9 @@ namespace Game.Tests
         {
             THost host = new THost { UntilScene = untilScene, MaxFrames = 3600, FramesAfterUntil = 30 };
             host.Clicks.Add(new TClick { Text = "Start" });
-            host.Pointers.Add(Tap("TSceneCampaignMap", x, y, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", x, y, 10));
             host.Clicks.Add(new TClick { Text = "Start Map" });
-            host.Pointers.Add(Tap("TSceneLoading", 50, 50, 30));
+            host.Pointers.Add(THostRun.Tap("TSceneLoading", 50, 50, 30));
             bool isIntroClosed = false;
             host.OnFrame = frame =>
             {
@@ -129,7 +118,7 @@ namespace Game.Tests
             THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 1800, FramesAfterUntil = 30 };
             host.Clicks.Add(new TClick { Text = "Start" });
             host.Clicks.Add(new TClick { Text = "Let's Die!!!" });
-            host.Pointers.Add(Tap("TSceneLoading", 50, 50, 30));
+            host.Pointers.Add(THostRun.Tap("TSceneLoading", 50, 50, 30));
             bool isTapped = false;
             host.OnFrame = frame =>
             {

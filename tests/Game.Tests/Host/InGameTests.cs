@@ -37,11 +37,11 @@ namespace Game.Tests
             THost host = new THost { UntilScene = "TSceneSolo", MaxFrames = 3000, FramesAfterUntil = 600 };
             host.Clicks.Add(new TClick { Text = "Start" });
             // The first map's icon on the campaign map, then its dialog's button.
-            host.Pointers.Add(new TPointer { Scene = "TSceneCampaignMap", Frame = 30, From = new Vector2(239, 338), To = new Vector2(239, 338), IsPress = true });
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 239, 338, 30));
             host.Clicks.Add(new TClick { Scene = "TSceneCampaignMap", Frame = 30, Text = "Start Map" });
             // A touch on the loading screen starts the mission (not within 0.3 s of the closing of the map's dialog:
             // THelperGUI drops such clicks); the map's intro dialog is closed.
-            host.Pointers.Add(new TPointer { Scene = "TSceneLoading", Frame = 30, From = new Vector2(100, 300), To = new Vector2(100, 300), IsPress = true });
+            host.Pointers.Add(THostRun.Tap("TSceneLoading", 100, 300, 30));
             host.Clicks.Add(new TClick { Scene = "TSceneSolo", Text = "Close" });
             return host;
         }
@@ -49,8 +49,7 @@ namespace Game.Tests
         [Fact]
         public void SoloMap_TapsOrderTheAvatarToAttackAndToMoveItsSightOpensTheFogAndTheMenuButtonOpensItsSheet()
         {
-            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunTapsAndMenu));
-            Assert.True(failure == null, failure);
+            THostRun.Check(typeof(InGameTests), nameof(RunTapsAndMenu));
         }
 
         /// <summary>
@@ -145,8 +144,7 @@ namespace Game.Tests
         [Fact]
         public void SoloMap_ForADevUserShiftMinusHurtsTheAvatarTheLifeFlaskHealsItTheSkillButtonCastsItAndTheDebugPanelShowsTheWorld()
         {
-            string failure = THostRun.InFreshContext(typeof(InGameTests), nameof(RunDevUser));
-            Assert.True(failure == null, failure);
+            THostRun.Check(typeof(InGameTests), nameof(RunDevUser));
         }
 
         /// <summary>

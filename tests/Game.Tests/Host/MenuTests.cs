@@ -18,40 +18,29 @@ namespace Game.Tests
     [Collection("Server")]
     public class MenuTests
     {
-        private static void Check(string methodName)
-        {
-            string failure = THostRun.InFreshContext(typeof(MenuTests), methodName);
-            Assert.True(failure == null, failure);
-        }
-
         [Fact]
         public void LanguageFlag_SavesTheLanguageAndTranslatesTheMenu()
         {
-            Check(nameof(RunLanguage));
+            THostRun.Check(typeof(MenuTests), nameof(RunLanguage));
         }
 
         [Fact]
         public void FreeAvatar_StartCreatesItAndOpensTheCampaign_ItIsListedBackInTheMenu()
         {
-            Check(nameof(RunFreeAvatar));
+            THostRun.Check(typeof(MenuTests), nameof(RunFreeAvatar));
         }
 
         [Fact]
         public void PricedAvatar_UnlockSpendsDiamondsOnlyWhenThereAreEnough()
         {
-            Check(nameof(RunUnlockWithoutEnoughDiamonds));
-            Check(nameof(RunUnlockWithEnoughDiamonds));
+            THostRun.Check(typeof(MenuTests), nameof(RunUnlockWithoutEnoughDiamonds));
+            THostRun.Check(typeof(MenuTests), nameof(RunUnlockWithEnoughDiamonds));
         }
 
         [Fact]
         public void PricedAvatar_TryOpensTheCampaign_ALockedMapOffersAnUnlock_AnOpenMapItsStartDialog()
         {
-            Check(nameof(RunTry));
-        }
-
-        private static TPointer Tap(string scene, float x, float y, int frame)
-        {
-            return new TPointer { Scene = scene, From = new Vector2(x, y), To = new Vector2(x, y), IsPress = true, Frame = frame };
+            THostRun.Check(typeof(MenuTests), nameof(RunTry));
         }
 
         /// <summary>The only user the run made.</summary>
@@ -63,7 +52,7 @@ namespace Game.Tests
         public static string RunLanguage()
         {
             THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 60 };
-            host.Pointers.Add(Tap("TSceneChooseAvatar", 926, 27, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 926, 27, 10));
             return THostRun.Play(host, (server, h) =>
             {
                 if (User(server).Config == null || User(server).Config.IdLanguage != 2)
@@ -78,7 +67,7 @@ namespace Game.Tests
         {
             THost host = new THost { UntilScene = "TSceneCampaignMap", FramesAfterUntil = 90 };
             host.Clicks.Add(new TClick { Text = "Start" });
-            host.Pointers.Add(Tap("TSceneCampaignMap", 40, 34, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 40, 34, 10));
             host.Clicks.Add(new TClick { Text = "OK" });
             return THostRun.Play(host, (server, h) =>
             {
@@ -95,7 +84,7 @@ namespace Game.Tests
         public static string RunUnlockWithoutEnoughDiamonds()
         {
             THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 60 };
-            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
             host.Clicks.Add(new TClick { Text = "Unlock" });
             return THostRun.Play(host, (server, h) =>
             {
@@ -111,7 +100,7 @@ namespace Game.Tests
         public static string RunUnlockWithEnoughDiamonds()
         {
             THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 90 };
-            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
             host.Clicks.Add(new TClick { Text = "Unlock" });
             // The dialog's Unlock is clicked from the frame after the one that opened it, once the menu's own Unlock is disabled.
             int askedFrame = -1;
@@ -140,10 +129,10 @@ namespace Game.Tests
         public static string RunTry()
         {
             THost host = new THost { UntilScene = "TSceneCampaignMap", FramesAfterUntil = 150 };
-            host.Pointers.Add(Tap("TSceneChooseAvatar", 274, 245, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
             host.Clicks.Add(new TClick { Text = "Try" });
-            host.Pointers.Add(Tap("TSceneCampaignMap", 480, 268, 10));
-            host.Pointers.Add(Tap("TSceneCampaignMap", 239, 338, 80));
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 480, 268, 10));
+            host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", 239, 338, 80));
             bool isClosed = false;
             host.OnFrame = frame =>
             {

@@ -33,27 +33,16 @@ namespace Game.Tests
     [Collection("Server")]
     public class ShopTests
     {
-        private static void Check(string methodName)
-        {
-            string failure = THostRun.InFreshContext(typeof(ShopTests), methodName);
-            Assert.True(failure == null, failure);
-        }
-
         [Fact]
         public void DailyGift_ThenDealerLotteryCasino_MoveGoldAndArtifacts_BuyingDiamondsCreditsNothing()
         {
-            Check(nameof(RunShops));
+            THostRun.Check(typeof(ShopTests), nameof(RunShops));
         }
 
         [Fact]
         public void MainMenu_AchievementsRankingsHelpSound_ThenQuitYesQuits()
         {
-            Check(nameof(RunBoards));
-        }
-
-        private static TPointer Tap(string scene, float x, float y, int frame)
-        {
-            return new TPointer { Scene = scene, From = new Vector2(x, y), To = new Vector2(x, y), IsPress = true, Frame = frame };
+            THostRun.Check(typeof(ShopTests), nameof(RunBoards));
         }
 
         /// <summary>
@@ -70,29 +59,29 @@ namespace Game.Tests
             host.Clicks.Add(new TClick { Text = "Close", Frame = 80 });
             host.Clicks.Add(new TClick { Text = "Continue", Frame = 130 });
             host.Clicks.Add(new TClick { Text = "Start", Frame = 130 });
-            host.Pointers.Add(Tap(map, 480, 306, 40));
+            host.Pointers.Add(THostRun.Tap(map, 480, 306, 40));
             host.Clicks.Add(new TClick { Text = "Add to Equipment", Frame = 230 });
-            host.Pointers.Add(Tap(map, 782, 27, 140));
-            host.Pointers.Add(Tap(map, 306, 291, 170));
+            host.Pointers.Add(THostRun.Tap(map, 782, 27, 140));
+            host.Pointers.Add(THostRun.Tap(map, 306, 291, 170));
             host.Clicks.Add(new TClick { Text = "Buy", Frame = 330 });
             host.Clicks.Add(new TClick { Text = "Close", Frame = 360 });
-            host.Pointers.Add(Tap(map, 907, 27, 250));
-            host.Pointers.Add(Tap(map, 633, 27, 280));
-            host.Pointers.Add(Tap(map, 278, 312, 310));
+            host.Pointers.Add(THostRun.Tap(map, 907, 27, 250));
+            host.Pointers.Add(THostRun.Tap(map, 633, 27, 280));
+            host.Pointers.Add(THostRun.Tap(map, 278, 312, 310));
             host.Clicks.Add(new TClick { Text = "Buy", Frame = 460 });
             host.Clicks.Add(new TClick { Text = "Shop", Frame = 520 });
-            host.Pointers.Add(Tap(map, 327, 289, 410));
-            host.Pointers.Add(Tap(map, 818, 507, 440));
+            host.Pointers.Add(THostRun.Tap(map, 327, 289, 410));
+            host.Pointers.Add(THostRun.Tap(map, 818, 507, 440));
             host.Clicks.Add(new TClick { Text = "OK", Frame = 610 });
-            host.Pointers.Add(Tap(map, 92, 471, 500));
-            host.Pointers.Add(Tap(map, 818, 507, 530));
+            host.Pointers.Add(THostRun.Tap(map, 92, 471, 500));
+            host.Pointers.Add(THostRun.Tap(map, 818, 507, 530));
             host.Clicks.Add(new TClick { Text = "OK", Frame = 700 });
             host.Clicks.Add(new TClick { Text = "Lottery", Frame = 730 });
             host.Clicks.Add(new TClick { Text = "Select", Frame = 750 });
             host.Clicks.Add(new TClick { Text = "Spin", Frame = 770 });
             host.Clicks.Add(new TClick { Text = "Close", Frame = 810 });
             host.Clicks.Add(new TClick { Text = "Casino", Frame = 840 });
-            host.Pointers.Add(Tap(map, 148, 215, 730));
+            host.Pointers.Add(THostRun.Tap(map, 148, 215, 730));
             host.Clicks.Add(new TClick { Text = "Spin", Frame = 910 });
             return THostRun.Play(host, (server, h) =>
             {
@@ -143,18 +132,18 @@ namespace Game.Tests
         {
             const string menu = "TSceneChooseAvatar";
             THost host = new THost { UntilScene = menu, MaxFrames = 1500, FramesAfterUntil = 600 };
-            host.Pointers.Add(Tap(menu, 165, 34, 30));
-            host.Pointers.Add(Tap(menu, 224, 309, 60));
+            host.Pointers.Add(THostRun.Tap(menu, 165, 34, 30));
+            host.Pointers.Add(THostRun.Tap(menu, 224, 309, 60));
             host.Clicks.Add(new TClick { Text = "Close", Frame = 150 });
-            host.Pointers.Add(Tap(menu, 71, 66, 130));
-            host.Pointers.Add(Tap(menu, 290, 34, 160));
+            host.Pointers.Add(THostRun.Tap(menu, 71, 66, 130));
+            host.Pointers.Add(THostRun.Tap(menu, 290, 34, 160));
             host.Clicks.Add(new TClick { Text = "Campaign Complete", Frame = 260 });
-            host.Pointers.Add(Tap(menu, 71, 66, 260));
-            host.Pointers.Add(Tap(menu, 71, 66, 290));
-            host.Pointers.Add(Tap(menu, 614, 27, 320));
-            host.Pointers.Add(Tap(menu, 173, 106, 350));
-            host.Pointers.Add(Tap(menu, 103, 34, 380));
-            host.Pointers.Add(Tap(menu, 40, 34, 410));
+            host.Pointers.Add(THostRun.Tap(menu, 71, 66, 260));
+            host.Pointers.Add(THostRun.Tap(menu, 71, 66, 290));
+            host.Pointers.Add(THostRun.Tap(menu, 614, 27, 320));
+            host.Pointers.Add(THostRun.Tap(menu, 173, 106, 350));
+            host.Pointers.Add(THostRun.Tap(menu, 103, 34, 380));
+            host.Pointers.Add(THostRun.Tap(menu, 40, 34, 410));
             host.Clicks.Add(new TClick { Text = "OK", Frame = 500 });
             return THostRun.Play(host, (server, h) =>
             {

@@ -14,8 +14,7 @@ namespace Game.Tests
         [Fact]
         public void Start_ReachesChooseAvatar()
         {
-            string failure = THostRun.InFreshContext(typeof(StartTests), nameof(RunStart));
-            Assert.True(failure == null, failure);
+            THostRun.Check(typeof(StartTests), nameof(RunStart));
         }
 
         /// <summary>Server and host as the two start commands run them; null once TSceneChooseAvatar shows, else the host's output.</summary>

@@ -30,6 +30,19 @@ namespace Game.Tests
             return (string)tests.GetType(type.FullName).GetMethod(methodName).Invoke(null, null);
         }
 
+        /// <summary>Fails the test with the failure text of that method, run in a fresh context.</summary>
+        public static void Check(Type type, string methodName)
+        {
+            string failure = InFreshContext(type, methodName);
+            Xunit.Assert.True(failure == null, failure);
+        }
+
+        /// <summary>A tap (press and release) at the screen point (x,y), frame frames after scene shows loaded.</summary>
+        public static TPointer Tap(string scene, float x, float y, int frame)
+        {
+            return new TPointer { Scene = scene, From = new UnityEngine.Vector2(x, y), To = new UnityEngine.Vector2(x, y), IsPress = true, Frame = frame };
+        }
+
         /// <summary>
         /// Starts the server, prepare(server) (state the job needs before the player comes), runs the
         /// host until its UntilScene, then check(server, host) while the server still runs; null when
