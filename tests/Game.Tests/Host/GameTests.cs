@@ -26,6 +26,12 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Archer_WinsMapByTaps()
+        {
+            THostRun.Check(typeof(GameTests), nameof(RunWonArcher));
+        }
+
+        [Fact]
         public void CampaignMap_LostWhenTheAvatarDies_NothingIsFinished()
         {
             THostRun.Check(typeof(GameTests), nameof(RunLost));
@@ -67,23 +73,27 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The user is a developer (IsDev), so the debug panel's cheats work: every 30 frames the
-        /// mouse goes over a live goblin and Shift+Minus takes half its life points.
+        /// Plays map 22 by taps alone with the avatar that firstClicks choose: every 40 frames a tap
+        /// where the nearest live goblin is drawn; on the end screen "Back to Menu".
         /// </summary>
-        public static string RunWon()
+        private static THost PlayWonByTaps(Action<THost> firstClicks)
         {
             THost host = null;
             host = StartMap(239, 338, "TSceneLoadingNoAd", (solo, frame) =>
             {
-                TUnit goblin = solo.WorldSlave.UnitList.FirstOrDefault(u => u.People.Id == 3 && !u.Killed);
-                if (frame % 30 == 0 && solo.ModalStack.Count == 0 && goblin != null)
+                TUnit avatar = solo.SelectionManager.SelectedUnitList.Count == 1 ? solo.SelectionManager.SelectedUnitList[0] : null;
+                TUnit goblin = avatar == null ? null : solo.WorldSlave.UnitList.Where(u => u.People.Id == 3 && !u.Killed)
+                    .OrderBy(u => Common.Helper.THelperGeom.Distance2D(u.Position2D, avatar.Position2D)).FirstOrDefault();
+                if (frame % 40 == 0 && solo.ModalStack.Count == 0 && goblin != null)
                 {
-                    Vector2 point = new Vector2((float)((goblin.Position2D.X - solo.View.Position2D.X) * solo.View.Scale),
-                        (float)((goblin.Position2D.Y - solo.View.Position2D.Y) * solo.View.Scale + Screen.height * Canvas.TCanvasUnity.ProportionTopBar));
-                    host.Pointers.Add(new TPointer { From = point, To = point, Frame = frame });
-                    host.Keys.Add(new TKeyPress { Keys = new[] { KeyCode.LeftShift, KeyCode.Minus }, Frame = frame + 2 });
+                    Common.Geom.TVector2D p = solo.View.ProjectionMatrix.Multiply(goblin.Position2D);
+                    Vector2 point = new Vector2((float)p.X, (float)p.Y + Screen.height * Canvas.TCanvasUnity.ProportionTopBar);
+                    host.Pointers.Add(new TPointer { From = point, To = point, IsPress = true, Frame = frame });
                 }
             });
+            host.Clicks.Clear();
+            firstClicks(host);
+            host.Clicks.Add(new TClick { Text = "Start Map" });
             host.FramesAfterUntil = 240;
             host.OnFrame += frame =>
             {
@@ -92,6 +102,12 @@ namespace Game.Tests
                     host.Clicks.Add(new TClick { Text = "Back to Menu", Frame = frame + 30 });
                 }
             };
+            return host;
+        }
+
+        public static string RunWon()
+        {
+            THost host = PlayWonByTaps(h => h.Clicks.Add(new TClick { Text = "Start" }));
             return THostRun.Play(host, (server, h) =>
             {
                 TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);
@@ -106,7 +122,17 @@ namespace Game.Tests
                     return "map 22 not completed in Easy";
                 }
                 return avatar.ExploredMaps.ContainsKey(22) ? null : "the explored zone of map 22 was not saved";
-            }, server => server.IsDevUser = true);
+            });
+        }
+
+        public static string RunWonArcher()
+        {
+            THost host = PlayWonByTaps(h =>
+            {
+                h.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
+                h.Clicks.Add(new TClick { Text = "Try" });
+            });
+            return THostRun.Play(host, (server, h) => h.Output.ToString());
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Game.Tests
         /// <summary>
         /// Starts the server, prepare(server) (state the job needs before the player comes), runs the
         /// host until its UntilScene, then check(server, host) while the server still runs; null when
-        /// both went well, else the failure and the host's output.
+        /// both went well and the client logged no exception, else the failure and the host's output.
         /// </summary>
         public static string Play(THost host, Func<TGameServer, THost, string> check = null, Action<TGameServer> prepare = null)
         {
@@ -60,6 +60,10 @@ namespace Game.Tests
             try
             {
                 string failure = host.Run() ? null : "not reached " + host.UntilScene;
+                if (failure == null && output.ToString().Contains("exception in "))
+                {
+                    failure = "the client logged an exception";
+                }
                 if (failure == null && check != null)
                 {
                     failure = check(server, host);
