@@ -114,7 +114,7 @@ namespace Game.Tests
                 TServerGame game = server.State.Games.Single();
                 if (h.SceneName != "TSceneCampaignMap" || game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 100)
                 {
-                    return "not won with the map's 100 XP: game state " + game.IdGameUserState + ", XP " + game.XP;
+                    return "not won with the map's 100 XP: game state " + game.IdGameUserState + ", XP " + game.XP + ", avatar XP " + avatar.XP;
                 }
                 bool[] completed;
                 if (!avatar.CompletedMaps.TryGetValue(22, out completed) || !completed[0])
