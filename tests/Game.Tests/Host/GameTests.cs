@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Common.Unit;
 using GameServer;
 using Host;
@@ -112,17 +114,27 @@ namespace Game.Tests
             {
                 TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);
                 TServerGame game = server.State.Games.Single();
-                if (h.SceneName != "TSceneCampaignMap" || game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 100)
+                if (h.SceneName != "TSceneCampaignMap" || game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 120)
                 {
-                    return "not won with the map's 100 XP: game state " + game.IdGameUserState + ", XP " + game.XP + ", avatar XP " + avatar.XP;
+                    return "not won with the map's 100 XP and 10 a goblin: game state " + game.IdGameUserState + ", XP " + game.XP + ", avatar XP " + avatar.XP;
                 }
                 bool[] completed;
-                if (!avatar.CompletedMaps.TryGetValue(22, out completed) || !completed[0])
+                if (!avatar.CompletedMaps.TryGetValue(22, out completed) || !completed[0] || !IsShownCompletedEasy(22))
                 {
-                    return "map 22 not completed in Easy";
+                    return "map 22 not completed in Easy, or not shown so";
                 }
                 return avatar.ExploredMaps.ContainsKey(22) ? null : "the explored zone of map 22 was not saved";
             });
+        }
+
+        /// <summary>Whether the campaign tab of the campaign map shown draws that map's icon with its Easy mark.</summary>
+        private static bool IsShownCompletedEasy(int idCampaignMap)
+        {
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            object tab = typeof(OutGameGUI.TSceneCampaignMap).GetField("m_CampaignTab", flags).GetValue(TScene.CurrentScene);
+            IEnumerable<Controls.TButtonOpenModalStartMap> icons = ((IEnumerable<Controls.TControl>)typeof(Controls.TControlWithControlList).GetField("ControlList", flags).GetValue(tab)).OfType<Controls.TButtonOpenModalStartMap>();
+            return icons.Select(icon => (Message.Avatar.TMsgStructCampaignMap)typeof(Controls.TButtonOpenModalStartMap).GetField("m_MsgStructCampaignMap", flags).GetValue(icon))
+                .Any(map => map.IdCampaignMap == idCampaignMap && map.CompletedEasy);
         }
 
         public static string RunWonArcher()
