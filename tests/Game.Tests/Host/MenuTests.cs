@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Common.Avatar;
+using Common.Generic;
 using GameServer;
 using Host;
 using Player;
@@ -41,6 +43,12 @@ namespace Game.Tests
         public void PricedAvatar_TryOpensTheCampaign_ALockedMapOffersAnUnlock_AnOpenMapItsStartDialog()
         {
             THostRun.Check(typeof(MenuTests), nameof(RunTry));
+        }
+
+        [Fact]
+        public void ResetConfirmed_GivesANewKnightThatStartsAgain()
+        {
+            THostRun.Check(typeof(MenuTests), nameof(RunReset));
         }
 
         /// <summary>The only user the run made.</summary>
@@ -154,6 +162,60 @@ namespace Game.Tests
                     return "the locked map 23 does not offer an unlock";
                 }
                 return taps[3].Contains("The Gate") && taps[3].Contains("[Start Map]") ? null : "no TStartMapDialog for map 22";
+            });
+        }
+
+        /// <summary>A returning user whose Knight has XP, a skill, gold and map 22 done: Reset, then the dialog's Reset.</summary>
+        public static string RunReset()
+        {
+            THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 120 };
+            host.Clicks.Add(new TClick { Text = "Reset" });
+            // The dialog's Reset, from the frame after the one that opened it, once the menu's own Reset is disabled.
+            int askedFrame = -1;
+            host.OnFrame = frame =>
+            {
+                if (askedFrame < 0 && host.Output.ToString().Contains("Are you sure you want to reset your Knight?"))
+                {
+                    askedFrame = frame;
+                }
+                else if (askedFrame >= 0 && frame == askedFrame + 1)
+                {
+                    host.Clicks.Add(new TClick { Text = "Reset" });
+                }
+            };
+            int idOld = 0;
+            return THostRun.Play(host, (server, h) =>
+            {
+                lock (server.State.Lock)
+                {
+                    TServerAvatar knight = User(server).Avatars.Single(a => a.IdCampaign == 2);
+                    TEquipment equipment = knight.Equipment;
+                    if (knight.Id == idOld || knight.IdAvatarUnitType != 1 || knight.XP != 0 || knight.CompletedMaps.Count != 0 || knight.ExploredMaps.Count != 0 || knight.Caracteristics.SkillValuesAlreadyIncreased(true) != 0)
+                    {
+                        return "the server holds no new Knight: avatar " + knight.Id + ", XP " + knight.XP + ", " + knight.CompletedMaps.Count + " map(s) done";
+                    }
+                    if (equipment.Gold != 0 || !equipment.CurrentBag().Select(item => item.ArtifactInstance.IdArtifact).SequenceEqual(new[] { 100 }))
+                    {
+                        return "the new Knight has not the start equipment";
+                    }
+                }
+                return h.Output.ToString().Split("click [Reset]").Last().Contains("[Start]") ? null : "the menu does not offer Start for the new Knight";
+            }, server =>
+            {
+                lock (server.State.Lock)
+                {
+                    TServerUser user = server.State.CreateUser(SystemInfo.deviceUniqueIdentifier, 5);
+                    user.LastLoginDay = DateTime.Now.Date;
+                    TServerAvatar avatar = server.State.CreateAvatar(user, 1, "Knight", 2);
+                    idOld = avatar.Id;
+                    avatar.Level = 2;
+                    avatar.XP = 22;
+                    avatar.Equipment = new TEquipmentOneWeapon { Gold = 50 };
+                    avatar.Caracteristics = new TCaracteristics { SkillList = new TList<TBonusAndSkillLevel>() };
+                    avatar.Caracteristics.SkillList.Add(new TBonusAndSkillLevel { CategoryNameToTranslate = "Knight", TypeNameToTranslate = "Fury", Level = 1 });
+                    avatar.CompletedMaps[22] = new[] { true, false, false };
+                    avatar.ExploredMaps[22] = new byte[] { 1 };
+                }
             });
         }
     }
