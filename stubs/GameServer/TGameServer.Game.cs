@@ -80,8 +80,6 @@ namespace GameServer
                 game.XPFromKills += addXP.XPFromKillToAdd;
                 TServerAvatar avatar = m_State.FindAvatar(user, game.IdAvatar);
                 avatar.XP += addXP.XPFromKillToAdd;
-                int xpInLevel, remainingXP;
-                THelperAvatar.RecalculateLevel(avatar.XP, out avatar.Level, out xpInLevel, out remainingXP);
                 return addXP;
             }
             if (message is TMessageSaveSinglePlayerGameStats)
@@ -150,11 +148,10 @@ namespace GameServer
             game.IdGameUserState = stats.IdGameUserState;
             game.LengthInSeconds = stats.LengthInSeconds;
             game.XP = stats.IdGameUserState == TGameUserStateConst.WINNER ? Math.Max(0, stats.XP) : 0;
-            int xpInLevel, remainingXP;
-            THelperAvatar.RecalculateLevel(avatar.XP, out stats.OldLevel, out xpInLevel, out remainingXP);
+            stats.OldLevel = avatar.Level;
             avatar.XP += game.XP;
+            int xpInLevel;
             THelperAvatar.RecalculateLevel(avatar.XP, out stats.NewLevel, out xpInLevel, out stats.NeededXPForNextLevel);
-            avatar.Level = stats.NewLevel;
             return stats;
         }
     }

@@ -17,8 +17,17 @@ namespace GameServer
         public int IdAvatarUnitType;
         public int IdCampaign;
         public DateTime CreationDate;
-        public int Level;
         public int XP;
+        /// <summary>The level of its XP, by the game's own rule (THelperAvatar.RecalculateLevel): 1 at 0 XP.</summary>
+        public int Level
+        {
+            get
+            {
+                int level, xpInLevel, remainingXP;
+                Common.Helper.THelperAvatar.RecalculateLevel(XP, out level, out xpInLevel, out remainingXP);
+                return level;
+            }
+        }
         public Common.Avatar.TEquipment Equipment;
         public Common.Avatar.TCaracteristics Caracteristics;
         public Dictionary<int, bool[]> CompletedMaps = new Dictionary<int, bool[]>();
@@ -135,7 +144,6 @@ namespace GameServer
             avatar.IdAvatarUnitType = idAvatarUnitType;
             avatar.IdCampaign = idCampaign;
             avatar.CreationDate = DateTime.UtcNow;
-            avatar.Level = 1;
             user.Avatars.Add(avatar);
             return avatar;
         }

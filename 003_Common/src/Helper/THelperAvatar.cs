@@ -151,14 +151,18 @@ namespace Common.Helper
         }
 
         /// <summary>
-        /// Level reached with xp, on the XP table of TCaracteristics; xpInLevel is the XP earned
-        /// since that level began and remainingXPToNextLevel the XP still needed for the next one.
+        /// Level reached with xp: an avatar starts at level 1 (TCaracteristics.LevelValuesAlreadyIncreased
+        /// counts it, and a level-1 avatar has its first skill point) and gains a level at each step
+        /// of the XP table of TCaracteristics: level 2 at 10 XP, level 3 at 22, level 4 at 36.
+        /// xpInLevel is the XP earned since that level began and remainingXPToNextLevel the XP still
+        /// needed for the next one. The server stand-in keeps its avatars' levels by this rule too.
         /// </summary>
         public static void RecalculateLevel(int xp, out int level, out int xpInLevel, out int remainingXPToNextLevel)
         {
-            level = m_LevelTable.GetLevel(xp);
-            xpInLevel = xp - m_LevelTable.GetXP(level);
-            remainingXPToNextLevel = m_LevelTable.GetXP(level + 1) - xp;
+            int step = m_LevelTable.GetLevel(xp);
+            level = step + 1;
+            xpInLevel = xp - m_LevelTable.GetXP(step);
+            remainingXPToNextLevel = m_LevelTable.GetXP(step + 1) - xp;
         }
 
         static TCaracteristics m_LevelTable = new TCaracteristics();

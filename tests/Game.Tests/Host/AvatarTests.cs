@@ -97,8 +97,7 @@ namespace Game.Tests
                     TServerUser user = server.State.CreateUser(SystemInfo.deviceUniqueIdentifier, 5);
                     user.LastLoginDay = DateTime.Now.Date;
                     TServerAvatar avatar = server.State.CreateAvatar(user, 1, "Knight", 2);
-                    avatar.Level = 2;
-                    avatar.XP = 22;
+                    avatar.XP = 10;
                     avatar.Equipment = new TEquipmentOneWeapon();
                     avatar.Caracteristics = new TCaracteristics();
                 }

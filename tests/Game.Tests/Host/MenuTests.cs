@@ -208,8 +208,7 @@ namespace Game.Tests
                     user.LastLoginDay = DateTime.Now.Date;
                     TServerAvatar avatar = server.State.CreateAvatar(user, 1, "Knight", 2);
                     idOld = avatar.Id;
-                    avatar.Level = 2;
-                    avatar.XP = 22;
+                    avatar.XP = 10;
                     avatar.Equipment = new TEquipmentOneWeapon { Gold = 50 };
                     avatar.Caracteristics = new TCaracteristics { SkillList = new TList<TBonusAndSkillLevel>() };
                     avatar.Caracteristics.SkillList.Add(new TBonusAndSkillLevel { CategoryNameToTranslate = "Knight", TypeNameToTranslate = "Fury", Level = 1 });
