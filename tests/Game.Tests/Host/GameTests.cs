@@ -26,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Archer_WinsMapByTaps()
+        public void CampaignMap_WonByTheArchersTaps_TheServerRecordsTheFinishedMap()
         {
             THostRun.Check(typeof(GameTests), nameof(RunWonArcher));
         }
@@ -132,7 +132,14 @@ namespace Game.Tests
                 h.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
                 h.Clicks.Add(new TClick { Text = "Try" });
             });
-            return THostRun.Play(host, (server, h) => h.Output.ToString());
+            return THostRun.Play(host, (server, h) =>
+            {
+                TServerAvatar archer = server.State.Users.Single().Avatars.Single(a => a.IdAvatarUnitType == 2);
+                TServerGame game = server.State.Games.Single(g => g.IdAvatar == archer.Id);
+                bool[] completed;
+                return h.SceneName == "TSceneCampaignMap" && game.IdGameUserState == 2 && archer.CompletedMaps.TryGetValue(22, out completed) && completed[0] ? null
+                    : "map 22 not won and done with the Archer: game state " + game.IdGameUserState + ", scene " + h.SceneName;
+            });
         }
 
         /// <summary>
