@@ -22,7 +22,7 @@ namespace Game.Tests
     public class GameTests
     {
         [Fact]
-        public void CampaignMap_WonOnceTheEnemiesAreDead_TheServerRecordsTheFinishedMap()
+        public void CampaignMap_WonByTheKnightsTaps_TheServerRecordsTheMapAndTheLevel_TheSheetSpendsItsSkillPoints()
         {
             THostRun.Check(typeof(GameTests), nameof(RunWon));
         }
@@ -107,16 +107,43 @@ namespace Game.Tests
             return host;
         }
 
+        /// <summary>
+        /// The Knight wins map 22 by taps (120 XP: level 7, four skill points besides the War Cry
+        /// the campaign gives); back on the campaign map, its Skills tab, Details, then Fury 1 and
+        /// 2, Toughness 1 and 2, each with Upgrade, and OK.
+        /// </summary>
         public static string RunWon()
         {
             THost host = PlayWonByTaps(h => h.Clicks.Add(new TClick { Text = "Start" }));
+            host.FramesAfterUntil = 900;
+            bool isBack = false;
+            host.OnFrame += frame =>
+            {
+                if (!isBack && host.SceneName == "TSceneCampaignMap" && host.Output.ToString().Contains("click [Back to Menu]") && !TScene.CurrentScene.IsLoading)
+                {
+                    isBack = true;
+                    host.Clicks.Add(new TClick { Text = "Skills", Frame = frame + 30 });
+                    host.Clicks.Add(new TClick { Text = "Details", Frame = frame + 60 });
+                    float[] skills = { 600, 403, 600, 239, 440, 403, 440, 239 };
+                    for (int i = 0; i < 4; i++)
+                    {
+                        host.Pointers.Add(new TPointer { From = new Vector2(skills[2 * i], skills[2 * i + 1]), To = new Vector2(skills[2 * i], skills[2 * i + 1]), IsPress = true, Frame = frame + 120 + 60 * i });
+                        host.Clicks.Add(new TClick { Text = "Upgrade", Frame = frame + 140 + 60 * i });
+                    }
+                    host.Pointers.Add(new TPointer { From = new Vector2(538, 526), To = new Vector2(538, 526), IsPress = true, Frame = frame + 420 });
+                }
+            };
             return THostRun.Play(host, (server, h) =>
             {
                 TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);
                 TServerGame game = server.State.Games.Single();
-                if (h.SceneName != "TSceneCampaignMap" || game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 120)
+                if (game.IdGameUserState != 2 || game.XP != 100 || avatar.XP != 120 || avatar.Level != 7 || !h.Output.ToString().Contains("Level 7, XP 21/30"))
                 {
-                    return "not won with the map's 100 XP and 10 a goblin: game state " + game.IdGameUserState + ", XP " + game.XP + ", avatar XP " + avatar.XP;
+                    return "not won with the map's 100 XP and 10 a goblin, or not shown at level 7: game state " + game.IdGameUserState + ", XP " + game.XP + ", avatar XP " + avatar.XP;
+                }
+                if (avatar.Caracteristics.SkillValuesAlreadyIncreased(true) != 5)
+                {
+                    return "the four skill points of the levels gained were not spent on the server";
                 }
                 bool[] completed;
                 if (!avatar.CompletedMaps.TryGetValue(22, out completed) || !completed[0] || !IsShownCompletedEasy(22))
