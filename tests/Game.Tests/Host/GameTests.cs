@@ -46,14 +46,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Start, the map icon at (x,y), "Start Map", a tap on the loading screen (0.3 s after the
-        /// dialog closed), "Close" on the map's intro; then onSolo(scene, frame) each frame the
-        /// world ticks.
+        /// The avatar's choice (chooseAvatar), the map icon at (x,y), "Start Map", a tap on the
+        /// loading screen (0.3 s after the dialog closed), "Close" on the map's intro; then
+        /// onSolo(scene, frame) each frame the world ticks.
         /// </summary>
-        private static THost StartMap(float x, float y, string untilScene, Action<TSceneSolo, int> onSolo)
+        private static THost StartMap(Action<THost> chooseAvatar, float x, float y, string untilScene, Action<TSceneSolo, int> onSolo)
         {
             THost host = new THost { UntilScene = untilScene, MaxFrames = 3600, FramesAfterUntil = 30 };
-            host.Clicks.Add(new TClick { Text = "Start" });
+            chooseAvatar(host);
             host.Pointers.Add(THostRun.Tap("TSceneCampaignMap", x, y, 10));
             host.Clicks.Add(new TClick { Text = "Start Map" });
             host.Pointers.Add(THostRun.Tap("TSceneLoading", 50, 50, 30));
@@ -75,13 +75,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Plays map 22 by taps alone with the avatar that firstClicks choose: every 40 frames a tap
+        /// Plays map 22 by taps alone with the avatar that chooseAvatar chooses: every 40 frames a tap
         /// where the nearest live goblin is drawn; on the end screen "Back to Menu".
         /// </summary>
-        private static THost PlayWonByTaps(Action<THost> firstClicks)
+        private static THost PlayWonByTaps(Action<THost> chooseAvatar)
         {
             THost host = null;
-            host = StartMap(239, 338, "TSceneLoadingNoAd", (solo, frame) =>
+            host = StartMap(chooseAvatar, 239, 338, "TSceneLoadingNoAd", (solo, frame) =>
             {
                 TUnit avatar = solo.SelectionManager.SelectedUnitList.Count == 1 ? solo.SelectionManager.SelectedUnitList[0] : null;
                 TUnit goblin = avatar == null ? null : solo.WorldSlave.UnitList.Where(u => u.People.Id == 3 && !u.Killed)
@@ -89,13 +89,9 @@ namespace Game.Tests
                 if (frame % 40 == 0 && solo.ModalStack.Count == 0 && goblin != null)
                 {
                     Common.Geom.TVector2D p = solo.View.ProjectionMatrix.Multiply(goblin.Position2D);
-                    Vector2 point = new Vector2((float)p.X, (float)p.Y + Screen.height * Canvas.TCanvasUnity.ProportionTopBar);
-                    host.Pointers.Add(new TPointer { From = point, To = point, IsPress = true, Frame = frame });
+                    host.Pointers.Add(THostRun.Tap(null, (float)p.X, (float)p.Y + Screen.height * Canvas.TCanvasUnity.ProportionTopBar, frame));
                 }
             });
-            host.Clicks.Clear();
-            firstClicks(host);
-            host.Clicks.Add(new TClick { Text = "Start Map" });
             host.FramesAfterUntil = 240;
             host.OnFrame += frame =>
             {
@@ -127,10 +123,10 @@ namespace Game.Tests
                     float[] skills = { 600, 403, 600, 239, 440, 403, 440, 239 };
                     for (int i = 0; i < 4; i++)
                     {
-                        host.Pointers.Add(new TPointer { From = new Vector2(skills[2 * i], skills[2 * i + 1]), To = new Vector2(skills[2 * i], skills[2 * i + 1]), IsPress = true, Frame = frame + 120 + 60 * i });
+                        host.Pointers.Add(THostRun.Tap(null, skills[2 * i], skills[2 * i + 1], frame + 120 + 60 * i));
                         host.Clicks.Add(new TClick { Text = "Upgrade", Frame = frame + 140 + 60 * i });
                     }
-                    host.Pointers.Add(new TPointer { From = new Vector2(538, 526), To = new Vector2(538, 526), IsPress = true, Frame = frame + 420 });
+                    host.Pointers.Add(THostRun.Tap(null, 538, 526, frame + 420));
                 }
             };
             return THostRun.Play(host, (server, h) =>
@@ -220,7 +216,7 @@ namespace Game.Tests
 
         public static string RunLost()
         {
-            THost host = StartMap(480, 268, "TSceneEndOfGame", (solo, frame) => { });
+            THost host = StartMap(h => h.Clicks.Add(new TClick { Text = "Start" }), 480, 268, "TSceneEndOfGame", (solo, frame) => { });
             return THostRun.Play(host, (server, h) =>
             {
                 TServerAvatar avatar = server.State.Users.Single().Avatars.Single(a => a.IdCampaign == 2);

@@ -51,6 +51,26 @@ namespace Game.Tests
             THostRun.Check(typeof(MenuTests), nameof(RunReset));
         }
 
+        /// <summary>
+        /// Clicks the dialog's button once question shows: from the frame after the one that opened
+        /// it, once the menu's own button of the same text is disabled.
+        /// </summary>
+        private static void ClickWhenAsked(THost host, string question, string button)
+        {
+            int askedFrame = -1;
+            host.OnFrame = frame =>
+            {
+                if (askedFrame < 0 && host.Output.ToString().Contains(question))
+                {
+                    askedFrame = frame;
+                }
+                else if (askedFrame >= 0 && frame == askedFrame + 1)
+                {
+                    host.Clicks.Add(new TClick { Text = button });
+                }
+            };
+        }
+
         /// <summary>The only user the run made.</summary>
         private static TServerUser User(TGameServer server)
         {
@@ -110,19 +130,7 @@ namespace Game.Tests
             THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 90 };
             host.Pointers.Add(THostRun.Tap("TSceneChooseAvatar", 274, 245, 10));
             host.Clicks.Add(new TClick { Text = "Unlock" });
-            // The dialog's Unlock is clicked from the frame after the one that opened it, once the menu's own Unlock is disabled.
-            int askedFrame = -1;
-            host.OnFrame = frame =>
-            {
-                if (askedFrame < 0 && host.Output.ToString().Contains("Are you sure you want to unlock Archer?"))
-                {
-                    askedFrame = frame;
-                }
-                else if (askedFrame >= 0 && frame == askedFrame + 1)
-                {
-                    host.Clicks.Add(new TClick { Text = "Unlock" });
-                }
-            };
+            ClickWhenAsked(host, "Are you sure you want to unlock Archer?", "Unlock");
             return THostRun.Play(host, (server, h) =>
             {
                 if (User(server).Diamond != 10 || !User(server).Config.IsAvatarUnlocked(2))
@@ -170,19 +178,7 @@ namespace Game.Tests
         {
             THost host = new THost { UntilScene = "TSceneChooseAvatar", FramesAfterUntil = 120 };
             host.Clicks.Add(new TClick { Text = "Reset" });
-            // The dialog's Reset, from the frame after the one that opened it, once the menu's own Reset is disabled.
-            int askedFrame = -1;
-            host.OnFrame = frame =>
-            {
-                if (askedFrame < 0 && host.Output.ToString().Contains("Are you sure you want to reset your Knight?"))
-                {
-                    askedFrame = frame;
-                }
-                else if (askedFrame >= 0 && frame == askedFrame + 1)
-                {
-                    host.Clicks.Add(new TClick { Text = "Reset" });
-                }
-            };
+            ClickWhenAsked(host, "Are you sure you want to reset your Knight?", "Reset");
             int idOld = 0;
             return THostRun.Play(host, (server, h) =>
             {

@@ -37,7 +37,7 @@ namespace Game.Tests
             Xunit.Assert.True(failure == null, failure);
         }
 
-        /// <summary>A tap (press and release) at the screen point (x,y), frame frames after scene shows loaded.</summary>
+        /// <summary>A tap (press and release) at the screen point (x,y), frame frames after scene shows loaded (after the start for a null scene).</summary>
         public static TPointer Tap(string scene, float x, float y, int frame)
         {
             return new TPointer { Scene = scene, From = new UnityEngine.Vector2(x, y), To = new UnityEngine.Vector2(x, y), IsPress = true, Frame = frame };
