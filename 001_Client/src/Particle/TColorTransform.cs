@@ -295,7 +295,7 @@ namespace Client.Particle {
 					int distance = ctx.Array[y * ctx.Width + x];
 					// Distance 0 is the shape itself and 255 means not reached; only pixels in
 					// 1..HaloSizeInPixel get halo colour.
-					if (distance > 0 && distance <= ctx.HaloSizeInPixel) {
+					if (distance > 0 && distance < 255 && distance <= ctx.HaloSizeInPixel) {
 						bitmapCommon.SetPixel(x, y, colors[distance - 1]);
 					} else if (!OnlyBorder && bitmapCommonSource.GetPixelAlpha(x, y) != 0) {
 						bitmapCommon.SetPixel(x, y, bitmapCommonSource.GetPixel(x, y));
