@@ -87,9 +87,9 @@ namespace Client.Particle
                         // final target.
                         TBitmapCommon bitmapCommonTransformed = new TBitmapInMemory(bitmapCommon.Width, bitmapCommon.Height);
                         List[loop].Transform(bitmapCommonTransformed, bitmapCommonSrc, peopleColor);
-                        // This releases the previous intermediate, but the caller's source is
-                        // released too when it is itself a TBitmapInMemory.
-                        if (bitmapCommonSrc is TBitmapInMemory)
+                        // This releases the previous intermediate; the caller's source is
+                        // never released here.
+                        if (bitmapCommonSrc is TBitmapInMemory && bitmapCommonSrc != bitmapCommonSource)
                         {
                             (bitmapCommonSrc as TBitmapInMemory).Release();
                         }
