@@ -122,7 +122,7 @@ namespace Client.Particle
                         if ((m_LastPeopleColor.R == 0) && (m_LastPeopleColor.G == 0) && (m_LastPeopleColor.B == 0))
                         {
                             // black color -> gray
-                            byte gray = (byte)((hsbKarma.Brightness + BrightnessToAdd) * (double)255.0);
+                            byte gray = (byte)(Math.Max(0.0, Math.Min(1.0, hsbKarma.Brightness + BrightnessToAdd)) * (double)255.0);
                             return TColor.FromArgb(255, gray, gray, gray);
                         }
                         else
@@ -143,10 +143,10 @@ namespace Client.Particle
                             }
 
                             hsbKarma.Hue = newHue;
-                            // Brightness and saturation are not clamped after adding, so
-                            // out-of-range values go straight to HSBtoRGB.
-                            hsbKarma.Brightness = hsbKarma.Brightness + BrightnessToAdd;
-                            hsbKarma.Saturation = hsbKarma.Saturation + SaturationToAdd;
+                            // Brightness and saturation are clamped to 0..1 after adding, so
+                            // HSBtoRGB gives channels within 0..255.
+                            hsbKarma.Brightness = Math.Max(0.0, Math.Min(1.0, hsbKarma.Brightness + BrightnessToAdd));
+                            hsbKarma.Saturation = Math.Max(0.0, Math.Min(1.0, hsbKarma.Saturation + SaturationToAdd));
                             RGB newColorRGB = THelperColorLib.HSBtoRGB(hsbKarma);
                             TColor newColor = TColor.FromArgb(sourceColor.A, (byte)newColorRGB.Red, (byte)newColorRGB.Green, (byte)newColorRGB.Blue);
                             return newColor;
