@@ -67,7 +67,7 @@ namespace Client.View
             // Thresholds below assume a unit vector; X = cos of the angle from east.
             direction = direction.Normalize();
             double raquine2DiviserPar2 = 0.9238796;
-            double raquine2moins1DiviserPar2 = 0.2164396;
+            double raquine2moins1DiviserPar2 = 0.3826834;
 
             // Above cos 22.5 degrees the facing is within 22.5 degrees of east.
             if (direction.X > raquine2DiviserPar2)
