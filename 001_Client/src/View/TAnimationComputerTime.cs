@@ -40,7 +40,7 @@ namespace Client.View
         {
             TAnimationGetter<T> getter = (AnimationGetterGetter as TAbstractAnimationGetterGetter<T>).GetGetter(orientation2D);
             getter.TryInit_IFN(colorTransformOrNull, peopleColor);
-            if (getter.AnimationData != null)
+            if (getter.AnimationData != null && getter.AnimationData.Keys.Count > 0)
             {
                 TimeSpan elapsed = utcTime - m_DateTimeLastStart;
                 // Fraction of the animation played so far, e.g. 3.5 s elapsed over a 2 s period is
@@ -141,7 +141,7 @@ namespace Client.View
                 return res;
             }
 
-            // With no animation data there is no frame; the caller retries after the minimum
+            // With no animation data or no keys yet there is no frame; the caller retries after the minimum
             // delay.
             waitingTimeInSeconds = 0.0001;
             return default(T);
