@@ -47,13 +47,17 @@ namespace Client.View
         }
 
         /// <summary>
-        /// Stores the colour settings used by later GetBitmapSourceFromKey calls; it does no
-        /// loading.
+        /// Stores the colour settings used by later GetBitmapSourceFromKey calls, and asks the
+        /// loader for the keys again while none are loaded.
         /// </summary>
         public void TryInit_IFN(TColorTransform colorTransformOrNull, TColor peopleColor)
         {
             m_ColorTransformOrNull = colorTransformOrNull;
             m_PeopleColor = peopleColor;
+            if (m_AnimationData.Keys.Count == 0)
+            {
+                m_AnimationData.Init_IFN(m_ImageLoader, m_RessourceLoader, m_IdAnimVer);
+            }
         }
     }
 }
