@@ -79,15 +79,15 @@ namespace Client.View
             {
                 m_SizeProjected.X = info.L1C1 * projectionMatrixF.L1C1;
                 m_SizeProjected.Y = info.L2C2 * projectionMatrixF.L2C2;
-                // Mirroring gives negative scale; size is clamped to zero and mirroring is read
+                // Mirroring gives negative scale; size takes its magnitude and mirroring is read
                 // from the symmetry flags instead.
                 if (m_SizeProjected.X < 0)
                 {
-                    m_SizeProjected.X = 0;
+                    m_SizeProjected.X = -m_SizeProjected.X;
                 }
                 if (m_SizeProjected.Y < 0)
                 {
-                    m_SizeProjected.Y = 0;
+                    m_SizeProjected.Y = -m_SizeProjected.Y;
                 }
             }
             else
