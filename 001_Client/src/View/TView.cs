@@ -437,10 +437,10 @@ namespace Client.View
                     (pair.First as ILeefParticle).IParticleSystem.Run(gameTimeInSeconds, pair.Second);
                     pair.First.RecalcBoundingBox();
                     // A particle is dropped from the terminate list once its system is empty. It
-                    // is also dropped if the leef is still in the spatial tree, and in that case
-                    // it is removed from the view as well.
+                    // is also dropped if the leef has already left the spatial tree; a dropped
+                    // leef still in the tree is removed from the view as well.
                     if (((pair.First as ILeefParticle).IParticleSystem.Count == 0) ||
-                        m_LeefGIS.Contains(pair.First))
+                        !m_LeefGIS.Contains(pair.First))
                     {
                         if (l_ListToRemove == null)
                         {
