@@ -133,6 +133,10 @@ namespace Controls
         /// </summary>
         private void OnSelected(TMsgStructGift msgStructGift)
         {
+            if (m_ButtonAdd == null)
+            {
+                return;
+            }
             m_MsgStructGift = msgStructGift;
             m_ButtonAdd.IsHidden = false;
             m_ImageViewer.IsHidden = false;
