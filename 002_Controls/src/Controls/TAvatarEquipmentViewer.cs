@@ -78,6 +78,7 @@ namespace Controls
 		{
 			ClearControls();
 			m_ArtifactInstanceDragDrop=null;
+			m_IsDragDrop=false;
 			if (m_DrawBackground)
 			{
 				AddControl(new TBox(m_RectBody));
