@@ -118,8 +118,9 @@ namespace Controls
             base.OnGUI();
 
             // While spinning, each reel shows a random icon every frame until its delay passes and
-            // the server result exists. The reels settle at 0.5 s, 1 s and 1.5 s in turn.
-            if (m_IsPlaying)
+            // the server result exists. The reels settle at 0.5 s, 1 s and 1.5 s in turn. Until the
+            // line table has arrived the reels keep their icons and the spin waits for it.
+            if (m_IsPlaying && m_LineList != null)
             {
                 // Draws
                 if (System.DateTime.UtcNow > m_DateStartPlaying.AddSeconds(.5f) && m_MessagePlayCasino != null)
@@ -193,7 +194,7 @@ namespace Controls
 
             m_RadioButtonGroup.DoOnGUI();
 
-            if (THelperGUI.Button(THelperRect.CreateButtonRect(THelperRect.SubRect(MyRect, 0, .9f, .4f, .1f)), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Rules")))
+            if (THelperGUI.Button(THelperRect.CreateButtonRect(THelperRect.SubRect(MyRect, 0, .9f, .4f, .1f)), TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Rules")) && m_LineList != null)
             {
                 new TCasinoRulesDialog(TScene.CurrentScene, m_LineList);
             }
@@ -256,6 +257,7 @@ namespace Controls
                         message.Equipment = TODX.GetSingleton().Clone(m_AvatarContainer.Equipment);
                         message.IsDiamond = m_SelectedIsDiamond;
                         message.Amount = m_SelectedAmount;
+                        m_MessagePlayCasino = null;
                         TMsgStructUserConfig msgStructUserConfig;
 
                         if (TStorageSingleton.GetSingleton().MsgStructUserDetail.MsgStructUserConfigOrNull != null)
