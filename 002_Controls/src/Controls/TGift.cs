@@ -72,15 +72,15 @@ namespace Controls
 					Rect l_FullObjectiveRect = THelperRect.SubRect(THelperRect.Grow(l_Rect, -2),0,0.3f,1,0.7f);
 					if (l_CurrentSelectedGift < l_Index)
 					{
-						// A gift at index i is labelled i + 2 days, one day past the day 1 that
-						// maps to index 0.
-						AddControl(new TLabel(l_ObjectiveLabelRect,TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "{0} Days", l_Index + 2), "SmallText"));
+						// A gift at index i is labelled i + 1 days, matching day 1 that maps to
+						// index 0.
+						AddControl(new TLabel(l_ObjectiveLabelRect,TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "{0} Days", l_Index + 1), "SmallText"));
 						AddControl(new TImageViewer(THelperRect.SquareCenter(l_FullObjectiveRect), msgStructUserGift.Icon));
 					}else if(l_CurrentSelectedGift > l_Index){
 						AddControl(new TLabel(l_ObjectiveLabelRect,TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "Done"), "SmallText"));
 						AddControl(new TImageViewer(THelperRect.SquareCenter(l_FullObjectiveRect), msgStructUserGift.Icon, m_ColorTransformDisabled));
 					}else{
-						AddControl(new TLabel(l_ObjectiveLabelRect,TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "{0} Days", l_Index + 2), "SmallText"));
+						AddControl(new TLabel(l_ObjectiveLabelRect,TLoaderSingleton.GetSingleton().RessourceLoader.GetI18NValue(true, "{0} Days", l_Index + 1), "SmallText"));
 						AddControl(new TImageViewer(THelperRect.SquareCenter(l_FullObjectiveRect), msgStructUserGift.Icon));
 					}
 				}
