@@ -118,6 +118,7 @@ namespace Controls
 			m_ButtonNext.IsEnabled = false;
 			m_ButtonTop.IsEnabled = false;
 			m_ButtonPrevious.IsEnabled = false;
+			m_ButtonHome.IsEnabled = false;
 			m_RadioButtonGroup.IsEnabled = false;
 
 			TMessageGetStatistics msgGetStatistics = new TMessageGetStatistics ();
