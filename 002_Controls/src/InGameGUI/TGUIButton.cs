@@ -98,9 +98,9 @@ namespace InGameGUI
                     )
                     )
                 {
-                    // This stores a time 0.2 seconds in the past, so the check above passes again
-                    // on the very next frame; the 0.2-second gap only applies from creation.
-                    m_DateLastClick = DateTime.UtcNow.AddSeconds(-0.20);
+                    // This stores the current time, so the check above blocks further clicks
+                    // for the next 0.2 seconds.
+                    m_DateLastClick = DateTime.UtcNow;
                     this.m_ActionOnClick();
                 }
             }
