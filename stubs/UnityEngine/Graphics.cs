@@ -157,6 +157,13 @@ namespace UnityEngine
         {
             this.shader = shader;
         }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            mainTexture = source.mainTexture;
+            color = source.color;
+        }
     }
 
     /// <summary>Triangles to draw.</summary>

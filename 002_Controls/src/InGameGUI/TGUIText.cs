@@ -54,11 +54,12 @@ namespace InGameGUI
             Material mat;
             if (!DicoColorToMaterial.TryGetValue(color, out mat))
             {
-                // A new colour is written into this text's current material before it is cached.
-                // If that material came from the cache under another colour, the cached entry for
-                // that colour changes as well.
-                m_GUIText.material.color = Canvas.THelperUnity.ConvertColor(color);
-                DicoColorToMaterial[color] = m_GUIText.material;
+                // A new colour is written into a copy of this text's current material before it is cached,
+                // so materials already cached under other colours keep their colour.
+                mat = new Material(m_GUIText.material);
+                mat.color = Canvas.THelperUnity.ConvertColor(color);
+                this.m_GUIText.material = mat;
+                DicoColorToMaterial[color] = mat;
             }
             else
             {
