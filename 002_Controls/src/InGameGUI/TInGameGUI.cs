@@ -851,10 +851,12 @@ namespace InGameGUI {
 				}
 				else {
 					m_Potions.KillAllElements();
+					m_LastPotionMask = -1;
 				}
 			}
 			else {
 				m_Potions.KillAllElements();
+				m_LastPotionMask = -1;
 			}
 		}
 
@@ -1530,10 +1532,12 @@ namespace InGameGUI {
 				}
 				else {
 					m_GUIElementListForCurrentSkills.KillAllElements();
+					m_LastCurrentSkill = null;
 				}
 			}
 			else {
 				m_GUIElementListForCurrentSkills.KillAllElements();
+				m_LastCurrentSkill = null;
 			}
 		}
 
