@@ -372,6 +372,15 @@ namespace Loader
         {
             if ((m_WWWI18N != null) && m_WWWI18N.isDone)
             {
+                string downloadError = m_WWWI18N.error;
+                if (!string.IsNullOrEmpty(downloadError))
+                {
+                    m_Logger.Log(-1,
+                        () => "I18N dico download error: " + downloadError);
+                    m_WWWI18N = null;
+                    return;
+                }
+
                 m_Logger.Log(-1,
                     () => "I18N dico received");
 
