@@ -169,7 +169,10 @@ namespace Player
             }
             else
             {
-                m_DispatcherQueue.Enqueue(action);
+                lock (m_DispatcherQueue)
+                {
+                    m_DispatcherQueue.Enqueue(action);
+                }
             }
         }
         #endregion
@@ -264,9 +267,14 @@ namespace Player
         {
             // The queue is drained completely before the frame counter moves. Actions enqueued by
             // a running action also run in this same frame.
-            while (m_DispatcherQueue.Count > 0)
+            while (true)
             {
-                Action action = m_DispatcherQueue.Dequeue();
+                Action action;
+                lock (m_DispatcherQueue)
+                {
+                    if (m_DispatcherQueue.Count == 0) break;
+                    action = m_DispatcherQueue.Dequeue();
+                }
                 action();
             }
 
