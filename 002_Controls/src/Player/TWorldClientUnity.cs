@@ -93,6 +93,7 @@ namespace Player
                     {
                         TBoundingBox2D boundingBox2D = new TBoundingBox2D(new TVector2D(j * offsetX, i * offsetX), new TVector2D(j * offsetX + sizeX, i * offsetX + sizeX));
                         TMobile mobile = new TMobileWorld(boundingBox2D, WorldSlave);
+                        m_StaticBackgroundMobileList.Add(mobile);
                         // Each row sits 100 z-index steps above the previous one.
                         TLeefBackgroundCalculated leefBackground = new TLeefBackgroundCalculated(mobile, THelperLeef.ZIndex(TLeefZIndex.BACKGROUND_0) + i * 100);
                         leefBackground.Link(Scene.View);
