@@ -644,7 +644,10 @@ namespace Common.Avatar
             }
             else
             {
-                artifact.AddToEquipment(artifactInstance, clone);
+                for (Int32 i = 0; i < quantity; i++)
+                {
+                    artifact.AddToEquipment(artifactInstance, clone);
+                }
             }
             return clone;
         }
