@@ -46,7 +46,7 @@ namespace Common.Base
         }
         public static implicit operator string(TString s)
         {
-            return s.m_String;
+            return (object)s == null ? null : s.m_String;
         }
         #endregion
         #region Comparable
