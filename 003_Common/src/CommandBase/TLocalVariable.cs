@@ -71,8 +71,8 @@ namespace Common.CommandBase
 		/// ////////////////////////////////////////////////////////////////////
 		public TCharm Charm
 		{
-			// Always null here, whatever the parent holds.
-			get { return null; }
+			// Forwarded to the parent, like the other members.
+			get { return m_ContextGetter.Charm; }
 		}
 		#endregion
 
