@@ -75,7 +75,9 @@ namespace Common.CommandBase
 			// The old child is released before the next one starts.
 			m_RuntimeCmdRef = null;
 			// Continues only while both this runtime and the context are alive.
-			if (!Killed && !m_ContextGetter.Killed)
+			if (!Killed && m_ContextGetter.Killed)
+				Kill();
+			else if (!Killed)
 				RunAtomicAndLaunchFirstNotAtomic();
 		}
 		#endregion
