@@ -50,6 +50,11 @@ namespace Common.CommandIA
                     fracOfLifePointRecoveredPerSec *= equipment.BonusLifeRecoveryMultiplicator(THelperAvatar.GetArtifactById);
                 }
             }
+            if (!(fracOfLifePointRecoveredPerSec > 0))
+            {
+                // Nothing to recover for now: check again after the minimum tick of one second.
+                return 1;
+            }
             double secondToWaitToRecoveryOnePV = (1 / fracOfLifePointRecoveredPerSec);
             // on incrémente les temps d'attente
             int PVToAdd = 1;
