@@ -30,8 +30,8 @@ namespace Common.CommandIAClient
         private TKillableRef<TUnit> m_UnitRef;
 
         /// <summary>
-        /// While a target unit is set, this returns that unit's live position, and the stored value
-        /// is ignored.
+        /// While a target unit is alive, this returns its live position and keeps it; once the
+        /// target is gone, its last known position is returned.
         /// </summary>
         public TVector2D Destination
         {
@@ -39,7 +39,11 @@ namespace Common.CommandIAClient
             {
                 if (this.m_UnitRef != null)
                 {
-                    return this.m_UnitRef.Get().Position2D;
+                    TUnit unit = this.m_UnitRef.Get();
+                    if (unit != null)
+                    {
+                        this.m_Destination = unit.Position2D;
+                    }
                 }
                 return this.m_Destination;
             }
