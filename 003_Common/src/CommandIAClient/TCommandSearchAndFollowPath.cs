@@ -248,6 +248,7 @@ namespace Common.CommandIAClient
             if (unit.FirstOrder != null && unit.FirstOrder.OrderType == TAIConst.OrderFollowUnit)
             {
               //we try again with more and more time
+              LaunchSameSearchWithMoreRadius(unit, runtimeCmdWithTimer.UserData);
               return (GetWaitingTimeDependingOnVisibility(unit, runtimeCmdWithTimer) + 0.3 * runtimeCmdWithTimer.UserData.NbAttempt);
             }
             else
