@@ -129,7 +129,7 @@ namespace Common.CommandProtocol
                                     {
                                         abandon_playerPeopleList.Add(people);
                                     }
-                                    else
+                                    else if (winner_playerPeopleList.Contains(people) == false)
                                     {
                                         looser_playerPeopleList.Add(people);
                                     }
