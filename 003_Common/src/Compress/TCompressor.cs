@@ -169,9 +169,10 @@ namespace Common.Compress
 
                 if (TSuper.USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM)
                 {
-                    lock (m_StaticCompressorBuffers)
+                    TCompressorBuffers buffers = m_StaticCompressorBuffers;
+                    lock (buffers)
                     {
-                        result = m_StaticCompressorBuffers.Compress( ref m_Deflater, input, inputLength, bufferOrNull, out length );
+                        result = buffers.Compress( ref m_Deflater, input, inputLength, bufferOrNull, out length );
                     }
                 }
                 else
@@ -230,9 +231,10 @@ namespace Common.Compress
 
                         if (TSuper.USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM)
                         {
-                            lock (m_StaticCompressorBuffers)
+                            TCompressorBuffers buffers = m_StaticCompressorBuffers;
+                            lock (buffers)
                             {
-                                result = m_StaticCompressorBuffers.DeCompress( m_Inflater, input, inputLength, outputOrNull, out length );
+                                result = buffers.DeCompress( m_Inflater, input, inputLength, outputOrNull, out length );
                             }
                         }
                         else
