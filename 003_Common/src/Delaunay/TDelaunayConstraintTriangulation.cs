@@ -377,9 +377,9 @@ namespace Common.Delaunay
 				// Squared distances avoid square roots. A segment counts as blocking when it is
 				// strictly closer than radius.
 				double radiusSquared = radius * radius;
-				// The query box spans only the two positions, not grown by radius. Segments
-				// outside it are not tested.
-				foreach (var holder in m_SegmentGrid.Select(new TBoundingBox2D(position1, position2)))
+				// The query box spans the two positions, grown by radius, so segments within
+				// radius of the path are candidates.
+				foreach (var holder in m_SegmentGrid.Select(new TBoundingBox2D(position1, position2).Grow(radius)))
 				{
 					if (THelperGeom.DistanceSegmentSegmentSquared(position1, position2, holder.Object.P1, holder.Object.P2) < radiusSquared)
 					{
@@ -509,13 +509,6 @@ namespace Common.Delaunay
 		public bool FindClosestPointOutsideConstraint(TVector2D origin, TVector2D destination, double radius, double radiusLimit,
 			System.Func<TVector2D, TRestrictedCollisionSpace, bool> additionalFilterOrNull, TRestrictedCollisionSpace restrictedCollisionSpaceOrNull, out TVector2D modifiedOrigin)
 		{
-			// A search limit above ten times the radius is multiplied by ten again. With radius 1
-			// and radiusLimit 20, the limit becomes 200.
-			if ((radius * 10.0) < radiusLimit)
-			{
-				radiusLimit = 10.0 * radiusLimit;
-			}
-
 			// The lock is re-entrant, so the nested IsPointNearConstraint calls below do not
 			// deadlock.
 			lock (m_CriticalSection)
