@@ -193,7 +193,7 @@ namespace Common.Delaunay
     {
       TDelaunayVertex vertex = mesh.CreateFakeVertex();
       vertex.SetCoord( point.X, point.Y );
-      if( THelperGeom.SquaredDistance2D( apex, previousLeftVertex.Point ) > THelperGeom.SquaredDistance2D( apex, previousRightVertex.Point ) )
+      if( THelperGeom.SquaredDistance2D( apex, previousLeftVertex.Point ) < THelperGeom.SquaredDistance2D( apex, previousRightVertex.Point ) )
       {
         InsertVertexInFunnel( vertex, true, true, ref previousLeftVertex, ref previousRightVertex, funnelLeft, funnelRight, epsilon, ref apex, ref isApexOnTheLeft, ref isApexAPoint );
         InsertVertexInFunnel( vertex, true, false, ref previousLeftVertex, ref previousRightVertex, funnelLeft, funnelRight, epsilon, ref apex, ref isApexOnTheLeft, ref isApexAPoint );
