@@ -36,7 +36,7 @@ namespace Common.Generic
     /// Throws when the source has no entry.
     /// </summary>
     public void RemoveDestination(T source,U dest)            { lock (m_Dico) m_Dico[source].Remove(dest); }
-    public void RemoveDestination_IFN(T source,U dest)        { lock (m_Dico) m_Dico[source].Remove(dest); }
+    public void RemoveDestination_IFN(T source,U dest)        { lock (m_Dico) { if (m_Dico.ContainsKey(source)) m_Dico[source].Remove(dest); } }
     /// <summary>
     /// Removes dest from every set, then deletes the sources whose sets became empty and returns
     /// them. The deletion happens in a second loop because the keys cannot be changed while they
