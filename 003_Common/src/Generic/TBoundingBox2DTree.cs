@@ -544,7 +544,7 @@ namespace Common.Generic
             if(!node.FattenedBoundingBox2D.Contains(newBoundingBox))
             {
                 Remove(t);
-                Add(t,newBoundingBox.Fat(m_FatFactor));
+                Add(t,newBoundingBox);
             }
             return m_Pool.Elements[m_RootNode].FattenedBoundingBox2D;
         }
