@@ -37,6 +37,7 @@ namespace Common.Generic
     private object m_CriticalSection;  // object that multi-thread may use to sync
     private T      m_Value;
     private bool   m_HasValue;
+    private Exception m_Error;
     //==========
     public TFutureMultiThread(Func <T> func, bool startNow)
     :base(func)
@@ -90,8 +91,15 @@ namespace Common.Generic
       try
       {
         // The delegate runs while the lock is held, so IsFinished and Value block until it
-        // returns; if it throws, m_HasValue stays false and waiting readers never wake.
-        future.m_Value    = future.Delegate();
+        // returns; if it throws, the exception is kept and passed on to readers of Value.
+        try
+        {
+          future.m_Value  = future.Delegate();
+        }
+        catch (Exception e)
+        {
+          future.m_Error  = e;
+        }
         future.m_HasValue = true;
         // Wakes every reader blocked in Value.
         Monitor.PulseAll(future.m_CriticalSection);
@@ -117,6 +125,10 @@ namespace Common.Generic
           while (! this.m_HasValue)
           {
             Monitor.Wait(this.m_CriticalSection);
+          }
+          if (this.m_Error != null)
+          {
+            throw new InvalidOperationException("The future's delegate failed.", this.m_Error);
           }
           // m_Value is now done, consume it
           result =  this.m_Value;
