@@ -67,8 +67,8 @@ namespace Common.Generic
       }
       if (maxVector.X > m_SizeX || maxVector.Y > m_SizeY)
       {
-        m_SizeX = maxVector.X;
-        m_SizeY = maxVector.Y;
+        m_SizeX = Math.Max(m_SizeX, maxVector.X);
+        m_SizeY = Math.Max(m_SizeY, maxVector.Y);
         for (int i = 0; i < m_NbX * m_NbY; i++)
         {
           m_Array[i].Clear();
@@ -179,6 +179,7 @@ namespace Common.Generic
     //==========
     public void Select(TBoundingBox2D boundingBox, ref TListStruct10<T> listToFill)
     {
+      TSet<T> alreadyAddedElements = new TSet<T>();
       int tMinXIndex = this.GetAdjustedX(boundingBox.Min.X);
       int tMaxXIndex = this.GetAdjustedX(boundingBox.Max.X);
       int tMinYIndex = this.GetAdjustedY(boundingBox.Min.Y);
@@ -191,8 +192,9 @@ namespace Common.Generic
           foreach (T element in m_Array[(y * m_NbX) + x])
           {
             TBoundingBox2D elementBoundingBox = m_Dico[element];
-            if (boundingBox.Intersect(elementBoundingBox))
+            if (boundingBox.Intersect(elementBoundingBox) && !alreadyAddedElements.Contains(element))
             {
+              alreadyAddedElements.Add(element);
               listToFill.Add(element);
             }
           }
