@@ -339,11 +339,10 @@ namespace Common.Geom
 
 		public float ExtractRotate()
 		{
-			// Axis-aligned: always returns 0, even for a half turn, unlike TMatrix2D, which
-			// returns pi when L1C1 is negative.
+			// Axis-aligned: returns 0 when L1C1 is positive, else pi, as TMatrix2D does.
 			if (L1C2 == 0 && L2C1 == 0)
 			{//Rare case
-				return 0;
+				return L1C1 > 0 ? 0 : (float)Math.PI;
 			}
 
 			TVector2D_F v = new TVector2D_F(L1C1, L2C1);
