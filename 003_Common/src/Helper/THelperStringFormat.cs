@@ -77,6 +77,11 @@ namespace Common.Helper
                     }
                 }
 
+                if (insertFlagsWaitingForContentVectorOpen)
+                {
+                    formatCore = null;
+                    return false;
+                }
                 newFormatStringBuilder.Append(contentOfVector);
                 formatCore = newFormatStringBuilder.ToString();
 
