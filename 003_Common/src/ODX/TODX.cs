@@ -1005,13 +1005,20 @@ namespace Common.ODX
         }
 
         /// <summary>
-        /// Counts one hit per type for every unnamed object reached, and does not descend into
-        /// named objects, since those are written by reference.
+        /// Counts one hit per type for every unnamed object reached, once even when it is shared or
+        /// in a cycle, and does not descend into named objects, since those are written by
+        /// reference.
         /// </summary>
         private void Analyze(TSuper super, TDicoHitCounter<string> dico)
         {
-            if (super.ODXName() == null)
+            this.Analyze(super, dico, new TDictionary<TSuper, TSuper>());
+        }
+
+        private void Analyze(TSuper super, TDicoHitCounter<string> dico, TDictionary<TSuper, TSuper> done)
+        {
+            if ((super.ODXName() == null) && !done.ContainsKey(super))
             {
+                done[super] = super;
                 dico.Hit(super.GetType().Name, 1.0);
                 TODXTypeData typeData = this.GetTypeData(super.GetType());
                 foreach (FieldInfo info in typeData.FieldInfoArray)
@@ -1029,13 +1036,13 @@ namespace Common.ODX
                                 {
                                     foreach (TSuper super2 in enumerable)
                                     {
-                                        this.Analyze(super2, dico);
+                                        this.Analyze(super2, dico, done);
                                     }
                                 }
                             }
                             else
                             {
-                                this.Analyze(obj2 as TSuper, dico);
+                                this.Analyze(obj2 as TSuper, dico, done);
                             }
                         }
                     }
@@ -1046,9 +1053,10 @@ namespace Common.ODX
         public TDicoHitCounter<string> Analyze(TList<TSuper> list)
         {
             TDicoHitCounter<string> dico = new TDicoHitCounter<string>(false, false);
+            TDictionary<TSuper, TSuper> done = new TDictionary<TSuper, TSuper>();
             foreach (TSuper super in list)
             {
-                this.Analyze(super, dico);
+                this.Analyze(super, dico, done);
             }
             return dico;
         }
