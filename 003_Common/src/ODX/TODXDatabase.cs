@@ -94,8 +94,14 @@ namespace Common.ODX
         /// <param name="obj">La classe héritée de TSuper représentant l'objet </param>
         public void AddObject(Common.Base.TString sKey, TSuper obj)
         {
-            // Overwriting a name does not remove the previous object's entry from the reverse map,
-            // so that object still counts as contained and keeps its old name.
+            // Overwriting a name removes the previous object's entry from the reverse map when it
+            // was registered under that name.
+            TSuper previous;
+            string previousName;
+            if (m_DicoNameToObject.TryGetValue(sKey, out previous)
+                && m_DicoObjectToName.TryGetValue(previous, out previousName)
+                && previousName == (string)sKey)
+                m_DicoObjectToName.Remove(previous);
             m_DicoNameToObject[sKey] = obj;
             // If the same object is added under a second name, the reverse map keeps only the
             // latest name while both names still resolve to it.
