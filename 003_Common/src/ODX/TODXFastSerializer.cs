@@ -150,6 +150,10 @@ namespace Common.ODX
 		public int DeserializeInt(Stream stream)
 		{
 			int read = stream.ReadByte();
+			if (read < 0)
+			{
+				throw new EndOfStreamException();
+			}
 		
 			if (read >= 0 && read <= 253)
 			{
@@ -157,13 +161,19 @@ namespace Common.ODX
 			}
 			if (read == 254)
 			{
-				stream.Read(m_Buffer, 0, 2);
+				if (stream.Read(m_Buffer, 0, 2) < 2)
+				{
+					throw new EndOfStreamException();
+				}
 				// The two bytes are read as signed Int16. This matches the writer, which only uses
 				// this form for 254..32767.
 				return BitConverter.ToInt16(m_Buffer, 0);
 			}
 
-			stream.Read(m_Buffer, 0, 4);
+			if (stream.Read(m_Buffer, 0, 4) < 4)
+			{
+				throw new EndOfStreamException();
+			}
 			return BitConverter.ToInt32(m_Buffer, 0);
 		}
 
