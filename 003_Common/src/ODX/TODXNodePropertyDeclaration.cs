@@ -314,8 +314,15 @@ namespace Common.ODX
 				}
 				else
 				{
-					byte[] s = Convert.FromBase64String(this.StringValue);
-					field.SetValue(objToFill, s);
+					try
+					{
+						byte[] s = Convert.FromBase64String(this.StringValue);
+						field.SetValue(objToFill, s);
+					}
+					catch (FormatException)
+					{
+						errorList.Add("PROPERTY " + objToFill.GetType().Name + "." + this.Name + " SHOULD BE A byte[]");
+					}
 				}
 			}
 				
