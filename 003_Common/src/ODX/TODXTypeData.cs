@@ -768,8 +768,10 @@ namespace Common.ODX
                         return false;
                     else if (array1 != null && array2 != null)
                     {
-                        // Loops over array1's length only. A longer array2 whose first bytes match
-                        // still passes, and a shorter array2 throws an index error.
+                        // Arrays of different length are never clones; bytes are then compared
+                        // pairwise, in order.
+                        if (array1.Length != array2.Length)
+                            return false;
                         for (int i = 0; i < array1.Length; i++)
                             if (array1[i] != array2[i])
                                 return false;
