@@ -137,7 +137,7 @@ namespace Common.ODX
                 return null;
             }
 
-            TOperationBoolean rightOperation = ReadExpression(tokens, isTokenOKFunc, out error);
+            TOperationBoolean rightOperation = ReadCalculus(tokens, isTokenOKFunc, out error);
             if (rightOperation == null)
             {
                 return null;
