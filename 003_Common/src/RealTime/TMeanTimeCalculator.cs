@@ -60,7 +60,7 @@ namespace Common.RealTime
         {
             // Zero marks a not-yet-computed value; it is filled from the tick rate recorded for
             // that second, e.g. second 5, tick 300 of 600 gives 5500 ms.
-            if (m_AbsoluteTimeInMilliseconds == 0.0)
+            if (m_AbsoluteTimeInMilliseconds == 0.0 && m_SecondEllapsed >= 0)
             {
                 long nbTickInLastSecond;
                 bool found = tickGenerator.NbTickInSecond((int)m_SecondEllapsed, out nbTickInLastSecond);
