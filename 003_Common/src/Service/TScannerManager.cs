@@ -142,7 +142,10 @@ namespace Common.Service
                         // so Null is what Scan reads as no target position.
                         targetPositionToScanOrNull = TVector2D.Null;
                     }
-                    Scan(pair.First, pair.Second, pair.First.UnitType.ShouldScanFriendUnits(pair.First), targetPositionToScanOrNull, m_RestrictedCollisionSpace);
+                    lock (m_ListEnemySeen)
+                    {
+                        Scan(pair.First, pair.Second, pair.First.UnitType.ShouldScanFriendUnits(pair.First), targetPositionToScanOrNull, m_RestrictedCollisionSpace);
+                    }
                     // The pair is emptied before going back to the free list so the list holds no
                     // unit or memory references.
                     pair.First = null;
@@ -213,7 +216,10 @@ namespace Common.Service
             {
                 unit.World.WorldReaderWriterLock.AcquireReaderLock();
                 TCommandScanner_State scanner = new TCommandScanner_State(unit);
-                Scan(unit, scanner, shouldScanFriendUnits, targetPositionToScanOrNull, m_RestrictedCollisionSpaceForScanNow);
+                lock (m_ListEnemySeen)
+                {
+                    Scan(unit, scanner, shouldScanFriendUnits, targetPositionToScanOrNull, m_RestrictedCollisionSpaceForScanNow);
+                }
             }
             catch (Exception e)
             {
