@@ -107,9 +107,11 @@ namespace Common.Service
         TDelaunayCurve path2 = null;
         TDelaunayCurve path3 = null;
 
-        // All searches in one pass write this one flag through their out parameter, so each
-        // callback gets the value from whichever search finished last.
-        Boolean originAndDestinationFound = false;
+        // Each search in one pass writes its own flag through its out parameter, so each
+        // callback gets the value from its own job's search.
+        Boolean originAndDestinationFound1 = false;
+        Boolean originAndDestinationFound2 = false;
+        Boolean originAndDestinationFound3 = false;
         try
         {
           // protect against edith death
@@ -161,7 +163,7 @@ namespace Common.Service
           {
             fut1 = TThreadScheduler.GetSingleton().CreateFuture<TDelaunayCurve>("SearchPath", () =>
             {
-              return job1.Unit.SearchPath(job1.Destination, job1.LimitRadius, job1.NbAttempt, out originAndDestinationFound);
+              return job1.Unit.SearchPath(job1.Destination, job1.LimitRadius, job1.NbAttempt, out originAndDestinationFound1);
             });
 
             something_done = true;
@@ -172,7 +174,7 @@ namespace Common.Service
           {
             fut2 = TThreadScheduler.GetSingleton().CreateFuture<TDelaunayCurve>("SearchPath", () =>
             {
-              return job2.Unit.SearchPath(job2.Destination, job2.LimitRadius, job2.NbAttempt, out originAndDestinationFound);
+              return job2.Unit.SearchPath(job2.Destination, job2.LimitRadius, job2.NbAttempt, out originAndDestinationFound2);
             });
 
             something_done = true;
@@ -180,7 +182,7 @@ namespace Common.Service
 
           if (job3 != null && job3.Unit != null && !job3.IsCancelled)
           {
-            path3 = job3.Unit.SearchPath(job3.Destination, job3.LimitRadius, job3.NbAttempt, out originAndDestinationFound);
+            path3 = job3.Unit.SearchPath(job3.Destination, job3.LimitRadius, job3.NbAttempt, out originAndDestinationFound3);
             something_done = true;
           }
 
@@ -207,17 +209,17 @@ namespace Common.Service
         // lock itself. The path may be null when the search failed or when the job was dead.
         if (job1 != null)
         {
-          job1.OnPathFound.OnPathFound(job1.JobId, path1, originAndDestinationFound);
+          job1.OnPathFound.OnPathFound(job1.JobId, path1, originAndDestinationFound1);
         }
 
         if (job2 != null)
         {
-          job2.OnPathFound.OnPathFound(job2.JobId, path2, originAndDestinationFound);
+          job2.OnPathFound.OnPathFound(job2.JobId, path2, originAndDestinationFound2);
         }
 
         if (job3 != null)
         {
-          job3.OnPathFound.OnPathFound(job3.JobId, path3, originAndDestinationFound);
+          job3.OnPathFound.OnPathFound(job3.JobId, path3, originAndDestinationFound3);
         }
       }
 
