@@ -252,14 +252,16 @@ namespace Common . Game
                             user.HasValidatedGame = false ;
                         }
                     }
+                    TList<TUser> newUserList = new TList<TUser>() ;
                     foreach (TUser user in value)
                     {
                         if (! m_OtherPlayerList.Contains(user))
                         {
                             // New users get the first free colour and no team. This runs before
-                            // m_OtherPlayerList is replaced, so the new user is not yet in
-                            // UserList.
-                            user.PeopleColorIndice = FirstFreePeopleColorIndice() ;
+                            // m_OtherPlayerList is replaced, so the new users coloured so far are
+                            // passed beside UserList.
+                            user.PeopleColorIndice = FirstFreePeopleColorIndice(newUserList) ;
+                            newUserList.Add(user) ;
                             user.Team = 0 ;
                             m_World.GameManager.DicoUserToGame[user].Set(this) ;
                             user.HasValidatedGame = false ;
@@ -500,17 +502,22 @@ namespace Common . Game
             }
         }
         /// <summary>
-        /// Returns the lowest colour index that no user holds, or -1 when all are taken. A user's
-        /// index must lie inside the colour count.
+        /// Returns the lowest colour index that no user of UserList or of otherUserListOrNull
+        /// holds, or -1 when all are taken. A user's index must lie inside the colour count.
         /// </summary>
-        public int FirstFreePeopleColorIndice()
+        public int FirstFreePeopleColorIndice(TList<TUser> otherUserListOrNull = null)
         {
             TUser[] users = new TUser[TColor.GetNbDistinctColor()] ;
             for (int i = 0 ; i < users.Length; i++)
             {
                 users[i] = null ;
             }
-            foreach (TUser user in UserList())
+            TList<TUser> userList = UserList() ;
+            if (otherUserListOrNull != null)
+            {
+                userList.AddRange(otherUserListOrNull) ;
+            }
+            foreach (TUser user in userList)
             {
                 users[user.PeopleColorIndice] = user ;
             }
