@@ -59,15 +59,12 @@ public class TKillable : TSuper
     }
 
     /// <summary>
-    /// The finalizer may run on the finalizer thread, so recycled references go into that thread's
-    /// cache.
+    /// The finalizer may run on the finalizer thread, whose cache is never reused, so references
+    /// are released rather than cached.
     /// </summary>
     ~TKillable()
     {
-        if (USE_CLIENT_MEMORY_CACHE_ALLOC_OPTIM)
-            AddToCache(ref m_List);
-        else
-            DecHeapCounter(typeof(WeakReference), m_List.Count);
+        DecHeapCounter(typeof(WeakReference), m_List.Count);
         m_List.Clear();
 	}
 
@@ -626,7 +623,13 @@ public class TKillableList<T> : TKillableRefBase, IList<T> where T : TKillable
             for (Int32 i = 0; i < list.Count; ++i)
             {
                 T t = list[i];
-                if (!m_List.Contains(t))
+                Int32 before = 0;
+                for (Int32 j = 0; j < i; ++j)
+                    if (list[j] == t) before++;
+                Int32 present = 0;
+                for (Int32 j = 0; j < m_List.Count; ++j)
+                    if (m_List[j] == t) present++;
+                if (before >= present)
                     t.Register(this);
             }
             m_List.Clear();
