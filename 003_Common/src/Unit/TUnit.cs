@@ -654,9 +654,10 @@ namespace Common.Unit {
       }
     }
     public void RemoveFirstOrder() {
+      // The first-order reference is cleared before the kill, so this removal does not make the
+      // unit think.
+      m_FirstOrderRefOrNull.Set(null);
       m_OrderListOrNull[0].Kill();
-      // A fresh reference drops the one watching the killed order, so this removal does not make
-      // the unit think.
       m_FirstOrderRefOrNull = new TKillableRefWithEvent<TOrder>(this);
       if (m_OrderListOrNull.Count > 0) {
         m_FirstOrderRefOrNull.Set(m_OrderListOrNull[0]);
