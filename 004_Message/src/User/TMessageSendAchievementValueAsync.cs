@@ -64,11 +64,11 @@ namespace Message.User
 			// False leaves both messages unmerged.
 			if (result)
 			{
-				// For a max update only the incoming message is kept; this.Value is dropped.
+				// For a max update the message holding the larger value is kept.
 				if (IsMax)
 				{
-					// Reuses the other message instance as the merged result.
-					mergedMessage=message;
+					// Reuses whichever message instance holds the larger value as the merged result.
+					mergedMessage=(message as TMessageSendAchievementValueAsync).Value>=this.Value ? message : this;
 				}
 				else
 				{
