@@ -164,6 +164,7 @@ namespace Player.Avatar
       var messageDeleteAvatar = new TMessageDeleteAvatar();
       messageDeleteAvatar.IdAvatar = avatar.Id;
       TStorageSingleton.GetSingleton().SendDataAsync(this, messageDeleteAvatar);
+      m_AvatarList.Remove(avatar);
 
       var messageCreateAvatar = new TMessageCreateAvatar();
       messageCreateAvatar.IdAvatarUnitType = avatar.AvatarStaticInfo.IdAvatarUnitType;
