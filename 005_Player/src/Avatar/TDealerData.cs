@@ -254,6 +254,11 @@ namespace Player.Avatar
 
             System.Random random = new Random(this.RandomNumber);
 
+            if (!PriceList(avatarContainer).Exists(IsSpecialOfferCandidate))
+            {
+                return result;
+            }
+
             for (int i = 0; i < nbEpic; i++)
             {
                 result.Add(GetSpecialOffer(EArtifactInstanceQuality.Epic, random, avatarContainer));
@@ -273,9 +278,18 @@ namespace Player.Avatar
         }
 
         /// <summary>
-        /// Retries until it draws a droppable, not unique, bonus-capable and non-diamond item. The
-        /// counter is never checked, so the loop does not stop if no such item exists, and an empty
-        /// filtered list makes the modulo throw.
+        /// A special offer may only be a droppable, not unique, bonus-capable and non-diamond item.
+        /// </summary>
+        bool IsSpecialOfferCandidate(TMsgStructArtifactPrice messagePrice)
+        {
+            TArtifact artifact = m_GetArtifactById.GetArtifact(messagePrice.IdArtifact);
+
+            return !artifact.IsUniqueForPlayer && !artifact.CantBeDropped && artifact.CanProvideRareBonus() && !messagePrice.IsDiamond;
+        }
+
+        /// <summary>
+        /// Retries until it draws a special offer candidate. The counter is never checked;
+        /// GetSpecialOfferList calls this only when such an item exists.
         /// </summary>
         TPair<TArtifactInstance, int> GetSpecialOffer(EArtifactInstanceQuality quality, System.Random random, TAvatarContainer avatarContainer)
         {
@@ -301,7 +315,7 @@ namespace Player.Avatar
 
                 artifact = this.m_GetArtifactById.GetArtifact(artifactInstance.IdArtifact);
             }
-            while (artifact.IsUniqueForPlayer || artifact.CantBeDropped || (!artifact.CanProvideRareBonus()) || messagePrice.IsDiamond);
+            while (!IsSpecialOfferCandidate(messagePrice));
 
             artifactInstance.IncreaseWithRandomRareBonus(artifact, quality, random.Next() + avatarContainer.IdOrZero, TStorageSingleton.GetSingleton().IsArcadeMode);
 
