@@ -18,12 +18,12 @@ namespace Player.Helper
         }
 
         /// <summary>
-        /// Both template-data getters share the same body; neither checks the cast for null, so a
-        /// type not built from a template throws here.
+        /// Null when the unit has no type or a type not built from a template;
+        /// GetUnitTemplateDataNotNull throws for such a type instead.
         /// </summary>
         public static TUnitTemplateData GetUnitTemplateDataOrNull(TUnitType unitType)
         {
-            TUnitTemplateData unitTemplateData = CommonUnitTypeFromTemplate(unitType).GetUnitTemplateData();
+            TUnitTemplateData unitTemplateData = CommonUnitTypeFromTemplate(unitType)?.GetUnitTemplateData();
             return unitTemplateData;
         }
 
