@@ -367,10 +367,13 @@ namespace Player.Loader
         /// </summary>
         public void LoadImageList(TList<int> idList, int limitPixelSize)
         {
-            m_ImageLoader.AddList_IFN(idList, limitPixelSize);
-            foreach (int id in idList)
+            lock (CriticalSection)
             {
-                m_ImageDetailLoader.Add_IFN(id);
+                m_ImageLoader.AddList_IFN(idList, limitPixelSize);
+                foreach (int id in idList)
+                {
+                    m_ImageDetailLoader.Add_IFN(id);
+                }
             }
         }
 
