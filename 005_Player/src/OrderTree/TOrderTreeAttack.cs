@@ -168,14 +168,14 @@ namespace Player.OrderTree
                         bool resetOrder = true;
                         // The current order is kept, with no kill or reposition, when it is
                         // already a one-shot or permanent attack on this same target, when it is
-                        // any order other than a skill, or when the unit's state needs randomness.
-                        // Only a skill order, or no order at all, with no such state, leads to a
-                        // reset.
+                        // a skill that cannot be interrupted, or when the unit's state needs
+                        // randomness. Any other order, an interruptible skill included (AddOrder
+                        // would drop the attack behind it), leads to a reset.
                         if (((unit.FirstOrder != null) &&
                             (((unit.FirstOrder.OrderType == Common.TAIConst.OrderAttackUnitOnce)
                                 && ((unit.FirstOrder as CommonUnit.TOrderWithUnit).UnitValue == targetUnit)
                             ) ||
-                                (unit.FirstOrder.OrderType != Common.TAIConst.OrderSkill) ||
+                                (!unit.CurrentOrderCanBeInterrupted()) ||
                                 ((unit.FirstOrder.OrderType == Common.TAIConst.OrderAttackUnit)
                                     && ((unit.FirstOrder as CommonUnit.TOrderWithUnit).UnitValue == targetUnit)
                                 )
