@@ -244,13 +244,15 @@ namespace Player.OrderTree
                             // the unit snapped in place. The attack order itself is always
                             // appended afterwards.
                             bool add = true;
-                            // Because of the "!= OrderSkill" clause, any unit with a non-skill
-                            // current order keeps that order. Only a running skill is killed
-                            // first.
+                            // Kept: an attack or use on this same target, a skill that cannot
+                            // be interrupted, a state that needs randomness. Any other current
+                            // order, an interruptible skill included, is killed first.
                             if (unit.FirstOrder != null
                                 && ((unit.FirstOrder.OrderType == global::Common.TAIConst.OrderAttackUnitOnce
                                 && (unit.FirstOrder as global::Common.Unit.TOrderWithUnit).UnitValue == targetUnit)
-                                || unit.FirstOrder.OrderType != global::Common.TAIConst.OrderSkill
+                                || (unit.FirstOrder.OrderType == global::Common.TAIConst.OrderAttackUnit
+                                && (unit.FirstOrder as global::Common.Unit.TOrderWithUnit).UnitValue == targetUnit)
+                                || !unit.CurrentOrderCanBeInterrupted()
                                 || (unit.FirstOrder.OrderType == global::Common.TAIConst.OrderUseArtifactOnUnit
                                 && (unit.FirstOrder as global::Common.Unit.TOrderWithUnitAndInt).UnitValue == targetUnit))
                                 || (unit.State != null && unit.State.StateType.RandomNeeded))
@@ -320,9 +322,8 @@ namespace Player.OrderTree
                         sendAIRequest.SendAIRequest(commandInsidePair);
                         result = true;
                     }
-                    // The move uses the whole unitList toward targetPosition, not just the units
-                    // in listRangeAttackMove. Units that were just given attack orders are
-                    // included too. The results are OR-ed so any successful branch yields true.
+                    // The move uses only the units in listRangeAttackMove toward targetPosition.
+                    // The results are OR-ed so any successful branch yields true.
                     if (listRangeAttackMove.Count > 0)
                     {
                         int idFX = Message.Ressource.TConst.GetSingleton().FX.FeedbackMove;
@@ -330,7 +331,7 @@ namespace Player.OrderTree
                         {
                             idFX = 0;
                         }
-                        result |= SendMoveOrderWithFormation_WithLock(sendAIRequest, orderGroup, unitList, targetPosition, formationType, Common.TAIConst.OrderMoveWithDestination, idFX, view);
+                        result |= SendMoveOrderWithFormation_WithLock(sendAIRequest, orderGroup, listRangeAttackMove, targetPosition, formationType, Common.TAIConst.OrderMoveWithDestination, idFX, view);
                     }
                     // Healers always have their current order killed and are sent attack-once on
                     // the target. Unlike the kill list, there is no check here of what they were
