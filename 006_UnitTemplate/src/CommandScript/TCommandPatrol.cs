@@ -233,8 +233,8 @@ namespace UnitTemplate.CommandScript
                 m_UnitList.AddRange(command.GetUnitList_OrGroupIfEmpty(contextGetter.World, out m_Group));
                 if (command.LogScriptOrNull != null)
                     command.LogScriptOrNull.Log(1, delegate() { return "Patrol Started."; });
-                // With no units yet, the patrol polls until the group has units; for the single
-                // unit variant the group is null, so that path depends on m_Group being set.
+                // With no units yet, the patrol polls until the group has units; the single unit
+                // variant has no group, so its first poll ends the patrol.
                 if (m_UnitList.Count > 0)
                 {
                     m_Started = true;
@@ -363,13 +363,14 @@ namespace UnitTemplate.CommandScript
             }
             else
             {
-                if (m_Group.UnitList.Count > 0)
+                if (m_Group == null || m_Group.UnitList.Count > 0)
                 {
                     m_TaskTimer.Kill();
                     m_TaskTimer = null;
                     waitingTime = 0;
                     m_Started = true;
-                    m_UnitList.AddRange(m_Group.UnitList);
+                    if (m_Group != null)
+                        m_UnitList.AddRange(m_Group.UnitList);
                     SendOrder();
                 }
                 else
