@@ -40,9 +40,11 @@ namespace UnitTemplate.Skill {
     /// </summary>
     public override bool IsRunning(TSkill skill, TUnit unit, out double remainingTimeOrZeroForInfinite) {
       remainingTimeOrZeroForInfinite=0;
-      // Assumes the first order exists and is a TOrderWithAll; the order value holds the skill
+      // Not running unless the first order exists and is a skill order; the order value holds the skill
       // index.
-      TSkill currentSkill=unit.UnitType.FindSkillOrNull(unit, (unit.FirstOrder as TOrderWithAll).IntValue);
+      TOrderWithAll firstOrder=unit.FirstOrder as TOrderWithAll;
+      if(firstOrder==null || unit.FirstOrder.OrderType!=TAIConst.OrderSkill) return false;
+      TSkill currentSkill=unit.UnitType.FindSkillOrNull(unit, firstOrder.IntValue);
       return skill==currentSkill;
     }
 
