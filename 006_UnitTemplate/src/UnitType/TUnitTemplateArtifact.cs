@@ -388,14 +388,15 @@ namespace UnitTemplate.UnitType
                     TArtifactInstance artifactInstance = (unit.FindProperty(PropertyTypeArtifactInstance) as TPropertyObject).ObjectValue as TArtifactInstance;
 
                     // A chest holding a non-gold item doesn't give it straight away: it spawns a
-                    // plain artifact pickup preset with that instance, with XP allowed. The loop
-                    // goes on, so several avatars in range each spawn one.
+                    // plain artifact pickup preset with that instance, with XP allowed. Only one
+                    // is spawned, for the first avatar in range.
                     if (UnitTemplateData.IsInABox && artifactInstance.IdArtifact != TArtifactConst.GOLD)
                     {
                         TUnitTemplateArtifact template1 = TODX.GetSingleton().ODXDatabase.GetObject<TUnitTemplateArtifact>("/UTV/Artifact");
                         TList<TCommandAtomicOnUnit> commands = template1.PrepareCommand(artifactInstance, false);
 
                         THelperSpawnFromServer.SpawnUnit(unit.World, unit.People, unit.Position2D, new TVector2D(1.0, 0), 1.0, 0, 0, "/UTV/Artifact", null, commands, 3.0);
+                        break;
                     }
                     else
                     {
