@@ -122,6 +122,7 @@ namespace UnitTemplate.UnitType
         public TUnitTemplateAvatar(TUnitTemplateDataAvatar data, TDictionary<int, TTimeInterval> dicoFXToTimeInterval)
             : base(data, dicoFXToTimeInterval)
         {
+            m_UnitFilterInjured = new TUnitFilterInjured(true);
         }
 
         public TPropertyTypeObject PropertyTypeEquipment
