@@ -35,7 +35,7 @@ namespace Client.View
         {
             TAnimationGetter<T> getter = (AnimationGetterGetter as TAbstractAnimationGetterGetter<T>).GetGetter(orientation2D);
             getter.TryInit_IFN(colorTransformOrNull, peopleColor);
-            if (getter.AnimationData != null)
+            if (getter.AnimationData != null && getter.AnimationData.Keys.Count > 0)
             {
                 double distance = 0;
                 // A sprite really standing at the origin is also read as "no previous position"
