@@ -244,6 +244,81 @@ namespace Game.Tests
             Assert.Equal("image10", computer.GetBitmapImage(start.AddSeconds(2.5), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
         }
 
+        [Fact]
+        public void AnimationNotYetLoadedDrawsNothingAndShowsItsFramesOnceItsKeysArrive()
+        {
+            TList<TMsgStructAnimationKey> keys = new TList<TMsgStructAnimationKey>();
+            keys.Add(Key(11, 0.5));
+            keys.Add(Key(10, 0));
+            IRessourceLoaderClient ressourceLoader = DispatchProxy.Create<IRessourceLoaderClient, TRessourceLoaderProxy>();
+            // The animation is still on its way from the server when the sprite is made.
+            TAnimationGetter<string> getter = new TAnimationGetter<string>(new TImageLoader(), ressourceLoader, 7);
+            TAnimationGetterGetterWithDirection1<string> getterGetter = new TAnimationGetterGetterWithDirection1<string>(getter);
+            TAnimationComputerTime<string> time = new TAnimationComputerTime<string>(getterGetter, 2, 0, 0, true);
+            TAnimationComputerMove<string> move = new TAnimationComputerMove<string>(getterGetter, 10, time);
+            DateTime start = DateTime.UtcNow;
+
+            double wait;
+            Assert.Null(time.GetBitmapImage(start.AddSeconds(0.4), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            Assert.Null(move.GetBitmapImage(start.AddSeconds(0.4), new TVector2D(1, 1), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            Assert.Null(move.GetBitmapImage(start.AddSeconds(0.5), new TVector2D(2, 1), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+
+            (ressourceLoader as TRessourceLoaderProxy).Animation = new TAnimationCacheElement(7, 7, 1, keys, "walk", "", 0, false);
+            Assert.Equal("image11", time.GetBitmapImage(start.AddSeconds(1.5), new TVector2D(0, 0), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            // Standing still shows the time frame; one unit moved is a tenth of the walk cycle.
+            Assert.Equal("image11", move.GetBitmapImage(start.AddSeconds(1.6), new TVector2D(3, 1), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+            Assert.Equal("image10", move.GetBitmapImage(start.AddSeconds(1.7), new TVector2D(4, 1), new TVector2D(1, 0), null, TColor.White, 1, out wait));
+        }
+
+        [Fact]
+        public void EightFacingAnimationGivesEachFacingItsEighthOfTheCircle()
+        {
+            IRessourceLoaderClient ressourceLoader = DispatchProxy.Create<IRessourceLoaderClient, TRessourceLoaderProxy>();
+            TAnimationGetter<string>[] getters = new TAnimationGetter<string>[8];
+            for (int i = 0; i < 8; i++)
+            {
+                getters[i] = new TAnimationGetter<string>(new TImageLoader(), ressourceLoader, i);
+            }
+            // N, S, NW, SW, NE, SE, E, W; Y grows southwards.
+            TAnimationGetterGetterWithDirection8<string> getterGetter = new TAnimationGetterGetterWithDirection8<string>(getters[0], getters[1], getters[2], getters[3], getters[4], getters[5], getters[6], getters[7]);
+            Func<double, TAnimationGetter<string>> facing = degrees => getterGetter.GetGetter(new TVector2D(Math.Cos(degrees * Math.PI / 180), Math.Sin(degrees * Math.PI / 180)));
+
+            Assert.Same(getters[6], facing(20));
+            Assert.Same(getters[5], facing(60));
+            // 70 and 110 degrees lie within 22.5 degrees of south, -70 of north.
+            Assert.Same(getters[1], facing(70));
+            Assert.Same(getters[1], facing(110));
+            Assert.Same(getters[0], facing(-70));
+            Assert.Same(getters[3], facing(120));
+            Assert.Same(getters[7], facing(170));
+        }
+
+        [Fact]
+        public void ColourTransformsKeepTheBackgroundClearAndBrightPixelsBright()
+        {
+            // A wide halo around one opaque pixel: its far corners lie past every halo distance.
+            TBitmapInMemory source = new TBitmapInMemory(600, 600);
+            source.SetPixel(300, 300, TColor.White);
+            TBitmapInMemory target = new TBitmapInMemory(600, 600);
+            new TColorTransformHalo(TColor.Orange, 50, false).Transform(target, source, TColor.White);
+            Assert.NotEqual(0, target.GetPixelAlpha(301, 300));
+            Assert.Equal(0, target.GetPixelAlpha(0, 0));
+            Assert.Equal(0, target.GetPixelAlpha(599, 599));
+
+            // A bright red pixel (brightness 0.9) made 0.3 brighter stays at full brightness.
+            TColorTransformPeople people = new TColorTransformPeople();
+            people.ColorToChange = new TColor(255, 255, 0, 0);
+            people.HueDistance = 30;
+            people.BrightnessToAdd = 0.3;
+            TColor pixel = new TColor(255, 230, 20, 20);
+            TColor gray = people.TransformPixel(0, 0, pixel, new TColor(255, 0, 0, 0));
+            Assert.Equal(255, gray.R);
+            Assert.Equal(255, gray.B);
+            TColor blue = people.TransformPixel(0, 0, pixel, new TColor(255, 0, 0, 255));
+            Assert.Equal(255, blue.B);
+            Assert.True(blue.R < 40);
+        }
+
         /// <summary>
         /// A unit type whose units see 10 world units around them, through obstacles.
         /// </summary>

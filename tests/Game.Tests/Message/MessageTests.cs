@@ -106,5 +106,17 @@ namespace Game.Tests
             string error;
             Assert.Equal(isOk, Check(ODX(), message, out error));
         }
+
+        [Fact]
+        public void QueuedBestValuesOfOneAchievementMergeIntoTheLargerOne()
+        {
+            TMessageSendAchievementValueAsync best = new TMessageSendAchievementValueAsync { IdAchievement = 4, IsMax = true, Value = 9, DailyIndiceOrMinusOne = -1 };
+            TMessageSendAchievementValueAsync later = new TMessageSendAchievementValueAsync { IdAchievement = 4, IsMax = true, Value = 3, DailyIndiceOrMinusOne = -1 };
+            Common.Protocol.TMessage merged;
+            Assert.True(best.CanBeMergedWith(later, out merged));
+            Assert.Equal(9, Assert.IsType<TMessageSendAchievementValueAsync>(merged).Value);
+            Assert.True(later.CanBeMergedWith(best, out merged));
+            Assert.Equal(9, Assert.IsType<TMessageSendAchievementValueAsync>(merged).Value);
+        }
     }
 }
