@@ -98,10 +98,10 @@ namespace InGameGUI
             // on click
             if (m_IsHighlighted)
             {
-                // Same 0.2-second throttle as the button, which also only applies from creation.
+                // Same 0.2-second throttle as the button, from creation and from the last click.
                 if (m_DateLastClick < DateTime.UtcNow.AddSeconds(-0.20) && THelperGUI.StartMouseOrTouchDown())
                 {
-                    m_DateLastClick = DateTime.UtcNow.AddSeconds(-0.20);
+                    m_DateLastClick = DateTime.UtcNow;
                     // Passes the requested new state; the shown image changes only once the
                     // callback reports it.
                     this.m_ActionOnClick(!isTrue);
