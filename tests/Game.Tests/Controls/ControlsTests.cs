@@ -1,14 +1,25 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Common.Avatar;
+using Common.Generic;
 using Controls;
+using GameServer;
 using InGameGUI;
+using Message.Avatar;
+using Message.Ressource;
+using Message.User;
 using Player;
+using Player.Avatar;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The scene stack, a button taking a queued click, and the GUI layout rule its callers rely on.
+    /// The scene stack, a button taking a queued click, the GUI layout rule its callers rely on,
+    /// the casino tab's spin and the death effect of a unit type without a template.
     /// </summary>
     public class ControlsTests
     {
@@ -97,6 +108,75 @@ namespace Game.Tests
             Rect third = THelperRect.GridRect(column, 1, 3, 0.01f, 0, 2);
 
             Assert.Equal(new Rect(10, 20 + 2 * (THelperRect.ButtonHeight + 5), THelperRect.ButtonWidth, THelperRect.ButtonHeight), third);
+        }
+
+        [Fact]
+        public void DeathFX_OfADescriptorLeftWithoutItsUnitType_IsNone()
+        {
+            // As TLoaderSingleton attaches the projectile's and the cadaver's descriptors: without
+            // Init, so without a unit type; a projectile that dies naturally asks it for its effect.
+            Assert.Equal(0, new GraphicDescriptor.TGraphicDescriptorProjectile().GetDeathFX());
+            Assert.Equal(0, new GraphicDescriptor.TGraphicDescriptorCadaver().GetDeathFX());
+        }
+
+        [Fact]
+        public void CasinoTab_SpinPressedBeforeTheLineTableArrives_SpinsOnceItArrivesAndShowsTheWin()
+        {
+            THostRun.Check(typeof(ControlsTests), nameof(RunCasinoSpinBeforeLineTable));
+        }
+
+        /// <summary>
+        /// In a fresh context: the casino tab of an avatar with 10 gold, the 5 gold stake tapped,
+        /// then Spin, before the server's line table has come; a few frames; then the table and
+        /// the spin's result (three of a kind, ratio 5). 1.5 s after Spin the reels settle on it.
+        /// </summary>
+        public static string RunCasinoSpinBeforeLineTable()
+        {
+            Common.ODX.TODX odx = TGameODX.Get();
+            Loader.TLoaderSingleton.BASE_URL_RECEIVED = "http://localhost:1";
+            TServerData data = TServerData.Load(odx, Path.Combine(AppContext.BaseDirectory, "Data"));
+            TConst.Init(data.Const);
+            var loader = Loader.TLoaderSingleton.GetSingleton().RessourceLoader;
+            loader.LoadI18NLangageDico("EN", 0, delegate { });
+            Message.I18N.TMessageI18NDico dico = new Message.I18N.TMessageI18NDico();
+            dico.ListOfAllLanguages = new TList<Message.I18N.TI18NDico> { new Message.I18N.TI18NDico { IdLangage = data.Texts.IdLangage, List = data.Texts.List } };
+            loader.RegisterI18NDico(dico);
+            loader.CurrentLangageId = data.Texts.IdLangage;
+            Canvas.TSoundEngineUnity.USE_OUTGAME_BUTTON_SOUND = false;
+            List<string> texts = new List<string>();
+            GUI.Drawn = (rect, text, isClickable) => texts.Add(text);
+
+            TAvatar avatar = new TAvatar(0, "Knight", DateTime.UtcNow, 1, 0, null);
+            avatar.Equipment = new TEquipmentOneWeapon();
+            avatar.Equipment.Gold = 10;
+            avatar.Equipment.Bag = new TList<TEquipmentItem>();
+            Rect tabRect = new Rect(0, 0, 960, 600);
+            TCasinoTab tab = new TCasinoTab(tabRect, new TAvatarContainer(avatar));
+            tab.OnShow();
+            tab.DoOnGUI();
+
+            Rect stakeRect = THelperRect.SubRect(THelperRect.SubRect(tabRect, 0, .1f, .4f, .8f), 0, 0, .49f, .24f);
+            GUI.QueuedClicks.Add(stakeRect.center);
+            tab.DoOnGUI();
+            GUI.QueuedClicks.Add(THelperRect.SubRect(tabRect, .8f, .65f, .2f, .1f).center);
+            tab.DoOnGUI();
+            GUI.QueuedClicks.Clear();
+            for (int i = 0; i < 3; i++)
+            {
+                tab.DoOnGUI();
+            }
+
+            TMsgStructCasinoLine line = new TMsgStructCasinoLine { Id = 7, Icon = 700, PairWin = 2, TripletWin = 5 };
+            tab.OnMessageReceived(new TMessageGetCasino { LineList = new TList<TMsgStructCasinoLine> { line } });
+            TEquipment equipment = new TEquipmentOneWeapon();
+            equipment.Gold = 30;
+            equipment.Bag = new TList<TEquipmentItem>();
+            tab.OnMessageReceived(new TMessagePlayCasino { IdX = 7, IdY = 7, IdZ = 7, WinRatio = 5, Amount = 5, Equipment = equipment });
+            Thread.Sleep(1600);
+            texts.Clear();
+            tab.DoOnGUI();
+            GUI.Drawn = null;
+            return texts.Exists(text => text.Contains("You Win")) ? null : "the spin did not end on its win: " + string.Join(" | ", texts);
         }
     }
 }
