@@ -79,9 +79,8 @@ namespace Common.Generic
 			if (node.FattenedBoundingBox2D.Contains(newBoundingBox) == false)
 			{
 				this.Remove(t);
-				// The box is fattened here and again inside Add, so a relocated element ends up
-				// with a margin widened twice.
-				this.Add(t, newBoundingBox.Fat(m_FatFactor));
+				// Add fattens the box.
+				this.Add(t, newBoundingBox);
 			}
 			return m_Pool.Elements[m_RootNode].FattenedBoundingBox2D;
 		}
