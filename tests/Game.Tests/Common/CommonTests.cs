@@ -173,5 +173,65 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "early@True", "late@True" }, calls);
         }
+
+        #region Mends of TKillable, TFuture, TOperationBooleanParser and ODX
+
+        [Fact]
+        public void KilledItemLeavesAListThatReplacedItsSingleCopyByTwo()
+        {
+            TKillable killable = new TKillable();
+            TKillableList<TKillable> list = new TKillableList<TKillable>();
+            list.Add(killable);
+            TList<TKillable> twice = new TList<TKillable>();
+            twice.Add(killable);
+            twice.Add(killable);
+            list.ReplaceBy(twice);
+
+            killable.Kill();
+
+            Assert.Equal(0, list.Count);
+        }
+
+        [Fact]
+        public void FutureWhoseDelegateThrowsPassesTheFailureToItsReader()
+        {
+            TFuture<int> future = new TFutureMultiThread<int>(() => { throw new System.InvalidOperationException("no path"); });
+
+            Assert.ThrowsAny<System.Exception>(() => { int value = future; });
+            Assert.True(future.IsFinished());
+        }
+
+        [Fact]
+        public void BooleanConditionWithAGroupBeforeAnOperatorIsParsed()
+        {
+            TOperationBooleanParser parser = new TOperationBooleanParser();
+            TOperationBoolean operation;
+            string error;
+
+            Assert.True(parser.Parse("1 & (2 | 3) & 4", TOperationBooleanParser.IsInt, out operation, out error));
+            Assert.True(operation.IsTrue(id => id == "1" || id == "3" || id == "4"));
+            Assert.False(operation.IsTrue(id => id == "1" || id == "3"));
+        }
+
+        [Fact]
+        public void ClonesNeedEqualByteArraysAndAReplacedObjectLosesItsName()
+        {
+            TODX odx = ODX();
+            TMsgGroup group = new TMsgGroup();
+            group.UnitIdList = new byte[] { 1, 2 };
+            TMsgGroup longer = new TMsgGroup();
+            longer.UnitIdList = new byte[] { 1, 2, 3 };
+            Assert.False(odx.AreClones(group, longer));
+            Assert.False(odx.AreClones(longer, group));
+
+            TODXDatabase database = new TODXDatabase();
+            TMsgGroup replaced = new TMsgGroup();
+            database.AddObject("/Test/Group", replaced);
+            database.AddObject("/Test/Group", group);
+            Assert.False(database.ContainsObject(replaced));
+            Assert.True(database.ContainsObject(group));
+        }
+
+        #endregion
     }
 }
