@@ -201,6 +201,32 @@ namespace Game.Tests
             return map;
         }
 
+        /// <summary>
+        /// The map of a 100 by 20 world: a melee shooter of the player's side at (30, 10), which
+        /// does not attack by itself, a plain mover of the player's side at (30, 13), and a plain
+        /// mover of the enemy's side at (34, 10), in the shooter's sight.
+        /// </summary>
+        private static TMessageGetMap MapOfAGroup()
+        {
+            TWorld source = new TWorld("source", true, true, 1, 0, null, new TConstTuning());
+            source.Size = new TVector2D(100, 20);
+            TUnitTemplateDataMoverShooter shooter = new TUnitTemplateDataMoverShooter();
+            shooter.ReactionRadius = 0;
+            shooter.ShootFX = new TShootFX_FXAndProportion { ShootFX = 77, Proportion = 0.5 };
+            shooter.Weapon = new TWeapon_Melee { Damage = 3, ShootRadius = 2, ImpactLocation = new TWeaponImpactLocationCenterOfTarget(), XPCategory = new TWeaponXPCategoryMelee() };
+            TPeople mine = source.CreateNewPeople(2, 0, 0, 255, true);
+            UnitType(shooter, 9311).CreateUnit(source, mine, new TVector2D(30, 10), new TVector2D(1, 0), 1.0, -1).Start();
+            UnitType(new TUnitTemplateDataMover(), 9312).CreateUnit(source, mine, new TVector2D(30, 13), new TVector2D(1, 0), 1.0, -1).Start();
+            UnitType(new TUnitTemplateDataMover(), 9313).CreateUnit(source, source.CreateNewPeople(3, 255, 0, 0, false), new TVector2D(34, 10), new TVector2D(1, 0), 1.0, -1).Start();
+            TMessageGetMap map = new TMessageGetMap();
+            map.IdMapVer = 502;
+            map.Size = source.Size;
+            source.Save().SerializeCompressedSplit(out map.CompressedSavedWorldMain, out map.CompressedSavedWorldNeutral);
+            map.UsedUnitTypesIdVer = new TList<Message.Common.TMsgStructInt>();
+            map.IdScenarioType = 1;
+            return map;
+        }
+
         /// <summary>The frames of the game: the threads (map handler, fog of war), the scene's update (TSceneSolo.DoOnUpdate), the fog drawn.</summary>
         private static void TickUntil(TMapHandler handler, Func<bool> condition)
         {
@@ -293,6 +319,65 @@ namespace Game.Tests
             TickUntil(handler, () => ++frames > 100);
             Assert.Equal(TAIConst.OrderHoldPosition, mineOnMaster.FirstOrder?.OrderType);
             Assert.InRange(mineOnMaster.Position2D.X, x - 1, x + 1);
+            handler.Stop();
+        }
+
+        /// <summary>
+        /// A tap on an enemy with a shooter and a plain mover selected: the mover walks there, the
+        /// shooter attacks (its attack is not overridden by the mover's walk).
+        /// </summary>
+        [Fact]
+        public void TapOnAnEnemyWithAShooterAndAMoverSelected_TheShooterAttacks()
+        {
+            TGameODX.Get();
+            TConst constants = new TConst();
+            constants.FX = new TConstFX();
+            constants.Campaign1 = new TConstCampaign();
+            constants.Campaign1.Tuning = new TConstTuning();
+            constants.Campaign2 = constants.Campaign1;
+            TConst.Init(constants);
+            TQueryQueue.InitSingleton(new TQueryQueueNone());
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            TPerf.Init_IFN(new Misc.TUnityTickGenerator());
+            TRessourceLoader<object, object, TSoundNone> loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
+            loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
+            TMapHandler handler = new TMapHandler(loader);
+            handler.AddWorldClient();
+            handler.Start();
+            handler.LoadMap(502, null, true, null, new TWorldPersistentData(), EMapDifficulty.Normal);
+            loader.OnFrame();
+            loader.OnMessageReceived(MapOfAGroup());
+            loader.OnFrame();
+            handler.WorldMaster.Scheduler.SetGameSpeed(5);
+            TickUntil(handler, () => handler.WorldSlave.UnitList.Count == 3);
+            TKillableList<TUnit> selection = new TKillableList<TUnit>();
+            foreach (TUnit unit in handler.WorldSlave.UnitList)
+            {
+                if (unit.People.Id == 2)
+                {
+                    selection.Add(unit);
+                }
+            }
+            TUnit enemy = UnitOf(handler.WorldSlave, 3);
+            TUnit enemyOnMaster = UnitOf(handler.WorldMaster, 3);
+            Assert.Equal(2, selection.Count);
+            TickUntil(handler, () => enemy.UnitClientData.IsVisibleForPlayer(true));
+
+            TView view = (TView)RuntimeHelpers.GetUninitializedObject(typeof(TView));
+            typeof(TView).GetField("m_GetFX_IFP", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, loader);
+            Assert.True(new TOrderTreeHackAndSlash().SendOrder(handler.Channel, selection, selection, enemy, enemy.Position2D, EFormationType.Line, view, loader, false));
+            TUnit shooterOnMaster = null;
+            foreach (TUnit unit in handler.WorldMaster.UnitList)
+            {
+                if (Player.Helper.THelperUnitType.GetUnitTemplateDataOrNull(unit.UnitType) is TUnitTemplateDataMoverShooter)
+                {
+                    shooterOnMaster = unit;
+                }
+            }
+            TickUntil(handler, () => shooterOnMaster.FirstOrder != null);
+            Assert.Equal(TAIConst.OrderAttackUnitOnce, shooterOnMaster.FirstOrder?.OrderType);
+            TickUntil(handler, () => THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
+            Assert.True(THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
             handler.Stop();
         }
     }

@@ -5,6 +5,7 @@ using Client.Loader;
 using Client.Protocol;
 using Client.View;
 using Common;
+using Common.Avatar;
 using Common.CommandBase;
 using Common.CommandProtocol;
 using Common.Delaunay;
@@ -23,9 +24,12 @@ using Message.Image;
 using Message.Map;
 using Message.Ressource;
 using Message.Unit;
+using Message.Avatar;
+using Player.Avatar;
 using Player.Loader;
 using Player.Map;
 using Player.OrderTree;
+using UnitTemplate.ArtifactType;
 using UnitTemplate.UnitType;
 using Xunit;
 
@@ -119,6 +123,16 @@ namespace Game.Tests
             public void Dispatch(bool forceAsyncIfMainThread, Action action) { action(); }
         }
 
+        /// <summary>
+        /// Artifacts by id, as the resource loader gives them once loaded.
+        /// </summary>
+        private class TArtifacts : IGetArtifactById
+        {
+            public TDictionary<int, TArtifact> Dico = new TDictionary<int, TArtifact>();
+            public TArtifact GetArtifact(int idArtifact) { return Dico.ContainsKey(idArtifact) ? Dico[idArtifact] : null; }
+            public TArtifact GetArtifact_IFP(int idArtifact) { return GetArtifact(idArtifact); }
+        }
+
         #endregion
 
         private static readonly object m_Lock = new object();
@@ -209,6 +223,34 @@ namespace Game.Tests
             }
             Assert.True(unit.Position2D.X > 6);
             handler.Stop();
+        }
+
+        /// <summary>
+        /// The special offers of dealers 3 to 5 (Lists.json: no price list), and of a dealer whose
+        /// only item can never be rare, come back empty; the Shop tab asks for 3+3+3 of them.
+        /// </summary>
+        [Fact]
+        public void DealerWithNothingToOfferGivesNoSpecialOffers()
+        {
+            TArtifacts artifacts = new TArtifacts();
+            artifacts.Dico[100] = new TArtifactArmor { CantBeUncommonRareEpic = true };
+            TAvatarContainer avatarContainer = new TAvatarContainer(new TAvatar(1, "Knight", DateTime.Now, 1, 0, new TAvatarStaticInfo()));
+            foreach (int nbItems in new[] { 0, 1 })
+            {
+                TDealerData dealer = new TDealerData(artifacts);
+                typeof(TDealerData).GetField("m_ActionOnLoaded", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dealer, (Action)(() => { }));
+                TMessageGetDealerPriceList message = new TMessageGetDealerPriceList { IdDealer = 3, RandomNumber = 5, RandomList = new TList<TMsgStructDealerRandom>() };
+                message.PriceList = new TList<TMsgStructArtifactPrice>();
+                if (nbItems == 1)
+                {
+                    message.PriceList.Add(new TMsgStructArtifactPrice { IdArtifact = 100, PriceCommon = 50 });
+                }
+                dealer.OnMessageReceived(message);
+
+                System.Threading.Tasks.Task<TList<TPair<TArtifactInstance, int>>> offers = System.Threading.Tasks.Task.Run(() => dealer.GetSpecialOfferList(3, 3, 3, avatarContainer));
+                Assert.True(offers.Wait(TimeSpan.FromSeconds(5)), "GetSpecialOfferList does not return");
+                Assert.Empty(offers.Result);
+            }
         }
 
         private static int NbImageDetailQueries(TQueryQueueKept queue, int imageVerId)
