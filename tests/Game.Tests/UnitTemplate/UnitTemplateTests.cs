@@ -13,8 +13,10 @@ using Common.Unit;
 using Common.World;
 using Message.User;
 using UnitTemplate.Achievement;
+using UnitTemplate.CommandScript;
 using UnitTemplate.Common;
 using UnitTemplate.ScenarioType;
+using UnitTemplate.Skill;
 using UnitTemplate.UnitType;
 using Xunit;
 
@@ -194,6 +196,103 @@ namespace Game.Tests
             TickUntil(world, () => world.Scheduler.GameTimeInSeconds >= 2.5);
             Assert.Equal(10, TCharmTypeDexterityBonus.ApplyCharmDexterityBonus(10, unit, null));
             Assert.Empty(unit.CharmListOrNull);
+        }
+
+        /// <summary>
+        /// The skill buttons ask every skill state whether it runs, also for units with no order
+        /// or with a plain move order.
+        /// </summary>
+        [Fact]
+        public void VisualSkillStateIsNotRunningWithoutASkillOrder()
+        {
+            TWorld world = World(1);
+            TUnit unit = CreateMover(world, world.CreateNewPeople(1, 255, 0, 0, true), 9005, new TVector2D(5, 5));
+            TStateDescriptorOnlyVisual stateDescriptor = new TStateDescriptorOnlyVisual();
+            TSkill skill = new TSkill { StateOfUnit = stateDescriptor };
+            double remainingTime;
+            Assert.False(stateDescriptor.IsRunning(skill, unit, out remainingTime));
+
+            TCommandCreateOrder createOrder = new TCommandCreateOrder(unit.Id);
+            createOrder.OrderType = TAIConst.OrderMoveWithDestination;
+            createOrder.SetDestination(new TVector2D(15, 5));
+            world.ExecuteWithinWriterLock(() => createOrder.ExecuteAtomic(world));
+            Assert.NotNull(unit.FirstOrder);
+            Assert.False(stateDescriptor.IsRunning(skill, unit, out remainingTime));
+        }
+
+        /// <summary>
+        /// A patrol of one unit that is gone when the script starts it ends on its first poll.
+        /// </summary>
+        [Fact]
+        public void PatrolOfAUnitThatIsGoneEndsOnItsFirstPoll()
+        {
+            TWorld world = World(1);
+            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
+            TUnitTemplateDataBalise data = new TUnitTemplateDataBalise();
+            data.IdUnitTypeVer = 9006;
+            data.DefaultSize = new TVector2D(1, 1);
+            TUnitType baliseType = data.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), 9006, 9006);
+            TCommandPatrol patrol = new TCommandPatrol();
+            patrol.UnitId = 999;
+            patrol.WayPointList = new TList<int>();
+            foreach (TVector2D position in new[] { new TVector2D(5, 5), new TVector2D(15, 5) })
+            {
+                TUnit balise = baliseType.CreateUnit(world, people, position, new TVector2D(1, 0), 1.0, -1);
+                balise.Start();
+                patrol.WayPointList.Add(balise.Id);
+            }
+            TRuntimeCmd runtime = patrol.CreateRuntimeCmd();
+            world.ExecuteWithinWriterLock(() => runtime.Run(world));
+
+            TickUntil(world, () => runtime.Killed);
+            Assert.True(runtime.Killed);
+        }
+
+        /// <summary>
+        /// A chest opened with two avatars beside it drops its item once.
+        /// </summary>
+        [Fact]
+        public void ChestBesideTwoAvatarsDropsItsItemOnce()
+        {
+            TWorld world = World(1);
+            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
+            TUnitTemplateDataAvatar avatarData = new TUnitTemplateDataAvatar();
+            avatarData.IdUnitTypeVer = 9007;
+            avatarData.DefaultSize = new TVector2D(1, 1);
+            avatarData.Speed = 2;
+            avatarData.LifePoints = 12;
+            avatarData.VisionRadius = 5;
+            avatarData.ReactionRadius = 5;
+            TUnitType avatarType = avatarData.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), 9007, 9007);
+            // An avatar reads its weapon from a per-frame cache, which frame 0 leaves empty.
+            world.Scheduler.Tick();
+            foreach (TVector2D position in new[] { new TVector2D(5, 5), new TVector2D(5.5, 5) })
+            {
+                TUnit avatar = avatarType.CreateUnit(world, people, position, new TVector2D(1, 0), 1.0, -1);
+                (avatar.FindProperty(((TUnitTemplateAvatar)avatarType).PropertyTypeEquipment) as TPropertyObject).ObjectValue = new TEquipmentBasic();
+                (avatar.FindProperty(((TUnitTemplateAvatar)avatarType).PropertyTypeCaracteristics) as TPropertyObject).ObjectValue = new TCaracteristics();
+                avatar.Start();
+            }
+
+            // The plain pickup that the chest drops, made ready as FinishGlobalObjects does.
+            TUnitTemplateArtifact pickupType = ODX().ODXDatabase.GetObject<TUnitTemplateArtifact>("/UTV/Artifact");
+            if (pickupType.PropertyList == null)
+                pickupType.Init(null);
+            TUnitTemplateDataArtifact chestData = new TUnitTemplateDataArtifact();
+            chestData.IdUnitTypeVer = 9008;
+            chestData.DefaultSize = new TVector2D(1, 1);
+            chestData.IsInABox = true;
+            TUnitTemplateArtifact chestType = (TUnitTemplateArtifact)chestData.GetOrCreateUnitType(null, true, false, new TDictionary<int, TTimeInterval>(), 9008, 9008);
+            TUnit chest = chestType.CreateUnit(world, world.CreateNewPeople(2, 0, 0, 255, false), new TVector2D(5.2, 5.5), new TVector2D(1, 0), 1.0, -1);
+            // Opened: the brain goes on to PreShoot, which hands the item out.
+            (chest.FindProperty(chestType.PropertyTypeArtifactInstance) as TPropertyObject).ObjectValue = new TArtifactInstance(7);
+            chestType.SetState(chest, 1);
+            chest.Start();
+
+            TickUntil(world, () => chest.Killed);
+            Assert.True(chest.Killed);
+            // The dropped item comes through a spawner unit.
+            Assert.Single(world.UnitList, u => u.UnitType is TUnitTypeSpawner);
         }
 
         [Fact]
