@@ -531,7 +531,7 @@ namespace Common.Helper
                     {
                         // Outer tangents pass through the external homothety centre, on the far
                         // side of the smaller circle.
-                        pMiddle = p1.Add(el.Multiply(n * r1 / r2));
+                        pMiddle = p1.Add(el.Multiply(n * r1 / (r2 - r1)));
                         THelperGeom.TangentFromCircleAndPoint(p2, r2, pMiddle, (r1 + r2) / 10000, out a2, out b2);
                         THelperGeom.TangentFromCircleAndPoint(p1, r1, pMiddle, (r1 + r2) / 10000, out a1, out b1);
                         if (THelperGeom.CCW(a2.Remove(pMiddle), b2.Remove(pMiddle)) * THelperGeom.CCW(a1.Remove(pMiddle), b1.Remove(pMiddle)) < 0)
@@ -543,7 +543,7 @@ namespace Common.Helper
                     }
                     else
                     {
-                        pMiddle = p2.Remove(el.Multiply(n * r2 / r1));
+                        pMiddle = p2.Remove(el.Multiply(n * r2 / (r1 - r2)));
                         THelperGeom.TangentFromCircleAndPoint(p2, r2, pMiddle, (r1 + r2) / 10000, out a2, out b2);
                         THelperGeom.TangentFromCircleAndPoint(p1, r1, pMiddle, (r1 + r2) / 10000, out a1, out b1);
                         if (THelperGeom.CCW(a2.Remove(pMiddle), b2.Remove(pMiddle)) * THelperGeom.CCW(a1.Remove(pMiddle), b1.Remove(pMiddle)) < 0)
