@@ -1,6 +1,17 @@
 using System;
+using System.Linq;
+using Common.Avatar;
+using Common.CommandIAClient;
+using Common.CommandProtocol;
+using Common.Delaunay;
+using Common.Game;
+using Common.Generic;
 using Common.Geom;
 using Common.Helper;
+using Common.RealTime;
+using Common.Unit;
+using Common.World;
+using UnitTemplate.ArtifactType;
 using Xunit;
 
 namespace Game.Tests
@@ -54,6 +65,153 @@ namespace Game.Tests
 
             parent.Kill();
             Assert.True(turning.Killed && upright.Killed);
+        }
+
+        [Fact]
+        public void StraightPathPassingAlongAWallCloserThanTheRadiusIsBlocked()
+        {
+            TPerf.Init_IFN(new TClientTickGenerator());
+            TDelaunayConstraintTriangulation cdt = new TDelaunayConstraintTriangulation(0, 0, 100, 100, 1.0, 1E-7);
+            TDelaunayPolygon wall = new TDelaunayPolygon(true);
+            wall.Polygon.AddPoint(45, 41.5);
+            wall.Polygon.AddPoint(45, 60);
+            wall.Polygon.AddPoint(55, 60);
+            wall.Polygon.AddPoint(55, 41.5);
+            wall.Polygon.SetOpen(false);
+            cdt.InsertPolygon(wall, null);
+
+            // The wall's lower side runs 1.5 above the path, within a radius of 2.
+            Assert.True(cdt.IsStraightPathBlockedByConstraint(new TVector2D(20, 40), new TVector2D(80, 40), 2.0));
+            Assert.False(cdt.IsStraightPathBlockedByConstraint(new TVector2D(20, 30), new TVector2D(80, 30), 2.0));
+        }
+
+        [Fact]
+        public void OuterTangentsOfUnequalCirclesTouchBothCircles()
+        {
+            // Circles of radius 1 at (0, 0) and 3 at (10, 0), given in both orders.
+            foreach (bool smallFirst in new[] { true, false })
+            {
+                TVector2D p1 = smallFirst ? new TVector2D(0, 0) : new TVector2D(10, 0);
+                TVector2D p2 = smallFirst ? new TVector2D(10, 0) : new TVector2D(0, 0);
+                double r1 = smallFirst ? 1 : 3;
+                double r2 = smallFirst ? 3 : 1;
+                TVector2D a1, a2, b1, b2, c1, c2, d1, d2;
+                Assert.Equal(4, THelperGeom.TwoCircleTangent(p1, r1, p2, r2, out a1, out a2, out b1, out b2, out c1, out c2, out d1, out d2));
+                AssertTangent(p1, r1, a1, p2, r2, a2);
+                AssertTangent(p1, r1, b1, p2, r2, b2);
+
+                TVector2D_F fa1, fa2, fb1, fb2, fc1, fc2, fd1, fd2;
+                Assert.Equal(4, THelperGeom_F.TwoCircleTangent(p1, (float)r1, p2, (float)r2, out fa1, out fa2, out fb1, out fb2, out fc1, out fc2, out fd1, out fd2));
+                AssertTangent(p1, r1, new TVector2D(fa1.X, fa1.Y), p2, r2, new TVector2D(fa2.X, fa2.Y));
+                AssertTangent(p1, r1, new TVector2D(fb1.X, fb1.Y), p2, r2, new TVector2D(fb2.X, fb2.Y));
+            }
+        }
+
+        /// <summary>
+        /// t1 lies on circle 1, t2 on circle 2, and the line t1-t2 is square to both radii.
+        /// </summary>
+        private static void AssertTangent(TVector2D p1, double r1, TVector2D t1, TVector2D p2, double r2, TVector2D t2)
+        {
+            Assert.Equal(r1, THelperGeom.Distance2D(p1, t1), 3);
+            Assert.Equal(r2, THelperGeom.Distance2D(p2, t2), 3);
+            TVector2D line = t2.Remove(t1).Normalize();
+            Assert.Equal(0, line.Multiply(t1.Remove(p1)), 3);
+            Assert.Equal(0, line.Multiply(t2.Remove(p2)), 3);
+        }
+
+        [Fact]
+        public void MatrixFacingWestGivesAHalfTurnInBothPrecisions()
+        {
+            TMatrix2D west = TMatrix2D.CreateLocalToWorld(new TVector2D(5, 5), new TVector2D(-1, 0), 2);
+            Assert.Equal(Math.PI, west.ExtractRotate(), 6);
+            Assert.Equal((float)Math.PI, ((TMatrix2D_F)west).ExtractRotate(), 5);
+            Assert.Equal(0f, ((TMatrix2D_F)TMatrix2D.CreateLocalToWorld(new TVector2D(5, 5), new TVector2D(1, 0), 2)).ExtractRotate(), 5);
+        }
+    }
+
+    /// <summary>
+    /// Rules of 003_Common outside geometry: equipment, commands on units, games and end of game.
+    /// </summary>
+    public class CommonRulesTests
+    {
+        [Fact]
+        public void SeveralArtifactsAddedAtOnceAllReachTheBag()
+        {
+            TGameODX.Get();
+            TArtifactPotion potion = new TArtifactPotion { Id = 7 };
+            TEquipment equipment = new TEquipmentBasic().CloneAndAddArtifact(new TArtifactInstance(7), potion, 3);
+            Assert.Equal(3, equipment.CurrentBag().Single().Quantity);
+        }
+
+        private class TUnitTypeRound : TUnitType
+        {
+            public override double RetrieveRadius()
+            {
+                return 1;
+            }
+        }
+
+        private static TWorld MasterWorld(string name)
+        {
+            TWorld world = new TWorld(name, true, false, 0, 2, null, null);
+            world.Size = new TVector2D(100, 100);
+            return world;
+        }
+
+        [Fact]
+        public void InterceptionGoesOnTowardTheLastPositionOfAKilledTarget()
+        {
+            TWorld world = MasterWorld("Intercept");
+            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
+            TUnit target = new TUnitTypeRound().CreateUnit(world, people, new TVector2D(20, 20), new TVector2D(1, 0), 1, -1);
+            TCommandInterceptUnit intercept = new TCommandInterceptUnit();
+            intercept.Unit = target;
+            target.SetPositionOrientation(new TVector2D(30, 25), new TVector2D(1, 0));
+            Assert.True(intercept.Destination.IsEqual(new TVector2D(30, 25)));
+
+            target.Kill();
+            Assert.True(intercept.Destination.IsEqual(new TVector2D(30, 25)));
+        }
+
+        private class TGameManagerTest : TGameManager
+        {
+            public TGameManagerTest(TWorld world) : base(world, null) { }
+            public override bool CanCreateGame(int userId, TScenarioType scenarioType, out int gameId, out DateTime dateCreateUTC) { gameId = 0; dateCreateUTC = DateTime.UtcNow; return true; }
+            public override bool CanCreateUser(int userId) { return true; }
+            protected override void OnUserKilled(int userId) { }
+            protected override void OnGameKilled(int userId) { }
+            public override void InitUserStats(TUser user) { }
+            public override void OnMapSelected(int idMapVer, TGame game) { }
+        }
+
+        [Fact]
+        public void PlayersJoiningTogetherGetDistinctColours()
+        {
+            TGameODX.Get();
+            TWorld world = MasterWorld("Colours");
+            world.InitGameManager(new TGameManagerTest(world));
+            TUser creator = new TUser(world, 1, "creator");
+            TGame game = new TGame(null, world, 1, creator, DateTime.UtcNow);
+            TKillableListWithEvent<TUser> players = new TKillableListWithEvent<TUser>(game);
+            players.Add(new TUser(world, 2, "second"));
+            players.Add(new TUser(world, 3, "third"));
+            game.OtherPlayerList = players;
+
+            Assert.Equal(3, new[] { creator.PeopleColorIndice, players[0].PeopleColorIndice, players[1].PeopleColorIndice }.Distinct().Count());
+        }
+
+        [Fact]
+        public void WinnerIsNotListedAmongTheLosers()
+        {
+            TWorld world = new TWorld("End", false, false, 0, 2, null, null);
+            TPeople stays = world.CreateNewPeople(1, 255, 0, 0, true);
+            TPeople leaves = world.CreateNewPeople(2, 0, 0, 255, true);
+            TCommandEndOfGame command = new TCommandEndOfGame();
+            command.EndedGamePeopleId = leaves.Id;
+            command.ExecuteAtomic(world);
+
+            Assert.Equal(new[] { stays }, world.EndOfGameInfo.WinnerPeopleList);
+            Assert.Equal(new[] { leaves }, world.EndOfGameInfo.LooserPeopleList);
         }
     }
 }
