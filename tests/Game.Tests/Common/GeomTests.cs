@@ -86,6 +86,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FreePointSearchStaysWithinItsLimit()
+        {
+            TPerf.Init_IFN(new TClientTickGenerator());
+            TDelaunayConstraintTriangulation cdt = new TDelaunayConstraintTriangulation(0, 0, 100, 100, 1.0, 1E-7);
+            TDelaunayPolygon block = new TDelaunayPolygon(true);
+            block.Polygon.AddPoint(20, 20);
+            block.Polygon.AddPoint(20, 60);
+            block.Polygon.AddPoint(60, 60);
+            block.Polygon.AddPoint(60, 20);
+            block.Polygon.SetOpen(false);
+            cdt.InsertPolygon(block, null);
+
+            // From the middle of the block the nearest free point lies 21 away.
+            TVector2D free;
+            Assert.False(cdt.FindClosestPointOutsideConstraint(new TVector2D(40, 40), new TVector2D(90, 40), 1.0, 15.0, null, null, out free));
+            Assert.True(cdt.FindClosestPointOutsideConstraint(new TVector2D(40, 40), new TVector2D(90, 40), 1.0, 25.0, null, null, out free));
+            Assert.InRange(free.X, 61.0, 65.0);
+        }
+
+        [Fact]
         public void OuterTangentsOfUnequalCirclesTouchBothCircles()
         {
             // Circles of radius 1 at (0, 0) and 3 at (10, 0), given in both orders.
