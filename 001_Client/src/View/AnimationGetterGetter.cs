@@ -66,15 +66,15 @@ namespace Client.View
         {
             // Thresholds below assume a unit vector; X = cos of the angle from east.
             direction = direction.Normalize();
-            double raquine2DiviserPar2 = 0.9238796;
-            double raquine2moins1DiviserPar2 = 0.3826834;
+            double cosPiOver8 = 0.9238796;
+            double cos3PiOver8 = 0.3826834;
 
             // Above cos 22.5 degrees the facing is within 22.5 degrees of east.
-            if (direction.X > raquine2DiviserPar2)
+            if (direction.X > cosPiOver8)
             {
                 return m_AnimationGetterE;
             }
-            else if (direction.X > raquine2moins1DiviserPar2)
+            else if (direction.X > cos3PiOver8)
             {
                 if (direction.Y > 0)
                 {
@@ -85,7 +85,7 @@ namespace Client.View
                     return m_AnimationGetterNE;
                 }
             }
-            else if (direction.X > -raquine2moins1DiviserPar2)
+            else if (direction.X > -cos3PiOver8)
             {
                 if (direction.Y > 0)
                 {
@@ -96,7 +96,7 @@ namespace Client.View
                     return m_AnimationGetterN;
                 }
             }
-            else if (direction.X > -raquine2DiviserPar2)
+            else if (direction.X > -cosPiOver8)
             {
                 if (direction.Y > 0)
                 {
