@@ -122,7 +122,7 @@ namespace Client.Particle
                         if ((m_LastPeopleColor.R == 0) && (m_LastPeopleColor.G == 0) && (m_LastPeopleColor.B == 0))
                         {
                             // black color -> gray
-                            byte gray = (byte)(Math.Max(0.0, Math.Min(1.0, hsbKarma.Brightness + BrightnessToAdd)) * (double)255.0);
+                            byte gray = (byte)(Math.Max(0.0, Math.Min(1.0, hsbKarma.Brightness + BrightnessToAdd)) * 255.0);
                             return TColor.FromArgb(255, gray, gray, gray);
                         }
                         else
