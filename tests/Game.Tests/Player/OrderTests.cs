@@ -375,7 +375,8 @@ namespace Game.Tests
                 }
             }
             TickUntil(handler, () => shooterOnMaster.FirstOrder != null);
-            Assert.Equal(TAIConst.OrderAttackUnitOnce, shooterOnMaster.FirstOrder?.OrderType);
+            // A one-shot attack, or a lasting one in arcade mode (TStorageSingleton, set by other runs).
+            Assert.Contains(shooterOnMaster.FirstOrder?.OrderType, new[] { TAIConst.OrderAttackUnitOnce, TAIConst.OrderAttackUnit });
             TickUntil(handler, () => THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
             Assert.True(THelperPV.GetPV(enemyOnMaster) < THelperPV.GetPVMax(enemyOnMaster));
             handler.Stop();
