@@ -1009,16 +1009,10 @@ namespace Common.ODX
         /// in a cycle, and does not descend into named objects, since those are written by
         /// reference.
         /// </summary>
-        private void Analyze(TSuper super, TDicoHitCounter<string> dico)
+        private void Analyze(TSuper super, TDicoHitCounter<string> dico, TSet<TSuper> done)
         {
-            this.Analyze(super, dico, new TDictionary<TSuper, TSuper>());
-        }
-
-        private void Analyze(TSuper super, TDicoHitCounter<string> dico, TDictionary<TSuper, TSuper> done)
-        {
-            if ((super.ODXName() == null) && !done.ContainsKey(super))
+            if ((super.ODXName() == null) && done.Add(super))
             {
-                done[super] = super;
                 dico.Hit(super.GetType().Name, 1.0);
                 TODXTypeData typeData = this.GetTypeData(super.GetType());
                 foreach (FieldInfo info in typeData.FieldInfoArray)
@@ -1053,7 +1047,7 @@ namespace Common.ODX
         public TDicoHitCounter<string> Analyze(TList<TSuper> list)
         {
             TDicoHitCounter<string> dico = new TDicoHitCounter<string>(false, false);
-            TDictionary<TSuper, TSuper> done = new TDictionary<TSuper, TSuper>();
+            TSet<TSuper> done = new TSet<TSuper>();
             foreach (TSuper super in list)
             {
                 this.Analyze(super, dico, done);
