@@ -29,7 +29,7 @@ namespace GraphicDescriptor
 		{
 			// Only templates with PV carry a death effect; every other template, or a unit type
 			// that is not built from a template, yields 0.
-			if (this.UnitType is TCommonUnitTypeFromTemplate && ((this.UnitType as TCommonUnitTypeFromTemplate).GetUnitTemplateData()) is UnitTemplate.UnitType.TUnitTemplateDataWithPV)
+			if ((this.UnitType as TCommonUnitTypeFromTemplate)?.GetUnitTemplateData() is UnitTemplate.UnitType.TUnitTemplateDataWithPV)
 			{
 				return ((this.UnitType as TCommonUnitTypeFromTemplate).GetUnitTemplateData() as UnitTemplate.UnitType.TUnitTemplateDataWithPV).DeathFX;
 			}
