@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.Throws<KeyNotFoundException>(() => odx.SerializeFastBinary(new TNotRegistered()));
         }
 
-        private static TDelaunayPolygon Square(double xMin, double yMin, double xMax, double yMax)
+        internal static TDelaunayPolygon Square(double xMin, double yMin, double xMax, double yMax)
         {
             TDelaunayPolygon polygon = new TDelaunayPolygon(true);
             polygon.Polygon.AddPoint(xMin, yMin);

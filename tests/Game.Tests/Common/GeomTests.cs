@@ -72,13 +72,7 @@ namespace Game.Tests
         {
             TPerf.Init_IFN(new TClientTickGenerator());
             TDelaunayConstraintTriangulation cdt = new TDelaunayConstraintTriangulation(0, 0, 100, 100, 1.0, 1E-7);
-            TDelaunayPolygon wall = new TDelaunayPolygon(true);
-            wall.Polygon.AddPoint(45, 41.5);
-            wall.Polygon.AddPoint(45, 60);
-            wall.Polygon.AddPoint(55, 60);
-            wall.Polygon.AddPoint(55, 41.5);
-            wall.Polygon.SetOpen(false);
-            cdt.InsertPolygon(wall, null);
+            cdt.InsertPolygon(CommonTests.Square(45, 41.5, 55, 60), null);
 
             // The wall's lower side runs 1.5 above the path, within a radius of 2.
             Assert.True(cdt.IsStraightPathBlockedByConstraint(new TVector2D(20, 40), new TVector2D(80, 40), 2.0));
@@ -90,13 +84,7 @@ namespace Game.Tests
         {
             TPerf.Init_IFN(new TClientTickGenerator());
             TDelaunayConstraintTriangulation cdt = new TDelaunayConstraintTriangulation(0, 0, 100, 100, 1.0, 1E-7);
-            TDelaunayPolygon block = new TDelaunayPolygon(true);
-            block.Polygon.AddPoint(20, 20);
-            block.Polygon.AddPoint(20, 60);
-            block.Polygon.AddPoint(60, 60);
-            block.Polygon.AddPoint(60, 20);
-            block.Polygon.SetOpen(false);
-            cdt.InsertPolygon(block, null);
+            cdt.InsertPolygon(CommonTests.Square(20, 20, 60, 60), null);
 
             // From the middle of the block the nearest free point lies 21 away.
             TVector2D free;
