@@ -186,14 +186,27 @@ namespace Game.Tests
         {
             TWorld source = new TWorld("source", true, true, 1, 0, null, new TConstTuning());
             source.Size = new TVector2D(100, 20);
+            TUnitTemplateDataMoverShooter shooter = MeleeShooter();
+            UnitType(shooter, 9301).CreateUnit(source, source.CreateNewPeople(2, 0, 0, 255, true), new TVector2D(5, 10), new TVector2D(1, 0), 1.0, -1).Start();
+            UnitType(new TUnitTemplateDataMover(), 9302).CreateUnit(source, source.CreateNewPeople(3, 255, 0, 0, false), new TVector2D(40, 10), new TVector2D(1, 0), 1.0, -1).Start();
+            return MapOf(source, 501);
+        }
+
+        /// <summary>A melee shooter that does not attack by itself.</summary>
+        private static TUnitTemplateDataMoverShooter MeleeShooter()
+        {
             TUnitTemplateDataMoverShooter shooter = new TUnitTemplateDataMoverShooter();
             shooter.ReactionRadius = 0;
             shooter.ShootFX = new TShootFX_FXAndProportion { ShootFX = 77, Proportion = 0.5 };
             shooter.Weapon = new TWeapon_Melee { Damage = 3, ShootRadius = 2, ImpactLocation = new TWeaponImpactLocationCenterOfTarget(), XPCategory = new TWeaponXPCategoryMelee() };
-            UnitType(shooter, 9301).CreateUnit(source, source.CreateNewPeople(2, 0, 0, 255, true), new TVector2D(5, 10), new TVector2D(1, 0), 1.0, -1).Start();
-            UnitType(new TUnitTemplateDataMover(), 9302).CreateUnit(source, source.CreateNewPeople(3, 255, 0, 0, false), new TVector2D(40, 10), new TVector2D(1, 0), 1.0, -1).Start();
+            return shooter;
+        }
+
+        /// <summary>The map message of a world, as the server sends it.</summary>
+        private static TMessageGetMap MapOf(TWorld source, int idMapVer)
+        {
             TMessageGetMap map = new TMessageGetMap();
-            map.IdMapVer = 501;
+            map.IdMapVer = idMapVer;
             map.Size = source.Size;
             source.Save().SerializeCompressedSplit(out map.CompressedSavedWorldMain, out map.CompressedSavedWorldNeutral);
             map.UsedUnitTypesIdVer = new TList<Message.Common.TMsgStructInt>();
@@ -210,21 +223,12 @@ namespace Game.Tests
         {
             TWorld source = new TWorld("source", true, true, 1, 0, null, new TConstTuning());
             source.Size = new TVector2D(100, 20);
-            TUnitTemplateDataMoverShooter shooter = new TUnitTemplateDataMoverShooter();
-            shooter.ReactionRadius = 0;
-            shooter.ShootFX = new TShootFX_FXAndProportion { ShootFX = 77, Proportion = 0.5 };
-            shooter.Weapon = new TWeapon_Melee { Damage = 3, ShootRadius = 2, ImpactLocation = new TWeaponImpactLocationCenterOfTarget(), XPCategory = new TWeaponXPCategoryMelee() };
+            TUnitTemplateDataMoverShooter shooter = MeleeShooter();
             TPeople mine = source.CreateNewPeople(2, 0, 0, 255, true);
             UnitType(shooter, 9311).CreateUnit(source, mine, new TVector2D(30, 10), new TVector2D(1, 0), 1.0, -1).Start();
             UnitType(new TUnitTemplateDataMover(), 9312).CreateUnit(source, mine, new TVector2D(30, 13), new TVector2D(1, 0), 1.0, -1).Start();
             UnitType(new TUnitTemplateDataMover(), 9313).CreateUnit(source, source.CreateNewPeople(3, 255, 0, 0, false), new TVector2D(34, 10), new TVector2D(1, 0), 1.0, -1).Start();
-            TMessageGetMap map = new TMessageGetMap();
-            map.IdMapVer = 502;
-            map.Size = source.Size;
-            source.Save().SerializeCompressedSplit(out map.CompressedSavedWorldMain, out map.CompressedSavedWorldNeutral);
-            map.UsedUnitTypesIdVer = new TList<Message.Common.TMsgStructInt>();
-            map.IdScenarioType = 1;
-            return map;
+            return MapOf(source, 502);
         }
 
         /// <summary>The frames of the game: the threads (map handler, fog of war), the scene's update (TSceneSolo.DoOnUpdate), the fog drawn.</summary>
@@ -237,6 +241,34 @@ namespace Game.Tests
                 handler.Tick();
                 handler.FogImage.Render(null);
             }
+        }
+
+        /// <summary>
+        /// Loads the map into a master world and a client world, and runs it at game speed 5.
+        /// </summary>
+        private static TMapHandler StartMap(int idMapVer, TMessageGetMap map, out TRessourceLoader<object, object, TSoundNone> loader)
+        {
+            TGameODX.Get();
+            TConst constants = new TConst();
+            constants.FX = new TConstFX();
+            constants.Campaign1 = new TConstCampaign();
+            constants.Campaign1.Tuning = new TConstTuning();
+            constants.Campaign2 = constants.Campaign1;
+            TConst.Init(constants);
+            TQueryQueue.InitSingleton(new TQueryQueueNone());
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            TPerf.Init_IFN(new Misc.TUnityTickGenerator());
+            loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
+            loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
+            TMapHandler handler = new TMapHandler(loader);
+            handler.AddWorldClient();
+            handler.Start();
+            handler.LoadMap(idMapVer, null, true, null, new TWorldPersistentData(), EMapDifficulty.Normal);
+            loader.OnFrame();
+            loader.OnMessageReceived(map);
+            loader.OnFrame();
+            handler.WorldMaster.Scheduler.SetGameSpeed(5);
+            return handler;
         }
 
         private static TUnit UnitOf(TWorld world, int idPeople)
@@ -254,26 +286,8 @@ namespace Game.Tests
         [Fact]
         public void OrdersOfTheSelectedUnitMoveItMakeItAttackAndHoldItAndItsSightOpensTheFog()
         {
-            TGameODX.Get();
-            TConst constants = new TConst();
-            constants.FX = new TConstFX();
-            constants.Campaign1 = new TConstCampaign();
-            constants.Campaign1.Tuning = new TConstTuning();
-            constants.Campaign2 = constants.Campaign1;
-            TConst.Init(constants);
-            TQueryQueue.InitSingleton(new TQueryQueueNone());
-            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
-            TPerf.Init_IFN(new Misc.TUnityTickGenerator());
-            TRessourceLoader<object, object, TSoundNone> loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
-            loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
-            TMapHandler handler = new TMapHandler(loader);
-            handler.AddWorldClient();
-            handler.Start();
-            handler.LoadMap(501, null, true, null, new TWorldPersistentData(), EMapDifficulty.Normal);
-            loader.OnFrame();
-            loader.OnMessageReceived(Map());
-            loader.OnFrame();
-            handler.WorldMaster.Scheduler.SetGameSpeed(5);
+            TRessourceLoader<object, object, TSoundNone> loader;
+            TMapHandler handler = StartMap(501, Map(), out loader);
             TickUntil(handler, () => handler.WorldSlave.UnitList.Count == 2);
             TUnit mine = UnitOf(handler.WorldSlave, 2);
             TUnit enemy = UnitOf(handler.WorldSlave, 3);
@@ -329,26 +343,8 @@ namespace Game.Tests
         [Fact]
         public void TapOnAnEnemyWithAShooterAndAMoverSelected_TheShooterAttacks()
         {
-            TGameODX.Get();
-            TConst constants = new TConst();
-            constants.FX = new TConstFX();
-            constants.Campaign1 = new TConstCampaign();
-            constants.Campaign1.Tuning = new TConstTuning();
-            constants.Campaign2 = constants.Campaign1;
-            TConst.Init(constants);
-            TQueryQueue.InitSingleton(new TQueryQueueNone());
-            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
-            TPerf.Init_IFN(new Misc.TUnityTickGenerator());
-            TRessourceLoader<object, object, TSoundNone> loader = new TRessourceLoader<object, object, TSoundNone>(null, null);
-            loader.Init(null, new TUnitTypeLoaderNone(), new TAnimationLoader(), new TImageLoaderNone(), new TSoundLoaderNone(), null, () => null);
-            TMapHandler handler = new TMapHandler(loader);
-            handler.AddWorldClient();
-            handler.Start();
-            handler.LoadMap(502, null, true, null, new TWorldPersistentData(), EMapDifficulty.Normal);
-            loader.OnFrame();
-            loader.OnMessageReceived(MapOfAGroup());
-            loader.OnFrame();
-            handler.WorldMaster.Scheduler.SetGameSpeed(5);
+            TRessourceLoader<object, object, TSoundNone> loader;
+            TMapHandler handler = StartMap(502, MapOfAGroup(), out loader);
             TickUntil(handler, () => handler.WorldSlave.UnitList.Count == 3);
             TKillableList<TUnit> selection = new TKillableList<TUnit>();
             foreach (TUnit unit in handler.WorldSlave.UnitList)
