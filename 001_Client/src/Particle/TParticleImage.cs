@@ -61,7 +61,12 @@ namespace Client.Particle
         internal override void Remove()
         {
             base.Remove();
-            (ParticleType as TParticleTypeImage).m_Cache.Add(this);
+            TParticleTypeImage particleType = ParticleType as TParticleTypeImage;
+            // Locked, as a particle system's finalizer calls this from the finalizer thread.
+            lock (particleType.m_Cache)
+            {
+                particleType.m_Cache.Add(this);
+            }
         }
 
         #endregion Methods

@@ -91,13 +91,18 @@ namespace Client.Particle
                         TParticleImage result;
                         // Reuses a pooled particle when one exists; Init overwrites all of its
                         // state.
-                        if (m_Cache.Count > 0)
+                        // The cache is locked: a particle system's finalizer adds to it from the
+                        // finalizer thread.
+                        lock (m_Cache)
                         {
-                            result = m_Cache.RemoveLastAndReturnIt();
-                        }
-                        else
-                        {
-                            result = new TParticleImage();
+                            if (m_Cache.Count > 0)
+                            {
+                                result = m_Cache.RemoveLastAndReturnIt();
+                            }
+                            else
+                            {
+                                result = new TParticleImage();
+                            }
                         }
                         if (result != null)
                         {
