@@ -322,9 +322,6 @@ namespace Client.Protocol
                     {
                         channelPaquet.Deserialize(m_DeserializeList);
                         TList<TCommandAnswer> commandList = new TList<TCommandAnswer>(m_DeserializeList.Count);
-                        // The admin callback gets the list while it is still empty and being
-                        // filled by the loop below.
-                        AddReceivedCommandList(commandList);
                         foreach (TSuper t in m_DeserializeList)
                         {
                             TCommandAnswer commandAnswer = t as TCommandAnswer;
@@ -338,6 +335,8 @@ namespace Client.Protocol
                                 }
                             }
                         }
+                        // The admin callback gets the list once it is filled.
+                        AddReceivedCommandList(commandList);
                         lock (m_QueueReceivedDeserializedCommandList)
                         {
                             m_QueueReceivedDeserializedCommandList.Enqueue(commandList);

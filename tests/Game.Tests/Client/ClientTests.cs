@@ -154,6 +154,40 @@ namespace Game.Tests
             Assert.Equal(0, queue.NbWaitingCallback);
         }
 
+        /// <summary>
+        /// A channel that only takes packets in, the way a network one hands them to TChannel.
+        /// </summary>
+        private class TChannelTest : TChannel
+        {
+            public TChannelTest(Action<TList<TCommandAnswer>> actionAdminOnCommandReceived) : base("Test", null, new TImmediateDispatcher(), 0, actionAdminOnCommandReceived, null) { }
+            public override bool IsConnected { get { return false; } }
+            public override bool CanDisconnect { get { return true; } }
+            protected override void SendPaquet(TCommandServer commandServer, int worldId, bool needAPersonalAnswer, bool forceFlush, out int sendBytes) { sendBytes = 0; }
+
+            public void Receive(byte[] bytes)
+            {
+                TChannelPaquet channelPaquet = TChannelPaquet.GetFromCacheOrCreate();
+                channelPaquet.Init(bytes, bytes.Length);
+                PaquetReceived(channelPaquet);
+            }
+        }
+
+        [Fact]
+        public void ChannelShowsTheAdminTheAnswersOfAReceivedPaquet()
+        {
+            TODX odx = ODX();
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            int answerCount = -1;
+            TChannelTest channel = new TChannelTest(commandList => answerCount = commandList.Count);
+            channel.Connect();
+            // A world state is the one answer kept while the channel waits for its first world.
+            channel.Receive(odx.SerializeFastBinary(new TCommandAnswerWorldState()));
+            TThreadScheduler.GetSingleton().Tick();
+
+            Assert.Equal(1, answerCount);
+            channel.Disconnect(true);
+        }
+
         [Fact]
         public void ParticleMovesUnderGravityWhileAliveAndIsDroppedAtItsEndTime()
         {
