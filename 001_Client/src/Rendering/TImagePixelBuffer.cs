@@ -52,7 +52,15 @@ namespace Client.Rendering
 
         public void Reset()
         {
-            m_IsDirty = true;
+            uint initColorAsUInt = THelperColor.ColorToUInt(m_InitColor);
+            lock (m_Pixels)
+            {
+                for (int i = 0; i < m_PixelWidth * m_PixelHeight; ++i)
+                {
+                    m_Pixels[i] = initColorAsUInt;
+                }
+                m_IsDirty = true;
+            }
         }
 
         public void SetPixelArrayAndSetDirty(uint[] arrayOfColor)

@@ -353,6 +353,20 @@ namespace Game.Tests
             Assert.True(blue.R < 40);
         }
 
+        [Fact]
+        public void PixelBufferShowsItsInitColourFirstAndAgainAfterReset()
+        {
+            TBitmapInMemory bitmap = new TBitmapInMemory(2, 2);
+            TImagePixelBuffer buffer = new TImagePixelBuffer(TColor.Black, bitmap);
+            buffer.Render(null);
+            Assert.True(bitmap.GetPixel(1, 1).IsEqual(TColor.Black));
+
+            buffer.SetPixel(1, 1, THelperColor.ColorToUInt(TColor.White));
+            buffer.Reset();
+            buffer.Render(null);
+            Assert.True(bitmap.GetPixel(1, 1).IsEqual(TColor.Black));
+        }
+
         /// <summary>
         /// A unit type whose units see 10 world units around them, through obstacles.
         /// </summary>
