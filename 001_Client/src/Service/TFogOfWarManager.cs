@@ -607,14 +607,15 @@ namespace Client.Service
         /// </summary>
         private TFogOfWarItem[] GetFogOfWarItemArray(int radiusX, int radiusY,float freeRadiusSquared)
         {
-            string key = radiusX + "_" + radiusY + "_" + Convert.ToInt32(Math.Floor(freeRadiusSquared));
+            float unitX = Convert.ToSingle(m_WorldSlave.Size.X) / m_ImagePixelDoubleBuffer.PixelWidth;
+            float unitY = Convert.ToSingle(m_WorldSlave.Size.Y) / m_ImagePixelDoubleBuffer.PixelHeight;
+            // The offsets are in world units, so the world-to-pixel scale is part of the key.
+            string key = radiusX + "_" + radiusY + "_" + Convert.ToInt32(Math.Floor(freeRadiusSquared)) + "_" + unitX + "_" + unitY;
             TFogOfWarItem[] fogOfWarItemArray;
             lock (m_Dico)
             {
                 if (!m_Dico.TryGetValue(key, out fogOfWarItemArray))
                 {
-                    float unitX = Convert.ToSingle(m_WorldSlave.Size.X) / m_ImagePixelDoubleBuffer.PixelWidth;
-                    float unitY = Convert.ToSingle(m_WorldSlave.Size.Y) / m_ImagePixelDoubleBuffer.PixelHeight;
                     float max = (float)Math.Max(radiusX * unitX, radiusY * unitY);
                     float maxSquared = max * max;
                     TList<TFogOfWarItem> listFogOfWarItem = new TList<TFogOfWarItem>();

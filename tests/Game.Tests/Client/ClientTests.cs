@@ -434,5 +434,38 @@ namespace Game.Tests
             Assert.False(explored[40 * 50 + 40]);
             fogOfWarManager.Stop();
         }
+
+        /// <summary>
+        /// A started fog over a world of the given size, 50 x 50 pixels, with one 10-unit eye at
+        /// unitPosition, after one pass.
+        /// </summary>
+        private static TFogOfWarManager FogOfWarAfterOnePass(TVector2D size, TVector2D unitPosition)
+        {
+            TWorld world = new TWorld("Fog", true, false, 0, 2, null, null);
+            world.Size = size;
+            world.WorldClientData = new TWorldClientDataTest(world);
+            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
+            world.WorldClientData.VisionUnitList.Add(new TUnitTypeEye().CreateUnit(world, people, unitPosition, new TVector2D(1, 0), 1, -1));
+            TFogOfWarManager fogOfWarManager = new TFogOfWarManager(world, 50, 50, null, EFogOfWarType.Black);
+            TImagePixelBuffer target = new TImagePixelBuffer(TColor.Black, new TBitmapInMemory(50, 50));
+            fogOfWarManager.AddTarget(target);
+            target.Render(null);
+            fogOfWarManager.Start();
+            TThreadScheduler.GetSingleton().Tick();
+            return fogOfWarManager;
+        }
+
+        [Fact]
+        public void FogOfWarOfAWorldAtAnotherScaleShowsItsOwnVisionZone()
+        {
+            TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
+            // Both worlds give the eye 5 pixels each way: at 1.8 world units per pixel, then at 1.8 by 1.9.
+            FogOfWarAfterOnePass(new TVector2D(90, 90), new TVector2D(20, 20)).Stop();
+            TFogOfWarManager fogOfWarManager = FogOfWarAfterOnePass(new TVector2D(90, 95), new TVector2D(45, 47.5));
+
+            // Pixel (30, 26) is 5 right and 1 down of the eye's pixel (25, 25), 9.2 world units away.
+            Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(54.9, 50.35)));
+            fogOfWarManager.Stop();
+        }
     }
 }
