@@ -109,8 +109,9 @@ namespace Loader
                     if (www != null)
                     {
                         nbWWWInList++;
-                        // Failed requests are never removed or retried; they stay in the
-                        // dictionaries.
+                        // A failed group request is removed like a finished one, without being
+                        // retried, so it no longer counts as in flight. Failed single-image and
+                        // minimap requests stay in their dictionaries.
                         if ((www.error == null))
                         {
                             if (www.isDone)
@@ -132,6 +133,11 @@ namespace Loader
 
                                 break;
                             }
+                        }
+                        else
+                        {
+                            selectedUri = uri;
+                            break;
                         }
                     }
                     else

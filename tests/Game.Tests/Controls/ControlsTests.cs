@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Common.Avatar;
 using Common.Generic;
@@ -19,7 +22,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The scene stack, a button taking a queued click, the GUI layout rule its callers rely on,
-    /// the casino tab's spin and the death effect of a unit type without a template.
+    /// the casino tab's spin, the death effect of a unit type without a template and the image
+    /// group downloads.
     /// </summary>
     public class ControlsTests
     {
@@ -177,6 +181,64 @@ namespace Game.Tests
             tab.DoOnGUI();
             GUI.Drawn = null;
             return texts.Exists(text => text.Contains("You Win")) ? null : "the spin did not end on its win: " + string.Join(" | ", texts);
+        }
+
+        [Fact]
+        public void ImageLoader_ThreeGroupDownloadsFail_TheFourthGroupIsStillAsked()
+        {
+            THostRun.Check(typeof(ControlsTests), nameof(RunFourGroupDownloadsOnAFailingServer));
+        }
+
+        /// <summary>
+        /// In a fresh context: four one-image groups sent to a server that answers every request
+        /// with an error, then frames (OnUpdate) until the server has been asked for all four.
+        /// </summary>
+        public static string RunFourGroupDownloadsOnAFailingServer()
+        {
+            TcpListener freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            int port = ((IPEndPoint)freePort.LocalEndpoint).Port;
+            freePort.Stop();
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add("http://localhost:" + port + "/");
+            server.Start();
+            int groupsAsked = 0;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = server.GetContext();
+                        if (context.Request.Url.Query.Contains("type=imgs"))
+                        {
+                            Interlocked.Increment(ref groupsAsked);
+                        }
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+
+            TGameODX.Get();
+            Loader.TLoaderSingleton.BASE_URL_RECEIVED = "http://localhost:" + port;
+            Loader.TImageLoaderUnity loader = new Loader.TImageLoaderUnity();
+            for (int id = 1; id <= 4; id++)
+            {
+                loader.AddList_IFN(new TList<int> { id }, 64);
+                loader.SendRandomGroupLoad_IFP();
+            }
+            MethodInfo onUpdate = typeof(Loader.TImageLoaderUnity).GetMethod("OnUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int frame = 0; frame < 200 && groupsAsked < 4; frame++)
+            {
+                onUpdate.Invoke(loader, null);
+                Thread.Sleep(10);
+            }
+            server.Close();
+            return groupsAsked == 4 ? null : "the server was asked for " + groupsAsked + " of the 4 groups";
         }
     }
 }
