@@ -52,8 +52,9 @@ namespace Loader
 		}
 		
 		/// <summary>
-		/// Finishes at most one completed download per call. It starts a new download only when
-		/// nothing completed and fewer than 2 downloads are running, so no more than 2 run at once.
+		/// Finishes, or drops if it failed, at most one completed download per call. It starts a
+		/// new download only when nothing completed and fewer than 2 downloads are running, so no
+		/// more than 2 run at once.
 		/// </summary>
 		internal void OnUpdate()
 		{
@@ -98,6 +99,13 @@ namespace Loader
 
 									break;
 								}
+							}
+							else
+							{
+								// A failed download is removed without being retried, so it no
+								// longer counts as running.
+								toRemove = uri;
+								break;
 							}
 						}
 						else
