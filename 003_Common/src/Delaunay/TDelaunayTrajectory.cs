@@ -538,11 +538,11 @@ namespace Common.Delaunay
 
     internal override void CutEnd(Double proportion)
     {
-      m_TimeToWait = m_TimeToWait * ( 1.0 - proportion);
+      m_TimeToWait = m_TimeToWait * proportion;
     }
     internal override void CutBegin(Double proportion)
     {
-      m_TimeToWait = m_TimeToWait * proportion;
+      m_TimeToWait = m_TimeToWait * ( 1.0 - proportion);
     }
 
     internal override TSaveTrajectoryElement Save(TTrajectoryElement previous)

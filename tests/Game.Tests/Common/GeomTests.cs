@@ -135,6 +135,22 @@ namespace Game.Tests
             Assert.Equal((float)Math.PI, ((TMatrix2D_F)west).ExtractRotate(), 5);
             Assert.Equal(0f, ((TMatrix2D_F)TMatrix2D.CreateLocalToWorld(new TVector2D(5, 5), new TVector2D(1, 0), 2)).ExtractRotate(), 5);
         }
+
+        [Fact]
+        public void JoinDuringAWaitKeepsTheWaitAlreadySpent()
+        {
+            // A push of 10 then a wait of 10, at speed 1; the new route is joined 4 into the wait.
+            TTrajectory trajectory = new TTrajectory(new TVector2D(10, 0));
+            trajectory.InitPuppet(0, 1, TVector2D.Zero, 10);
+            trajectory.Join(new TDelaunayCurve(new TVector2D(10, 0), new TVector2D(10, 10), 0), 14, new TVector2D(0, 1), true, 1);
+
+            TVector2D position, orientation;
+            bool isFinished;
+            trajectory.CalculatePosition(14, false, out position, out orientation, out isFinished);
+            Assert.True(position.IsClose(new TVector2D(10, 0), 1E-9));
+            trajectory.CalculatePosition(19, false, out position, out orientation, out isFinished);
+            Assert.True(position.IsClose(new TVector2D(10, 5), 1E-9));
+        }
     }
 
     /// <summary>
