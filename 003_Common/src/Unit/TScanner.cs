@@ -346,9 +346,9 @@ namespace Common.Unit
 			unitIShouldMoveTo = null;
 
 			double minRadiusShoot;
-			// Despite the name, minRadiusShoot is filled from RetrieveMaxShootRadius. It is then
-			// squared so it can be compared with squared distances. Targets closer than this value
-			// are skipped.
+			// minRadiusShoot is the out value of RetrieveMaxShootRadius, the minimum shoot radius or 0
+			// (the returned maximum is not used here). It is then squared so it can be compared with
+			// squared distances. Targets closer than this value are skipped.
 			unit.UnitType.RetrieveMaxShootRadius(unit, out minRadiusShoot);
 			minRadiusShoot = minRadiusShoot * minRadiusShoot;
 
