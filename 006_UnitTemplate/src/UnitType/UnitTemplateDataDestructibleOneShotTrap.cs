@@ -164,9 +164,9 @@ public class TUnitTemplateDestructibleOneShotTrap : TGenericUnitTypeFromTemplate
                                                                                                     TUnit targetUnit = unitList[i];
                                                                                                     // Only live, started, shootable units moving at a
                                                                                                     // speed above zero are hit. Units standing still
-                                                                                                    // inside the surface are spared. The enemy-only flag
-                                                                                                    // is not rechecked here.
-                                                                                                    if (!targetUnit.Killed && targetUnit.UnitType.IsShootable && targetUnit.Started && targetUnit.UnitType.RetrieveSpeed(targetUnit) > 0.0 && UnitTemplateData.TrappedSurface.Intersect(unit, targetUnit))
+                                                                                                    // inside the surface are spared, and so are non-enemy
+                                                                                                    // units when the trap is set to trap only enemies.
+                                                                                                    if (!targetUnit.Killed && targetUnit.UnitType.IsShootable && targetUnit.Started && targetUnit.UnitType.RetrieveSpeed(targetUnit) > 0.0 && UnitTemplateData.TrappedSurface.Intersect(unit, targetUnit) && (!UnitTemplateData.TrapOnlyEnemyUnits || unit.People.ShootAt(targetUnit.People)))
                                                                                                         HitUnit(unit, targetUnit);
                                                                                                     }
                                                                                                 }

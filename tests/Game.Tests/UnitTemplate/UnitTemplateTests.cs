@@ -295,6 +295,37 @@ namespace Game.Tests
             Assert.Single(world.UnitList, u => u.UnitType is TUnitTypeSpawner);
         }
 
+        /// <summary>
+        /// An enemy-only trap set off by an enemy spares the friend moving in its surface too.
+        /// </summary>
+        [Fact]
+        public void EnemyOnlyTrapHitsTheEnemyAndSparesTheFriendInItsSurface()
+        {
+            TWorld world = World(4);
+            // People 1 is the neutral side, which has no enemies.
+            TPeople people = world.CreateNewPeople(2, 255, 0, 0, true);
+            TUnit friend = CreateMover(world, people, 9009, new TVector2D(5, 5));
+            TUnit enemy = CreateMover(world, world.CreateNewPeople(3, 0, 0, 255, false), 9010, new TVector2D(5.5, 5));
+            TUnitTemplateDataDestructibleOneShotTrap data = new TUnitTemplateDataDestructibleOneShotTrap();
+            data.IdUnitTypeVer = 9011;
+            data.DefaultSize = new TVector2D(1, 1);
+            data.LifePoints = 10;
+            data.ShootFX = new TShootFX_PreAndPostFX { PreShootFX = 78, PostShootFX = 78 };
+            data.TrappedSurface = new TSurface_Circle { Radius = 2 };
+            data.TrapOnlyEnemyUnits = true;
+            data.ActionOnUnit = new TActionOnUnit_Damage { Damage = 5 };
+            TDictionary<int, TTimeInterval> dicoFXToTimeInterval = new TDictionary<int, TTimeInterval>();
+            dicoFXToTimeInterval[78] = TTimeInterval.CreateInterval(0.4, 0.4);
+            TUnitType trapType = data.GetOrCreateUnitType(null, true, false, dicoFXToTimeInterval, 9011, 9011);
+            TUnit trap = trapType.CreateUnit(world, people, new TVector2D(5.2, 5), new TVector2D(1, 0), 1.0, -1);
+            trap.Start();
+
+            TickUntil(world, () => trap.Killed);
+            Assert.True(trap.Killed);
+            Assert.Equal(7, THelperPV.GetPV(enemy));
+            Assert.Equal(12, THelperPV.GetPV(friend));
+        }
+
         [Fact]
         public void AchievementIsMetWhenItsConditionHoldsAndNotBefore()
         {
