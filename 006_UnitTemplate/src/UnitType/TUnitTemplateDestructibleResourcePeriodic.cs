@@ -151,8 +151,8 @@ namespace UnitTemplate.UnitType
         }
 
         /// <summary>
-        /// Called after both create and load, so a loaded unit always gets the template defaults
-        /// for Quantity and Stock, and any saved values are overwritten.
+        /// Called after both create and load. On load the template defaults are only a start:
+        /// TWorld.LoadSavedWorld then restores the saved Quantity and Stock over them (TUnit.Load).
         /// </summary>
         private void InitQuantityAndStock(TUnit unit)
         {
