@@ -51,10 +51,8 @@ namespace Player.User
         void OnTimer(object state)
         {
             // ReLoadDiamond runs while m_Timer is still set, so no new timer is created here; the
-            // timer is then disposed, and the next explicit reload starts a new one.
+            // timer keeps running and asks again 5 s later.
             ReLoadDiamond();
-            m_Timer.Dispose();
-            m_Timer = null;
         }
 
         public void OnMessageReceived(TMessage message)

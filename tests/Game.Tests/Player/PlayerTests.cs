@@ -24,11 +24,13 @@ using Message.Image;
 using Message.Map;
 using Message.Ressource;
 using Message.Unit;
+using Message.User;
 using Message.Avatar;
 using Player.Avatar;
 using Player.Loader;
 using Player.Map;
 using Player.OrderTree;
+using Player.User;
 using UnitTemplate.ArtifactType;
 using UnitTemplate.UnitType;
 using Xunit;
@@ -251,6 +253,21 @@ namespace Game.Tests
                 Assert.True(offers.Wait(TimeSpan.FromSeconds(5)), "GetSpecialOfferList does not return");
                 Assert.Empty(offers.Result);
             }
+        }
+
+        /// <summary>
+        /// One reload keeps asking every 5 s: the anonymous user's count, set by a reply after the
+        /// first ask, is back to 0 after the second.
+        /// </summary>
+        [Fact]
+        public void DiamondReloadKeepsAskingEveryFiveSeconds()
+        {
+            TUserData userData = new TUserData();
+            userData.ReLoadDiamond();
+            System.Threading.Thread.Sleep(6000);
+            userData.OnMessageReceived(new TMessageGetUserDiamond { Diamond = 5 });
+            System.Threading.Thread.Sleep(5000);
+            Assert.Equal(0, userData.Diamond);
         }
 
         private static int NbImageDetailQueries(TQueryQueueKept queue, int imageVerId)
