@@ -168,6 +168,8 @@ namespace Game.Tests
 
         private static TUnitType UnitType(TUnitTemplateDataMoverBase data, int idUnitTypeVer)
         {
+            // The unit types are kept in the TODX's database: it must exist when this test class runs first.
+            TGameODX.Get();
             data.IdUnitTypeVer = idUnitTypeVer;
             data.DefaultSize = new TVector2D(1, 1);
             data.Speed = 3;
