@@ -400,22 +400,9 @@ namespace Game.Tests
         public void FogOfWarShowsAndExploresTheZoneAroundAUnitAndNothingElse()
         {
             TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
-            // A master world, so the unit needs no client data of its own to be placed.
-            TWorld world = new TWorld("Fog", true, false, 0, 2, null, null);
-            world.Size = new TVector2D(100, 100);
-            world.WorldClientData = new TWorldClientDataTest(world);
-            TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
-            TUnit unit = new TUnitTypeEye().CreateUnit(world, people, new TVector2D(20, 20), new TVector2D(1, 0), 1, -1);
-            world.WorldClientData.VisionUnitList.Add(unit);
             // 50 x 50 pixels over a 100 x 100 world: the unit stands on pixel (10, 10) and sees 5 pixels around.
-            TFogOfWarManager fogOfWarManager = new TFogOfWarManager(world, 50, 50, null, EFogOfWarType.Black);
             byte[] exploredZone = null;
-            fogOfWarManager.InitExplorerZone(data => exploredZone = data, null);
-            TImagePixelBuffer target = new TImagePixelBuffer(TColor.Black, new TBitmapInMemory(50, 50));
-            fogOfWarManager.AddTarget(target);
-            target.Render(null);
-            fogOfWarManager.Start();
-            TThreadScheduler.GetSingleton().Tick();
+            TFogOfWarManager fogOfWarManager = FogOfWarAfterOnePass(new TVector2D(100, 100), new TVector2D(20, 20), data => exploredZone = data);
 
             Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(20, 20)));
             Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(27, 20)));
@@ -437,16 +424,18 @@ namespace Game.Tests
 
         /// <summary>
         /// A started fog over a world of the given size, 50 x 50 pixels, with one 10-unit eye at
-        /// unitPosition, after one pass.
+        /// unitPosition, after one pass; onExplored gets the explored zone.
         /// </summary>
-        private static TFogOfWarManager FogOfWarAfterOnePass(TVector2D size, TVector2D unitPosition)
+        private static TFogOfWarManager FogOfWarAfterOnePass(TVector2D size, TVector2D unitPosition, OnExploredZoneChanged onExplored)
         {
+            // A master world, so the unit needs no client data of its own to be placed.
             TWorld world = new TWorld("Fog", true, false, 0, 2, null, null);
             world.Size = size;
             world.WorldClientData = new TWorldClientDataTest(world);
             TPeople people = world.CreateNewPeople(1, 255, 0, 0, true);
             world.WorldClientData.VisionUnitList.Add(new TUnitTypeEye().CreateUnit(world, people, unitPosition, new TVector2D(1, 0), 1, -1));
             TFogOfWarManager fogOfWarManager = new TFogOfWarManager(world, 50, 50, null, EFogOfWarType.Black);
+            fogOfWarManager.InitExplorerZone(onExplored, null);
             TImagePixelBuffer target = new TImagePixelBuffer(TColor.Black, new TBitmapInMemory(50, 50));
             fogOfWarManager.AddTarget(target);
             target.Render(null);
@@ -460,8 +449,8 @@ namespace Game.Tests
         {
             TThreadScheduler.InitSingleton(new TThreadSchedulerMonoThread(null));
             // Both worlds give the eye 5 pixels each way: at 1.8 world units per pixel, then at 1.8 by 1.9.
-            FogOfWarAfterOnePass(new TVector2D(90, 90), new TVector2D(20, 20)).Stop();
-            TFogOfWarManager fogOfWarManager = FogOfWarAfterOnePass(new TVector2D(90, 95), new TVector2D(45, 47.5));
+            FogOfWarAfterOnePass(new TVector2D(90, 90), new TVector2D(20, 20), data => { }).Stop();
+            TFogOfWarManager fogOfWarManager = FogOfWarAfterOnePass(new TVector2D(90, 95), new TVector2D(45, 47.5), data => { });
 
             // Pixel (30, 26) is 5 right and 1 down of the eye's pixel (25, 25), 9.2 world units away.
             Assert.True(fogOfWarManager.IsPositionVisible(new TVector2D(54.9, 50.35)));
